@@ -1,0 +1,6 @@
+namespace PhoneCleanUI.Animation {
+    public enum AnimationType {
+        Scan,
+        Clean
+    }
+}

@@ -1,0 +1,11 @@
+namespace PhoneCleanUI.Utilities
+{
+    public enum ConnectionState
+    {
+        Not,
+        Connecting,
+        LoadData,
+        PreparingView,
+        ConnectedError
+    }
+}

@@ -1,0 +1,10 @@
+namespace PhoneCleanUI.Utilities {
+    public enum SliderToView {
+        NotConnection,
+        DeviceOptions,
+        ScanProgress,
+        ScanFileDetailed,
+        CleanResult,
+        AllView
+    }
+}

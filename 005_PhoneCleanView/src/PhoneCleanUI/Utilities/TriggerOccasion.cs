@@ -1,0 +1,10 @@
+namespace PhoneCleanUI.Utilities
+{
+    public enum TriggerOccasion
+    {
+        OnStartup,
+        OnConnected,
+        OnFinished,
+        OnExit
+    }
+}

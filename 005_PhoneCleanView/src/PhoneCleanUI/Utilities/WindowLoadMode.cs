@@ -1,0 +1,7 @@
+namespace PhoneCleanUI.Utilities {
+    public enum WindowLoadMode {
+        WebPage,
+        TextContent,
+        Other
+    }
+}

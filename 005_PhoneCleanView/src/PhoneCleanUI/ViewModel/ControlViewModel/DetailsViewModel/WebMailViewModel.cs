@@ -1,0 +1,390 @@
+using PhoneCleanUI.Command;
+using PhoneCleanUI.DataAccess.DeepClean.SafariWebEmail;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Threading;
+
+namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
+{
+	/// <summary>
+	/// Lists scanned web mail messages as child rows and keeps the selected count, plus the scan
+	/// item's clean count, in step with the checkboxes.
+	/// </summary>
+	public class WebMailViewModel : ViewModelBase
+	{
+		private ScanViewModel _scanVm;
+
+		private ScanItemModel _scanItem;
+
+		private ObservableCollection<MailDataViewModel> _mailDataList = new ObservableCollection<MailDataViewModel>();
+
+		private List<MailModel> _mailModelList;
+
+		private bool _baseCheckBox = true;
+
+		private int _sourceEmailCount;
+
+		private int _emailCount;
+
+		private string _titleName = "";
+
+		private ICommand _backCommand;
+
+		public ObservableCollection<MailDataViewModel> MailDataList
+		{
+			get
+			{
+				return this._mailDataList;
+			}
+			set
+			{
+				this._mailDataList = value;
+				this.OnPropertyChanged("MailDataList");
+			}
+		}
+
+		public bool BaseCheckBox
+		{
+			get
+			{
+				return this._baseCheckBox;
+			}
+			set
+			{
+				this._baseCheckBox = value;
+				this.OnPropertyChanged("BaseCheckBox");
+			}
+		}
+
+		public int SourceEmailCount
+		{
+			get
+			{
+				return this._sourceEmailCount;
+			}
+			set
+			{
+				// This setter raises no change notification, because the value is only the fixed
+				// total computed when the list is built.
+				this._sourceEmailCount = value;
+			}
+		}
+
+		public int EmailCount
+		{
+			get
+			{
+				return this._emailCount;
+			}
+			set
+			{
+				this._emailCount = value;
+				this.OnPropertyChanged("EmailCount");
+			}
+		}
+
+		public string TitleName
+		{
+			get
+			{
+				return this._titleName;
+			}
+			set
+			{
+				this._titleName = value;
+				this.OnPropertyChanged("TitleName");
+			}
+		}
+
+		public WebMailViewModel(List<MailModel> MailModelList, ScanViewModel scanVM, ScanItemModel scanitem)
+		{
+			this._scanVm = scanVM;
+			this._scanItem = scanitem;
+			this._mailModelList = MailModelList;
+			this.TitleName = this._scanItem.ScanName;
+			this.CreateMailDataCollection();
+		}
+
+		private void CreateMailDataCollection()
+		{
+			bool flag = this._mailModelList != null && this._mailModelList.Count > 0;
+			if (flag)
+			{
+				// SourceEmailCount sums the MailModel.EmailCount values rather than counting
+				// message rows. UpdateBaseCheckBoxState compares it with the number of checked
+				// rows, so the two must agree.
+				this.SourceEmailCount = (from m in this._mailModelList
+				select m.EmailCount).Sum();
+				this.EmailCount = this.SourceEmailCount;
+				using (List<MailModel>.Enumerator enumerator = this._mailModelList.GetEnumerator())
+				{
+					while (enumerator.MoveNext())
+					{
+						MailModel item = enumerator.Current;
+						bool flag2 = item.MailMsgList != null && item.MailMsgList.Count > 0;
+						if (flag2)
+						{
+							foreach (MailMessage item2 in item.MailMsgList)
+							{
+								// Only child rows are built here, each 50 high with the parent
+								// content hidden; no parent rows are added.
+								MailDataViewModel msg = new MailDataViewModel();
+								msg.MailMessage = item2;
+								msg.IsChildData = true;
+								msg.RowHeight = 50;
+								bool flag3 = !string.IsNullOrEmpty(item2.Subject);
+								if (flag3)
+								{
+									msg.Subject = string.Format("Subject: {0}", item2.Subject);
+								}
+								else
+								{
+									msg.Subject = "";
+								}
+								msg.FromEmailAddress = item2.FromEmail;
+								msg.ToEmailAddress = item2.ToEmail;
+								msg.ReceivedDate = item2.ReceivedDateStr;
+								msg.EmailType = item2.EmailDBType;
+								msg.ParentContentVisible = Visibility.Collapsed;
+								msg.ChildContentVisible = Visibility.Visible;
+								this.MailDataList.Add(msg);
+							}
+						}
+					}
+				}
+			}
+		}
+
+		public ICommand BackCommand
+		{
+			get
+			{
+				return new RelayCommand(delegate(object param)
+				{
+					this.BackScanCompleteView();
+				});
+			}
+			set
+			{
+				this._backCommand = value;
+			}
+		}
+
+		private void BackScanCompleteView()
+		{
+			bool flag = this._scanVm != null;
+			if (flag)
+			{
+				this._scanVm.StartAnimation(0);
+				this._scanVm.StartListTitleBg(700.0);
+			}
+		}
+
+		public void ControlListViewExpandShrink(MailDataViewModel mailitem, Visibility visibility)
+		{
+			int dbId = mailitem.DbGuid;
+			IEnumerable<MailDataViewModel> enumerable = from c in this.MailDataList
+			where c.ParentGuid == dbId
+			select c;
+			bool flag = enumerable != null && enumerable.Count<MailDataViewModel>() > 0;
+			if (flag)
+			{
+				using (IEnumerator<MailDataViewModel> enumerator = enumerable.GetEnumerator())
+				{
+					while (enumerator.MoveNext())
+					{
+						MailDataViewModel item = enumerator.Current;
+						item.ContentRowVisible = visibility;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Checking all restores the full source count without iterating. Unchecking recomputes
+		/// from nothing, giving zero.
+		/// </summary>
+		public void BaseCheckBoxMethod(bool isChecked)
+		{
+			bool flag = this.MailDataList != null && this.MailDataList.Count > 0;
+			if (flag)
+			{
+				foreach (MailDataViewModel current in this.MailDataList)
+				{
+					if (current.IsChildData)
+					{
+						if (current.MailMessage != null)
+						{
+							current.MailMessage.IsChecked = isChecked;
+						}
+					}
+					else if (current.MailModelItem != null)
+					{
+						current.MailModelItem.IsChecked = new bool?(isChecked);
+					}
+					current.IsChecked = new bool?(isChecked);
+				}
+				bool flag2 = isChecked;
+				if (flag2)
+				{
+					this.EmailCount = this.SourceEmailCount;
+					bool flag3 = this._scanItem != null;
+					if (flag3)
+					{
+						this._scanItem.CleanFileCount = this.EmailCount;
+						// The clean size is always reported as 0 for mail; only the count is
+						// tracked.
+						this._scanItem.CleanFileSize = 0L;
+						this._scanItem.FileCountText = this.EmailCount.ToString();
+					}
+				}
+				else
+				{
+					this.ComputeCheckItemCount(null);
+				}
+			}
+		}
+
+		public void UpdateBaseCheckBoxState()
+		{
+			IEnumerable<MailDataViewModel> enumerable = from m in this.MailDataList
+			where m.IsChecked.GetValueOrDefault() == true && m.IsChildData
+			select m;
+			bool flag = enumerable != null && enumerable.Count<MailDataViewModel>() > 0;
+			if (flag)
+			{
+				// The select-all box is ticked only when every source email is checked, so a
+				// single missing row leaves it clear.
+				bool flag2 = this.SourceEmailCount == enumerable.Count<MailDataViewModel>();
+				if (flag2)
+				{
+					this.BaseCheckBox = true;
+				}
+				else
+				{
+					this.BaseCheckBox = false;
+				}
+				this.ComputeCheckItemCount(enumerable);
+			}
+			else
+			{
+				this.BaseCheckBox = false;
+				this.ComputeCheckItemCount(null);
+			}
+		}
+
+		public void ControlParentCheckBoxState(int parentGuid)
+		{
+			bool flag = this.MailDataList != null && this.MailDataList.Count > 0;
+			if (flag)
+			{
+				// First throws when no row has this DbGuid, so the null check below never catches
+				// the absent case.
+				MailDataViewModel mailDataViewModel = (from m in this.MailDataList
+				where m.DbGuid == parentGuid
+				select m).First<MailDataViewModel>();
+				bool flag2 = mailDataViewModel != null;
+				if (flag2)
+				{
+					IEnumerable<MailDataViewModel> enumerable = from m in this.MailDataList
+					where m.ParentGuid == parentGuid && m.IsChecked.GetValueOrDefault() == true
+					select m;
+					bool flag3 = enumerable != null && enumerable.Count<MailDataViewModel>() > 0;
+					if (flag3)
+					{
+						// All children checked means true, some checked means null (partial), and
+						// none checked means false.
+						bool flag4 = enumerable.Count<MailDataViewModel>() == mailDataViewModel.MailCount;
+						if (flag4)
+						{
+							mailDataViewModel.IsChecked = new bool?(true);
+							bool flag5 = mailDataViewModel.MailModelItem != null;
+							if (flag5)
+							{
+								mailDataViewModel.MailModelItem.IsChecked = new bool?(true);
+							}
+						}
+						else
+						{
+							mailDataViewModel.IsChecked = null;
+							bool flag6 = mailDataViewModel.MailModelItem != null;
+							if (flag6)
+							{
+								mailDataViewModel.MailModelItem.IsChecked = null;
+							}
+						}
+					}
+					else
+					{
+						mailDataViewModel.IsChecked = new bool?(false);
+						bool flag7 = mailDataViewModel.MailModelItem != null;
+						if (flag7)
+						{
+							mailDataViewModel.MailModelItem.IsChecked = new bool?(false);
+						}
+					}
+				}
+				this.UpdateBaseCheckBoxState();
+			}
+		}
+
+		public void ControlChildCheckBoxState(int DbGuid, bool IsChecked)
+		{
+			IEnumerable<MailDataViewModel> enumerable = from m in this.MailDataList
+			where m.ParentGuid == DbGuid
+			select m;
+			bool flag = enumerable != null && enumerable.Count<MailDataViewModel>() > 0;
+			if (flag)
+			{
+				foreach (MailDataViewModel current in enumerable)
+				{
+					bool flag2 = IsChecked;
+					if (flag2)
+					{
+						current.IsChecked = new bool?(true);
+						bool flag3 = current.MailMessage != null;
+						if (flag3)
+						{
+							current.MailMessage.IsChecked = IsChecked;
+						}
+					}
+					else
+					{
+						current.IsChecked = new bool?(false);
+						bool flag4 = current.MailMessage != null;
+						if (flag4)
+						{
+							current.MailMessage.IsChecked = IsChecked;
+						}
+					}
+				}
+				this.UpdateBaseCheckBoxState();
+			}
+		}
+
+		private void ComputeCheckItemCount(IEnumerable<MailDataViewModel> CheckMailDataList)
+		{
+			// A null or empty set gives an EmailCount of 0.
+			bool flag = CheckMailDataList != null && CheckMailDataList.Count<MailDataViewModel>() > 0;
+			if (flag)
+			{
+				this.EmailCount = CheckMailDataList.Count<MailDataViewModel>();
+			}
+			else
+			{
+				this.EmailCount = 0;
+			}
+			bool flag2 = this._scanItem != null;
+			if (flag2)
+			{
+				this._scanItem.CleanFileCount = this.EmailCount;
+				this._scanItem.CleanFileSize = 0L;
+				this._scanItem.FileCountText = this.EmailCount.ToString();
+			}
+		}
+	}
+}
