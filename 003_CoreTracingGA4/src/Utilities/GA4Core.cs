@@ -1,5 +1,6 @@
 using Core.Tracing.GA4.Model;
 using System;
+using System.Configuration;
 using System.IO;
 using System.Diagnostics;
 using System.Net;
@@ -29,7 +30,21 @@ namespace Core.Tracing.GA4.Utilities
             }
         }
 
-        String url = String.Format("https://www.google-analytics.com/mp/collect?measurement_id={0}&api_secret={1}", GA4Service._measurementId, GA4Service._appKey);
+        String url = String.Format("{0}?measurement_id={1}&api_secret={2}", GetCollectAddress(), GA4Service._measurementId, GA4Service._appKey);
+
+        /// <summary>
+        /// The collect address: the GA4_COLLECT_URL environment variable, else the GA4CollectUrl setting
+        /// of the program's config, else the GA4 endpoint.
+        /// </summary>
+        static String GetCollectAddress()
+        {
+            String address = Environment.GetEnvironmentVariable("GA4_COLLECT_URL");
+            if (String.IsNullOrEmpty(address))
+            {
+                address = ConfigurationManager.AppSettings["GA4CollectUrl"];
+            }
+            return String.IsNullOrEmpty(address) ? "https://www.google-analytics.com/mp/collect" : address;
+        }
 
         /// <summary>
         /// Loads Newtonsoft.Json from an embedded resource so no separate DLL needs to sit beside
