@@ -38,6 +38,7 @@ namespace DriverInstall
             else
             {
                 SendMessageToWindow("OpenFailed");
+                Shutdown();
             }
         }
 
