@@ -636,7 +636,7 @@ namespace PhoneCleanView
             // decrypts to empty, counts as unregistered.
             if (!string.IsNullOrEmpty(regCode))
             {
-                regCode = ToolsHelper.AESManager.BaseAES.DecryptData(regCode);
+                regCode = Utilities.AESManager.BaseAES.DecryptData(regCode);
             }
             else
             {
@@ -1164,12 +1164,12 @@ namespace PhoneCleanView
         public bool VerifyCheckup()
         {
             bool result = false;
-            DownloadConfig download = DownloadConfig.getInstence();
+            ToolsHelper.DownloadConfig download = ToolsHelper.DownloadConfig.getInstence();
             ProgramCaches caches = ProgramCaches.CreateInstence();
             // The update window is shown only when the config download succeeded, the version is
             // not skipped, and auto update is on. A missing download library shows a notice
             // instead.
-            if (download.StatueTypeEnum == StatueEnum.Success)
+            if (download.StatueTypeEnum == ToolsHelper.StatueEnum.Success)
             {
                 UpdateViewModel vm = new UpdateViewModel(true);
                 bool isSkip = vm.VerifyIsSkipVersion();
@@ -1193,7 +1193,7 @@ namespace PhoneCleanView
                     }
                 }
             }
-            else if (download.StatueTypeEnum == StatueEnum.NoDownLoadDLL)
+            else if (download.StatueTypeEnum == ToolsHelper.StatueEnum.NoDownLoadDLL)
             {
                 result = true;
                 ToolsHelperView.OpenConfirmWindow(LangResManager.GetResourceValue("text_id_296"), ButtonType.Ok);

@@ -12,7 +12,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows;
 using ToolsHelper;
-using ToolsHelper.AESManager;
+using PhoneCleanView.Utilities.AESManager;
 using ToolsHelper.RegisterInfo;
 using ToolsHelper.SysLog;
 using ToolsHelper.Tool;

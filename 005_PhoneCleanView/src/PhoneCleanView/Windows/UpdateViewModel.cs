@@ -304,9 +304,9 @@ namespace PhoneCleanView.Windows
 
             // Any state other than Waiting ends the wait; anything other than Success shows the
             // failure text and only the update button, which opens the download page.
-            if (dlfConfig.StatueTypeEnum != StatueEnum.Waiting)
+            if (dlfConfig.StatueTypeEnum != ToolsHelper.StatueEnum.Waiting)
             {
-                if (dlfConfig.StatueTypeEnum == StatueEnum.Success)
+                if (dlfConfig.StatueTypeEnum == ToolsHelper.StatueEnum.Success)
                 {
                     ReadConfig();
                 }
