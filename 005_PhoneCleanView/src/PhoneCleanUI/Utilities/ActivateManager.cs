@@ -9,6 +9,7 @@ using PhoneCleanUI.ViewModel;
 using ToolsHelper.Tool;
 using ToolsHelper.SysLog;
 using ToolsHelper.RegisterInfo;
+using DllRegSvrLibrary.Model;
 
 
 namespace PhoneCleanUI.Utilities
