@@ -1,0 +1,32 @@
+// Stand-in for the media library's Info.plist writer: writes the device's Info.plist (and the
+// Manifest.plist and Status.plist beside it) into <backup folder>/<device id>.
+using System.IO;
+using IPhoneConnector;
+
+namespace CalrivioPodLib.Parsers.Backup
+{
+    public class CreateInfoPlist
+    {
+        public delegate void ProgressMessageHandler(string messageId, params object[] parms);
+
+        public event ProgressMessageHandler ProgressMessageEvent;
+
+        private readonly IPhone _phone;
+        private readonly string _backupFolder;
+
+        public CreateInfoPlist(IPhone phone, string backupFolder)
+        {
+            _phone = phone;
+            _backupFolder = backupFolder;
+        }
+
+        public void CreateInfoPlistToBackUpFolder()
+        {
+            string target = Path.Combine(_backupFolder, _phone.DeviceId);
+            Directory.CreateDirectory(target);
+            DeviceBackupWriter.WriteInfo(_phone, target);
+            if (ProgressMessageEvent != null)
+                ProgressMessageEvent("Complete", target);
+        }
+    }
+}

@@ -1,0 +1,56 @@
+// Stand-in for the media library's device backup: backs the connected device (found by its id) up
+// into BackupPath/<device id> through the phone's backup service, reporting progress, error and end.
+using System;
+using IPhoneConnector;
+using ImobiePodLib.Parsers.Backup;
+using ToolsHelper.PcCommunicateTool;
+
+namespace CalrivioPodLib.Parsers.Backup
+{
+    public class DeviceBackUp
+    {
+        public delegate void ProgressValueHandler(int value);
+        public delegate void ProgressErrorHandler(string errorCode, params object[] parms);
+        public delegate void ProgressCompleteHandler();
+
+        public event ProgressValueHandler ProgressValueEvent;
+        public event ProgressErrorHandler ProgressErrorEvent;
+        public event ProgressCompleteHandler ProgressCompleteEvent;
+
+        private readonly string _deviceId;
+
+        public DeviceBackUp(string deviceId, PipeType pipeType)
+        {
+            _deviceId = deviceId;
+        }
+
+        public string BackupPath { get; set; }
+
+        public void PrepareBackUp()
+        {
+            IPhone phone = IPhoneConnectionListener.FindDevice(_deviceId);
+            if (phone == null || string.IsNullOrEmpty(this.BackupPath))
+            {
+                if (ProgressErrorEvent != null)
+                    ProgressErrorEvent(phone == null ? "-4" : "-1");
+                return;
+            }
+            MobileBackupService service = phone.CreateMobileBackup();
+            bool failed = false;
+            service.ProgressValueEvent += value =>
+            {
+                if (ProgressValueEvent != null)
+                    ProgressValueEvent((int)value);
+            };
+            service.ProgressErrorMessageEvent += (code, text) =>
+            {
+                failed = true;
+                if (ProgressErrorEvent != null)
+                    ProgressErrorEvent(code.ToString(), text);
+            };
+            service.MobileBackup2(ExcuteEnum.EXCUTE_BACKUP, this.BackupPath, null, false);
+            if (!failed && ProgressCompleteEvent != null)
+                ProgressCompleteEvent();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the media library's kind of photo transfer.
+namespace CalrivioPodLib.Transfer.MediaTrans
+{
+    public enum SyncCtrType
+    {
+        SyncFromPC
+    }
+}

@@ -1,0 +1,109 @@
+// Stand-in for the phone library's sync service (mobilesync): the device side of the record sync of a
+// data class (com.apple.Contacts, com.apple.Calendars...). The device's records are kept in
+// Sync/<data class>.plist of the device folder: an array of batches, each a dictionary of record id to
+// record. After SDMessageGetAllRecordsFromDevice each SDMessageAcknowledgeChangesFromDevice is answered
+// with the next batch (SDMessageProcessChanges) and then with SDMessageDeviceReadyToReceiveChanges;
+// SDMessageProcessChanges from the computer writes records (a record given as
+// "___EmptyParameterString___" is deleted).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace IPhoneConnector
+{
+    public class MobileSyncService
+    {
+        private const string Empty = "___EmptyParameterString___";
+        private readonly IPhone _phone;
+        private int _nextBatch = -1;
+
+        internal MobileSyncService(IPhone phone)
+        {
+            _phone = phone;
+        }
+
+        public byte[] SendReciveMessage(string message, bool waitingReply)
+        {
+            List<object> msg = PlistData.Read(Encoding.UTF8.GetBytes(message)) as List<object>;
+            if (msg == null || msg.Count == 0)
+                return null;
+            string name = Convert.ToString(msg[0]);
+            string dataClass = msg.Count > 1 ? Convert.ToString(msg[1]) : null;
+            List<object> reply = null;
+            switch (name)
+            {
+                case "DLMessageVersionExchange":
+                    reply = new List<object> { "DLMessageDeviceReady" };
+                    break;
+                case "SDMessageSyncDataClassWithDevice":
+                    reply = new List<object> { "SDMessageSyncDataClassWithDevice", dataClass, "---", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), 106L, Empty };
+                    break;
+                case "SDMessageGetAllRecordsFromDevice":
+                case "SDMessageGetChangesFromDevice":
+                    _nextBatch = 0;
+                    reply = new List<object> { "SDMessageSyncDataClassWithDevice", dataClass };
+                    break;
+                case "SDMessageAcknowledgeChangesFromDevice":
+                    List<object> batches = Load(dataClass);
+                    if (_nextBatch >= 0 && _nextBatch < batches.Count)
+                        reply = new List<object> { "SDMessageProcessChanges", dataClass, batches[_nextBatch++], _nextBatch < batches.Count };
+                    else
+                        reply = new List<object> { "SDMessageDeviceReadyToReceiveChanges" };
+                    break;
+                case "SDMessageProcessChanges":
+                    Apply(dataClass, msg.Count > 2 ? msg[2] as Dictionary<string, object> : null);
+                    reply = new List<object> { "SDMessageRemapRecordIdentifiers", dataClass, new Dictionary<string, object>() };
+                    break;
+                case "SDMessageFinishSessionOnDevice":
+                    reply = new List<object> { "SDMessageDeviceFinishedSession", dataClass };
+                    break;
+                default:
+                    reply = null;
+                    break;
+            }
+            return waitingReply && reply != null ? PlistData.ToXml(reply) : null;
+        }
+
+        public void StopMobileSyncService()
+        {
+            _nextBatch = -1;
+        }
+
+        private string StorePath(string dataClass)
+        {
+            return Path.Combine(_phone.Folder.Root, "Sync", dataClass + ".plist");
+        }
+
+        private List<object> Load(string dataClass)
+        {
+            string path = StorePath(dataClass);
+            return File.Exists(path) ? PlistData.Read(File.ReadAllBytes(path)) as List<object> ?? new List<object>() : new List<object>();
+        }
+
+        private void Apply(string dataClass, Dictionary<string, object> changes)
+        {
+            if (changes == null)
+                return;
+            List<Dictionary<string, object>> batches = Load(dataClass).OfType<Dictionary<string, object>>().ToList();
+            if (batches.Count == 0)
+                batches.Add(new Dictionary<string, object>());
+            foreach (KeyValuePair<string, object> change in changes)
+            {
+                Dictionary<string, object> holder = batches.FirstOrDefault(b => b.ContainsKey(change.Key));
+                if (change.Value is string && (string)change.Value == Empty)
+                {
+                    if (holder != null)
+                        holder.Remove(change.Key);
+                }
+                else
+                {
+                    (holder ?? batches[0])[change.Key] = change.Value;
+                }
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(StorePath(dataClass)));
+            PlistData.WriteXmlFile(StorePath(dataClass), batches.Cast<object>().ToList());
+        }
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for the older media library's sync session: reports what the device holds through the
+// IPod's SyncAssetMetricsEvent.
+using IPhoneConnector;
+
+namespace ImobiePodLib.Transfer.MediaTrans
+{
+    public class AirSync
+    {
+        private readonly CalrivioPodLib.IPod _iPod;
+
+        public AirSync(CalrivioPodLib.IPod iPod, SyncCtrType type)
+        {
+            _iPod = iPod;
+        }
+
+        public void StartAirSync()
+        {
+            _iPod.RaiseSyncAssetMetrics(AssetMetrics.Read(_iPod.FileSystem.Phone));
+        }
+    }
+}
