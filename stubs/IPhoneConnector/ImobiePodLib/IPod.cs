@@ -1,15 +1,29 @@
-// Stand-in for the older name of the media library's device object: the same device as
-// CalrivioPodLib.IPod (this class adds nothing); the stand-in makes every IPod as this class, so one
-// value is accepted under both names.
+// Stand-in for the older name of the media library's device object (see CalrivioPodLib.IPodBase):
+// converts implicitly to CalrivioPodLib.IPod, the same device under the newer name.
+using CalrivioPodLib;
 using CalrivioPodLib.IPodDevice.FileSystems;
 
 namespace ImobiePodLib
 {
-    public class IPod : CalrivioPodLib.IPod
+    public class IPod : IPodBase
     {
         public IPod(IPhoneFileSystem fileSystem)
-            : base(fileSystem)
+            : this(new PodCore(fileSystem))
         {
+        }
+
+        internal IPod(PodCore core)
+            : base(core)
+        {
+            core.ImobieFace = this;
+        }
+
+        public static implicit operator CalrivioPodLib.IPod(IPod pod)
+        {
+            if (pod == null)
+                return null;
+            lock (pod.Core)
+                return pod.Core.CalrivioFace ?? new CalrivioPodLib.IPod(pod.Core);
         }
     }
 }

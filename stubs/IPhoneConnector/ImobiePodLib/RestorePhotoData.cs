@@ -11,10 +11,10 @@ namespace ImobiePodLib
 
         public event PhotoSyncCompletedHandler PhotoSyncCompletedEvent;
 
-        private readonly CalrivioPodLib.IPod _iPod;
+        private readonly CalrivioPodLib.IPodBase _iPod;
         private readonly string _folder;
 
-        public RestorePhotoData(CalrivioPodLib.IPod iPod, string folder)
+        public RestorePhotoData(CalrivioPodLib.IPodBase iPod, string folder)
         {
             _iPod = iPod;
             _folder = folder;

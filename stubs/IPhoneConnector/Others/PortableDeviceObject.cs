@@ -3,7 +3,13 @@ namespace PortableDeviceApiLib
 {
     public class PortableDeviceObject
     {
-        public string Id { get; set; }
-        public string Name { get; set; }
+        public PortableDeviceObject(string id, string name)
+        {
+            this.Id = id;
+            this.Name = name;
+        }
+
+        public string Id { get; private set; }
+        public string Name { get; private set; }
     }
 }

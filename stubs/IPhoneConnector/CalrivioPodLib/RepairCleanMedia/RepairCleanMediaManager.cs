@@ -29,7 +29,7 @@ namespace CalrivioPodLib.RepairCleanMedia
         private static readonly string[] MediaExtensions = { ".mp3", ".m4a", ".aac", ".wav", ".aif", ".aiff", ".m4b", ".mp4", ".m4v", ".mov" };
         private readonly IPhone _phone;
 
-        public RepairCleanMediaManager(IPod iPod)
+        public RepairCleanMediaManager(IPodBase iPod)
         {
             _phone = iPod.FileSystem.Phone;
         }
@@ -61,6 +61,12 @@ namespace CalrivioPodLib.RepairCleanMedia
                 }
                 return result;
             }
+        }
+
+        /// <summary>Looks the library over for duplicates (read again by SimilarTrackList).</summary>
+        public void SearchSimilarTack()
+        {
+            CheckTrackPlaylistValidity();
         }
 
         /// <summary>Checks that the library can be read; reports an error otherwise.</summary>

@@ -18,15 +18,15 @@ namespace CalrivioPodLib.Transfer.MediaTrans
 
         public bool _syncCompleted;
 
-        private readonly IPod _iPod;
+        private readonly IPodBase _iPod;
         private string[] _files;
 
-        public PhotoAirSync(IPod iPod, SyncCtrType type)
+        public PhotoAirSync(IPodBase iPod, SyncCtrType type)
         {
             _iPod = iPod;
         }
 
-        internal static string SourceFolder(IPod iPod)
+        internal static string SourceFolder(IPodBase iPod)
         {
             return Path.Combine(iPod.Session.TempFilesPath, "PhotoSync");
         }

@@ -6,9 +6,9 @@ namespace ImobiePodLib.Transfer.MediaTrans
 {
     public class AirSync
     {
-        private readonly CalrivioPodLib.IPod _iPod;
+        private readonly CalrivioPodLib.IPodBase _iPod;
 
-        public AirSync(CalrivioPodLib.IPod iPod, SyncCtrType type)
+        public AirSync(CalrivioPodLib.IPodBase iPod, SyncCtrType type)
         {
             _iPod = iPod;
         }

@@ -12,10 +12,10 @@ namespace ImobiePodLib.Transfer.MediaTrans
         public event SyncFinishedHandler SyncFinishedEvent;
         public event SyncErrorMsgHandler SyncErrorMsgEvent;
 
-        private readonly CalrivioPodLib.IPod _iPod;
+        private readonly CalrivioPodLib.IPodBase _iPod;
         private readonly string _syncPlistPath;
 
-        public PhotoSync(CalrivioPodLib.IPod iPod, string syncPlistPath, string photoFolder)
+        public PhotoSync(CalrivioPodLib.IPodBase iPod, string syncPlistPath, string photoFolder)
         {
             _iPod = iPod;
             _syncPlistPath = syncPlistPath;
