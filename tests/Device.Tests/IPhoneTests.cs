@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Data.SQLite;
 using System.Threading;
 using IPhoneConnector;
 using ToolsHelper.PcCommunicateTool;
@@ -46,6 +49,44 @@ namespace Device.Tests
                 Assert.False(File.Exists(device.Media("Downloads/a.tmp")));
                 Assert.Equal("SN-FILES", phone.SerialNumber);
                 Assert.Equal(12000000000L, phone.DeviceBaseInfo.TotalDataAvailable);
+            }
+        }
+
+        [Fact]
+        public void BackupWritesTheManifestLayoutAndRestoreWritesTheFilesBack()
+        {
+            using (DeviceFolderBuilder device = new DeviceFolderBuilder("SN-BACKUP"))
+            {
+                device.AddMediaFile("DCIM/100APPLE/IMG_0001.JPG", "jpeg");
+                string backupRoot = Path.Combine(device.Root, "backups");
+                IPhone phone = new IPhone(device.Root);
+                MobileBackupService service = phone.CreateMobileBackup();
+                service.MobileBackup2(ImobiePodLib.Parsers.Backup.ExcuteEnum.EXCUTE_BACKUP, backupRoot, null, false);
+
+                string backup = Path.Combine(backupRoot, "udid-SN-BACKUP");
+                string id = "", fileId;
+                using (SHA1 sha = SHA1.Create())
+                    fileId = string.Concat(sha.ComputeHash(Encoding.UTF8.GetBytes("CameraRollDomain-Media/DCIM/100APPLE/IMG_0001.JPG")).Select(b => b.ToString("x2")));
+                using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + Path.Combine(backup, "Manifest.db")))
+                {
+                    conn.Open();
+                    using (SQLiteCommand cmd = new SQLiteCommand("SELECT fileID FROM Files WHERE relativePath = 'Media/DCIM/100APPLE/IMG_0001.JPG'", conn))
+                        id = (string)cmd.ExecuteScalar();
+                }
+                SQLiteConnection.ClearAllPools();
+                Assert.Equal(fileId, id);
+                Assert.True(File.Exists(Path.Combine(backup, "Info.plist")));
+                Assert.Equal("jpeg", File.ReadAllText(Path.Combine(backup, id.Substring(0, 2), id)));
+
+                // The backup copy is edited, a file the backup lacks goes on restore.
+                File.WriteAllText(Path.Combine(backup, id.Substring(0, 2), id), "edited");
+                device.AddMediaFile("Downloads/new.tmp", "x");
+                bool? restored = null;
+                service.RestoreCompleteEvent += ok => restored = ok;
+                service.MobileBackup2(ImobiePodLib.Parsers.Backup.ExcuteEnum.EXCUTE_RESTORE, backupRoot, null, true);
+                Assert.True(restored);
+                Assert.Equal("edited", File.ReadAllText(device.Media("DCIM/100APPLE/IMG_0001.JPG")));
+                Assert.False(File.Exists(device.Media("Downloads/new.tmp")));
             }
         }
 

@@ -107,18 +107,22 @@ namespace IPhoneConnector
             };
         }
 
-        /// <summary>A lockdown value of the device: the plist entry of the key (or of the domain's dictionary), as XML plist text for dictionaries.</summary>
-        public string CopyValueForStr(string domain, string key)
+        /// <summary>
+        /// A lockdown value of the device: the key's value in the domain (a dictionary of the device plist
+        /// named after the domain; no domain: the plist itself), or with no key the whole domain.
+        /// Dictionaries and arrays come as XML plist text; a domain the plist lacks is empty.
+        /// </summary>
+        public string CopyValueForStr(string key, string domain)
         {
             Dictionary<string, object> values = this.Folder.Identity;
             if (!string.IsNullOrEmpty(domain))
-                values = values.ContainsKey(domain) ? values[domain] as Dictionary<string, object> : null;
-            object value;
-            if (values == null || key == null || !values.TryGetValue(key, out value) || value == null)
+                values = (values.ContainsKey(domain) ? values[domain] as Dictionary<string, object> : null) ?? new Dictionary<string, object>();
+            object value = values;
+            if (key != null && !values.TryGetValue(key, out value))
                 return null;
             if (value is Dictionary<string, object> || value is List<object>)
                 return System.Text.Encoding.UTF8.GetString(PlistData.ToXml(value));
-            return Convert.ToString(value);
+            return value == null ? null : Convert.ToString(value);
         }
 
         public bool GetDeviceBackUpEncryption()

@@ -2,9 +2,10 @@
 // data class (com.apple.Contacts, com.apple.Calendars...). The device's records are kept in
 // Sync/<data class>.plist of the device folder: an array of batches, each a dictionary of record id to
 // record. After SDMessageGetAllRecordsFromDevice each SDMessageAcknowledgeChangesFromDevice is answered
-// with the next batch (SDMessageProcessChanges) and then with SDMessageDeviceReadyToReceiveChanges;
-// SDMessageProcessChanges from the computer writes records (a record given as
-// "___EmptyParameterString___" is deleted).
+// with the next batch (SDMessageProcessChanges, records, more-to-come flag) and then with
+// SDMessageDeviceReadyToReceiveChanges; after SDMessageGetChangesFromDevice (the device keeps no change
+// history) with one empty batch flagged last. SDMessageProcessChanges from the computer writes records
+// (a record given as "___EmptyParameterString___" is deleted) and is answered with the ids it keeps.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +19,7 @@ namespace IPhoneConnector
         private const string Empty = "___EmptyParameterString___";
         private readonly IPhone _phone;
         private int _nextBatch = -1;
+        private bool _changesOnly;
 
         internal MobileSyncService(IPhone phone)
         {
@@ -43,18 +45,18 @@ namespace IPhoneConnector
                 case "SDMessageGetAllRecordsFromDevice":
                 case "SDMessageGetChangesFromDevice":
                     _nextBatch = 0;
+                    _changesOnly = name == "SDMessageGetChangesFromDevice";
                     reply = new List<object> { "SDMessageSyncDataClassWithDevice", dataClass };
                     break;
                 case "SDMessageAcknowledgeChangesFromDevice":
-                    List<object> batches = Load(dataClass);
+                    List<object> batches = _changesOnly ? new List<object> { new Dictionary<string, object>() } : Load(dataClass);
                     if (_nextBatch >= 0 && _nextBatch < batches.Count)
                         reply = new List<object> { "SDMessageProcessChanges", dataClass, batches[_nextBatch++], _nextBatch < batches.Count };
                     else
                         reply = new List<object> { "SDMessageDeviceReadyToReceiveChanges" };
                     break;
                 case "SDMessageProcessChanges":
-                    Apply(dataClass, msg.Count > 2 ? msg[2] as Dictionary<string, object> : null);
-                    reply = new List<object> { "SDMessageRemapRecordIdentifiers", dataClass, new Dictionary<string, object>() };
+                    reply = new List<object> { "SDMessageRemapRecordIdentifiers", dataClass, Apply(dataClass, msg.Count > 2 ? msg[2] as Dictionary<string, object> : null) };
                     break;
                 case "SDMessageFinishSessionOnDevice":
                     reply = new List<object> { "SDMessageDeviceFinishedSession", dataClass };
@@ -82,10 +84,12 @@ namespace IPhoneConnector
             return File.Exists(path) ? PlistData.Read(File.ReadAllBytes(path)) as List<object> ?? new List<object>() : new List<object>();
         }
 
-        private void Apply(string dataClass, Dictionary<string, object> changes)
+        /// <summary>Writes the changes; gives each written record's id mapped to the id the device keeps it under (the same).</summary>
+        private Dictionary<string, object> Apply(string dataClass, Dictionary<string, object> changes)
         {
+            Dictionary<string, object> kept = new Dictionary<string, object>();
             if (changes == null)
-                return;
+                return kept;
             List<Dictionary<string, object>> batches = Load(dataClass).OfType<Dictionary<string, object>>().ToList();
             if (batches.Count == 0)
                 batches.Add(new Dictionary<string, object>());
@@ -100,10 +104,12 @@ namespace IPhoneConnector
                 else
                 {
                     (holder ?? batches[0])[change.Key] = change.Value;
+                    kept[change.Key] = change.Key;
                 }
             }
             Directory.CreateDirectory(Path.GetDirectoryName(StorePath(dataClass)));
             PlistData.WriteXmlFile(StorePath(dataClass), batches.Cast<object>().ToList());
+            return kept;
         }
     }
 }

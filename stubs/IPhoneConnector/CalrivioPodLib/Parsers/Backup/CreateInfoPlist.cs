@@ -1,5 +1,5 @@
 // Stand-in for the media library's Info.plist writer: writes the device's Info.plist (and the
-// Manifest.plist and Status.plist beside it) into <backup folder>/<device id>.
+// Manifest.plist and Status.plist beside it) into the device's backup folder.
 using System.IO;
 using IPhoneConnector;
 
@@ -22,11 +22,10 @@ namespace CalrivioPodLib.Parsers.Backup
 
         public void CreateInfoPlistToBackUpFolder()
         {
-            string target = Path.Combine(_backupFolder, _phone.DeviceId);
-            Directory.CreateDirectory(target);
-            DeviceBackupWriter.WriteInfo(_phone, target);
+            Directory.CreateDirectory(_backupFolder);
+            DeviceBackupWriter.WriteInfo(_phone, _backupFolder);
             if (ProgressMessageEvent != null)
-                ProgressMessageEvent("Complete", target);
+                ProgressMessageEvent("Complete", _backupFolder);
         }
     }
 }

@@ -10,7 +10,8 @@ namespace CalrivioPodLib.Parsers.Backup
     public class DeviceBackUp
     {
         public delegate void ProgressValueHandler(int value);
-        public delegate void ProgressErrorHandler(string errorCode, params object[] parms);
+        /// <summary>The message and, as parms[0], the error code.</summary>
+        public delegate void ProgressErrorHandler(string messageId, params object[] parms);
         public delegate void ProgressCompleteHandler();
 
         public event ProgressValueHandler ProgressValueEvent;
@@ -32,7 +33,7 @@ namespace CalrivioPodLib.Parsers.Backup
             if (phone == null || string.IsNullOrEmpty(this.BackupPath))
             {
                 if (ProgressErrorEvent != null)
-                    ProgressErrorEvent(phone == null ? "-4" : "-1");
+                    ProgressErrorEvent(phone == null ? "DeviceNotFound" : "NoBackupPath", phone == null ? "-4" : "-1");
                 return;
             }
             MobileBackupService service = phone.CreateMobileBackup();
@@ -46,7 +47,7 @@ namespace CalrivioPodLib.Parsers.Backup
             {
                 failed = true;
                 if (ProgressErrorEvent != null)
-                    ProgressErrorEvent(code.ToString(), text);
+                    ProgressErrorEvent(text, code.ToString());
             };
             service.MobileBackup2(ExcuteEnum.EXCUTE_BACKUP, this.BackupPath, null, false);
             if (!failed && ProgressCompleteEvent != null)
