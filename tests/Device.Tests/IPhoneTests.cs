@@ -98,8 +98,9 @@ namespace Device.Tests
                 string previous = Environment.GetEnvironmentVariable("PHONECLEAN_DEVICE_ROOT");
                 Environment.SetEnvironmentVariable("PHONECLEAN_DEVICE_ROOT", device.Root);
                 IPhone connected = null;
+                ManualResetEventSlim came = new ManualResetEventSlim();
                 ManualResetEventSlim gone = new ManualResetEventSlim();
-                EventHandler onConnected = (s, e) => connected = s as IPhone;
+                EventHandler onConnected = (s, e) => { connected = s as IPhone; came.Set(); };
                 EventHandler onDisconnected = (s, e) => gone.Set();
                 IPhoneConnectionListener.Connected += onConnected;
                 IPhoneConnectionListener.Disconnected += onDisconnected;
@@ -107,7 +108,7 @@ namespace Device.Tests
                 try
                 {
                     IPhoneConnectionListener.ListenForEvents(FileSystemAccess.Normal);
-                    Assert.NotNull(connected);
+                    Assert.True(came.Wait(5000));
                     Assert.Equal("SN-LISTEN", connected.SerialNumber);
 
                     Directory.Delete(device.Root, true);

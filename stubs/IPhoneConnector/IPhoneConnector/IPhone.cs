@@ -14,6 +14,7 @@ namespace IPhoneConnector
     public class IPhone
     {
         private static long _lastHandle;
+        private static readonly Dictionary<string, IPhone> Opened = new Dictionary<string, IPhone>();
         private readonly Dictionary<IntPtr, List<string>> _directories = new Dictionary<IntPtr, List<string>>();
         private readonly HashSet<IntPtr> _crashLogHandles = new HashSet<IntPtr>();
         private readonly object _sync = new object();
@@ -25,6 +26,19 @@ namespace IPhoneConnector
             this.Folder = folder;
             this.IsQuerySerialNumber = true;
             QueryDeviceDiskCapacityInfo();
+            lock (Opened)
+            {
+                Opened[this.SerialNumber ?? ""] = this;
+                Opened[this.DeviceId ?? ""] = this;
+            }
+        }
+
+        /// <summary>The device last opened with that serial number or device id.</summary>
+        internal static IPhone FindOpened(string serialNumberOrId)
+        {
+            IPhone phone;
+            lock (Opened)
+                return serialNumberOrId != null && Opened.TryGetValue(serialNumberOrId, out phone) && phone.Folder.Present ? phone : null;
         }
 
         /// <summary>Opens the device kept in the given folder.</summary>

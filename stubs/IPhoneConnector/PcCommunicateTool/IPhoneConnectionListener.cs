@@ -2,7 +2,7 @@
 // device folders named by the environment variable PHONECLEAN_DEVICE_ROOT (or the appSettings key of
 // that name; several separated by the path separator): a folder holding Device.plist is a connected
 // phone (Connecting, then Connected with the IPhone as sender); when the folder (or its plist) goes
-// away the phone is disconnected (Disconnected).
+// away the phone is disconnected (Disconnected). Events come on a worker thread, as from a phone.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,9 +44,10 @@ namespace ToolsHelper.PcCommunicateTool
             }
         }
 
+        /// <summary>The connected phone with that serial number or device id (else one opened by its folder).</summary>
         public static IPhone FindDevice(string serialNumber)
         {
-            return Devices.FirstOrDefault(d => d.SerialNumber == serialNumber || d.DeviceId == serialNumber);
+            return Devices.FirstOrDefault(d => d.SerialNumber == serialNumber || d.DeviceId == serialNumber) ?? IPhone.FindOpened(serialNumber);
         }
 
         /// <summary>Starts listening: the present devices are connected at once, then the folders are watched.</summary>
@@ -54,11 +55,9 @@ namespace ToolsHelper.PcCommunicateTool
         {
             lock (Sync)
             {
-                if (_timer != null)
-                    return;
-                _timer = new Timer(state => Poll(), null, Timeout.Infinite, Timeout.Infinite);
+                if (_timer == null)
+                    _timer = new Timer(state => Poll(), null, 0, Timeout.Infinite);
             }
-            Poll();
         }
 
         public static void StopListening()

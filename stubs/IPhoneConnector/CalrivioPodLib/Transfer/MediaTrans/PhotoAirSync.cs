@@ -1,9 +1,7 @@
-// Stand-in for the media library's photo transfer from the computer: puts the photos waiting in the
-// session's "PhotoSync" folder (the IPod's Session.TempFilesPath/PhotoSync) into the device's camera
-// roll (/DCIM/100APPLE), reporting progress and the end.
-using System;
-using System.IO;
-using System.Linq;
+// Stand-in for the media library's photo sync from the computer: the device folder has no computer
+// photo library behind it, so the photos synced from the computer that the device holds set aside
+// (/Photos_1) are sent back into its synced-photo folder (/Photos), reporting progress and the end.
+using System.Collections.Generic;
 using IPhoneConnector;
 
 namespace CalrivioPodLib.Transfer.MediaTrans
@@ -16,19 +14,17 @@ namespace CalrivioPodLib.Transfer.MediaTrans
         public event PhotoProgressValueHandler PhotoProgressValueEvent;
         public event SyncFinishedHandler SyncFinishedEvent;
 
+        private const string SourceFolder = "/Photos_1";
+        private const string TargetFolder = "/Photos";
+
         public bool _syncCompleted;
 
         private readonly IPodBase _iPod;
-        private string[] _files;
+        private List<string> _files;
 
         public PhotoAirSync(IPodBase iPod, SyncCtrType type)
         {
             _iPod = iPod;
-        }
-
-        internal static string SourceFolder(IPodBase iPod)
-        {
-            return Path.Combine(iPod.Session.TempFilesPath, "PhotoSync");
         }
 
         /// <summary>Whether a device is there and photos wait to be sent.</summary>
@@ -36,23 +32,34 @@ namespace CalrivioPodLib.Transfer.MediaTrans
         {
             if (_iPod == null)
                 return false;
-            string source = SourceFolder(_iPod);
-            _files = Directory.Exists(source) ? Directory.GetFiles(source).OrderBy(f => f, StringComparer.Ordinal).ToArray() : new string[0];
-            return _files.Length > 0;
+            _files = new List<string>();
+            Collect(_iPod.FileSystem.Phone, SourceFolder);
+            return _files.Count > 0;
         }
 
         public void StartTransfer()
         {
             IPhone phone = _iPod.FileSystem.Phone;
-            for (int i = 0; i < _files.Length; i++)
+            for (int i = 0; i < _files.Count; i++)
             {
-                phone.CopyFileToDevice(_files[i], "/DCIM/100APPLE/" + Path.GetFileName(_files[i]));
+                phone.CopyFile(_files[i], TargetFolder + _files[i].Substring(SourceFolder.Length));
                 if (PhotoProgressValueEvent != null)
-                    PhotoProgressValueEvent((i + 1) * 100.0 / _files.Length);
+                    PhotoProgressValueEvent((i + 1) * 100.0 / _files.Count);
             }
             _syncCompleted = true;
             if (SyncFinishedEvent != null)
                 SyncFinishedEvent(true);
+        }
+
+        private void Collect(IPhone phone, string folder)
+        {
+            foreach (IPhoneFileInfo item in phone.GetItemsInDirectory(folder))
+            {
+                if (item.Type == FileType.Folder)
+                    Collect(phone, item.Path);
+                else
+                    _files.Add(item.Path);
+            }
         }
     }
 }
