@@ -9,8 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
-using ToolsHelper.calriVioGlobal;
-using ToolsHelper.Common;
 
 namespace PhoneCleanDaemon
 {

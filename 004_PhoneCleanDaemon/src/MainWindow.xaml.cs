@@ -12,7 +12,6 @@ using System.Threading;
 using ToolsHelper.Tool;
 using PhoneCleanDaemon.SocketService;
 using ToolsHelper.Enum;
-using PhoneCleanDaemon.Model.AppEntry;
 using System.Collections.Concurrent;
 using PhoneCleanDaemon.Model;
 using PhoneCleanDaemon.ToolHelper;
@@ -182,10 +181,8 @@ namespace PhoneCleanDaemon
             conSlientData.TotalSystemAvailable = iphone.DeviceBaseInfo.TotalSystemAvailable;
             conSlientData.TotalSystemCapacity = iphone.DeviceBaseInfo.TotalSystemCapacity;
             conSlientData.SerialNumber = iphone.SerialNumber;
-            // The null check uses the iphone parameter, but the value is read from _iPhone. These
-            // two agree only when called with _iPhone.
-            conSlientData.DeviceName = iphone.DeviceBaseInfo.DeviceName != null ? _iPhone.DeviceBaseInfo.DeviceName.ToString() : "unkown Name";
-            conSlientData.DeviceClass = iphone.DeviceBaseInfo.DeviceClass != null ? _iPhone.DeviceBaseInfo.DeviceClass.ToString() : "unkown Class";
+            conSlientData.DeviceName = iphone.DeviceBaseInfo.DeviceName != null ? iphone.DeviceBaseInfo.DeviceName.ToString() : "unkown Name";
+            conSlientData.DeviceClass = iphone.DeviceBaseInfo.DeviceClass != null ? iphone.DeviceBaseInfo.DeviceClass.ToString() : "unkown Class";
             socketData.UpdateSlientDataDict(conSlientData);
             return conSlientData;
         }
@@ -321,15 +318,12 @@ namespace PhoneCleanDaemon
             }));
             if (socketData.SlientDatas.ContainsKey(iPhone.SerialNumber))
             {
-                // The disconnect message uses the serial of _iPhone, the most recently connected
-                // device, not the one being removed. With several devices, the report can name the
-                // wrong serial.
                 if (ToolsHelpeView.ProcessHasBeenlaunched() && _iPhone != null)
                 {
                     SlientDataModel disconectedData = new SlientDataModel();
                     disconectedData.CommandName = CommandEnum.DisConnected.ToString();
                     disconectedData.MessageName = "DisConnected";
-                    disconectedData.SerialNumber = _iPhone.SerialNumber;
+                    disconectedData.SerialNumber = iPhone.SerialNumber;
                     socketData.UpdateSlientDataDict(disconectedData);
                     string resultMsg = JsonSerializer.Stringify(disconectedData);//序列化为JSON字符串
                     if (!string.IsNullOrEmpty(resultMsg))
@@ -382,11 +376,9 @@ namespace PhoneCleanDaemon
                 ToolsHelper.RegisterInfo.SoftwareInfo.getInstence().InitProgramDllInfo();
                 LogMessager.WriteInfo("Lauch Socket Communication!");
                 commnication = new SocketCommnication();
-                commnication.LauchService();//启动有Silent版本通信.
-                // The handlers are attached after LauchService, so a notice that arrives between
-                // these calls is not handled.
                 commnication.NoticeReciveEvent += commnication_NoticeReciveEvent;
                 commnication.NoticeCleanEvent += commnication_NoticeCleanEvent;
+                commnication.LauchService();//启动有Silent版本通信.
                 LogMessager.WriteInfo("Listen Device Changes!");
                 ListenForDeviceChanges(winIntPtr);//监测IOS设备事件.
             }) { Name = "MainThread" };

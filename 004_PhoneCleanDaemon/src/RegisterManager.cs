@@ -1,4 +1,3 @@
-using DRSL;
 using System;
 using ToolsHelper.RegisterInfo;
 using ToolsHelper.SysLog;

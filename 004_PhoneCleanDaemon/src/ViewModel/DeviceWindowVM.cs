@@ -18,7 +18,6 @@ using PhoneCleanDaemon.Utilities;
 using ToolsHelper.Tool;
 using System.Net.Sockets;
 using PhoneCleanDaemon.Model;
-using PhoneCleanDaemon.Comparer;
 
 using PhoneCleanDaemon.DataAccess;
 using PhoneCleanDaemon.DataBaseModel;
@@ -147,6 +146,8 @@ namespace PhoneCleanDaemon.ViewModel
             {
                 //获取配额容量大小
                 cleanSize = ToolsHelpeView.GetCleanSize(_iPhone.SerialNumber);
+                if (cleanTool == null)
+                    cleanTool = new CleanDataTool(_iPhone);
                 GetCleanID();
                  ToolsHelpeView.WritIniConfigValue(this._iPhone.SerialNumber, "SilentComplete", "0");
                 ToolsHelpeView.WriteCDate(this._iPhone.SerialNumber, "SDate", DateTime.Now);
@@ -376,7 +377,7 @@ namespace PhoneCleanDaemon.ViewModel
                 {
                     ScanKey = key
                 };
-            model.ScanName = item.Title;
+            model.ScanName = item.KeyName;
             
             model.ClassName = item.LoadClassName;
             model.ResourceName = item.ResourceName;
@@ -455,7 +456,7 @@ namespace PhoneCleanDaemon.ViewModel
             string sizeFile = ToolsHelpeView.GetCleanSizeConfigPath(this._iPhone.SerialNumber);
             if (!sfInstence.IsRegister)//没有注册才记录数据
              {
-                 ToolsHelper.Tool.Win32API.WritePrivateProfileString("SilentCleanServer", "CleanSize", (cleanSize + totalSize).ToString(), sizeFile);
+                 ToolsHelper.Tool.Win32API.WritePrivateProfileString("SilentCleanServer", "CleanSize", cleanSize.ToString(), sizeFile);
             }else
             {
                 if (File.Exists(sizeFile))
