@@ -1,4 +1,3 @@
-using CalrivioPodLib.Info;
 using PhoneClean.ViewModel;
 using PhoneClean.Utilities;
 using System.Windows;

@@ -2,11 +2,14 @@ using IPhoneConnector;
 using CalrivioPodLib;
 using CalrivioPodLib.Applications;
 using PhoneClean.Command;
+using PhoneClean.Model;
 using PhoneClean.Model.Entity;
 using PhoneClean.Model.ModelAccess;
 using PhoneClean.Utilities;
 using PhoneClean.View;
 using PhoneClean.View.Windows;
+using PhoneCleanUI.ViewModel.ViewControlViewModel;
+using PhoneCleanView.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -1246,7 +1249,7 @@ namespace PhoneClean.ViewModel
                     {
                         MediaTotalCount -= 1;
                     }
-                    ProgressTips = string.Format("Clean Media:{0}...", MediaItem.DisplayName);
+                    ProgressTips = string.Format("Clean Media:{0}...", MediaItem.MediaName);
                     DeleteMediaFile(MediaItem.MediaFilePath);
                     // Synchronous, so the row is removed and the totals recomputed before the next
                     // file is deleted.

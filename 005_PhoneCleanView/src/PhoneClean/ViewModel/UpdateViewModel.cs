@@ -12,6 +12,9 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using ToolsHelper.RegisterInfo;
+using PhoneCleanUI.Model;
+using AutoUpdate = PhoneCleanUI.Utilities.AutoUpdate;
+using UpdateStatueEnum = PhoneCleanUI.Utilities.UpdateStatueEnum;
 
 namespace PhoneClean.ViewModel
 {
@@ -183,7 +186,7 @@ namespace PhoneClean.ViewModel
                 AutoUpdate AutoUpdate = AutoUpdate.getInstence();
                 // itemInfo starts as null and stays null when the service reports no newer
                 // release.
-                AutoUpdate.GetUpdateInfo(ref itemInfo, out result);
+                AutoUpdate.GetUpdateInfo(ref itemInfo, out result, System.Configuration.ConfigurationManager.AppSettings["UpdateFile_Url"]);
             }
             catch (Exception)
             {

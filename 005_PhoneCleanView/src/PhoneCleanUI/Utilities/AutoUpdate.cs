@@ -15,6 +15,7 @@ using System.Diagnostics;
 using System.Management;
 using System.Threading;
 using System.Windows.Forms;
+using LanguageResManager = PhoneCleanView.Utilities.LangResManager;
 
 namespace PhoneCleanUI.Utilities
 {

@@ -74,6 +74,8 @@ namespace PhoneCleanUI.ViewModel
                 this.PropertyChanged(this, e);
             }
         }
+
+        protected void OnPropertyChanged<T>(System.Linq.Expressions.Expression<Func<T>> property) => OnPropertyChanged(((System.Linq.Expressions.MemberExpression)property.Body).Member.Name);
  
         #endregion // INotifyPropertyChanged Members
         #region IDisposable Members

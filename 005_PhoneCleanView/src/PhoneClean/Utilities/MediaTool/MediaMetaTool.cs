@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.IO;
-using ByteVector = Utilities.MediaTool.ByteVector;
+using ByteVector = TagLib.ByteVector;
 using IPhoneConnector;
 using System.Windows.Interop;
 using System.Drawing.Imaging;

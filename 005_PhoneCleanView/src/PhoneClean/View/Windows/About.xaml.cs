@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ToolsHelper;
+using RegisterInfo = ToolsHelper.RegisterInfo;
 using PhoneClean.Model;
 using PhoneClean.Utilities;
 

@@ -1,6 +1,3 @@
-using CalrivioPodLib.Info;
-using PhoneClean.Alert;
-using PhoneClean.Loading;
 using PhoneClean.Model;
 using System;
 using System.ComponentModel;

@@ -1,4 +1,4 @@
-using PhoneCleanUI.Model;
+using PhoneClean.Model.Entity;
 using System;
 using System.Windows;
 
