@@ -87,8 +87,8 @@ namespace PhoneClean.ViewModel
         }
 
         /// <summary>
-        /// Without the driver the download window is shown and no device can be found; otherwise
-        /// the phone is listened for and the automatic update check starts.
+        /// Without the driver the download window is shown first; then the phone is listened for
+        /// and the automatic update check starts.
         /// </summary>
         public void CheckiTunesAndAddMonitorMethod()
         {
@@ -97,7 +97,6 @@ namespace PhoneClean.ViewModel
                 DownloadiTunes downWindow = new DownloadiTunes(DowniTunesType.NoInstall);
                 downWindow.Owner = WindowOwner;
                 downWindow.ShowDialog();
-                return;
             }
             IPhoneConnectionListener.Connected += IPhoneConnectionListener_Connected;
             IPhoneConnectionListener.Disconnected += IPhoneConnectionListener_Disconnected;
