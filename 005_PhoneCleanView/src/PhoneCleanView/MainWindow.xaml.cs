@@ -2,8 +2,6 @@ using DllRegSvrLibrary.Register;
 using GoogleTracing;
 using Microsoft.Win32;
 using PhoneCleanView.Controls;
-using PhoneCleanView.Model.Control;
-using PhoneCleanView.Model.Model;
 using PhoneCleanView.Properties;
 using PhoneCleanView.Utilities;
 using PhoneCleanView.Utilities.RegisterTools;
@@ -33,7 +31,6 @@ using System.Windows.Threading;
 using ToolsHelper.RegisterInfo;
 using ToolsHelper.SysLog;
 using ToolsHelper.Tool;
-using ToolsHelper.WinTools;
 
 namespace PhoneCleanView
 {

@@ -48,26 +48,26 @@ namespace PhoneCleanView.Utilities
 
         private void DefaultPROSetting()
         {
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.InvalidDataJunk.ToString());
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.PhotoCachesJunk.ToString());
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.OtherPhotoJunk.ToString());
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.FilterPhotoJunk.ToString());
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.ArtworkCachesJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.InvalidDataJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.PhotoCachesJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.OtherPhotoJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.FilterPhotoJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.ArtworkCachesJunk.ToString());
             
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.SafariHistoryJunk.ToString());
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.BrowsingHistoryJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.SafariHistoryJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.BrowsingHistoryJunk.ToString());
             
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.WebEmailJunk.ToString());
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.DeviceSMSJunk.ToString());
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.SMSAttachmentsJunk.ToString());
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.NoteAttachmentsJunk.ToString());
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.VoiceMailJunk.ToString());
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.CallHistorysDeleteJunk.ToString());
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.SMSDeleteJunk.ToString());
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.NoteDeleteJunk.ToString());
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.ContactJunk.ToString());
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.IOSNotificationJunk.ToString());
-            CleanPROItems.Add(IPhoneConnector.ScanChildItem.AppRemainFilesJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.WebEmailJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.DeviceSMSJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.SMSAttachmentsJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.NoteAttachmentsJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.VoiceMailJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.CallHistorysDeleteJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.SMSDeleteJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.NoteDeleteJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.ContactJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.IOSNotificationJunk.ToString());
+            CleanPROItems.Add(ScanChildItem.AppRemainFilesJunk.ToString());
         }
 
         /// <summary>
@@ -104,44 +104,44 @@ namespace PhoneCleanView.Utilities
         {
             if (ProItemDict.Count() == 0)
             {
-                ProItemDict.Add("ScanAppCachesFile", IPhoneConnector.ScanChildItem.AppCachesJunk.ToString());
-                ProItemDict.Add("ScanAppCookiesFile", IPhoneConnector.ScanChildItem.AppCookiesJunk.ToString());
-                ProItemDict.Add("ScanAppTempFile", IPhoneConnector.ScanChildItem.AppTempJunk.ToString());
-                ProItemDict.Add("ScanCrashLogsFile", IPhoneConnector.ScanChildItem.CrashLogJunk.ToString());
-                ProItemDict.Add("ScanPhotoCachesFile", IPhoneConnector.ScanChildItem.PhotoCachesJunk.ToString());
-                ProItemDict.Add("ScanDownloadsTemp", IPhoneConnector.ScanChildItem.DownloadTempJunk.ToString());
-                ProItemDict.Add("ScanGeneralStorage", IPhoneConnector.ScanChildItem.StorageJunk.ToString());
-                ProItemDict.Add("ScanRadioTemp", IPhoneConnector.ScanChildItem.RadioTempJunk.ToString());
-                ProItemDict.Add("ScanArtworkCaches", IPhoneConnector.ScanChildItem.ArtworkCachesJunk.ToString());
-                ProItemDict.Add("ScanInvalidPhotoFile", IPhoneConnector.ScanChildItem.InvalidDataJunk.ToString());
-                ProItemDict.Add("ScanInvalidBooksFile", IPhoneConnector.ScanChildItem.InvalidDataJunk.ToString());
-                ProItemDict.Add("ScanInvalidMediaFile", IPhoneConnector.ScanChildItem.InvalidDataJunk.ToString());
-                ProItemDict.Add("ScanInvalidFile", IPhoneConnector.ScanChildItem.InvalidDataJunk.ToString());
-                ProItemDict.Add("ScanOthersPhotoFile", IPhoneConnector.ScanChildItem.OtherPhotoJunk.ToString());
-                ProItemDict.Add("ScanEditedPhotoFile", IPhoneConnector.ScanChildItem.FilterPhotoJunk.ToString());
-                ProItemDict.Add("ScanPhotoTrashFile", IPhoneConnector.ScanChildItem.PhotosTrashJunk.ToString());
-                ProItemDict.Add("ScanPhotoLargeFile", IPhoneConnector.ScanChildItem.LargePhotoJunk.ToString());
-                ProItemDict.Add("ScanMediaLargeFile", IPhoneConnector.ScanChildItem.LargeMediaJunk.ToString());
-                ProItemDict.Add("ScanBackgroundRunningAppFile", IPhoneConnector.ScanChildItem.RunningAppJunk.ToString());
+                ProItemDict.Add("ScanAppCachesFile", ScanChildItem.AppCachesJunk.ToString());
+                ProItemDict.Add("ScanAppCookiesFile", ScanChildItem.AppCookiesJunk.ToString());
+                ProItemDict.Add("ScanAppTempFile", ScanChildItem.AppTempJunk.ToString());
+                ProItemDict.Add("ScanCrashLogsFile", ScanChildItem.CrashLogJunk.ToString());
+                ProItemDict.Add("ScanPhotoCachesFile", ScanChildItem.PhotoCachesJunk.ToString());
+                ProItemDict.Add("ScanDownloadsTemp", ScanChildItem.DownloadTempJunk.ToString());
+                ProItemDict.Add("ScanGeneralStorage", ScanChildItem.StorageJunk.ToString());
+                ProItemDict.Add("ScanRadioTemp", ScanChildItem.RadioTempJunk.ToString());
+                ProItemDict.Add("ScanArtworkCaches", ScanChildItem.ArtworkCachesJunk.ToString());
+                ProItemDict.Add("ScanInvalidPhotoFile", ScanChildItem.InvalidDataJunk.ToString());
+                ProItemDict.Add("ScanInvalidBooksFile", ScanChildItem.InvalidDataJunk.ToString());
+                ProItemDict.Add("ScanInvalidMediaFile", ScanChildItem.InvalidDataJunk.ToString());
+                ProItemDict.Add("ScanInvalidFile", ScanChildItem.InvalidDataJunk.ToString());
+                ProItemDict.Add("ScanOthersPhotoFile", ScanChildItem.OtherPhotoJunk.ToString());
+                ProItemDict.Add("ScanEditedPhotoFile", ScanChildItem.FilterPhotoJunk.ToString());
+                ProItemDict.Add("ScanPhotoTrashFile", ScanChildItem.PhotosTrashJunk.ToString());
+                ProItemDict.Add("ScanPhotoLargeFile", ScanChildItem.LargePhotoJunk.ToString());
+                ProItemDict.Add("ScanMediaLargeFile", ScanChildItem.LargeMediaJunk.ToString());
+                ProItemDict.Add("ScanBackgroundRunningAppFile", ScanChildItem.RunningAppJunk.ToString());
 
-                ProItemDict.Add("ScanBrowsingHistoryFile", IPhoneConnector.ScanChildItem.BrowsingHistoryJunk.ToString());
-                ProItemDict.Add("ScanCallingHistoryFile", IPhoneConnector.ScanChildItem.CallHistoryJunk.ToString());
-                ProItemDict.Add("ScanSafariCookiesFile", IPhoneConnector.ScanChildItem.SafariCookieJunk.ToString());
-                ProItemDict.Add("ScanMessageAndAttachmentFile", IPhoneConnector.ScanChildItem.SMSAttachmentsJunk.ToString());
-                ProItemDict.Add("ScanNotificationsFile", IPhoneConnector.ScanChildItem.IOSNotificationJunk.ToString());
-                ProItemDict.Add("ScanSafariHistoryFile", IPhoneConnector.ScanChildItem.SafariHistoryJunk.ToString());
-                ProItemDict.Add("ScanWebAppCookiesFile", IPhoneConnector.ScanChildItem.SafariCookieJunk.ToString());
-                ProItemDict.Add("ScanWebmailCachesFile", IPhoneConnector.ScanChildItem.WebEmailJunk.ToString());
-                ProItemDict.Add("ScanAppResidualFile", IPhoneConnector.ScanChildItem.AppRemainFilesJunk.ToString());
-                ProItemDict.Add("ScanNoteFile", IPhoneConnector.ScanChildItem.NoteJunk.ToString());
-                ProItemDict.Add("ScanVoicemailFile", IPhoneConnector.ScanChildItem.VoiceMailJunk.ToString());
-                ProItemDict.Add("ScanContactFile", IPhoneConnector.ScanChildItem.ContactJunk.ToString());
-                ProItemDict.Add("ScanMessageFile", IPhoneConnector.ScanChildItem.DeviceSMSJunk.ToString());
-                ProItemDict.Add("ScanMessageAttachmentFile", IPhoneConnector.ScanChildItem.SMSAttachmentsJunk.ToString());
-                ProItemDict.Add("ScanDeleteMessageFile", IPhoneConnector.ScanChildItem.SMSDeleteJunk.ToString());
-                ProItemDict.Add("ScanNoteAttachmentFile", IPhoneConnector.ScanChildItem.NoteAttachmentsJunk.ToString());
-                ProItemDict.Add("ScanDeleteNoteFile", IPhoneConnector.ScanChildItem.NoteDeleteJunk.ToString());
-                ProItemDict.Add("ScanDeleteCallingHistoryFile", IPhoneConnector.ScanChildItem.CallHistorysDeleteJunk.ToString());
+                ProItemDict.Add("ScanBrowsingHistoryFile", ScanChildItem.BrowsingHistoryJunk.ToString());
+                ProItemDict.Add("ScanCallingHistoryFile", ScanChildItem.CallHistoryJunk.ToString());
+                ProItemDict.Add("ScanSafariCookiesFile", ScanChildItem.SafariCookieJunk.ToString());
+                ProItemDict.Add("ScanMessageAndAttachmentFile", ScanChildItem.SMSAttachmentsJunk.ToString());
+                ProItemDict.Add("ScanNotificationsFile", ScanChildItem.IOSNotificationJunk.ToString());
+                ProItemDict.Add("ScanSafariHistoryFile", ScanChildItem.SafariHistoryJunk.ToString());
+                ProItemDict.Add("ScanWebAppCookiesFile", ScanChildItem.SafariCookieJunk.ToString());
+                ProItemDict.Add("ScanWebmailCachesFile", ScanChildItem.WebEmailJunk.ToString());
+                ProItemDict.Add("ScanAppResidualFile", ScanChildItem.AppRemainFilesJunk.ToString());
+                ProItemDict.Add("ScanNoteFile", ScanChildItem.NoteJunk.ToString());
+                ProItemDict.Add("ScanVoicemailFile", ScanChildItem.VoiceMailJunk.ToString());
+                ProItemDict.Add("ScanContactFile", ScanChildItem.ContactJunk.ToString());
+                ProItemDict.Add("ScanMessageFile", ScanChildItem.DeviceSMSJunk.ToString());
+                ProItemDict.Add("ScanMessageAttachmentFile", ScanChildItem.SMSAttachmentsJunk.ToString());
+                ProItemDict.Add("ScanDeleteMessageFile", ScanChildItem.SMSDeleteJunk.ToString());
+                ProItemDict.Add("ScanNoteAttachmentFile", ScanChildItem.NoteAttachmentsJunk.ToString());
+                ProItemDict.Add("ScanDeleteNoteFile", ScanChildItem.NoteDeleteJunk.ToString());
+                ProItemDict.Add("ScanDeleteCallingHistoryFile", ScanChildItem.CallHistorysDeleteJunk.ToString());
             }
         }
 

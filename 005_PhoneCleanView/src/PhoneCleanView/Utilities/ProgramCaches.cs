@@ -1,4 +1,3 @@
-using PhoneCleanView.Service;
 using PhoneCleanView.View.Control.Details;
 using PhoneCleanView.ViewModel;
 using PhoneCleanView.ViewModel.Control;
@@ -157,7 +156,7 @@ namespace PhoneCleanView.Utilities
 
         public bool CheckBackNotConnect()
         {
-            if (MainWindowVM != null && MainWindowVM.MainControlVM != null && MainWindowVM.MainControlVM.VcStatus == ViewControlStatusEnum.BackStatus)
+            if (MainWindowVM != null && MainWindowVM.MainControlVM != null && MainWindowVM.MainControlVM.VcStatus == ViewStatus.NotConnect)
             {
                 return true;
             }

@@ -12,7 +12,6 @@ namespace PhoneCleanView.Utilities
 {
     using System.Linq;
     using ToolsHelper;
-    using ToolsHelper.Vlog;
 
     /// <summary>
     /// Moves the "_1" copies of the photo folders back over the originals on the device, or deletes
@@ -78,7 +77,7 @@ namespace PhoneCleanView.Utilities
                 }
                 catch (Exception e)
                 {
-                    SysLog.LogMessager.WriteInfo("Delete photo caches exception:" + e.Message);
+                    ToolsHelper.SysLog.LogMessager.WriteInfo("Delete photo caches exception:" + e.Message);
                 }
             }
 
@@ -94,7 +93,7 @@ namespace PhoneCleanView.Utilities
                 }
                 catch (Exception ex)
                 {
-                    SysLog.LogMessager.WriteInfo("Delete Cameroll Data Failed!Error:" + ex.ToString());
+                    ToolsHelper.SysLog.LogMessager.WriteInfo("Delete Cameroll Data Failed!Error:" + ex.ToString());
                 }
             }
 
@@ -134,7 +133,7 @@ namespace PhoneCleanView.Utilities
             }
             catch (Exception ex)
             {
-                SysLog.LogMessager.WriteInfo("StackTrace:" + ex.StackTrace + "\r\n Message:" + ex.Message);
+                ToolsHelper.SysLog.LogMessager.WriteInfo("StackTrace:" + ex.StackTrace + "\r\n Message:" + ex.Message);
             }
         }
 
@@ -171,7 +170,7 @@ namespace PhoneCleanView.Utilities
                         {
                             if (this._photoPath.Contains("PhotoData_1"))
                             {
-                                SysLog.LogMessager.WriteInfo("copy rename directory PhotoData_1=> photo.sqlite to device.");
+                                ToolsHelper.SysLog.LogMessager.WriteInfo("copy rename directory PhotoData_1=> photo.sqlite to device.");
                                 //重命名时创建目录
                                 if (!this._iphone.IsDirectory("/PhotoData/Sync"))
                                 {
@@ -191,7 +190,7 @@ namespace PhoneCleanView.Utilities
                                 this._iphone.CopyFile(Path.Combine(this._photoPath, "Photos.sqlite-wal"), dstWalFileName);
                                 this._iphone.CopyFile(Path.Combine(this._photoPath, "Photos.sqlite-shm"), dstShmFileName);
 
-                                SysLog.LogMessager.WriteInfo("copy rename directory photodata_1=> sync to device.");
+                                ToolsHelper.SysLog.LogMessager.WriteInfo("copy rename directory photodata_1=> sync to device.");
                                 // A failed Sync scan is only logged, and the changes files below
                                 // are still copied.
                                 try
@@ -201,9 +200,9 @@ namespace PhoneCleanView.Utilities
                                 }
                                 catch (Exception)
                                 {
-                                    SysLog.LogMessager.WriteInfo("rename directory photodata_1\\sync to device failed.");
+                                    ToolsHelper.SysLog.LogMessager.WriteInfo("rename directory photodata_1\\sync to device failed.");
                                 }
-                                SysLog.LogMessager.WriteInfo("Copy rename directory photodata_1=>changge.sqlite to device");
+                                ToolsHelper.SysLog.LogMessager.WriteInfo("Copy rename directory photodata_1=>changge.sqlite to device");
                                 // A failing CopyFile in this branch jumps to the outer catch and
                                 // skips DeleteItem, so the "_1" folder stays on the device.
                                 this._iphone.CopyFile(Path.Combine(this._photoPath, "changes"), dstChangesFileName);
@@ -216,11 +215,11 @@ namespace PhoneCleanView.Utilities
                                 {
                                     this._iphone.CreateDirectory("/Photos/Sync");
                                 }
-                                SysLog.LogMessager.WriteInfo("copy rename directory /Photos/Sync=> CurrentLibraryUUID.plist to device.");
+                                ToolsHelper.SysLog.LogMessager.WriteInfo("copy rename directory /Photos/Sync=> CurrentLibraryUUID.plist to device.");
                                 string dstCurrentLibraryUUIDFileName = "/Photos/Sync/CurrentLibraryUUID.plist";
                                 this._iphone.CopyFile(Path.Combine(this._photoPath, "Sync/CurrentLibraryUUID.plist"), dstCurrentLibraryUUIDFileName);
                             }
-                            SysLog.LogMessager.WriteInfo("Delete photo_1 and PhotoData_1 caches data.");
+                            ToolsHelper.SysLog.LogMessager.WriteInfo("Delete photo_1 and PhotoData_1 caches data.");
                             // Reached only after every copy in this branch has succeeded; the "_1"
                             // folder is then removed.
                             this._iphone.DeleteItem(this._photoPath);
@@ -228,7 +227,7 @@ namespace PhoneCleanView.Utilities
                     }
                     catch (Exception ex)
                     {
-                        SysLog.LogMessager.WriteInfo("Rename photo caches exception:" + ex.Message);
+                        ToolsHelper.SysLog.LogMessager.WriteInfo("Rename photo caches exception:" + ex.Message);
                     }
                 }
 
@@ -241,7 +240,7 @@ namespace PhoneCleanView.Utilities
                         {
                             if (this._photoPath.Contains("PhotoStreamsData_1"))
                             {
-                                SysLog.LogMessager.WriteInfo("copy rename directory PhotoStreamsData=> PhotoStreamsData to device.");
+                                ToolsHelper.SysLog.LogMessager.WriteInfo("copy rename directory PhotoStreamsData=> PhotoStreamsData to device.");
                                 // The original is removed first so the target name is free for the
                                 // rename.
                                 if (this._iphone.IsDirectory("/PhotoStreamsData"))
@@ -258,14 +257,14 @@ namespace PhoneCleanView.Utilities
                                 {
                                     this._iphone.DeleteItem("/DCIM");
                                 }
-                                SysLog.LogMessager.WriteInfo("copy rename directory DCIM=> DCIM to device.");
+                                ToolsHelper.SysLog.LogMessager.WriteInfo("copy rename directory DCIM=> DCIM to device.");
                                 this._iphone.Rename(Path.GetFileNameWithoutExtension(this._photoPath), "DCIM");
                             }
                         }
                     }
                     catch (Exception ex)
                     {
-                        SysLog.LogMessager.WriteInfo("Rename Cameroll Data Failed!Error:" + ex.ToString());
+                        ToolsHelper.SysLog.LogMessager.WriteInfo("Rename Cameroll Data Failed!Error:" + ex.ToString());
                     }
                 }
                 // Closing the dialog ends ShowDialog, which releases the Dispatcher.Invoke in
@@ -354,12 +353,12 @@ namespace PhoneCleanView.Utilities
                     }
                     catch (Exception ex)
                     {
-                        SysLog.LogMessager.Write($"StackTrace:{ex.StackTrace}---Message:{ex.Message}", SysLog.LogMessager.LogMessageType.Error);
+                        ToolsHelper.SysLog.LogMessager.Write($"StackTrace:{ex.StackTrace}---Message:{ex.Message}", ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
                     }
                 }
                 else
                 {
-                    SysLog.LogMessager.WriteInfo("Path does not exist!");
+                    ToolsHelper.SysLog.LogMessager.WriteInfo("Path does not exist!");
                 }
             }
 
@@ -425,7 +424,7 @@ namespace PhoneCleanView.Utilities
                         }
                         catch (Exception ex)
                         {
-                            SysLog.LogMessager.Write($"StackTrace:{ex.StackTrace}---Message:{ex.Message}", SysLog.LogMessager.LogMessageType.Error);
+                            ToolsHelper.SysLog.LogMessager.Write($"StackTrace:{ex.StackTrace}---Message:{ex.Message}", ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
                         }
                         //扫描子目录
                         if (childDirInfo != null && childDirInfo.Count > 0)

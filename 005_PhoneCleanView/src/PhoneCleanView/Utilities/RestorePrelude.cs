@@ -1,6 +1,5 @@
 using IPhoneConnector;
 using PhoneCleanView.DataAccess.ManifestMBDB;
-using PhoneCleanView.DataAccess.ManifestMBDB.ManifestData;
 using PhoneCleanView.DataAccess.ManifestMBDB.ManifestEnum;
 using PhoneCleanView.Model;
 using System;
@@ -12,10 +11,8 @@ namespace PhoneCleanView.Utilities
     /// <summary>
     /// 系统还原预处理
     /// </summary>
-    using PhoneCleanView.ViewModel.Services;
     using System.Resources;
     using ToolsHelper;
-    using ToolsHelper.Vlog;
 
     /// <summary>
     /// Before a backup restore, checks whether the device has room. It can free space by deleting
@@ -99,19 +96,19 @@ namespace PhoneCleanView.Utilities
             this._memorySize = 0L;
             this._iphone.QueryDeviceDiskCapacityInfo();
             long deviceFree = this._iphone.DeviceBaseInfo.TotalDataAvailable;
-            SysLog.LogMessager.WriteInfo("Device Free:" + ToolsHelperView.SizeConvert(deviceFree, 2));
+            ToolsHelper.SysLog.LogMessager.WriteInfo("Device Free:" + ToolsHelperView.SizeConvert(deviceFree, 2));
             var backupSize = this.ComputeRestoreContentSize();
             // Space already freed by an earlier clean is subtracted from the needed size.
             backupSize -= this.TotalCleanSize;
-            SysLog.LogMessager.WriteInfo("Restore Size:" + ToolsHelperView.SizeConvert(backupSize, 2));
+            ToolsHelper.SysLog.LogMessager.WriteInfo("Restore Size:" + ToolsHelperView.SizeConvert(backupSize, 2));
 
             this._inventedSize = backupSize + this._swapSpace;
-            SysLog.LogMessager.WriteInfo("Restore Size*1.1:" + ToolsHelperView.SizeConvert(this._inventedSize, 2));
+            ToolsHelper.SysLog.LogMessager.WriteInfo("Restore Size*1.1:" + ToolsHelperView.SizeConvert(this._inventedSize, 2));
 
             // Needed size equal to free space counts as too little.
             if (this._inventedSize >= deviceFree)
             {
-                SysLog.LogMessager.WriteInfo(string.Format("Invent size:{0},device free size:{1}", ToolsHelperView.SizeConvert(this._inventedSize, 2), ToolsHelperView.SizeConvert(deviceFree, 2)));
+                ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("Invent size:{0},device free size:{1}", ToolsHelperView.SizeConvert(this._inventedSize, 2), ToolsHelperView.SizeConvert(deviceFree, 2)));
                 this.CompareRemoveSpecifiedDirectorySize(this._inventedSize, deviceFree);
             }
             else
@@ -158,10 +155,10 @@ namespace PhoneCleanView.Utilities
                 }
             }
             GC.Collect();
-            SysLog.LogMessager.WriteInfo("Backup Real Size:" + reaSize.ToString());
+            ToolsHelper.SysLog.LogMessager.WriteInfo("Backup Real Size:" + reaSize.ToString());
             this.CreateManifestInstence();
             size = ConfigureTool.CreateInstence().ManifestData.ComputeBackupSize();
-            SysLog.LogMessager.WriteInfo("Backup - MBDB Size:" + size.ToString());
+            ToolsHelper.SysLog.LogMessager.WriteInfo("Backup - MBDB Size:" + size.ToString());
             return size;
         }
         /// <summary>
@@ -199,7 +196,7 @@ namespace PhoneCleanView.Utilities
             }
             else
             {
-                SysLog.LogMessager.WriteInfo("DCIM PhotoData Photos Size:" + ToolsHelperView.SizeConvert(DCIMAndPSSize, 2));
+                ToolsHelper.SysLog.LogMessager.WriteInfo("DCIM PhotoData Photos Size:" + ToolsHelperView.SizeConvert(DCIMAndPSSize, 2));
                 long val1 = inventedSize - DCIMAndPSSize - photoStreamSize;
                 if (val1 > deviceFree)
                 {
@@ -220,7 +217,7 @@ namespace PhoneCleanView.Utilities
         {
             this._memorySize = 0L;
             this.GetDirectorySize(PATH_DCIM);
-            SysLog.LogMessager.WriteInfo("Device DCIM Size:" + ToolsHelperView.SizeConvert(this._memorySize, 2));
+            ToolsHelper.SysLog.LogMessager.WriteInfo("Device DCIM Size:" + ToolsHelperView.SizeConvert(this._memorySize, 2));
             return this._memorySize;
         }
 
@@ -228,7 +225,7 @@ namespace PhoneCleanView.Utilities
         {
             this._memorySize = 0L;
             this.GetDirectorySize(PATH_PHOTOSTREAMSDATA);
-            SysLog.LogMessager.WriteInfo("Device PS Size:" + ToolsHelperView.SizeConvert(this._memorySize, 2));
+            ToolsHelper.SysLog.LogMessager.WriteInfo("Device PS Size:" + ToolsHelperView.SizeConvert(this._memorySize, 2));
             return this._memorySize;
         }
 
@@ -245,7 +242,7 @@ namespace PhoneCleanView.Utilities
                 }
                 catch (Exception ex)
                 {
-                    SysLog.LogMessager.WriteInfo("Error:" + ex.ToString());
+                    ToolsHelper.SysLog.LogMessager.WriteInfo("Error:" + ex.ToString());
                     items = null;
                 }
                 if (items != null && items.Count > 0)
@@ -292,7 +289,7 @@ namespace PhoneCleanView.Utilities
             this.CreateManifestInstence();
             //DCIM大小
             long dcimSize = ConfigureTool.CreateInstence().ManifestData.ComputeCameraRollDomainSize();
-            SysLog.LogMessager.WriteInfo("DPP Size:" + ToolsHelperView.SizeConvert(dcimSize, 2));
+            ToolsHelper.SysLog.LogMessager.WriteInfo("DPP Size:" + ToolsHelperView.SizeConvert(dcimSize, 2));
             return dcimSize;
         }
         /// <summary>
@@ -304,7 +301,7 @@ namespace PhoneCleanView.Utilities
             this.CreateManifestInstence();
             //PS大小
             long psSize = ConfigureTool.CreateInstence().ManifestData.ComputePhotoStreamSize();
-            SysLog.LogMessager.WriteInfo("PhotoStream Size:" + ToolsHelperView.SizeConvert(psSize, 2));
+            ToolsHelper.SysLog.LogMessager.WriteInfo("PhotoStream Size:" + ToolsHelperView.SizeConvert(psSize, 2));
             return psSize;
         }
 
@@ -316,7 +313,7 @@ namespace PhoneCleanView.Utilities
         {
             this.CreateManifestInstence();
             var appDomainSize = ConfigureTool.CreateInstence().ManifestData.ComputeAppDomainSize();
-            SysLog.LogMessager.WriteInfo("AppDomain Size:" + ToolsHelperView.SizeConvert(appDomainSize, 2));
+            ToolsHelper.SysLog.LogMessager.WriteInfo("AppDomain Size:" + ToolsHelperView.SizeConvert(appDomainSize, 2));
             var val2 = val1 - appDomainSize;
             if (val2 > deviceFree)
             {
@@ -369,14 +366,14 @@ namespace PhoneCleanView.Utilities
                 // the photo records are stripped.
                 if (deviceFree < _inventedSize)
                 {
-                    SysLog.LogMessager.WriteInfo("Remove Files - Device Free Error.");
+                    ToolsHelper.SysLog.LogMessager.WriteInfo("Remove Files - Device Free Error.");
                     VerifyResult = VerifyResultEnum.MultiRestore;
                     res = RemoveManifestAllPhotoesRecord();
                 }
                 else
                 {
                     res = true;
-                    SysLog.LogMessager.WriteInfo("Dispose - Device Free:" + deviceFree.ToString());
+                    ToolsHelper.SysLog.LogMessager.WriteInfo("Dispose - Device Free:" + deviceFree.ToString());
                 }
             }
             else if (VerifyResult == VerifyResultEnum.MultiRestore)
@@ -384,7 +381,7 @@ namespace PhoneCleanView.Utilities
                 this.DeleteSpecifiedDirectoryContent();
                 res = this.RemoveManifestAllPhotoesRecord();
             }
-            SysLog.LogMessager.WriteInfo("Execute Dispose Result:" + res.ToString());
+            ToolsHelper.SysLog.LogMessager.WriteInfo("Execute Dispose Result:" + res.ToString());
             return res;
         }
 
@@ -412,12 +409,12 @@ namespace PhoneCleanView.Utilities
             // written. An empty backup path means nothing is written and false is returned.
             this._multiRestoreMDBDPath = manifestData.BackupDeepManifestMBDBFile();
             bool val1 = string.IsNullOrEmpty(this._multiRestoreMDBDPath) ? false : true;
-            SysLog.LogMessager.WriteInfo("Backup Deep Restore manifest.mbdb Result:" + val1.ToString());
+            ToolsHelper.SysLog.LogMessager.WriteInfo("Backup Deep Restore manifest.mbdb Result:" + val1.ToString());
             if (val1)
             {
                 manifestData.DisposeOpenFindMyDevice();
                 result = manifestData.ResetWriteRemoveDataMBDB();
-                SysLog.LogMessager.WriteInfo("Remove Write Result:" + result.ToString());
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Remove Write Result:" + result.ToString());
             }
             else
             {

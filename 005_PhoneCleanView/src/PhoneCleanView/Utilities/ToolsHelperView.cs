@@ -326,7 +326,7 @@ namespace PhoneCleanView.Utilities
         /// Formats a byte count with a localized unit. A size of -1 gives "0" with no unit. A size
         /// of 0 or any other negative gives "-".
         /// </summary>
-        public static string SizeConvert(long fileSize, int decimalPoints)
+        public static string SizeConvert(long fileSize, int decimalPoints = 2)
         {
             string resultValue = "";
             string compileFlag = "";

@@ -185,7 +185,7 @@ namespace PhoneCleanView.DataAccess.DataBaseParse
         /// Strings go to the native side as ANSI.
         /// </summary>
         [UnmanagedFunctionPointer(CallingConvention.Cdecl, CharSet = CharSet.Ansi, SetLastError = true)]
-        internal delegate Int32 SetValidRule(Int32 cid, String rule, String split);    //设置验证规则
+        internal delegate Int32 SetValidRule(Int32 cid, String rule, String split = null);    //设置验证规则
 
         /// <summary>
         /// CharSet.Auto marshals strings as Unicode on Windows NT systems, unlike the ANSI setting

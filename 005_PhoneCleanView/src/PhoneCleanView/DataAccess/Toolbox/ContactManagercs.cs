@@ -1,5 +1,4 @@
 using IPhoneConnector;
-using PhoneCleanView.DataAccess.AppleProducts;
 using PhoneCleanView.DataAccess.Parsers;
 using System;
 using System.Collections.Generic;
@@ -692,7 +691,7 @@ namespace PhoneCleanView.DataAccess.Toolbox
                 _addressBookImagesConnection = null;
             }
             // The cache lives under the application data folder, in a folder called FileRelay.
-            string cacheFile = Path.Combine(Tool.CommonTools.GetAPPDATAPath(), "FileRelay");
+            string cacheFile = Path.Combine(ToolsHelper.Tool.CommonTools.GetAPPDATAPath(), "FileRelay");
             if (Directory.Exists(cacheFile))
             {
                 // The cache folder is wiped and made again, so the files from an earlier

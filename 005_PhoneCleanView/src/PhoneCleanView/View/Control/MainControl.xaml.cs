@@ -4,13 +4,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
-using PhoneClean.Assist;
-using PhoneClean.Model;
 
-using PhoneCleanView.View;
 using PhoneCleanView.Controls;
 
-using calriVioTrans.Common;
 
 namespace PhoneCleanView.View.Control
 {

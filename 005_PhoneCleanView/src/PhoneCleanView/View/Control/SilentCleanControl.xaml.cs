@@ -40,8 +40,8 @@ namespace PhoneCleanView.View.Control
                 WifiCleanDisEnable(true);
                 scVM.SwitchAnimation();
 
-                int inLimit = scVM.CheckWifiScanIsLimit();
-                bool isUsb = scVM.CheckCurrDeviceConnectIsUsb();
+                int inLimit = scVM.CheckWifiScanIsLimit(scVM._serialnumber);
+                bool isUsb = scVM.CheckCurrDeviceConnectIsUsb(scVM._serialnumber);
                 // The enable message is sent only when CheckWifiScanIsLimit returns 0 and the
                 // device is not on USB. Otherwise the choice is saved locally and only logged.
                 if (inLimit==0 && isUsb==false)
@@ -54,7 +54,7 @@ namespace PhoneCleanView.View.Control
                 }
             }
             // Runs for both branches after the saved state has been changed.
-            scVM.UpdateSilentCleanStatus();
+            scVM.UpdateSilentCleanStatus(scVM._serialnumber);
         }
 
         private void WifiCleanDisEnable(bool isWifiEnable)

@@ -11,8 +11,6 @@ using PhoneCleanView.ViewModel;
 using PhoneCleanView.ViewModel.Windows;
 using Model = PhoneCleanView.Model;
 using PCViewModel = PhoneCleanView.ViewModel;
-using PhoneCleanView.ViewModel.Help;
-using IDeviceHelper;
 using System.Windows.Media.Effects;
 using PhoneCleanView.Controls;
 

@@ -9,7 +9,6 @@ using PhoneCleanView.Controls;
 using PhoneCleanView.ViewModel;
 using PhoneCleanView.ViewModel.Windows;
 using PhoneCleanView.Utilities;
-using PhoneCleanView.Utilities.LanguageUtility;
 using System.Windows.Threading;
 using PhoneCleanView.View.Control;
 using GoogleTracing;

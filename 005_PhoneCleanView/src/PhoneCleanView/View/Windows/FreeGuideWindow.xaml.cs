@@ -238,7 +238,7 @@ namespace PhoneCleanView.View.Windows
             ThicknessAnimation recoverAnimation = new ThicknessAnimation(new Thickness(0), 
                 new Duration(TimeSpan.FromSeconds(0.3)));
             Storyboard.SetTarget(recoverAnimation, border);
-            Storyboard.SetTargetProperty(recoverAnimation, new PropertyPath(Control.MarginProperty));
+            Storyboard.SetTargetProperty(recoverAnimation, new PropertyPath(System.Windows.Controls.Control.MarginProperty));
             recoverMarginStoryboard.Children.Add(recoverAnimation);
             // This handler is attached on every call. If a second call comes before Completed
             // fires, the handler is attached twice.

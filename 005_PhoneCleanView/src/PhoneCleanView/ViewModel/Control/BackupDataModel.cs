@@ -24,8 +24,8 @@ namespace PhoneCleanView.ViewModel.Control
 
         #region 恢复数据类型
 
-        private DeviceManager.DeviceCategory _restoreCategory = DeviceManager.DeviceCategory.OtherDevice;
-        public DeviceManager.DeviceCategory RestoreCategory
+        private DeviceCategory _restoreCategory = DeviceCategory.OtherDevice;
+        public DeviceCategory RestoreCategory
         {
             get { return _restoreCategory; }
             // This setter raises no change notification, so a binding already showing the value

@@ -1,7 +1,4 @@
-using GAManager.EnumSpace;
 using IPhoneConnector;
-using nUILib.Utility;
-using PhoneCleanView.Config;
 using PhoneCleanView.Utilities;
 using PhoneCleanView.View.Control.Setting;
 using PhoneCleanView.ViewModel.Control.Setting;

@@ -7,14 +7,10 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.ServiceModel;
 
-using calriVioConnector;
-using ToolsHelper.MobileDevice;
 
 using PhoneCleanView.Utilities;
 using System.Windows.Documents;
 using System.Windows.Forms;
-using ToolsHelper.SysInfo;
-using ToolsHelper.RemoteConfig;
 using ToolsHelper;
 using Core.Tracing.GA4;
 using PhoneCleanView.View.Control;
@@ -1028,7 +1024,7 @@ namespace PhoneCleanView.ViewModel.Control
                     ToolboxRestoreVM = ToolBoxVM;
                     break;
                 case ScanEnum.Restore:
-                    SysLog.LogMessager.WriteInfo("ChangeConnectPanelContent method.Start restore content.");
+                    ToolsHelper.SysLog.LogMessager.WriteInfo("ChangeConnectPanelContent method.Start restore content.");
                     MainBackgroundVisual = System.Windows.Visibility.Collapsed;
                     // The restore view model is built once and loads the restore list only on
                     // creation. Later calls swap in the device only for USB connections.
@@ -1041,7 +1037,7 @@ namespace PhoneCleanView.ViewModel.Control
                     else
                     {
                         //deviceData可能是空值
-                        if (deviceData != null && deviceData.ConnectType == ReadDeviceType.UsbMux)
+                        if (deviceData != null && deviceData.ConnectType == ConnectEnum.UsbConnect)
                         {
                             RestoreVM.ResetDeviceObject(deviceData);
                             MainWindowViewModel mainVM = programCaches.MainWindowVM;
@@ -1052,7 +1048,7 @@ namespace PhoneCleanView.ViewModel.Control
                     ToolboxRestoreVM = RestoreVM;
                     break;
                 case ScanEnum.WipeDevice:
-                    SysLog.LogMessager.WriteInfo("ChangeConnectPanelContent method.Start wipe content.");
+                    ToolsHelper.SysLog.LogMessager.WriteInfo("ChangeConnectPanelContent method.Start wipe content.");
                     OperationCompleteText = LangResManager.GetResourceValue("IMB_Main_Window_Wipe");
                     if (WipeCleanVM == null)
                     {
@@ -1199,14 +1195,14 @@ namespace PhoneCleanView.ViewModel.Control
                 DeviceDataViewModel device = _deviceDataVM;
                 if (device != null && device._iphone != null)
                 {
-                    SysLog.LogMessager.WriteInfo(string.Format("Start scan {0}", _scanEnumType.ToString()));
+                    ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("Start scan {0}", _scanEnumType.ToString()));
                     // Each scan gets a new progress view model. Its device check decides whether
                     // the device can be scanned at all.
                     ScanProcessVM = new ScanProcessViewModel(_deviceDataVM,_scanEnumType);
 
                     if (device._iphone != null)
                     {
-                        SysLog.LogMessager.WriteInfo(string.Format("Scan iphone UUID :{0},Version:{1}", device._iphone.DeviceId, device._iphone.ProductVersion));
+                        ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("Scan iphone UUID :{0},Version:{1}", device._iphone.DeviceId, device._iphone.ProductVersion));
                     }
 
                     if (!ScanProcessVM.CheckCanScanDevice())
@@ -1228,7 +1224,7 @@ namespace PhoneCleanView.ViewModel.Control
                         // proceeds with result 0.
                         if (this._scanEnumType != ScanEnum.Quick)
                         {
-                            SysLog.LogMessager.WriteInfo("Scan check.VeriryExcuteScan method start.");
+                            ToolsHelper.SysLog.LogMessager.WriteInfo("Scan check.VeriryExcuteScan method start.");
                             restoreResult = VeriryExcuteScan();
                         }
                         

@@ -214,7 +214,7 @@ namespace PhoneCleanView.ViewModel.Control
         {
             switch (step)
             {
-                case RestoreStepEnum.Backup:
+                case RestoreStepEnum.Restore:
                     {
                         break;
                     }

@@ -138,7 +138,7 @@ namespace PhoneCleanView.ViewModel.Control
                 // itself. A settings file written under one UI language may therefore not match
                 // keys looked up under another.
                 scanItemName = LangResManager.GetResourceValue(keyName);
-                Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+                ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
                 if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                     // Convert.ToBoolean accepts only "True" or "False", in any case and with
                     // surrounding whitespace allowed. Any other text, such as "1" or "yes", throws
@@ -156,7 +156,7 @@ namespace PhoneCleanView.ViewModel.Control
                 ////app cookies============
                 keyName = string.Format("scan_{0}", ScanChildItem.AppCookiesJunk.ToString().ToLower());
                 scanItemName = LangResManager.GetResourceValue(keyName);
-                Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+                ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
                 if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                     isJunkEnable = Convert.ToBoolean(keyValue.ToString());
                 }
@@ -170,7 +170,7 @@ namespace PhoneCleanView.ViewModel.Control
                 ////app temp============
                 keyName = string.Format("scan_{0}", ScanChildItem.AppTempJunk.ToString().ToLower());
                 scanItemName = LangResManager.GetResourceValue(keyName);
-                Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+                ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
                 if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                     isJunkEnable = Convert.ToBoolean(keyValue.ToString());
                 }
@@ -186,7 +186,7 @@ namespace PhoneCleanView.ViewModel.Control
             //crash=====
             keyName = string.Format("scan_{0}", ScanChildItem.CrashLogJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -202,7 +202,7 @@ namespace PhoneCleanView.ViewModel.Control
             //download =====
             keyName = string.Format("scan_{0}", ScanChildItem.DownloadTempJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -216,7 +216,7 @@ namespace PhoneCleanView.ViewModel.Control
             //radio
             keyName = string.Format("scan_{0}", ScanChildItem.RadioTempJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -233,7 +233,7 @@ namespace PhoneCleanView.ViewModel.Control
             //storageJunk=====
             keyName = string.Format("scan_{0}", ScanChildItem.StorageJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -248,7 +248,7 @@ namespace PhoneCleanView.ViewModel.Control
             //InvalidDataJunk
             keyName = string.Format("scan_{0}", ScanChildItem.InvalidDataJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -264,7 +264,7 @@ namespace PhoneCleanView.ViewModel.Control
             //photo caches
             keyName = string.Format("scan_{0}", ScanChildItem.PhotoCachesJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -278,7 +278,7 @@ namespace PhoneCleanView.ViewModel.Control
             //artwork caches
             keyName = string.Format("scan_{0}", ScanChildItem.ArtworkCachesJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -292,7 +292,7 @@ namespace PhoneCleanView.ViewModel.Control
             //other photo Junk
             keyName = string.Format("scan_{0}", ScanChildItem.OtherPhotoJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -306,7 +306,7 @@ namespace PhoneCleanView.ViewModel.Control
             //Photos Trash Junk
             keyName = string.Format("scan_{0}", ScanChildItem.PhotosTrashJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -320,7 +320,7 @@ namespace PhoneCleanView.ViewModel.Control
             //filter photo
             keyName = string.Format("scan_{0}", ScanChildItem.FilterPhotoJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -334,7 +334,7 @@ namespace PhoneCleanView.ViewModel.Control
             //large media junk
             keyName = string.Format("scan_{0}", ScanChildItem.LargeMediaJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -350,7 +350,7 @@ namespace PhoneCleanView.ViewModel.Control
             //large photo Junk
             keyName = string.Format("scan_{0}", ScanChildItem.LargePhotoJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -372,7 +372,7 @@ namespace PhoneCleanView.ViewModel.Control
             //browsing history
             keyName = string.Format("scan_{0}", ScanChildItem.BrowsingHistoryJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("InternetClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("InternetClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -387,7 +387,7 @@ namespace PhoneCleanView.ViewModel.Control
             //Safari caches ======
             keyName = string.Format("scan_{0}", ScanChildItem.SafariCachesJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("InternetClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("InternetClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -401,7 +401,7 @@ namespace PhoneCleanView.ViewModel.Control
             //safari cookies
             keyName = string.Format("scan_{0}", ScanChildItem.SafariCookieJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("InternetClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("InternetClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -415,7 +415,7 @@ namespace PhoneCleanView.ViewModel.Control
             //safari history
             keyName = string.Format("scan_{0}", ScanChildItem.SafariHistoryJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("InternetClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("InternetClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -429,7 +429,7 @@ namespace PhoneCleanView.ViewModel.Control
             //webemail======
             keyName = string.Format("scan_{0}", ScanChildItem.WebEmailJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("InternetClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("InternetClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -454,7 +454,7 @@ namespace PhoneCleanView.ViewModel.Control
             //call history ======
             keyName = string.Format("scan_{0}", ScanChildItem.CallHistoryJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -464,7 +464,7 @@ namespace PhoneCleanView.ViewModel.Control
             //call history QueryData
             keyName = string.Format("scan_{0}", ScanChildItem.CallHistorysDeleteJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 CallHistoryQueryDeleteData = Convert.ToBoolean(keyValue.ToString());
             }
@@ -494,7 +494,7 @@ namespace PhoneCleanView.ViewModel.Control
             //contact ====
             keyName = string.Format("scan_{0}", ScanChildItem.ContactJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -508,7 +508,7 @@ namespace PhoneCleanView.ViewModel.Control
             //device sms =======
             keyName = string.Format("scan_{0}", ScanChildItem.DeviceSMSJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -518,7 +518,7 @@ namespace PhoneCleanView.ViewModel.Control
             keyName = string.Format("scan_{0}", ScanChildItem.SMSDeleteJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
             //query deleted data
-            Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isQuerySMSDeleteData = Convert.ToBoolean(keyValue.ToString());
             }
@@ -526,7 +526,7 @@ namespace PhoneCleanView.ViewModel.Control
             bool isQuerySMSAtt = false;
             keyName = string.Format("scan_{0}", ScanChildItem.SMSAttachmentsJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isQuerySMSAtt = Convert.ToBoolean(keyValue.ToString());
             }
@@ -560,7 +560,7 @@ namespace PhoneCleanView.ViewModel.Control
             //note =====
             keyName = string.Format("scan_{0}", ScanChildItem.NoteJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -570,7 +570,7 @@ namespace PhoneCleanView.ViewModel.Control
             keyName = string.Format("scan_{0}", ScanChildItem.NoteDeleteJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
             //query deleted data
-            Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isQueryNoteDelData = Convert.ToBoolean(keyValue.ToString());
             }
@@ -578,7 +578,7 @@ namespace PhoneCleanView.ViewModel.Control
             bool isQueryNoteAtt = true;
             keyName = string.Format("scan_{0}", ScanChildItem.NoteAttachmentsJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isQueryNoteAtt = Convert.ToBoolean(keyValue.ToString());
             }
@@ -608,7 +608,7 @@ namespace PhoneCleanView.ViewModel.Control
             //voice =====
             keyName = string.Format("scan_{0}", ScanChildItem.VoiceMailJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -630,7 +630,7 @@ namespace PhoneCleanView.ViewModel.Control
             //running app
             keyName = string.Format("scan_{0}", ScanChildItem.RunningAppJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("SystemClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("SystemClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -645,7 +645,7 @@ namespace PhoneCleanView.ViewModel.Control
             //app data
             keyName = string.Format("scan_{0}", ScanChildItem.AppRemainFilesJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("SystemClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("SystemClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }
@@ -661,7 +661,7 @@ namespace PhoneCleanView.ViewModel.Control
              //ios notification
             keyName = string.Format("scan_{0}", ScanChildItem.IOSNotificationJunk.ToString().ToLower());
             scanItemName = LangResManager.GetResourceValue(keyName);
-            Tool.Win32API.GetPrivateProfileString("SystemClean", scanItemName, null, keyValue, 500, _settingConfigPath);
+            ToolsHelper.Tool.Win32API.GetPrivateProfileString("SystemClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
                 isJunkEnable = Convert.ToBoolean(keyValue.ToString());
             }

@@ -6,7 +6,7 @@ namespace PhoneCleanView.ViewModel.Control {
         /// <summary>
         /// USB连接
         /// </summary>
-        USBConnect,
+        UsbConnect,
 
         /// <summary>
         /// 无线连接

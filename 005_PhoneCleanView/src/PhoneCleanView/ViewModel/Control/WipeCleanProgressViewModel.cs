@@ -5,26 +5,17 @@ using System.Windows.Documents;
 using PhoneCleanView.View.Control;
 using System.Windows.Media;
 using System.Windows;
-using IPhoneConnector.DeepClean;
 using IPhoneConnector;
 using ToolsHelper;
 using ToolsHelper.SysLog;
 using System.IO;
-using LibMobileDevice.Commands;
-using IPhoneConnector.Backup;
-using IPhoneConnector.BackupXML;
-using IPhoneConnector.Restore;
-using IPhoneConnector.Restore.RestoreSysConfigFiles;
 using IPhoneConnector.Applications;
 
 using IPhoneConnector.SyncDevices;
-using IPhoneConnector.BackupXML.Structure;
-using IPhoneConnector.Restore.RestoreDatas;
 using System.Threading;
 using PhoneCleanView.Utilities;
 using PhoneCleanView.DataAccess.ManifestMBDB;
 using System.Diagnostics;
-using PhoneCleanView.ViewModel.Settings;
 
 namespace PhoneCleanView.ViewModel.Control
 {

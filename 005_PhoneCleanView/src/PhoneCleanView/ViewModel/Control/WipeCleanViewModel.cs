@@ -259,17 +259,17 @@ namespace PhoneCleanView.ViewModel.Control
                     return;
                 if (_deviceObject == null)
                     return;
-                SysLog.LogMessager.WriteInfo("Check excute wipe clean.");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Check excute wipe clean.");
                 var ret = VeriryExcuteScan();
                 // -2 means the user cancelled or there was not enough disk space. 0 means go
                 // ahead. VeriryExcuteScan never returns -1.
                 if (ret == -2)
                     return;
                 TracingUserAction.getInstence().CreateActionToAnayticsLibrary(CategoryEnum.ConfirmErase, "Erase Clean Start", "0");
-                SysLog.LogMessager.WriteInfo(string.Format("Start wipe clean"));
+                ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("Start wipe clean"));
                 wipeProcessVM = new WipeCleanProgressViewModel(_deviceObject);
                 if (_deviceObject != null)
-                    SysLog.LogMessager.WriteInfo(string.Format("Scan iphone UUID :{0},Version:{1}",
+                    ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("Scan iphone UUID :{0},Version:{1}",
                         _deviceObject.DeviceId, _deviceObject.ProductVersion));
                 wipeProcessVM.RestoreCompleteEvent += new WipeCleanProgressViewModel.RestoreCompleteHandler(wipeProcessVM_RestoreCompleteEvent);
                 wipeProcessVM.BackupFailHandlerEvent += new WipeCleanProgressViewModel.BackupFailHandler(wipeProcessVM_BackupFailHandlerEvent);
@@ -374,7 +374,7 @@ namespace PhoneCleanView.ViewModel.Control
         public int VerifyRestoreExcute()
         {
             bool isFindOpen = _deviceObject.IsOpeniCloud();
-            SysLog.LogMessager.WriteInfo("Is Open Find My Device:" + isFindOpen.ToString());
+            ToolsHelper.SysLog.LogMessager.WriteInfo("Is Open Find My Device:" + isFindOpen.ToString());
             // Find-my-device is checked before backup encryption. Continue re-checks, on the
             // assumption that the user has changed the setting on the phone in the meantime.
             if (isFindOpen)
@@ -386,7 +386,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             BREncryption bre = new BREncryption(_deviceObject);
             bool blEncry = bre.CheckDeviceBackUpEncryption();
-            SysLog.LogMessager.WriteInfo("BackUp Encryption:" + blEncry.ToString());
+            ToolsHelper.SysLog.LogMessager.WriteInfo("BackUp Encryption:" + blEncry.ToString());
             if (blEncry)
             {
                 if (ToolsHelperView.OpenConfirmWindow(LangResManager.GetResourceValue("IMB_Deep_Clean_Backup_Encrypt"), ButtonType.ContinueCancel, false))
@@ -405,7 +405,7 @@ namespace PhoneCleanView.ViewModel.Control
 
         private bool CheckIsExistFreeSpace()
         {
-            SysLog.LogMessager.WriteInfo("Check Drive Free Space");
+            ToolsHelper.SysLog.LogMessager.WriteInfo("Check Drive Free Space");
             // If reading the free space throws, freeSpace stays 0. The result then depends on the
             // estimated backup size being larger than 0, so the check fails.
             bool isEnoughSpace = true;
@@ -416,11 +416,11 @@ namespace PhoneCleanView.ViewModel.Control
                 try
                 {
                     freeSpace = ToolsHelperView.GetDiskFreeSpace(backupPath);
-                    SysLog.LogMessager.WriteInfo(string.Format("{0} Free space:{1}", backupPath, ToolsHelperView.SizeConvert(freeSpace, 2)));
+                    ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("{0} Free space:{1}", backupPath, ToolsHelperView.SizeConvert(freeSpace, 2)));
                 }
                 catch (Exception e)
                 {
-                    SysLog.LogMessager.WriteInfo("Get User Drivce Free Space Is Error, Exception:" + e.Message);
+                    ToolsHelper.SysLog.LogMessager.WriteInfo("Get User Drivce Free Space Is Error, Exception:" + e.Message);
                 }
                 // 10737418240 bytes = 10 × 1024³, which is 10 GiB. Above this the last backup size
                 // is not measured.
@@ -433,14 +433,14 @@ namespace PhoneCleanView.ViewModel.Control
                     // margin fits. For example, with 3 GiB free and a 2 GiB backup, 2 GiB +
                     // 524902400 bytes (about 0.49 GiB) ≤ 3 GiB, so the check passes.
                     GetLastBackUpFolderSize();
-                    SysLog.LogMessager.WriteInfo(string.Format("Get lastbackup size:{0}", ToolsHelperView.SizeConvert(_fileSize, 2)));
+                    ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("Get lastbackup size:{0}", ToolsHelperView.SizeConvert(_fileSize, 2)));
                     if (_fileSize > freeSpace)
                         isEnoughSpace = false;
                 }
             }
             else
             {
-                SysLog.LogMessager.WriteInfo("your iphone object is null.");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("your iphone object is null.");
                 isEnoughSpace = false;
             }
             return isEnoughSpace;
@@ -459,12 +459,12 @@ namespace PhoneCleanView.ViewModel.Control
             catch (Exception e)
             {
                 backupFolderPath = "";
-                SysLog.LogMessager.WriteInfo("Get Backup Folder Path Is Error, Exception:" + e.Message);
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Get Backup Folder Path Is Error, Exception:" + e.Message);
             }
 
             if (string.IsNullOrEmpty(backupFolderPath))
             {
-                SysLog.LogMessager.WriteInfo("there is no lastbackup .");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("there is no lastbackup .");
                 _fileSize += 524902400L;
                 return;
             }

@@ -5,8 +5,6 @@ using System.IO;
 using System.Windows;
 using ToolsHelper.SysLog;
 using IPhoneConnector;
-using PhoneCleanView.Global;
-using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.Safari;
 using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB;
 using PhoneCleanView.Model;
 using PhoneCleanView.Utilities;

@@ -8,7 +8,6 @@ using IPhoneConnector;
 using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB;
 using PhoneCleanView.Model;
 using PhoneCleanView.Utilities;
-using PhoneCleanView.Global;
 
 namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean
 {

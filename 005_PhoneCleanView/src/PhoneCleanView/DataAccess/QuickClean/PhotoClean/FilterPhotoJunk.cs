@@ -1,7 +1,6 @@
 namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
 {
     using IPhoneConnector;
-    using PhoneCleanView.DataAccess.QuickClean;
     using PhoneCleanView.Model;
     using PhoneCleanView.Utilities;
     using System;

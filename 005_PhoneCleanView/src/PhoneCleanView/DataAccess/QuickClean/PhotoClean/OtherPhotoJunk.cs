@@ -1,5 +1,4 @@
 using IPhoneConnector;
-using PhoneCleanView.Database;
 using PhoneCleanView.Model;
 using System;
 using System.Collections.Generic;
@@ -7,7 +6,6 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Text;
-using ToolsHelper.Code;
 using ToolsHelper.Tool;
 using SysLog = ToolsHelper.SysLog;
 
@@ -55,7 +53,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
 
             if (_version <= 0)
             {
-                SysLog.LogMessager.WriteInfo("Filter photo get device version error. error:" + _version);
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Filter photo get device version error. error:" + _version);
                 return;
             }
 
@@ -68,7 +66,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                 ScanFileList = new List<ScanFileInfo>();
 
             
-            SysLog.LogMessager.WriteInfo("--------------Query Other Photos---------------");
+            ToolsHelper.SysLog.LogMessager.WriteInfo("--------------Query Other Photos---------------");
             _dbPathItem = photoMgr.GetPhotoDataBase(iphone);
             if (OpenDBCon())
             {
@@ -84,9 +82,9 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                     // below.
                     CurrCount = 0;
                     int saveDownCount = QuerySaveDownPhotoCount();
-                    SysLog.LogMessager.WriteInfo("SaveDown Photo Count:" + saveDownCount);
+                    ToolsHelper.SysLog.LogMessager.WriteInfo("SaveDown Photo Count:" + saveDownCount);
                     int screenshotsCount = QueryScreenshotsCount();
-                    SysLog.LogMessager.WriteInfo("Screenshots Photo Count:" + screenshotsCount);
+                    ToolsHelper.SysLog.LogMessager.WriteInfo("Screenshots Photo Count:" + screenshotsCount);
 
                     //Setting TotalCount property value
                     TotalCount = saveDownCount + screenshotsCount;
@@ -100,7 +98,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                 }
                 catch (Exception ex)
                 {
-                    SysLog.LogMessager.WriteInfo("read other photos exception:" + ex.Message);
+                    ToolsHelper.SysLog.LogMessager.WriteInfo("read other photos exception:" + ex.Message);
                 }
                 // Runs even after an exception, so the connection is closed and the journal files
                 // are handled.
@@ -566,14 +564,14 @@ where A.ZADDITIONALATTRIBUTES=B.Z_PK AND ZSAVEDASSETTYPE =3 AND A.ZUNIFORMTYPEID
         /// </summary>
         public override void CleanJunkFilesData()
         {
-            SysLog.LogMessager.WriteInfo("----------------------Clean other photo start--------------------------");
+            ToolsHelper.SysLog.LogMessager.WriteInfo("----------------------Clean other photo start--------------------------");
             PhotoDBTool photoMgr = PhotoDBTool.CreateInstence();
 
 
             List<ScanFileInfo> selectedList  = ScanFileList.FindAll(s => s.IsCheck);
             if (selectedList != null && selectedList.Count > 0)
             {
-                SysLog.LogMessager.WriteInfo("other photo selected count:" + selectedList.Count);
+                ToolsHelper.SysLog.LogMessager.WriteInfo("other photo selected count:" + selectedList.Count);
                 //连接数据库
                 if (OpenDBCon())
                 {
@@ -646,13 +644,13 @@ where A.ZADDITIONALATTRIBUTES=B.Z_PK AND ZSAVEDASSETTYPE =3 AND A.ZUNIFORMTYPEID
                     }
                     catch (Exception ex)
                     {
-                        SysLog.LogMessager.WriteInfo("clean otherphoto junk exception:" + ex.Message);
+                        ToolsHelper.SysLog.LogMessager.WriteInfo("clean otherphoto junk exception:" + ex.Message);
                     }
                     CloseDBCon();
                 }
                 
             }
-            SysLog.LogMessager.WriteInfo("----------------------Clean other photo complete--------------------------");
+            ToolsHelper.SysLog.LogMessager.WriteInfo("----------------------Clean other photo complete--------------------------");
             //通知清理完成
             NoticeCleanComplete();
         }
@@ -689,7 +687,7 @@ where A.ZADDITIONALATTRIBUTES=B.Z_PK AND ZSAVEDASSETTYPE =3 AND A.ZUNIFORMTYPEID
 
             if (!File.Exists(dataPath))
             {
-                SysLog.LogMessager.WriteInfo(string.Format("Check {0} DB Is Not Exist!", dataPath));
+                ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("Check {0} DB Is Not Exist!", dataPath));
                 return false;
             }
 
@@ -701,7 +699,7 @@ where A.ZADDITIONALATTRIBUTES=B.Z_PK AND ZSAVEDASSETTYPE =3 AND A.ZUNIFORMTYPEID
             }
             catch
             {
-                SysLog.LogMessager.WriteInfo("Open Database Is Error.DataBase Path:" + dataPath);
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Open Database Is Error.DataBase Path:" + dataPath);
                 // When the constructor itself throws, _dbConnection can still be null or the
                 // previous connection here.
                 _dbConnection.Dispose();

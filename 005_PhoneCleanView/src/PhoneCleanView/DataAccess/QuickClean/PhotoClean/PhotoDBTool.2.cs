@@ -4,11 +4,8 @@ using System.Linq;
 using System.Text;
 using System.Data.SQLite;
 using System.Diagnostics;
-using PhoneCleanView.DataAccess.DataModel.Photos;
-using PhoneCleanView.DataAccess.DataModel.Chat;
 using ToolsHelper;
 using ToolsHelper.SysLog;
-using PhoneCleanView.DataAccess.DataModel.Contacts;
 
 namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
 {

@@ -44,7 +44,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                     // A failed query clears any value the caller passed in, so the column lookup
                     // below is skipped.
                     tableName = "";
-                    SysLog.LogMessager.WriteInfo("sqlite_master ASSETS Table Exception:" + ex.Message + " \r\n StackTrace:" + ex.StackTrace);
+                    ToolsHelper.SysLog.LogMessager.WriteInfo("sqlite_master ASSETS Table Exception:" + ex.Message + " \r\n StackTrace:" + ex.StackTrace);
                 }
             }
 
@@ -82,7 +82,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                         // A failure here also clears tableName, so callers treat a failed column
                         // lookup the same as a missing table.
                         tableName = "";
-                        SysLog.LogMessager.WriteInfo("sqlite_master ASSETS Table Exception:" + ex.Message + " \r\n StackTrace:" + ex.StackTrace);
+                        ToolsHelper.SysLog.LogMessager.WriteInfo("sqlite_master ASSETS Table Exception:" + ex.Message + " \r\n StackTrace:" + ex.StackTrace);
                     }
                 }
             }
@@ -139,7 +139,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                 }
                 catch (Exception ex)
                 {
-                    SysLog.LogMessager.WriteInfo("clean quick database caches exception:" + ex.Message);
+                    ToolsHelper.SysLog.LogMessager.WriteInfo("clean quick database caches exception:" + ex.Message);
                 }
 
             }
@@ -174,7 +174,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             // connection and any transaction belong to the caller.
             if (isRemove)
             {//执行删除的sql
-                SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_DELETE_DECREMENT");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_DELETE_DECREMENT");
                 // There is no IF EXISTS clause, so dropping a trigger that is absent throws. The
                 // method then returns -1, and the drop counts as failed.
                 stringSql.Append("DROP TRIGGER ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_DELETE_DECREMENT");
@@ -197,7 +197,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             catch (Exception ex)
             {
                 reuslt = -1;
-                SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
             }
 
             return reuslt;
@@ -228,7 +228,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             StringBuilder stringSql = new StringBuilder();
             if (isRemove)
             {//执行删除的sql
-                SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_INSERT_INCREMENT");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_INSERT_INCREMENT");
                 stringSql.Append("DROP TRIGGER ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_INSERT_INCREMENT");
                 targetCmd.CommandText = stringSql.ToString();
             }
@@ -247,7 +247,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             catch (Exception ex)
             {
                 reuslt = -1;
-                SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
             }
 
             return reuslt;
@@ -275,7 +275,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             StringBuilder stringSql = new StringBuilder();
             if (isRemove)
             {//执行删除的sql
-                SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_UPDATE_DECREMENT");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_UPDATE_DECREMENT");
                 stringSql.Append("DROP TRIGGER ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_UPDATE_DECREMENT");
                 targetCmd.CommandText = stringSql.ToString();
             }
@@ -294,7 +294,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             catch (Exception ex)
             {
                 reuslt = -1;
-                SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
             }
 
             return reuslt;
@@ -322,7 +322,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             StringBuilder stringSql = new StringBuilder();
             if (isRemove)
             {//执行删除的sql
-                SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_UPDATE_INCREMENT ");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_UPDATE_INCREMENT ");
                 stringSql.Append("DROP TRIGGER ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_UPDATE_INCREMENT");
                 targetCmd.CommandText = stringSql.ToString();
             }
@@ -341,7 +341,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             catch (Exception ex)
             {
                 reuslt = -1;
-                SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
             }
 
             return reuslt;
@@ -368,7 +368,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             StringBuilder stringSql = new StringBuilder();
             if (isRemove)
             {//执行删除的sql
-                SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_ZASSET_UPDATE_INCREMENT ");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_ZASSET_UPDATE_INCREMENT ");
                 stringSql.Append("DROP TRIGGER ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_ZASSET_UPDATE_INCREMENT");
                 targetCmd.CommandText = stringSql.ToString();
             }
@@ -387,7 +387,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             catch (Exception ex)
             {
                 reuslt = -1;
-                SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
             }
 
             return reuslt;
@@ -415,7 +415,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             StringBuilder stringSql = new StringBuilder();
             if (isRemove)
             {//执行删除的sql
-                SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_ZASSET_UPDATE_TO_NULL ");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_ZASSET_UPDATE_TO_NULL ");
                 stringSql.Append("DROP TRIGGER ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_ZASSET_UPDATE_TO_NULL");
                 targetCmd.CommandText = stringSql.ToString();
             }
@@ -433,7 +433,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             catch (Exception ex)
             {
                 reuslt = -1;
-                SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
             }
 
             return reuslt;
@@ -460,7 +460,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             StringBuilder stringSql = new StringBuilder();
             if (isRemove)
             {//执行删除的sql
-                SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_ZDETECTEDFACE_INSERT_INCREMENT ");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_ZDETECTEDFACE_INSERT_INCREMENT ");
                 stringSql.Append("DROP TRIGGER ZT_ZDETECTEDFACE_ZASSETVISIBLE_ZASSET_ZDETECTEDFACE_INSERT_INCREMENT");
                 targetCmd.CommandText = stringSql.ToString();
             }
@@ -478,7 +478,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             catch (Exception ex)
             {
                 reuslt = -1;
-                SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
             }
 
             return reuslt;
@@ -510,7 +510,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             StringBuilder stringSql = new StringBuilder();
             if (isRemove)
             {//执行删除的sql
-                SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZPHOTOSHIGHLIGHT_ZSUMMARYCOUNT_ZASSET_ZHIGHLIGHTBEINGSUMMARYASSETS_UPDATE_INCREMENT ");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZPHOTOSHIGHLIGHT_ZSUMMARYCOUNT_ZASSET_ZHIGHLIGHTBEINGSUMMARYASSETS_UPDATE_INCREMENT ");
                 stringSql.Append("DROP TRIGGER ZT_ZPHOTOSHIGHLIGHT_ZSUMMARYCOUNT_ZASSET_ZHIGHLIGHTBEINGSUMMARYASSETS_UPDATE_INCREMENT");
                 targetCmd.CommandText = stringSql.ToString();
             }
@@ -529,7 +529,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             catch (Exception ex)
             {
                 reuslt = -1;
-                SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
             }
 
             return reuslt;
@@ -558,7 +558,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             StringBuilder stringSql = new StringBuilder();
             if (isRemove)
             {//执行删除的sql
-                SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZPHOTOSHIGHLIGHT_ZSUMMARYCOUNT_ZASSET_ZHIGHLIGHTBEINGSUMMARYASSETS_UPDATE_DECREMENT ");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZPHOTOSHIGHLIGHT_ZSUMMARYCOUNT_ZASSET_ZHIGHLIGHTBEINGSUMMARYASSETS_UPDATE_DECREMENT ");
                 stringSql.Append("DROP TRIGGER ZT_ZPHOTOSHIGHLIGHT_ZSUMMARYCOUNT_ZASSET_ZHIGHLIGHTBEINGSUMMARYASSETS_UPDATE_DECREMENT");
                 targetCmd.CommandText = stringSql.ToString();
             }
@@ -578,7 +578,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             catch (Exception ex)
             {
                 reuslt = -1;
-                SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
             }
 
             return reuslt;
@@ -608,7 +608,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             StringBuilder stringSql = new StringBuilder();
             if (isRemove)
             {//执行删除的sql
-                SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZPHOTOSHIGHLIGHT_ZSUMMARYCOUNT_ZASSET_UPDATE_INCREMENT ");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZPHOTOSHIGHLIGHT_ZSUMMARYCOUNT_ZASSET_UPDATE_INCREMENT ");
                 stringSql.Append("DROP TRIGGER ZT_ZPHOTOSHIGHLIGHT_ZSUMMARYCOUNT_ZASSET_UPDATE_INCREMENT");
                 targetCmd.CommandText = stringSql.ToString();
             }
@@ -628,7 +628,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             catch (Exception ex)
             {
                 reuslt = -1;
-                SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
             }
 
             return reuslt;
@@ -658,7 +658,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             StringBuilder stringSql = new StringBuilder();
             if (isRemove)
             {//执行删除的sql
-                SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZPHOTOSHIGHLIGHT_ZSUMMARYCOUNT_ZASSET_UPDATE_DECREMENT ");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Drop trigger ZT_ZPHOTOSHIGHLIGHT_ZSUMMARYCOUNT_ZASSET_UPDATE_DECREMENT ");
                 stringSql.Append("DROP TRIGGER ZT_ZPHOTOSHIGHLIGHT_ZSUMMARYCOUNT_ZASSET_UPDATE_DECREMENT");
                 targetCmd.CommandText = stringSql.ToString();
             }
@@ -680,7 +680,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             catch (Exception ex)
             {
                 reuslt = -1;
-                SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
             }
 
             return reuslt;

@@ -1,16 +1,12 @@
-using ToolsHelper.SysCommon.SysCmd;
-using MobileDevice;
 using System;
 using System.Data.SQLite;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
-using ToolsHelper.SysFile;
 using PhoneCleanView.Model;
 using Microsoft.Win32;
 using ToolsHelper;
 using ToolsHelper.SysLog;
-using PhoneCleanView.DataAccess.SqlLite;
 
 namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
 {

@@ -10,10 +10,6 @@ using System.ServiceModel;
 using System.Data.SQLite;
 
 
-using calriVioConnector;
-using ToolsHelper.File;
-using PhoneCleanView.TracingService;
-using PhoneCleanView.TracingService.GA4TC;
 using ToolsHelper.SysLog;
 using System.Collections.Concurrent;
 

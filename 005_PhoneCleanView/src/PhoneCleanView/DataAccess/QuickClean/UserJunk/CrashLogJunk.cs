@@ -6,7 +6,6 @@ using System.Threading;
 using ToolsHelper.SysLog;
 using PhoneCleanView.Utilities;
 using PhoneCleanView.Model;
-using PhoneCleanView.Cleaner.Core;
 
 namespace PhoneCleanView.DataAccess.QuickClean.UserJunk
 {

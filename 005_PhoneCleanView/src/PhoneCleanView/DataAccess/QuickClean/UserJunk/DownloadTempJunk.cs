@@ -6,7 +6,6 @@ using ToolsHelper.SysLog;
 using System.Threading;
 using PhoneCleanView.Utilities;
 using PhoneCleanView.Model;
-using PhoneCleanView.Cleaner.Core;
 
 namespace PhoneCleanView.DataAccess.QuickClean.UserJunk
 {

@@ -1,5 +1,4 @@
 using PhoneCleanView.Utilities;
-using PhoneCleanView.View.Frame;
 using PhoneCleanView.ViewModel.Control.Details;
 using System.Windows.Controls;
 using System.Windows;

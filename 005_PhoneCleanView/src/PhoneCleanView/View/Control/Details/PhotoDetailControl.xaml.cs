@@ -1,4 +1,3 @@
-using PhoneCleanView.Base;
 using PhoneCleanView.DataAccess;
 using PhoneCleanView.Utilities;
 using PhoneCleanView.VirutalPanel;

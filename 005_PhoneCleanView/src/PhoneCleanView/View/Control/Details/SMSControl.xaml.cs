@@ -1,4 +1,3 @@
-using PhoneCleanView.Base;
 using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB;
 using PhoneCleanView.Utilities;
 using PhoneCleanView.ViewModel.Control.Details;

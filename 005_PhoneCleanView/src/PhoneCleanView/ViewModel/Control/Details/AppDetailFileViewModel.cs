@@ -37,8 +37,8 @@ namespace PhoneCleanView.ViewModel.Control.Details {
         }
 
         //文件图标
-        private System.Windows.Media.Imaging.BitmapImage _fileImage;
-        public System.Windows.Media.Imaging.BitmapImage FileImage {
+        private global::System.Windows.Media.Imaging.BitmapImage _fileImage;
+        public global::System.Windows.Media.Imaging.BitmapImage FileImage {
             get { return _fileImage; }
             set {
                 _fileImage = value;
@@ -100,8 +100,8 @@ namespace PhoneCleanView.ViewModel.Control.Details {
         }
 
         //单条记录的点击事件
-        private System.Windows.Input.ICommand _clickCleanItemCheck;
-        public System.Windows.Input.ICommand ClickCleanItemCheck {
+        private global::System.Windows.Input.ICommand _clickCleanItemCheck;
+        public global::System.Windows.Input.ICommand ClickCleanItemCheck {
             get { return _clickCleanItemCheck; }
             set {
                 _clickCleanItemCheck = value;

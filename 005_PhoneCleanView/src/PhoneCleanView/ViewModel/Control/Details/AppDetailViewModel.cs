@@ -84,7 +84,7 @@ namespace PhoneCleanView.ViewModel.Control.Details
             {
                 _appInfoList = null;
             }
-            Thread thread = new System.Threading.Thread(() =>
+            Thread thread = new global::System.Threading.Thread(() =>
             {
                 _appInfoList = this.ParentItemVM.DeviceItemJunk.ScanAppResult;
                 IEnumerable<AppInfo> sortAppList = null;
@@ -102,7 +102,7 @@ namespace PhoneCleanView.ViewModel.Control.Details
                         scanAppFileVm.AppName = item.AppName;
                         if (item.AppIcon == null)
                         {
-                            System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                            global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                             {
                                 scanAppFileVm.AppIcon = PhoneCleanView.Utilities.ImageHelper.GetUserAppIconBitMap(null);
                             }));
@@ -134,12 +134,12 @@ namespace PhoneCleanView.ViewModel.Control.Details
 
                         scanAppFileVm.AppKey = item.AppKey;
                         scanAppFileVm.ClickCleanItemCheck = new RelayCommand(parameter => ChangeCheckBoxState(scanAppFileVm.AppKey));
-                        System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                        global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
                             ScanAppFileList.Add(scanAppFileVm);
                         }));
                     }
-                    System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                    global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
                         if (_allCheckBox != null)
                         {
@@ -191,7 +191,7 @@ namespace PhoneCleanView.ViewModel.Control.Details
             {
                 lock (lockChecked)
                 {
-                    System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                    global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
                         ScanAppFileViewModel app = ScanAppFileList.ToList().Find(a => a.AppKey == appKey);
                         if (app != null)
@@ -317,7 +317,7 @@ namespace PhoneCleanView.ViewModel.Control.Details
             // An empty icon array leaves AppIcon unset, whereas a null icon gets the default one.
             if (appitem.AppIcon != null && appitem.AppIcon.Count() > 0)
             {
-                System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
                     scanAppFilevm.AppIcon = PhoneCleanView.Utilities.ImageHelper.GetUserAppIconBitMap(appitem.AppIcon);
                 }));
@@ -341,11 +341,11 @@ namespace PhoneCleanView.ViewModel.Control.Details
                 {
                     return;
                 }
-                System.Threading.Thread.Sleep(600);
+                global::System.Threading.Thread.Sleep(600);
                 AppInfo ai = scanAppFile.AppInfo;
-                System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                    global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
                         // Created on the UI thread, since a BitmapImage belongs to the thread that
                         // made it, and shared by every row of this load.
@@ -377,18 +377,18 @@ namespace PhoneCleanView.ViewModel.Control.Details
                     detailFileVm.ClickCleanItemCheck = new RelayCommand(parameter => ChangeDetailCheckBoxState(detailFileVm));
                     // Application.Current is null once the application has shut down, so loading
                     // stops instead of dispatching.
-                    if (System.Windows.Application.Current == null)
+                    if (global::System.Windows.Application.Current == null)
                     {
                         break;
                     }
-                    System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                    global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
                         DetailFileList.Add(detailFileVm);
                     }));
                 }
 
                 // The file header checkbox mirrors the app's state, including null.
-                System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
                     if (_allDetailCheckBox != null)
                     {
@@ -518,7 +518,7 @@ namespace PhoneCleanView.ViewModel.Control.Details
             {
                 isChecked = false;
             }
-            System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+            global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 if (_allCheckBox != null)
                 {
@@ -578,7 +578,7 @@ namespace PhoneCleanView.ViewModel.Control.Details
                                 detailFile.IsCheck = checkBoxStatus;
                             }
                         }
-                        System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                        global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
                             if (_allCheckBox != null)
                             {
@@ -639,11 +639,11 @@ namespace PhoneCleanView.ViewModel.Control.Details
                     detailFileVM.FileSizeString = ToolsHelperView.SizeConvert(detailItem.FileSize, 2);
                     detailFileVM.ClickCleanItemCheck = new RelayCommand(parameter => ChangeDetailCheckBoxState(detailFileVM));
 
-                    if (System.Windows.Application.Current == null)
+                    if (global::System.Windows.Application.Current == null)
                     {
                         break;
                     }
-                    System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                    global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
                         DetailFileList.Add(detailFileVM);
                     }));
@@ -677,9 +677,9 @@ namespace PhoneCleanView.ViewModel.Control.Details
         private long _junkFileSize;
         private int _junkSuspectCount;
         private long _junkSuspectSize;
-        private System.Windows.Media.Imaging.BitmapSource _appIcon;
-        private System.Windows.Visibility _isDetailBtnVisible = System.Windows.Visibility.Collapsed;
-        private System.Windows.Input.ICommand _clickCleanItemCheck;
+        private global::System.Windows.Media.Imaging.BitmapSource _appIcon;
+        private global::System.Windows.Visibility _isDetailBtnVisible = global::System.Windows.Visibility.Collapsed;
+        private global::System.Windows.Input.ICommand _clickCleanItemCheck;
         private int _cleanFileCount;
         private long _cleanFileSize;
         private int _noCleanSuspectCount;
@@ -798,7 +798,7 @@ namespace PhoneCleanView.ViewModel.Control.Details
             }
         }
 
-        public System.Windows.Media.Imaging.BitmapSource AppIcon
+        public global::System.Windows.Media.Imaging.BitmapSource AppIcon
         {
             get { return _appIcon; }
             set
@@ -810,7 +810,7 @@ namespace PhoneCleanView.ViewModel.Control.Details
             }
         }
 
-        public System.Windows.Visibility IsDetailBtnVisible
+        public global::System.Windows.Visibility IsDetailBtnVisible
         {
             get { return _isDetailBtnVisible; }
             set
@@ -820,7 +820,7 @@ namespace PhoneCleanView.ViewModel.Control.Details
             }
         }
 
-        public System.Windows.Input.ICommand ClickCleanItemCheck
+        public global::System.Windows.Input.ICommand ClickCleanItemCheck
         {
             get { return _clickCleanItemCheck; }
             set

@@ -43,16 +43,16 @@ namespace PhoneCleanView.ViewModel.Control.Details {
             }
         }
 
-        private System.Windows.Visibility _dataBorderVisual;
-        public System.Windows.Visibility DataBorderVisual {
+        private global::System.Windows.Visibility _dataBorderVisual;
+        public global::System.Windows.Visibility DataBorderVisual {
             get { return _dataBorderVisual; }
             set { _dataBorderVisual = value;
                 OnPropertyChanged("DataBorderVisual");
             }
         }
 
-        private System.Windows.Visibility _noDataBorderVisual = Visibility.Collapsed;
-        public System.Windows.Visibility NoDataBorderVisual {
+        private global::System.Windows.Visibility _noDataBorderVisual = Visibility.Collapsed;
+        public global::System.Windows.Visibility NoDataBorderVisual {
             get { return _noDataBorderVisual; }
             set { _noDataBorderVisual = value;
                 OnPropertyChanged("NoDataBorderVisual");

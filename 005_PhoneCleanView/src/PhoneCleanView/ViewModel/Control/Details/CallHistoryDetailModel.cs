@@ -5,7 +5,7 @@ using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.CallHistoryDB;
 
 namespace PhoneCleanView.ViewModel.Control.Details
 {
-    using System.Windows.Input;
+    using global::System.Windows.Input;
     /// <summary>
     /// Wraps one CallHistoryModel for a detail row; only the check state is shared with the entry,
     /// the other display values live in this class and are set by whoever builds the row.

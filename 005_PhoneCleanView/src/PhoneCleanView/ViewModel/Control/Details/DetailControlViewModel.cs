@@ -1,4 +1,3 @@
-using PhoneCleanView.Control.ProControl;
 using PhoneCleanView.DataAccess;
 using PhoneCleanView.Utilities;
 using PhoneCleanView.View.Control.Details;

@@ -1,13 +1,8 @@
 using System.Windows.Media.Imaging;
 using System.Windows.Input;
-using PhoneClean.Ioc;
 using PhoneCleanView.DataAccess;
-using PhoneCleanView.DataAccess.DeepClean.App;
-using PhoneCleanView.DataAccess.DeepClean.Media;
-using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.CallHistory;
 using PhoneCleanView.Model;
 using PhoneCleanView.Utilities;
-using PhoneCleanView.DataAccess.DeepCleanRestore;
 
 namespace PhoneCleanView.ViewModel.Control.Details {
     /// <summary>

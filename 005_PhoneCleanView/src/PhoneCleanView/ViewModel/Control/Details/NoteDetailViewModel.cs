@@ -7,7 +7,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using PhoneClean.Ioc;
 using PhoneCleanView.DataAccess;
 using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB;
 using PhoneCleanView.Utilities;

@@ -1,12 +1,7 @@
 using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Input;
-using PhoneClean.Ioc;
 using PhoneCleanView.DataAccess;
-using PhoneCleanView.DataAccess.DeepClean.App;
-using PhoneCleanView.DataAccess.DeepClean.Media;
-using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.CallHistory;
-using PhoneCleanView.DataAccess.DeepCleanRestore;
 using PhoneCleanView.Model;
 using PhoneCleanView.Utilities;
 

@@ -121,8 +121,8 @@ namespace PhoneCleanView.ViewModel.Control.Details {
             }
         }
 
-        private System.Windows.Input.ICommand _clickCleanItemCheck;
-        public System.Windows.Input.ICommand ClickCleanItemCheck {
+        private global::System.Windows.Input.ICommand _clickCleanItemCheck;
+        public global::System.Windows.Input.ICommand ClickCleanItemCheck {
             get { return _clickCleanItemCheck; }
             set {
                 _clickCleanItemCheck = value;

@@ -345,7 +345,7 @@ namespace PhoneCleanView.ViewModel.Control.Setting
             long tempValue = ((long)Math.Round(_setMaxSizeOfLargeVideo)) * ((long)Math.Pow(2, 20));
             // The limit is stored in bytes, under the program-name section, in a file separate
             // from the per-mode scan settings.
-            Win32API.WritePrivateProfileString(RegisterInfo.SoftwareInfo.ProgramAppName, "LargeVideoSize", tempValue.ToString(), _largeVideoSizePath);
+            Win32API.WritePrivateProfileString(ToolsHelper.RegisterInfo.SoftwareInfo.ProgramAppName, "LargeVideoSize", tempValue.ToString(), _largeVideoSizePath);
         }
 
         private void MatchingItemContent(SettingItemModel settingItem, string DictKeyName)

@@ -1,23 +1,11 @@
 using IPhoneConnector;
 using IPhoneConnector.Applications;
-using IPhoneConnector.Backup.BackupService;
-using IPhoneConnector.BaseApi.ContactsApi;
-using IPhoneConnector.Converters;
-using IPhoneConnector.DeviceOperations;
-using IPhoneConnector.FileExplorer;
-using IPhoneConnector.InternalClasses;
-using IPhoneConnector.Logger;
-using IPhoneConnector.Restore.Items;
 using IPhoneConnector.SyncDevices;
 using PhoneCleanView.Animation;
 using PhoneCleanView.Utilities;
-using PhoneCleanView.View;
 using PhoneCleanView.View.Control;
 using PhoneCleanView.View.Control.Setting;
-using PhoneCleanView.View.HelpAndRegister;
-using PhoneCleanView.View.Navigation;
 using PhoneCleanView.ViewModel.Control.Setting;
-using PhoneCleanView.ViewModel.HelpAndRegister;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -33,12 +21,7 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using ToolsHelper.DocConverter.Word;
-using ToolsHelper.Exceptions;
-using ToolsHelper.PlatformUtilities;
 using ToolsHelper.SysLog;
-using ToolsHelper.Web;
-using ToolsHelper.WinApi;
 
 namespace PhoneCleanView.ViewModel.Control.Setting
 {

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using IPhoneConnector;
-using PhoneCleanUI.Utilities.PhotosCameraRoll;
 using PhoneCleanView.DataAccess.QuickClean.PhotoClean;
 using PhoneCleanView.Utilities;
 using PhoneCleanView.View.Control.ToolsBoxDetail;

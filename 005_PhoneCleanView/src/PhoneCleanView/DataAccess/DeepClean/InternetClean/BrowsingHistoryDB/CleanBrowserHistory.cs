@@ -10,7 +10,6 @@ using System.Data;
 using PhoneCleanView.DataAccess.DataBaseParse;
 using PhoneCleanView.DataAccess.Parsers;
 using PhoneCleanView.Model;
-using PhoneCleanView.DataAccess.Cleaner;
 using PhoneCleanView.Utilities;
 
 namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.BrowsingHistoryDB

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using IPhoneConnector;
-using IPhoneConnector.WebChatApp.Model.WebMessage;
 using PhoneCleanView.DataAccess.ManifestMBDB;
 using System.Data.SQLite;
 using ToolsHelper.SysLog;

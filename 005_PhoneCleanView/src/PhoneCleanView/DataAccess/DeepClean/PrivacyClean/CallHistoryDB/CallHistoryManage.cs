@@ -5,7 +5,7 @@ using System.Text;
 using System.Data.SQLite;
 using ToolsHelper.SysLog;
 using System.Linq;
-using PhoneCleanView.DataAccess.DataBaseParse.DllInvoke;
+using static PhoneCleanView.DataAccess.DataBaseParse.DllInvoke;
 namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.CallHistoryDB
 {
     /// <summary>

@@ -5,7 +5,7 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Text;
-using PhoneCleanView.DataAccess.DataBaseParse.DllInvoke;
+using static PhoneCleanView.DataAccess.DataBaseParse.DllInvoke;
 using PhoneCleanView.DataAccess.DataBaseParse;
 using ToolsHelper.SysLog;
 using PhoneCleanView.Utilities;

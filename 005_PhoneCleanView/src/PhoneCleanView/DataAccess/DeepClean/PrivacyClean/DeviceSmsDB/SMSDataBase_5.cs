@@ -1,5 +1,4 @@
 using IPhoneConnector;
-using PhoneCleanView.DataAccess.DeepClean.OtherClean;
 using PhoneCleanView.Model;
 using PhoneCleanView.Utilities;
 using System;

@@ -5,15 +5,10 @@ using System.Text;
 using IPhoneConnector;
 using System.Data.SQLite;
 using ToolsHelper.SysLog;
-using ToolsHelper.Utilies;
 using System.IO;
 using System.Collections.Concurrent;
-using PhoneCleanView.NamedPipe;
-using PhoneCleanView.DataAccess.DGManager;
 using PhoneCleanView.Model;
 using PhoneCleanView.Utilities;
-using PhoneCleanView.AppleRestoreMode;
-using PhoneCleanView.Managers;
 
 
 namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using IPhoneConnector;
 using System.Windows;
-using MobileDevice.Enums;
 using PhoneCleanView.Model;
 using PhoneCleanView.Utilities;
 using System.IO;

@@ -4,7 +4,6 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Windows;
-using ToolsHelper.PathManager;
 using ToolsHelper.SysLog;
 
 namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB

@@ -50,7 +50,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
 
         public List<NoteModel> QueryData()
         {
-            SysLog.LogMessager.WriteInfo("---------Query Note Datas----------");
+            ToolsHelper.SysLog.LogMessager.WriteInfo("---------Query Note Datas----------");
             List<NoteModel> listNotes = null;
 
             // Databases from 9.0.0 on use the ZICCLOUDSYNCINGOBJECT layout. Older ones use ZNOTE
@@ -64,7 +64,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                 listNotes = QueryLowDB();
             }
 
-            SysLog.LogMessager.WriteInfo("---------Query Note Datas End----------");
+            ToolsHelper.SysLog.LogMessager.WriteInfo("---------Query Note Datas End----------");
             return listNotes;
         }
 
@@ -338,7 +338,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                                 }
                                 catch(Exception ex)
                                 {
-                                    SysLog.LogMessager.WriteInfo(ex.ToString());
+                                    ToolsHelper.SysLog.LogMessager.WriteInfo(ex.ToString());
                                 }                             
                             }
                         }
@@ -975,7 +975,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
         /// </summary>
         public List<NoteModel> QuerySafeDeleteData()
         {
-            SysLog.LogMessager.WriteInfo("---------Query Note Delete Datas----------");
+            ToolsHelper.SysLog.LogMessager.WriteInfo("---------Query Note Delete Datas----------");
             List<NoteModel> list = new List<NoteModel>();
             if (OpenDBCon())
             {                
@@ -1012,7 +1012,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
             }
             if (string.IsNullOrEmpty(resolvePath))
             {
-                SysLog.LogMessager.WriteInfo("Resolve Path Is Null. Read Delete Data Is Failed.");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Resolve Path Is Null. Read Delete Data Is Failed.");
                 return;
             }
 
@@ -1023,7 +1023,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
             List<SqlitePragma> znoteColumns = SearchColumnsInfo(columns);
             if (znoteColumns == null || znoteColumns.Count <= 0)
             {
-                SysLog.LogMessager.WriteInfo("sqliteprargmas is null.");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("sqliteprargmas is null.");
                 return;
             }
             #endregion
@@ -1044,7 +1044,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                 }
                 catch (Exception ex)
                 {
-                    SysLog.LogMessager.WriteInfo(ex.ToString());
+                    ToolsHelper.SysLog.LogMessager.WriteInfo(ex.ToString());
                 }
 
                 int totalRow = GetTableRows(tableName);
@@ -1086,14 +1086,14 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                         }
                         catch (Exception ex)
                         {
-                            SysLog.LogMessager.WriteInfo(string.Format("query sigle znote(delete) error!---StackTrace:{0}---Message:{1}",
+                            ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("query sigle znote(delete) error!---StackTrace:{0}---Message:{1}",
                                 ex.StackTrace, ex.Message));
                         }
                     }
                 }
                 else
                 {
-                    SysLog.LogMessager.WriteInfo(string.Format("{0} Delete Data Row Count 0", tableName));
+                    ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("{0} Delete Data Row Count 0", tableName));
                 }
             }
 
@@ -1137,7 +1137,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                 }
                 catch (Exception ex)
                 {
-                    SysLog.LogMessager.WriteInfo(ex.ToString());
+                    ToolsHelper.SysLog.LogMessager.WriteInfo(ex.ToString());
                 }
 
                 {
@@ -1202,7 +1202,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                             }
                             catch (Exception ex)
                             {
-                                SysLog.LogMessager.WriteInfo(string.Format("query sigle notecontent(delete) error!---StackTrace:{0}---Message:{1}",
+                                ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("query sigle notecontent(delete) error!---StackTrace:{0}---Message:{1}",
                                     ex.StackTrace, ex.Message));
                             }
                         }
@@ -1230,7 +1230,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
             }
             if (string.IsNullOrEmpty(resolvePath))
             {
-                SysLog.LogMessager.WriteInfo("Resolve Path Is Null. Read Delete Data Is Failed.");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("Resolve Path Is Null. Read Delete Data Is Failed.");
                 return;
             }
 
@@ -1241,7 +1241,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
             List<SqlitePragma> znoteColumns = SearchColumnsInfo(columns);
             if (znoteColumns == null || znoteColumns.Count <= 0)
             {
-                SysLog.LogMessager.WriteInfo("sqliteprargmas is null.");
+                ToolsHelper.SysLog.LogMessager.WriteInfo("sqliteprargmas is null.");
                 return;
             }
             #endregion
@@ -1261,7 +1261,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                 }
                 catch (Exception ex)
                 {
-                    SysLog.LogMessager.WriteInfo(ex.ToString());
+                    ToolsHelper.SysLog.LogMessager.WriteInfo(ex.ToString());
                 }
 
                 int totalRow = GetTableRows(tableName);
@@ -1316,14 +1316,14 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                         }
                         catch (Exception ex)
                         {
-                            SysLog.LogMessager.WriteInfo(string.Format("query sigle znote(delete) error!---StackTrace:{0}---Message:{1}",
+                            ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("query sigle znote(delete) error!---StackTrace:{0}---Message:{1}",
                                 ex.StackTrace, ex.Message));
                         }
                     }
                 }
                 else
                 {
-                    SysLog.LogMessager.WriteInfo(string.Format("{0} Delete Data Row Count 0", tableName));
+                    ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("{0} Delete Data Row Count 0", tableName));
                 }
             }
 
@@ -1406,7 +1406,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                                 }
                                 catch (Exception ex)
                                 {
-                                    SysLog.LogMessager.WriteInfo(ex.ToString());
+                                    ToolsHelper.SysLog.LogMessager.WriteInfo(ex.ToString());
                                 }
                             }
                         }
@@ -1416,7 +1416,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
             }
             catch (Exception ex)
             {
-                SysLog.LogMessager.WriteInfo(string.Format("query deleted note failed.Message:{0},Stack:{1}", ex.Message, ex.StackTrace));
+                ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("query deleted note failed.Message:{0},Stack:{1}", ex.Message, ex.StackTrace));
             }
         }
 
@@ -1454,8 +1454,8 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                     }
                     catch (Exception ex)
                     {
-                        SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}",
-                            ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                        ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}",
+                            ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
                     }
 
                     CloseDBCon();
@@ -1532,7 +1532,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
 
                         CleanFailedEvent(status);
 
-                        SysLog.LogMessager.WriteInfo(dex.ToString());
+                        ToolsHelper.SysLog.LogMessager.WriteInfo(dex.ToString());
                     }
                 }
             }
@@ -1627,7 +1627,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
 
                         CleanFailedEvent(status);
 
-                        SysLog.LogMessager.WriteInfo(dex.ToString());
+                        ToolsHelper.SysLog.LogMessager.WriteInfo(dex.ToString());
                     }
                 }
             }
@@ -1698,8 +1698,8 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
             catch (Exception ex)
             {
                 resultNum = -1;
-                SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}",
-                    ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}",
+                    ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
             }
 
 
@@ -1709,7 +1709,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
 
         void UpdateHigthPrimerKey(SQLiteCommand targetCmd)
         {
-            SysLog.LogMessager.WriteInfo("UpdatePrimerKey method.start update primerkey");
+            ToolsHelper.SysLog.LogMessager.WriteInfo("UpdatePrimerKey method.start update primerkey");
 
             targetCmd.CommandText = "update Z_PRIMARYKEY set Z_MAX=(select Max(Z_PK) FROM ZICNOTEDATA) WHERE Z_NAME='ICNoteData'";
             targetCmd.ExecuteNonQuery();
@@ -1746,8 +1746,8 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
             catch (Exception ex)
             {
                 resultNum = -1;
-                SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}",
-                    ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}",
+                    ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
             }
 
             return resultNum;
@@ -1779,8 +1779,8 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                         }
                         catch (Exception ex)
                         {
-                            SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}",
-                            ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                            ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}",
+                            ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
                         }
 
                         CloseDBCon();
@@ -1943,8 +1943,8 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                         }
                         catch (Exception ex)
                         {
-                            SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}",
-                                ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                            ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}",
+                                ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
                         }
 
                     }
@@ -1986,7 +1986,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                     catch (Exception ex)
                     {
                         result = -1;
-                        SysLog.LogMessager.WriteInfo(string.Format("Stack:{0},Message:{1}", ex.StackTrace, ex.Message));
+                        ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("Stack:{0},Message:{1}", ex.StackTrace, ex.Message));
                     }
 
                     // Backup files are marked deleted and sizes reported only after the database
@@ -2001,7 +2001,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
             }
             catch (Exception ex)
             {
-                SysLog.LogMessager.WriteInfo(ex.ToString());
+                ToolsHelper.SysLog.LogMessager.WriteInfo(ex.ToString());
             }
            
             
@@ -2030,8 +2030,8 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                 }
                 catch (Exception ex)
                 {
-                    SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}",
-                    ex.StackTrace, ex.Message), SysLog.LogMessager.LogMessageType.Error);
+                    ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}",
+                    ex.StackTrace, ex.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
                     resultNum = 0;
                     return resultNum;
                 }

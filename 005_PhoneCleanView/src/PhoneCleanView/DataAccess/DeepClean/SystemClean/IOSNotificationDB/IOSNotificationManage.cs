@@ -7,7 +7,6 @@ using PhoneCleanView.Utilities;
 using ToolsHelper.Plist;
 using ToolsHelper.SysLog;
 using PhoneCleanView.DataAccess.Parsers;
-using ToolsHelper.Tools;
 
 namespace PhoneCleanView.DataAccess.DeepClean.SystemClean.IOSNotificationDB
 {

@@ -4,7 +4,6 @@ using IPhoneConnector;
 using IPhoneConnector.Applications;
 using ToolsHelper.Plist;
 using System.IO;
-using ToolsHelper.Common.Delegate;
 using ToolsHelper.SysLog;
 using PhoneCleanView.Model;
 using PhoneCleanView.Utilities;

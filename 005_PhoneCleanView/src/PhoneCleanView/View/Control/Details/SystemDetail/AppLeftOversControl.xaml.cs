@@ -63,7 +63,7 @@ namespace PhoneCleanView.View.Control.Details.SystemDetail
                 AppLeftOverDetailModel differentDataContext = border.DataContext as AppLeftOverDetailModel;
                 // A click on the row only toggles when IsVisibleExpand is false; otherwise the row
                 // does nothing and the button has to be used.
-                if (((differentDataContext != null) && !differentDataContext.IsVisibleExpand))
+                if (((differentDataContext != null) && differentDataContext.IsVisibleExpand != Visibility.Visible))
                 {
                     if (differentDataContext.IsExpand)
                     {

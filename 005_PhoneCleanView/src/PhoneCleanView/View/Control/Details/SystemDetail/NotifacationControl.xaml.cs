@@ -66,7 +66,7 @@ namespace PhoneCleanView.View.Control.Details.SystemDetail
                 AppNotificationDetailModel notificationDataContext = border.DataContext as AppNotificationDetailModel;
                 // A click on the row only toggles when MessageVisible is false; rows showing a
                 // message are left alone.
-                if (((notificationDataContext != null) && !notificationDataContext.MessageVisible))
+                if (((notificationDataContext != null) && notificationDataContext.MessageVisible != Visibility.Visible))
                 {
                     if (notificationDataContext.IsExpand)
                     {

@@ -1,4 +1,3 @@
-using PhoneCleanView.Util;
 using System.Windows.Input;
 
 namespace PhoneCleanView.ViewModel.Control.Details.Internet

@@ -1,18 +1,14 @@
-using calriVioTrans.Common.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using PhoneCleanView.DataAccess.DeepClean.InternetClean.BrowsingHistoryDB;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
-using PhoneCleanView.DataAccess.db;
 using System.Windows;
 using Microsoft.Win32;
 using PhoneCleanView.View.Control.Details.InternetDetail;
 using PhoneCleanView.DataAccess.DeepClean.InternetClean;
 using PhoneCleanView;
-using PhoneCleanView.ViewModel.Item;
-using PhoneCleanView.DataAccess.Common;
 
 namespace PhoneCleanView.ViewModel.Control.Details.Internet
 {

@@ -1,5 +1,4 @@
 using PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCachesDB;
-using PhoneCleanView.Util;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -195,7 +194,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
         /// </summary>
         public override void ChangeCheckBoxState(ParentItemViewModel parentState)
         {
-            System.Threading.Thread thread = new Thread(new ThreadStart(() =>
+            global::System.Threading.Thread thread = new Thread(new ThreadStart(() =>
             {
                 lock (lockParentChecked)
                 {

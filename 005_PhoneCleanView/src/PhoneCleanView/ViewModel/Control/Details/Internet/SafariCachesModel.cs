@@ -1,5 +1,4 @@
 using PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCachesDB;
-using PhoneCleanView.Util;
 using System.Windows;
 using System.Windows.Input;
 

@@ -1,6 +1,4 @@
-using StorageCleaner_iOSMac;
 using PhoneCleanView.DataAccess;
-using PhoneCleanView.DataAccess.Base;
 using PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCookieDB;
 using System;
 using System.Collections.Generic;
@@ -182,7 +180,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
             // The work runs off the UI thread. Only the _allDetailCheckBox update is marshalled
             // back to the UI thread, while row IsCheck changes and collection enumeration happen
             // on this worker thread.
-            System.Threading.Thread t1 = new System.Threading.Thread(() =>
+            global::System.Threading.Thread t1 = new global::System.Threading.Thread(() =>
             {
                 lock (lockParentChecked)
                 {
@@ -235,7 +233,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
 
                         ParentItemVM.DeviceItemJunk.IsChecked = checkBoxStatus;
 
-                        System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                        global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
                             if (_allDetailCheckBox != null)
                                 _allDetailCheckBox.IsChecked = checkBoxStatus;
@@ -340,9 +338,9 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
                     });
                     // Stops paging if the application is shutting down. Each add goes through the
                     // dispatcher so that ObservableCollection changes happen on the UI thread.
-                    if (System.Windows.Application.Current == null)
+                    if (global::System.Windows.Application.Current == null)
                         break;
-                    System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                    global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
                         SafariCookieList.Add(itemdata);
                     }));

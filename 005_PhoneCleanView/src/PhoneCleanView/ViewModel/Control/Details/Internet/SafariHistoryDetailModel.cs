@@ -1,4 +1,3 @@
-using StorageCleaner_iOSMac;
 using PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariHistoryDB;
 using System.Windows.Input;
 

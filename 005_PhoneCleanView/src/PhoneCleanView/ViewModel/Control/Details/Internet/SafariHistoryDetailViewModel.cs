@@ -1,6 +1,4 @@
-using StorageCleaner_iOSMac;
 using PhoneCleanView.DataAccess;
-using PhoneCleanView.DataAccess.Base;
 using PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariHistoryDB;
 using System;
 using System.Collections.Generic;
@@ -132,7 +130,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
         /// <param name="parentState"></param>
         public override void ChangeCheckBoxState(ParentItemViewModel parentState)
         {
-            System.Threading.Thread t1 = new System.Threading.Thread(() =>
+            global::System.Threading.Thread t1 = new global::System.Threading.Thread(() =>
             {
                 lock (lockParentChecked)
                 {
@@ -174,7 +172,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
 
                         // Runs on the UI thread because WPF controls can only be touched from
                         // their owning thread.
-                        System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                        global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
                             _allDetailCheckBox.IsChecked = checkBoxStatus;
                         }));
@@ -268,9 +266,9 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
                     });
                     // Stops paging if the application has gone away. Adds are marshalled to the UI
                     // thread.
-                    if (System.Windows.Application.Current == null)
+                    if (global::System.Windows.Application.Current == null)
                         break;
-                    System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                    global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
                         SafariHistoryDataList.Add(itemdata);
                     }));

@@ -152,7 +152,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
                     bool checkBoxStatus = parentState.IsCheck == null ? true : parentState.IsCheck.Value;
                     if (parentState.DeviceJunkName == ParentItemVM.DeviceJunkName)
                     {
-                        System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                        global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
                             ParentItemVM.DeviceItemJunk.IsCleanDeleteData = checkBoxStatus;
                         }));
@@ -284,8 +284,8 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
         /// With no icon assigned, each read builds a new default contact bitmap from the
         /// application resources without storing it. If that load fails, the getter returns null.
         /// </summary>
-        private System.Windows.Media.Imaging.BitmapSource _imageIconSource;
-        public System.Windows.Media.Imaging.BitmapSource ImageIconSource
+        private global::System.Windows.Media.Imaging.BitmapSource _imageIconSource;
+        public global::System.Windows.Media.Imaging.BitmapSource ImageIconSource
         {
             get
             {
@@ -293,7 +293,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
                 {
                     try
                     {
-                        return new System.Windows.Media.Imaging.BitmapImage(new Uri(@"pack://application:,,,../../Resources/Image/DetailImage/contact.png"));
+                        return new global::System.Windows.Media.Imaging.BitmapImage(new Uri(@"pack://application:,,,../../Resources/Image/DetailImage/contact.png"));
                     }
                     catch
                     {

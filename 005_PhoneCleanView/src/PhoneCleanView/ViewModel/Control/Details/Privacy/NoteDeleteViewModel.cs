@@ -90,7 +90,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
                     bool checkBoxStatus = parentState.IsCheck == null ? true : parentState.IsCheck.Value;
                     if (parentState.DeviceJunkName == ParentItemVM.DeviceJunkName)
                     {
-                        System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                        global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
                             ParentItemVM.DeviceItemJunk.IsCleanDeleteData = checkBoxStatus;
                         }));

@@ -33,7 +33,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
         private BitmapImage _fileImage;
 
         private BitmapSource defaultImage;
-        private List<SMSChatModel> _smsChatList;
+        public List<SMSChatModel> _smsChatList;
         private List<MessageModel> _smsMessageList;
 
         public SMSDeleteViewModel()

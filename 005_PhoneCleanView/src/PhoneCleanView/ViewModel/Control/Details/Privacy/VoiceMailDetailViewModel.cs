@@ -1,4 +1,3 @@
-using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.PhotoDB;
 using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.VoiceMailDB;
 using PhoneCleanView.Utilities;
 using PhoneCleanView.View.Control.Details.PrivacyDetail;
