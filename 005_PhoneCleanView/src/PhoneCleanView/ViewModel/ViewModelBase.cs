@@ -2,23 +2,15 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
-using System.Windows;
 using ToolsHelper.SysLog;
 
 namespace PhoneCleanView.ViewModel
 {
     public abstract class ViewModelBase : INotifyPropertyChanged, IDisposable
     {
-        /// <summary>
-        /// The visiable state of the search
-        /// </summary>
-        private Visibility _isSearchVisiable;
-
         protected ViewModelBase() { }
 
         public virtual string DisplayName { get; protected set; }
-
-        public Visibility IsSearchVisiable { get { return this._isSearchVisiable; } set { this._isSearchVisiable = value; } }
 
         protected virtual bool ThrowOnInvalidPropertyName { get; private set; }
 

@@ -208,11 +208,11 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                     // not stop the later deletes or the trigger restore pass that follows.
                     try
                     {
-                        // The statement targets ZGENERICASSET on every version, even though the
-                        // trigger names switch to ZASSET at version 14. If every key was dropped
-                        // by the filter, the list is empty and the statement fails, which leaves
+                        // The asset table follows the version like the trigger names: ZASSET
+                        // from version 14, ZGENERICASSET before. If every key was dropped by the
+                        // filter, the list is empty and the statement fails, which leaves
                         // toUpdate at -1.
-                        command.CommandText = "Delete FROM ZGENERICASSET WHERE Z_PK in (" + sDelAssetPK + ")";
+                        command.CommandText = "Delete FROM " + (_version >= 14 ? "ZASSET" : "ZGENERICASSET") + " WHERE Z_PK in (" + sDelAssetPK + ")";
                         // ExecuteNonQuery returns the number of rows removed. That count is logged
                         // and also serves as the current status.
                         toUpdate = command.ExecuteNonQuery();

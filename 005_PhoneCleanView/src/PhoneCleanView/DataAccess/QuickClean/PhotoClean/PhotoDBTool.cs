@@ -207,11 +207,6 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                     Directory.CreateDirectory(tempPath2);
                 }
                 tempPath3 = Path.Combine(tempPath2, "PhoneClean");
-                //如果之前文件夹中已经存在该文件夹，则删除掉之前存在的文件夹
-                if (Directory.Exists(tempPath3))
-                {
-                    CommonTools.DeleteFolder(tempPath3);
-                }
                 //如果之前文件夹中没有该文件夹，则创建
                 if (!Directory.Exists(tempPath3))
                 {
@@ -224,6 +219,13 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                     Directory.CreateDirectory(tempPath3);
                 }
                 tempPath3 = Path.Combine(tempPath3, "PhotoDataBase");
+                // Only this device's photo folder is emptied: the other quick items keep their
+                // copies (Radio.db, MediaLibrary.sqlitedb) beside it until they have cleaned.
+                //如果之前文件夹中已经存在该文件夹，则删除掉之前存在的文件夹
+                if (Directory.Exists(tempPath3))
+                {
+                    CommonTools.DeleteFolder(tempPath3);
+                }
                 if (!Directory.Exists(tempPath3))
                 {
                     Directory.CreateDirectory(tempPath3);
@@ -948,9 +950,9 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
             }
             DBPathModel dbPathItem = new DBPathModel();
             bool copyFile = false;
-            // The temp folder is rebuilt before the dictionary lookup. Since that deletes the
-            // PhoneClean folder, an earlier local copy there no longer exists and the File.Exists
-            // check below triggers a fresh copy.
+            // The temp folder is rebuilt before the dictionary lookup. Since that empties the
+            // device's PhotoDataBase folder, an earlier local copy there no longer exists and the
+            // File.Exists check below triggers a fresh copy.
             CreatePhotoDataTempForder(dbPathItem, serialNumber);
             // The entry is registered before copying and is removed again if the copy fails, so a
             // failed device leaves no stale entry.
