@@ -74,10 +74,7 @@ namespace IPhoneConnector
             }
             if (value is List<object> l)
             {
-                NSArray na = new NSArray(l.Count);
-                for (int i = 0; i < l.Count; i++)
-                    na.SetValue(i, NSObject.Wrap(ToNative(l[i])));
-                return na;
+                return new NSArray(l.Select(x => NSObject.Wrap(ToNative(x))).ToArray());
             }
             if (value is int i32)
                 return (long)i32;

@@ -14,6 +14,7 @@ namespace PhoneCleanDaemon.DataAccess.QuickClean
     public class CrashLogJunk : AbstractDeviceJunk
     {
         private IPhone _iphone;
+        private IntPtr _afcconn = IntPtr.Zero;
 
         public override void ScanJunkFilesData(IPhone iphone)
         {
@@ -22,6 +23,7 @@ namespace PhoneCleanDaemon.DataAccess.QuickClean
             if (this._iphone != null)
             {
                 IntPtr afcconn = this._iphone.OpenWifiCrashLogConnect();
+                _afcconn = afcconn;
                 if (afcconn != IntPtr.Zero)
                 {
                     if (this.ScanFileList == null)
@@ -116,7 +118,7 @@ namespace PhoneCleanDaemon.DataAccess.QuickClean
             {
                 try
                 {
-                    this._iphone.DeleteFile(filePath);
+                    this._iphone.DeleteCrashLogFile(_afcconn, filePath);
                 }
                 catch
                 {
