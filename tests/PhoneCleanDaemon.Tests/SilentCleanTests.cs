@@ -58,6 +58,13 @@ namespace PhoneCleanDaemon.Tests
             return server;
         }
 
+        private static bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 50 && !condition(); i++)
+                Thread.Sleep(100);
+            return condition();
+        }
+
         private static TcpClient ConnectApp()
         {
             TcpClient client = new TcpClient();
@@ -114,7 +121,7 @@ namespace PhoneCleanDaemon.Tests
                     cleanTool.CloseDBConnection();
 
                     Assert.False(File.Exists(download) || File.Exists(downloadSub) || File.Exists(thumb) || File.Exists(appCache) || File.Exists(crash));
-                    Assert.True(File.Exists(downloadDb)); Assert.True(File.Exists(photo)); Assert.True(File.Exists(keptCache), string.Join(",", deleted));
+                    Assert.True(File.Exists(downloadDb) && File.Exists(photo) && File.Exists(keptCache));
                     Assert.Equal(new[] { "1.jpg", "a.tmp", "app.ips", "b.tmp", "data.bin" }, deleted.OrderBy(n => n).ToArray());
 
                     string db = Path.Combine(CommonTools.GetAPPDATAPath(), device.Serial, "CleanData.db");
@@ -139,34 +146,45 @@ namespace PhoneCleanDaemon.Tests
             }
         }
         [Fact]
-        public void SocketServer_ReadsTheAppsCommands_SendsToTheApp_AndNoticesTheAppLeaving()
+        public void SocketRoundTrip_AppCommandsReachTheDaemon_DaemonStatesReachTheApp()
         {
             SocketCommnication server = StartServer();
             List<string> received = new List<string>();
-            ManualResetEvent gotCommands = new ManualResetEvent(false);
-            ManualResetEvent appLeft = new ManualResetEvent(false);
             server.NoticeReciveEvent += (serial, status) =>
             {
                 lock (received)
-                {
                     received.Add(serial + "/" + status);
-                    if (received.Count == 2)
-                        gotCommands.Set();
-                }
             };
-            server.NoticeCleanEvent += () => appLeft.Set();
-            using (TcpClient app = ConnectApp())
-            {
-                byte[] commands = Encoding.UTF8.GetBytes("SN1-True|4\nSN1|" + 2 + "\n");
-                app.GetStream().Write(commands, 0, commands.Length);
-                Assert.True(gotCommands.WaitOne(5000));
-                Assert.Equal(new[] { "SN1-True/4", "SN1/2" }, received.ToArray());
+            PhoneCleanView.DataAccess.SocketClient.SocketClientCom app = PhoneCleanView.DataAccess.SocketClient.SocketClientCom.getInstence();
+            app.SendMessage("SN1", (int)PhoneCleanView.DataAccess.SocketClient.MessageType.enableWifiClean);
+            app.SendMessage("SN1-True", 4);
+            Assert.True(WaitFor(() => { lock (received) return received.Count == 3; }));
+            Assert.Equal(new[] { "Request/10", "SN1/2", "SN1-True/4" }, received.ToArray());
 
-                SocketCommnication.SendMessage(JsonSerializer.Stringify(new SlientDataModel { SerialNumber = "SN1", CommandName = CommandEnum.CleanComplete.ToString(), FileCount = 3 }));
-                SlientDataModel message = JsonSerializer.Parse<SlientDataModel>(new StreamReader(app.GetStream(), Encoding.UTF8).ReadLine());
-                Assert.Equal("CleanComplete", message.CommandName);
-                Assert.Equal(3, message.FileCount);
-            }
+            // The daemon's answers reach the app's link; the app shows each as one of the states
+            // SilentCleanViewModel reads. (Parsing them into PhoneCleanView's model needs WPF, so not under Mono.)
+            List<string> lines = new List<string>();
+            PhoneCleanView.DataAccess.SocketClient.SocketClient link = new PhoneCleanView.DataAccess.SocketClient.SocketClient();
+            link.ReceiveMessageEvent += line => { lock (lines) lines.Add(line); };
+            Assert.True(link.Connect(SocketCommnication.GetServicePort()));
+            Thread.Sleep(200);
+            string[] commands = { "Connected", "UpdateItemFeature", "CleanComplete", "ReturnCleanOverPassFromDevice", "ReturnCleanStopFromDevice", "CleanFailedFromDevice" };
+            foreach (string command in commands)
+                SocketCommnication.SendMessage(JsonSerializer.Stringify(new SlientDataModel { SerialNumber = "SN1", CommandName = command }));
+            Assert.True(WaitFor(() => { lock (lines) return lines.Count == commands.Length; }));
+            string[] shown = lines.Select(l => PhoneCleanView.DataAccess.SocketClient.SocketClientCom.ToViewCommand(JsonSerializer.Parse<SlientDataModel>(l).CommandName)).ToArray();
+            Assert.Equal(new[] { "Still", "UpdateItemFeature", "Completed", "ImproWifiScanIsLimit", "UserPause", "Terminate" }, shown);
+            link.Close();
+        }
+
+        [Fact]
+        public void SocketServer_NoticesTheAppLeaving()
+        {
+            // The app's USB-held phones are free again once it is gone.
+            SocketCommnication server = StartServer();
+            ManualResetEvent appLeft = new ManualResetEvent(false);
+            server.NoticeCleanEvent += () => appLeft.Set();
+            ConnectApp().Close();
             Assert.True(appLeft.WaitOne(5000));
         }
 

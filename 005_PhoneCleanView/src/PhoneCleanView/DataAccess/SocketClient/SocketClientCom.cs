@@ -83,15 +83,23 @@ namespace PhoneCleanView.DataAccess.SocketClient
             }
             try
             {
-                SilentCleanViewModel silentVM = ProgramCaches.CreateInstence().MainWindowVM.ControlViewModel as SilentCleanViewModel;
-                if (silentVM != null && silentVM._serialnumber == slientData.SerialNumber)
-                {
-                    silentVM.ChangeDeviceWifiCleanData(slientData.SerialNumber);
-                }
+                RefreshSilentCleanView(slientData.SerialNumber);
             }
             catch (Exception ex)
             {
                 LogMessager.WriteInfo("Refresh silent clean view failed:" + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// 静默清理页面正显示该设备时刷新.
+        /// </summary>
+        private void RefreshSilentCleanView(string serialNumber)
+        {
+            SilentCleanViewModel silentVM = ProgramCaches.CreateInstence().MainWindowVM.ControlViewModel as SilentCleanViewModel;
+            if (silentVM != null && silentVM._serialnumber == serialNumber)
+            {
+                silentVM.ChangeDeviceWifiCleanData(serialNumber);
             }
         }
 
