@@ -5,7 +5,7 @@ using ToolsHelper.Tool;
 using System.IO;
 using DllRegSvrLibrary;
 using DllRegSvrLibrary.Register;
-using ToolsHelper.AESManager;
+using PhoneCleanView.Utilities.AESManager;
 
 namespace PhoneCleanDaemon
 {

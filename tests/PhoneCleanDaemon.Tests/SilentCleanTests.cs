@@ -212,12 +212,8 @@ namespace PhoneCleanDaemon.Tests
             {
                 Directory.CreateDirectory(CommonTools.GetRegisterFolderPath());
                 RegisterManager manager = RegisterManager.CreateInstence();
-                // Stored as the app stores it: AES-256 (ECB, PKCS7) under the placeholder key, Base64.
-                byte[] key = new byte[32];
-                Encoding.UTF8.GetBytes(ToolsHelper.AESManager.BaseAES.DefaultKey).CopyTo(key, 0);
-                System.Security.Cryptography.RijndaelManaged aes = new System.Security.Cryptography.RijndaelManaged { Key = key, Mode = System.Security.Cryptography.CipherMode.ECB };
-                byte[] plain = Encoding.ASCII.GetBytes("PC-TEST-KEY");
-                string licence = Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length));
+                // Stored as the app stores it, with its own BaseAES.
+                string licence = PhoneCleanView.Utilities.AESManager.BaseAES.EncryptData("PC-TEST-KEY");
                 RegisterCFManager.GetInstence("").Set(RegisterInfoEnum.licence, licence, false);
                 Assert.False(manager.Verify());
                 Assert.Equal("UnRegister", SoftwareInfo.RegCodeText);
