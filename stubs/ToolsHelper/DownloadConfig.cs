@@ -1,11 +1,11 @@
 // Stand-in for ToolsHelper.DownloadConfig of the maker's ToolsHelper library (not available): fetches
 // the update/config file from the address the program's own resources give (a resource key; by
 // default url_config4, or url_config_jp for the affiliate build) into the program's data folder.
-// The first getInstence() starts a download in the background.
+// The first getInstence() downloads it, so the state is known when it returns (the start-up update
+// check reads it straight after).
 using System;
 using System.IO;
 using System.Net;
-using System.Threading;
 using ToolsHelper.NameTransform;
 using ToolsHelper.RegisterInfo;
 using ToolsHelper.SysLog;
@@ -62,10 +62,7 @@ namespace ToolsHelper
                 {
                     _instence = new DownloadConfig();
                     _instence.SetDownLoadPath();
-                    Thread thread = new Thread(_instence.DownLoadCalrivioConfigFiles);
-                    thread.IsBackground = true;
-                    thread.Name = "DownloadConfigThread";
-                    thread.Start();
+                    _instence.DownLoadCalrivioConfigFiles();
                 }
                 return _instence;
             }

@@ -1176,10 +1176,12 @@ namespace PhoneCleanView
                     if (AnalyzeConfig.getInstence().UpdateModel.IsAuto)
                     {
                         // InitUpdateData must run before ShowDialog so the window opens with the
-                        // version data filled in.
-                        vm.InitUpdateData();
+                        // version data filled in, and after windowObject is set, which its thread
+                        // stops the spinner of.
                         UpdateWindow updateWindow = new UpdateWindow();
                         updateWindow.DataContext = vm;
+                        vm.windowObject = updateWindow;
+                        vm.InitUpdateData();
                         if (caches.MainWindowVM != null && caches.MainWindowVM.MainWindowInstence != null)
                         {
                             updateWindow.Owner = caches.MainWindowVM.MainWindowInstence;
@@ -1229,6 +1231,7 @@ namespace PhoneCleanView
             {
                 window.Owner = caches.MainWindowVM.MainWindowInstence; 
             }
+            vm.windowObject = window;
             vm.InitUpdateData();
             window.ShowDialog();
         }
