@@ -245,6 +245,46 @@ namespace PhoneCleanView.Utilities
             return paths;
         }
 
+        public string GetCallHistoryDataBaseFile()
+        {
+            string path = GetBackupFile(HomeDomain, "Library/CallHistoryDB/CallHistory.storedata");
+            if (string.IsNullOrEmpty(path))
+            {
+                path = GetBackupFile(HomeDomain, "Library/CallHistory/call_history.db");
+            }
+            return path;
+        }
+
+        /// <summary>
+        /// The springboard settings, which list the apps running in the background.
+        /// </summary>
+        public string GetBackgroundRunningAppsFiles()
+        {
+            return GetBackupFile(HomeDomain, "Library/Preferences/com.apple.springboard.plist");
+        }
+
+        /// <summary>
+        /// The notification stores of the apps (one .pushstore file per app), by app: the file
+        /// name without ".pushstore".
+        /// </summary>
+        public Dictionary<string, string> GetPushStoreFiles()
+        {
+            Dictionary<string, string> paths = new Dictionary<string, string>();
+            if (ManifestData == null)
+            {
+                return paths;
+            }
+            foreach (MBFileRecord record in ManifestData.FindRecords(HomeDomain, ".pushstore"))
+            {
+                string path = RegisterBackupFile(record);
+                if (!string.IsNullOrEmpty(path))
+                {
+                    paths[Path.GetFileNameWithoutExtension(record.Path)] = path;
+                }
+            }
+            return paths;
+        }
+
         public string GetVoiceMailDataBaseFile()
         {
             return GetBackupFile(HomeDomain, "Library/Voicemail/voicemail.db");
@@ -370,6 +410,7 @@ namespace PhoneCleanView.Utilities
                         File.Copy(localPath, Path.Combine(_modifyBackupPath, entry.Key), true);
                         File.Delete(localPath);
                     }
+                    ManifestData.RemoveFileRecord(entry.Key);
                     continue;
                 }
                 if (!File.Exists(localPath))

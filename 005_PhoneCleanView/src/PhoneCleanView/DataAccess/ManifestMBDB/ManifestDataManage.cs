@@ -213,11 +213,12 @@ namespace PhoneCleanView.DataAccess.ManifestMBDB
         #endregion
 
         /// <summary>
-        /// The records of domain whose device path ends with pathEnd ("" for the whole domain).
+        /// The records of domain (null: of every domain) whose device path ends with pathEnd (""
+        /// for the whole domain).
         /// </summary>
         public List<MBFileRecord> FindRecords(string domain, string pathEnd)
         {
-            return Records.Where(r => r.Domain == domain && r.Path != null && r.Path.EndsWith(pathEnd ?? "", StringComparison.OrdinalIgnoreCase)).ToList();
+            return Records.Where(r => (domain == null || r.Domain == domain) && r.Path != null && r.Path.EndsWith(pathEnd ?? "", StringComparison.OrdinalIgnoreCase)).ToList();
         }
 
         /// <summary>
@@ -471,6 +472,14 @@ namespace PhoneCleanView.DataAccess.ManifestMBDB
         public void DisposeOpenFindMyDevice()
         {
             RemoveRecords(r => r.Path != null && r.Path.IndexOf("findmydevice", StringComparison.OrdinalIgnoreCase) >= 0);
+        }
+
+        /// <summary>
+        /// Drops the record of one backed-up file (by its key), so the restore leaves the file out.
+        /// </summary>
+        public void RemoveFileRecord(string fileKey)
+        {
+            RemoveRecords(r => r.key == fileKey);
         }
 
         public void DeleteAppDomain(string domain, bool isDB)
