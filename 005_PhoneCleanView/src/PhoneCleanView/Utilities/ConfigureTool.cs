@@ -82,9 +82,10 @@ namespace PhoneCleanView.Utilities
             }
             string deviceId = iphone.DeviceId;
             BackupPath = Path.Combine(backupRoot, deviceId);
-            string folderName = string.IsNullOrEmpty(FolderName) ? deviceId : FolderName;
-            _modifyBackupPath = ToolsHelperView.GetMobieBackupPath(folderName, "Backup");
-            _modifyRestorePath = ToolsHelperView.GetMobieBackupPath(folderName, "Restore");
+            // The program's folders of the current backup carry the device id, as its backup
+            // folder does; BackupPrepareWork renames both together (FolderName) when it dates them.
+            _modifyBackupPath = ToolsHelperView.GetMobieBackupPath(deviceId, "Backup");
+            _modifyRestorePath = ToolsHelperView.GetMobieBackupPath(deviceId, "Restore");
             dictionaryPlist = new Dictionary<string, object>();
             smsJunkPath = "";
             noteJunkPath = "";
