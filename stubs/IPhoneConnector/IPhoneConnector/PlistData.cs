@@ -59,6 +59,8 @@ namespace IPhoneConnector
             if (o is NSString str) return str.Content;
             if (o is NSData data) return data.Bytes;
             if (o is NSDate date) return date.Date;
+            // As the phone library's XML form of a keyed archive gives it: a dictionary holding CF$UID.
+            if (o is UID uid) return new Dictionary<string, object> { { "CF$UID", uid.Bytes.Aggregate(0L, (v, b) => (v << 8) | b) } };
             return o == null ? null : o.ToObject();
         }
 
