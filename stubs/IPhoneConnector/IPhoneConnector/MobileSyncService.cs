@@ -4,8 +4,11 @@
 // record. After SDMessageGetAllRecordsFromDevice each SDMessageAcknowledgeChangesFromDevice is answered
 // with the next batch (SDMessageProcessChanges, records, more-to-come flag) and then with
 // SDMessageDeviceReadyToReceiveChanges; after SDMessageGetChangesFromDevice (the device keeps no change
-// history) with one empty batch flagged last. SDMessageProcessChanges from the computer writes records
-// (a record given as "___EmptyParameterString___" is deleted) and is answered with the ids it keeps.
+// history) with one empty batch flagged last. SDMessageProcessChanges from the computer writes records:
+// a record of a known id and the same entity changes it, any other record is added under a new id, in the batch holding its entity; a
+// record given as "___EmptyParameterString___" or any other non-record value is deleted, and with it the
+// records that belong only to it (its "contact", "calendar" or "owner" list); the answer maps each
+// written id to the id the device keeps it under.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +20,7 @@ namespace IPhoneConnector
     public class MobileSyncService
     {
         private const string Empty = "___EmptyParameterString___";
+        private const string EntityKey = "com.apple.syncservices.RecordEntityName";
         private readonly IPhone _phone;
         private int _nextBatch = -1;
         private bool _changesOnly;
@@ -96,20 +100,54 @@ namespace IPhoneConnector
             foreach (KeyValuePair<string, object> change in changes)
             {
                 Dictionary<string, object> holder = batches.FirstOrDefault(b => b.ContainsKey(change.Key));
-                if (change.Value is string && (string)change.Value == Empty)
+                Dictionary<string, object> record = change.Value as Dictionary<string, object>;
+                if (record == null)
                 {
                     if (holder != null)
-                        holder.Remove(change.Key);
+                        Delete(batches, change.Key);
+                }
+                else if (holder != null && PlistData.GetString(holder[change.Key] as Dictionary<string, object>, EntityKey) == PlistData.GetString(record, EntityKey))
+                {
+                    holder[change.Key] = record;
+                    kept[change.Key] = change.Key;
                 }
                 else
                 {
-                    (holder ?? batches[0])[change.Key] = change.Value;
-                    kept[change.Key] = change.Key;
+                    int n = batches.Sum(b => b.Count);
+                    while (batches.Any(b => b.ContainsKey(n.ToString())))
+                        n++;
+                    Dictionary<string, object> batch = batches.FirstOrDefault(b => b.Values.OfType<Dictionary<string, object>>().Any(r => PlistData.GetString(r, EntityKey) == PlistData.GetString(record, EntityKey)));
+                    if (batch == null && (batch = batches.FirstOrDefault(b => b.Count == 0)) == null)
+                        batches.Add(batch = new Dictionary<string, object>());
+                    batch[n.ToString()] = record;
+                    kept[change.Key] = n.ToString();
                 }
             }
             Directory.CreateDirectory(Path.GetDirectoryName(StorePath(dataClass)));
             PlistData.WriteXmlFile(StorePath(dataClass), batches.Cast<object>().ToList());
             return kept;
+        }
+
+        /// <summary>Deletes a record and the records that belong to it alone.</summary>
+        private static void Delete(List<Dictionary<string, object>> batches, string id)
+        {
+            foreach (Dictionary<string, object> batch in batches)
+                batch.Remove(id);
+            foreach (Dictionary<string, object> batch in batches)
+            {
+                foreach (KeyValuePair<string, object> entry in batch.ToList())
+                {
+                    Dictionary<string, object> record = entry.Value as Dictionary<string, object>;
+                    if (record == null)
+                        continue;
+                    foreach (string owner in new[] { "contact", "calendar", "owner" })
+                    {
+                        List<object> ids = record.ContainsKey(owner) ? record[owner] as List<object> : null;
+                        if (ids != null && ids.RemoveAll(o => Convert.ToString(o) == id) > 0 && ids.Count == 0)
+                            Delete(batches, entry.Key);
+                    }
+                }
+            }
         }
     }
 }

@@ -74,9 +74,9 @@ namespace IPhoneConnector
             }
             if (value is List<object> l)
             {
-                NSArray na = new NSArray(l.Count);
-                for (int i = 0; i < l.Count; i++)
-                    na.SetValue(i, NSObject.Wrap(ToNative(l[i])));
+                NSArray na = new NSArray();
+                foreach (object item in l)
+                    na.Add(NSObject.Wrap(ToNative(item)));
                 return na;
             }
             if (value is int i32)
