@@ -35,10 +35,11 @@ namespace ToolsHelper.Tool
             return Path.Combine(GetAPPDATAPath(), ProgramContains.ConfigDireName);
         }
 
-        /// <summary>The folder under which each device has its folder of INI settings.</summary>
+        /// <summary>The folder under which each device has its folder of INI settings (WifiConfig.ini,
+        /// the scan-item INIs): the program's config folder, where PhoneClean writes them.</summary>
         public static string GetRegisterIniFolderPath()
         {
-            return GetAPPDATAPath();
+            return GetRegisterFolderPath();
         }
 
         public static void DeleteFolder(string folderPath)

@@ -1044,13 +1044,13 @@ namespace PhoneCleanView.Utilities
         public static void WriteBackupConfigInfoToPlist(BackupSaveType backupModel, string type)
         {
             Dictionary<string, object> RecordDictionary = ReadBackupInfoFile(backupModel, type);
-            // Only one old key is removed, BackupPath first and BackupCount only if BackupPath is
-            // absent, before the new value is added.
+            // The old value of the key being written is removed before the new value is added;
+            // the other key is kept.
             if (RecordDictionary != null && RecordDictionary.Count > 0)
             {
-                if (RecordDictionary.ContainsKey(BackupSaveType.BackupPath.ToString()))
+                if (backupModel == BackupSaveType.BackupPath && RecordDictionary.ContainsKey(BackupSaveType.BackupPath.ToString()))
                     RecordDictionary.Remove(BackupSaveType.BackupPath.ToString());
-                else if (RecordDictionary.ContainsKey(BackupSaveType.BackupCount.ToString()))
+                else if (backupModel == BackupSaveType.BackupCount && RecordDictionary.ContainsKey(BackupSaveType.BackupCount.ToString()))
                     RecordDictionary.Remove(BackupSaveType.BackupCount.ToString());
 
                 string BackupConfigFilePath = GetBackupConfigPath();

@@ -606,9 +606,9 @@ namespace PhoneCleanView.ViewModel.Control
         private bool IsNeverCleaned()
         {
             bool noClean = false;
-            string cleanPath = Path.Combine(CommonTools.GetRegisterIniFolderPath(), this._serialnumber);
-            // The server keeps its files under the same folder path with "SilentCleanServer" in
-            // place of "PhoneClean".
+            string cleanPath = Path.Combine(ToolsHelperView.GetRoamingCatalogue(), this._serialnumber);
+            // The server keeps its CleanData.db under its own data folder: the same path with
+            // "SilentCleanServer" in place of "PhoneClean".
             cleanPath = cleanPath.Replace("PhoneClean", "SilentCleanServer");
             //若文件不存在则说明从未清理过
             if (!string.IsNullOrEmpty(cleanPath) && System.IO.Directory.Exists(cleanPath))
