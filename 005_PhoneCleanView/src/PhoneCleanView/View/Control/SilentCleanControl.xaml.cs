@@ -100,6 +100,7 @@ namespace PhoneCleanView.View.Control
                 bool enable = ToolsHelperView.WifiEnable(vm._serialnumber);
                 vm.SilentCleanIsEnable = enable;
                 vm.SwitchAnimation();
+                vm.UpdateSilentCleanStatus(vm._serialnumber);
             }
         }
     }
