@@ -74,10 +74,7 @@ namespace IPhoneConnector
             }
             if (value is List<object> l)
             {
-                NSArray na = new NSArray();
-                foreach (object item in l)
-                    na.Add(NSObject.Wrap(ToNative(item)));
-                return na;
+                return new NSArray(l.Select(x => NSObject.Wrap(ToNative(x))).ToArray());
             }
             if (value is int i32)
                 return (long)i32;
