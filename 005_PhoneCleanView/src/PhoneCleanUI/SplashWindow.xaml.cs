@@ -8,6 +8,7 @@ using System.IO;
 using PhoneCleanUI.ViewModel;
 using System.Threading;
 using ToolsHelper.RegisterInfo;
+using PhoneCleanUI.View;
 using PhoneCleanUI.View.Window;
 using PhoneCleanUI.ViewModel.Window;
 using TOOL = ToolsHelper.Tool;

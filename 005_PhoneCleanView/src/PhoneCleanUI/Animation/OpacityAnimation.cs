@@ -5,6 +5,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using ToolsHelper.SysLog;
 using PhoneCleanUI.Utilities;
+using PhoneCleanUI.View;
 
 namespace PhoneCleanUI.Animation
 {

@@ -12,7 +12,7 @@ namespace PhoneCleanUI.Animation
     /// margins. Each call reads the current margin to pick the direction, so a second call slides
     /// the panel back.
     /// </summary>
-    public class SliderAnimation
+    public partial class SliderAnimation
     {
         private DeviceFrameView _frameView;
 

@@ -343,7 +343,7 @@ namespace PhoneCleanUI.DataAccess
         /// <summary>
         /// 扫描垃圾文件数据
         /// </summary>
-        public abstract void ScanJunkFilesData(CalrivioPodLib.IPod ipod);
+        public abstract void ScanJunkFilesData(ImobiePodLib.IPod ipod);
 
         /// <summary>
         /// 清理垃圾文件数据

@@ -314,9 +314,9 @@ namespace PhoneCleanUI.DataAccess
             // Slashes are stripped so "/tmp" and "tmp/" both match the path that opens the app
             // connection.
             string cleanPath = CleanPath.Replace("/", "");
-            // For Junk scans only the tmp path opens the connection; later paths of the same app
+            // For Tmp scans only the tmp path opens the connection; later paths of the same app
             // reuse it, so tmp must come before them in the folder list.
-            if (cleanPath == "tmp" && scanObj.ScanFileType == ScanFileType.Junk)
+            if (cleanPath == "tmp" && scanObj.ScanFileType == ScanFileType.Tmp)
             {
               this._appKey = AppItem.AppKey;
               bool flag = _iphone.AppConnection(AppItem.AppKey);
@@ -335,7 +335,7 @@ namespace PhoneCleanUI.DataAccess
                     this.ConnectionFailedEvent();
               }
             }
-            else if (scanObj.ScanFileType == ScanFileType.Junk)
+            else if (scanObj.ScanFileType == ScanFileType.Tmp)
             {
               if (_isOpenApp)
               {
@@ -348,7 +348,7 @@ namespace PhoneCleanUI.DataAccess
             }
             else
             {
-              // Non-Junk scan types open and close a connection per path.
+              // Non-Tmp scan types open and close a connection per path.
               bool flag = _iphone.AppConnection(AppItem.AppKey);
               if (flag)
               {

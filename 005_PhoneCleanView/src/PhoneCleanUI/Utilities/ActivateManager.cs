@@ -6,6 +6,7 @@ using System.Windows;
 using PhoneCleanUI.ViewModel.Window;
 using PhoneCleanUI.View.Window;
 using PhoneCleanUI.ViewModel;
+using PhoneCleanUI.View;
 using ToolsHelper.Tool;
 using ToolsHelper.SysLog;
 using ToolsHelper.RegisterInfo;

@@ -13,7 +13,6 @@ using ToolsHelper;
 using System.Diagnostics;
 using System.Windows.Threading;
 using System.Windows;
-using PhoneCleanUI.UCView;
 using ToolsHelper.Tool;
 namespace PhoneCleanUI.Utilities
 {

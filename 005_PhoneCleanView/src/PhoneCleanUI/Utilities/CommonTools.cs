@@ -9,6 +9,14 @@ namespace PhoneCleanUI.Utilities
     public static class CommonTools
     {
         /// <summary>
+        /// The per-user data folder of the helper library.
+        /// </summary>
+        public static string GetAPPDATAPath()
+        {
+            return ToolsHelper.Tool.CommonTools.GetAPPDATAPath();
+        }
+
+        /// <summary>
         ///GetFileSizeString
         /// 转化方法
         /// </summary>

@@ -3,7 +3,6 @@ using CalrivioPodLib;
 using PhoneCleanUI.DataAccess;
 using PhoneCleanUI.Animation;
 using PhoneCleanUI.DataAccess.BackUpRestore;
-using ToolsHelper.Response;
 using PhoneCleanUI.ViewModel.ControlViewModel;
 
 namespace PhoneCleanUI.Utilities

@@ -105,10 +105,10 @@ namespace PhoneCleanUI.Utilities
             string softName = softwareinfo.ProgramBaseInfo.AppName.ToString().ToLower();
             string xmlFileName = LanguageResManager.GetResourceValue("Software_Infomer_Url");
             string appVersion = softwareinfo.ProgramBaseInfo.AppVersion;
-            // The trigger list is replaced only when the download reports UpdateOver; otherwise
+            // The trigger list is replaced only when the download reports Success; otherwise
             // the previous list, possibly null, is kept.
             UpdateStatueEnum StatueEnum = prompt.DownLoadNewsFiles(xmlFileName);
-            if (StatueEnum == UpdateStatueEnum.UpdateOver)
+            if (StatueEnum == UpdateStatueEnum.Success)
             {
                 _softwareInfomer = prompt.DownLoadXMlAnalyzeContent(softName, appVersion);
                 if (_softwareInfomer != null)

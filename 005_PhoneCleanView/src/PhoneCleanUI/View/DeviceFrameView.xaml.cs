@@ -18,6 +18,7 @@ using PhoneCleanUI.ViewModel.Dialog;
 using PhoneCleanUI.View.Dialog;
 using PhoneCleanUI.ViewModel.Window;
 using PhoneCleanUI.View.Window;
+using PhoneCleanUI.View;
 
 
 namespace PhoneCleanUI.View

@@ -27,6 +27,7 @@ using ToolsHelper.Tool;
 using ToolsHelper.RegisterInfo;
 using PhoneCleanUI.Model;
 using CalrivioPodLib;
+using CommonTools = PhoneCleanUI.Utilities.CommonTools;
 
 namespace PhoneCleanUI.View
 {
@@ -48,6 +49,14 @@ namespace PhoneCleanUI.View
             string title = LanguageResManager.GetResourceValue("Window_Title");
 
             this.Title = title;                                  
+        }
+
+        /// <summary>
+        /// The title names the edition, which changes once the program is registered.
+        /// </summary>
+        public void SetWindowTitle()
+        {
+            this.Title = ToolsHelpeView.GetWindowTitle();
         }
 
         protected override void OnContentRendered(EventArgs e)
@@ -235,9 +244,9 @@ namespace PhoneCleanUI.View
             
             if (MainWindowVm != null)
             {
-                // When the local component already exists, the startup trigger window is loaded
-                // and the reinstall prompt below is skipped.
-                if (updateStatue == UpdateStatueEnum.LocalDLLExist)
+                // When the news list was downloaded, the startup trigger window is loaded and the
+                // reinstall prompt below is skipped.
+                if (updateStatue == UpdateStatueEnum.Success)
                 {
                     SingletonInfomer infomer = SingletonInfomer.CreateInstence();
                     infomer.ControlWindowLoadMode(TriggerOccasion.OnStartup, true);
@@ -574,7 +583,7 @@ namespace PhoneCleanUI.View
                     string s1 = "";
                     foreach (ScanListViewModel item in scanProgressViewModel.ScanListCollection)
                     {
-                        if (item.ScanFileType == ScanFileType.Device)
+                        if (item.ScanFileType == ScanFileType.Tmp)
                         {
                             s1 = "DeviceOptions_DeviceBaseInfo_ListFirstName";
                         }
@@ -682,7 +691,7 @@ namespace PhoneCleanUI.View
 
                 SingletonInfomer infomer = SingletonInfomer.CreateInstence();
 
-                if (infomer.StatueEnum == TriggerType.Feedback)
+                if (infomer.StatueEnum == UpdateStatueEnum.Success)
                 {
                     infomer.ControlWindowLoadMode(TriggerOccasion.OnExit, true);
                 }

@@ -9,7 +9,7 @@ namespace PhoneCleanUI.View
     using ToolsHelper.SysLog;
     using ToolsHelper.RegisterInfo;
 
-    public partial class SplashWindow : Window
+    public partial class SplashWindow : System.Windows.Window
     {
         /// <summary>
         /// Clearing this flag stops the progress bar after its current sweep finishes.

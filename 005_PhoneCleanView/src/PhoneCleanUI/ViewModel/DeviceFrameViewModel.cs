@@ -18,10 +18,12 @@ using PhoneCleanUI.View.Control;
 using PhoneCleanUI.View.Window;
 using PhoneCleanUI.ViewModel.ControlViewModel;
 using PhoneCleanUI.ViewModel.Window;
+using PhoneCleanUI.View;
 using ToolsHelper.Plist;
 using ToolsHelper.RegisterInfo;
 using ToolsHelper.SysLog;
 using ToolsHelper.Tool;
+using CommonTools = ToolsHelper.Tool.CommonTools;
 
 namespace PhoneCleanUI.ViewModel
 {

@@ -8,19 +8,16 @@ using PhoneCleanUI.View;
 using System.Windows.Controls;
 using System.Windows.Resources;
 using System.IO;
-using PhoneClean.DataAccess;
 using PhoneCleanUI.Utilities;
-using PhoneClean.Model.ModelAccess;
 using PhoneCleanUI.View.ViewControl;
 using PhoneCleanUI.Model;
-using PhoneClean.Model.ModelAccess.Sqlite;
-using PhoneClean.Model.ModelAccess.SysModelAccess;
 using PhoneCleanUI.Animation;
 using System.Diagnostics;
 using ToolsHelper.RegisterInfo;
 using ToolsHelper.Tool;
 using ToolsHelper.SysLog;
 using PhoneCleanUI.ViewModel.ViewControlViewModel;
+using CommonTools = ToolsHelper.Tool.CommonTools;
 
 namespace PhoneCleanUI.ViewModel
 {
@@ -30,7 +27,7 @@ namespace PhoneCleanUI.ViewModel
    /// </summary>
    public class SplashWindowViewModel : ViewModelBase
    {
-	   public SplashWindow _splashwindow;
+	   public View.SplashWindow _splashwindow;
        private MainWindowViewModel MainWindowVm;
        private MainWindow mainwindow;
 
@@ -44,7 +41,7 @@ namespace PhoneCleanUI.ViewModel
                this.OnPropertyChanged("SplashImagePath");
 		   }
 	   }
-       public SplashWindowViewModel(SplashWindow splashwindow)
+       public SplashWindowViewModel(View.SplashWindow splashwindow)
        {
 		   // With a null window nothing is set up, and later calls that use _splashwindow would
 		   // throw.
@@ -75,7 +72,7 @@ namespace PhoneCleanUI.ViewModel
                    // Fades from 0 to 1 over 1.3 s; the completion handler decides whether the
                    // splash waits for a device.
                    DoubleAnimation opacityAnimation = new DoubleAnimation(0, 1, new Duration(TimeSpan.FromSeconds(1.3)));
-                   Storyboard.SetTargetProperty(opacityAnimation, new PropertyPath(Window.OpacityProperty));                              
+                   Storyboard.SetTargetProperty(opacityAnimation, new PropertyPath(System.Windows.Window.OpacityProperty));                              
                    Storyboard storyboard1 = new Storyboard();
                    storyboard1.Children.Add(opacityAnimation);
                    storyboard1.Completed += new EventHandler(OpacityAnimation_Completed);
@@ -151,7 +148,7 @@ namespace PhoneCleanUI.ViewModel
 			this._splashwindow.ShadeBorder.RegisterName("Shade", this._splashwindow.ShadeBorder);
 			this._splashwindow.ShadeBorder.VerticalAlignment = System.Windows.VerticalAlignment.Top;
 			DoubleAnimation opacityAnimation = new DoubleAnimation(1, 0, new Duration(TimeSpan.FromSeconds(1)));
-			Storyboard.SetTargetProperty(opacityAnimation, new PropertyPath(Window.OpacityProperty));
+			Storyboard.SetTargetProperty(opacityAnimation, new PropertyPath(System.Windows.Window.OpacityProperty));
 			Storyboard storyboard1 = new Storyboard();
 			storyboard1.Children.Add(opacityAnimation);
 			storyboard1.Completed += new EventHandler(HiddenAnimation_Completed);

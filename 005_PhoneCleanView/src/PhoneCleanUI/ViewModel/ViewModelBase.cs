@@ -74,6 +74,12 @@ namespace PhoneCleanUI.ViewModel
                 this.PropertyChanged(this, e);
             }
         }
+
+        protected void OnPropertyChanged<T>(System.Linq.Expressions.Expression<Func<T>> propertyExpression)
+        {
+            var member = propertyExpression.Body as System.Linq.Expressions.MemberExpression;
+            this.OnPropertyChanged(member.Member.Name);
+        }
  
         #endregion // INotifyPropertyChanged Members
         #region IDisposable Members

@@ -1,5 +1,4 @@
 using CalrivioPodLib;
-using PipeWrapper;
 using PhoneCleanUI.Animation;
 using PhoneCleanUI.Utilities;
 using ToolsHelper.SysLog;

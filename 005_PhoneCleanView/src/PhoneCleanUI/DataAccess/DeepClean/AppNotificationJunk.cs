@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using ImobiePodLib;
 using PhoneCleanUI.DataAccess.DeepClean.PushStore;
-using PhoneCleanUI.DataAccess.EunmFile;
 using PhoneCleanUI.Utilities;
 using ToolsHelper.SysLog;
 

@@ -21,7 +21,7 @@ namespace PhoneCleanUI.DataAccess.DeepClean
         /// <summary>
         /// NoticeScanComplete is always sent, even when the scan is skipped or the file is missing.
         /// </summary>
-        public override void ScanJunkFilesData(IPod ipod)
+        public override void ScanJunkFilesData(ImobiePodLib.IPod ipod)
         {
             _isScanData = true;
             _ipod = ipod;

@@ -16,7 +16,7 @@ namespace PhoneCleanUI.DataAccess.DeepClean
         /// Scans the cookie file named by the configuration tool and reports its count and size;
         /// completion is always signalled, even when skipped or the file is missing.
         /// </summary>
-        public override void ScanJunkFilesData(IPod ipod)
+        public override void ScanJunkFilesData(ImobiePodLib.IPod ipod)
         {
             // Set before anything else so that CleanEventRegister detaches the scan-time count
             // handler rather than the clean-time one.

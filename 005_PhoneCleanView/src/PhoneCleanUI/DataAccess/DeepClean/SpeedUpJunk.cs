@@ -4,7 +4,6 @@ using System.Windows;
 using ImobiePodLib;
 using PhoneCleanUI.Utilities;
 using IPod = ImobiePodLib.IPod;
-using PhoneCleanUI.Views.DeepClean;
 using ToolsHelper.SysLog;
 using System.Windows.Threading;
 namespace PhoneCleanUI.DataAccess.DeepClean

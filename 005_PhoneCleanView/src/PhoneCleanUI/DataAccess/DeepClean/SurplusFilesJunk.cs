@@ -1,8 +1,6 @@
 namespace PhoneCleanUI.DataAccess.DeepClean
 {
-    using CalrivioCore.Job;
     using CalrivioPodLib;
-    using CalrivioTunes;
     using PhoneCleanUI;
     using PhoneCleanUI.DataAccess;
     using PhoneCleanUI.DataAccess.DeepClean.SurplusFiles;
@@ -98,7 +96,7 @@ namespace PhoneCleanUI.DataAccess.DeepClean
             base.NoticeTipMessage(msgText);
         }
 
-        public override void ScanJunkFilesData(IPod ipod)
+        public override void ScanJunkFilesData(ImobiePodLib.IPod ipod)
         {
             // Marks scan mode before subscribing so CleanSurplusEvent detaches the scan handlers
             // afterwards.

@@ -7,7 +7,6 @@ using System.IO;
 using PhoneClean.Model.ModelAccess.Sqlite;
 using PhoneClean.Model.ModelAccess;
 using System.Diagnostics;
-using PhoneClean.Utilities.Config;
 using System.Data.Common;
 using ImobiePodLib.Exceptions;
 using ImobiePodLib;

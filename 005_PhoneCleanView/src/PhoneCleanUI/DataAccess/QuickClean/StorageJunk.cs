@@ -36,7 +36,7 @@ namespace PhoneCleanUI.DataAccess.QuickClean
         /// <summary>
         /// 实现的扫描大文件的方法
         /// </summary>
-        public override void ScanJunkFilesData(IPod ipod)
+        public override void ScanJunkFilesData(ImobiePodLib.IPod ipod)
         {           
             this._ipod = ipod;
             LoadIPhoneObject();

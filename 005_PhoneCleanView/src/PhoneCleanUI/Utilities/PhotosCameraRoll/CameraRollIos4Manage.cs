@@ -6,6 +6,7 @@ using System.Text;
 using System;
 using CalrivioPodLib;
 using PhoneCleanUI.DataAccess.ScanJunkFile;
+using PhoneCleanUI.Utilities.PhotosLibrary;
 namespace PhoneCleanUI.Utilities.PhotosCameraRoll
 {
     /// <summary>

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Data.SQLite;
 using CalrivioPodLib;
+using PhoneCleanUI.Utilities.PhotosLibrary;
 
 namespace PhoneCleanUI.Utilities.PhotosCameraRoll
 {

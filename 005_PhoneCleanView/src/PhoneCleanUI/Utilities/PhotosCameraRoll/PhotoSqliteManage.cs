@@ -1,16 +1,8 @@
-using calriVioConnector;
 using System;
 using System.Data.SQLite;
 using System.Text;
 using System.Windows;
 using ToolsHelper.SysLog;
-using ToolsHelper.SysUtility;
-using ToolsHelper.UIUtility.Achievement;
-using PhoneCleanUI.Utilities.DialogShow;
-using PhoneCleanUI.Utilities.iOS_Database;
-using PCUI.Localization.iOS_Database;
-using calriVioConnector.iPhone;
-using calriVioConnector.iPod;
 
 namespace PhoneCleanUI.Utilities.PhotosCameraRoll
 {

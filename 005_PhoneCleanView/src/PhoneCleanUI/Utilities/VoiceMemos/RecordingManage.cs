@@ -5,7 +5,6 @@ using System.Data.SQLite;
 using System.IO;
 using System.Text;
 using ImobiePodLib;
-using iMobieConnector;
 using IPhoneConnector;
 using ToolsHelper.SysLog;
 

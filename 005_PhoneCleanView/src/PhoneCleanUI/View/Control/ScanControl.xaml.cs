@@ -55,7 +55,7 @@ namespace PhoneCleanUI.View.Control
             dt.Stop();
             if (_scanvm != null)
             {
-                if (_scanvm.ScanDataType == Utilities.ScanType.Normal)
+                if (_scanvm.ScanDataType == Utilities.ScanType.Quick)
                 {
                     _scanvm.MainStartScanDeviceContent();
                 }

@@ -11,7 +11,7 @@ namespace PhoneCleanUI.View.Dialog
     /// <summary>
     /// Interaction logic for EnquireWindow.xaml
     /// </summary>
-    public partial class EnquireWindow : Window
+    public partial class EnquireWindow : System.Windows.Window
     {
         /// <summary>
         /// Set to true when Before or After is clicked and to false on Cancel. Closing the window

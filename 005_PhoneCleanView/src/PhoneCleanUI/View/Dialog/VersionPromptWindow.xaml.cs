@@ -10,7 +10,7 @@ namespace PhoneCleanUI.View.Dialog
     /// <summary>
     /// VersionPromptWindow.xaml 的交互逻辑
     /// </summary>
-    public partial class VersionPromptWindow : Window
+    public partial class VersionPromptWindow : System.Windows.Window
     {
         /// <summary>
         /// Chooses which message is built on load, and whether closing the window counts as a

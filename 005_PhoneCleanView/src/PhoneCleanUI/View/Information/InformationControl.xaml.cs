@@ -8,6 +8,7 @@ using PhoneCleanUI.Model;
 using ToolsHelper.Tool;
 using PhoneCleanUI.Utilities;
 using ToolsHelper.RegisterInfo;
+using CommonTools = PhoneCleanUI.Utilities.CommonTools;
 
 namespace PhoneCleanUI.View.Information
 {

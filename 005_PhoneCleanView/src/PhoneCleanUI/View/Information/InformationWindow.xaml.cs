@@ -11,20 +11,18 @@ using PhoneCleanUI.Controls;
 using PhoneCleanUI.Model;
 using PhoneCleanUI.Utilities;
 using ToolsHelper.RegisterInfo;
-using PhoneCleanUI.Todo;
 using System.IO;
-using ToolsHelper.DataGridViewArgs;
 using ToolsHelper;
-using ToolsHelper.file;
 using ToolsHelper.Tool;
 using System.Windows.Threading;
+using CommonTools = PhoneCleanUI.Utilities.CommonTools;
 
 namespace PhoneCleanUI.View.Information
 {
     /// <summary>
     ///     Interaction logic for InformationWindow.xaml
     /// </summary>
-    public partial class InformationWindow : Window
+    public partial class InformationWindow : System.Windows.Window
     {
         private int wait;
 

@@ -5,9 +5,6 @@ using PhoneCleanUI.ViewModel.ViewControlViewModel;
 using System.Windows.Media.Animation;
 using PhoneCleanUI.Animation;
 using PhoneCleanUI.Utilities;
-using PhoneClean.Model.Constants;
-using PhoneCleanUI.View.PlugIn;
-using PhoneClean.IOS;
 using ToolsHelper.SysLog;
 using PhoneCleanUI.Model;
 

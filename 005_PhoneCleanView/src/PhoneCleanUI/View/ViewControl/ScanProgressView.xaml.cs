@@ -7,9 +7,6 @@ using PhoneCleanUI.Utilities;
 using PhoneCleanUI.Controls;
 using PhoneCleanUI.Model;
 using System.Windows.Controls.Primitives;
-using PhoneClean.Model;
-using PhoneClean.DataAccess.ios.monitor;
-using PhoneCleanUI.DataAccess.Business;
 using PhoneCleanUI.Command;
 
 namespace PhoneCleanUI.View.ViewControl

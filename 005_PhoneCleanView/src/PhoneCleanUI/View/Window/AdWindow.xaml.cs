@@ -9,6 +9,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 using ToolsHelper.SysLog;
 using SyncPhotoUI.Controls.WebBrowseControl;
+using PhoneCleanUI.Controls.WebBrowseControl;
 using PhoneCleanUI.Utilities;
 using System.Windows.Threading;
 

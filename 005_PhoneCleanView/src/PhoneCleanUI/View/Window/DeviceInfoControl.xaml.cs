@@ -1,13 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using PhoneClean.Controllers;
-using PhoneCleanUI.View.SubPanels;
 using PhoneCleanUI.ViewModel.Window;
-using PhoneCleanUI.ViewModel.ReportData;
 using PhoneCleanUI.Utilities;
-using PhoneCleanUI.ViewModel.Baseinfo;
-using PhoneCleanUI.ViewModel.AnimaView;
-using PhoneCleanUI.ViewModel.Singleton;
 
 namespace PhoneCleanUI.View.Window
 {

@@ -1641,7 +1641,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
                         this.CloseLoadingWindow(sender);
-                        WindowObjectManage wom = new WindowObjectManage();
+                        WindowObjectManage wom = WindowObjectManage.CreateInstence();
                         RestoreWindow win = new RestoreWindow(true, false);
                         RestoreViewModel resvm = new RestoreViewModel(this._ipod);
                         resvm.CleanSize = 0;

@@ -100,6 +100,17 @@ namespace PhoneCleanUI.ViewModel.Dialog
         /// The panel defaults to 20 and is dropped to 0 only for ButtonType.NoButton or any
         /// unlisted type.
         /// </summary>
+        private Visibility _minBtnVisibility = Visibility.Visible;
+        public Visibility MinBtnVisibility
+        {
+            get { return _minBtnVisibility; }
+            set
+            {
+                _minBtnVisibility = value;
+                OnPropertyChanged("MinBtnVisibility");
+            }
+        }
+
         private double _buttonPanelVisibility = 20;
         public double ButtonPanelVisibility
         {

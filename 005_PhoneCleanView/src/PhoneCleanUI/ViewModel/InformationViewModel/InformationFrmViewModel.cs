@@ -1,5 +1,4 @@
 using PhoneCleanUI.View.Information;
-using PhoneCleanUI.Controls.ImageTextButton;
 using System.Windows;
 
 namespace PhoneCleanUI.ViewModel.InformationViewModel

@@ -5,12 +5,9 @@ using System.Windows.Controls;
 using PhoneCleanUI.ViewModel;
 using PhoneCleanUI.Model;
 using PhoneCleanUI.Utilities;
-using PhoneCleanUI.IOS.IosBackup;
 using System.Windows.Media.Imaging;
-using PhoneClean.Model;
 using ToolsHelper.RegisterInfo;
 using ToolsHelper.Tool;
-using ToolsHelper.Tool.CFBundle.plist.objc;
 
 namespace PhoneCleanUI.ViewModel.ViewControlViewModel
 {

@@ -18,6 +18,7 @@ using ToolsHelper.SysLog;
 using ToolsHelper.Tool;
 using System.Threading;
 using System.Collections.ObjectModel;
+using CommonTools = PhoneCleanUI.Utilities.CommonTools;
 
 namespace PhoneCleanUI.ViewModel.ViewControlViewModel
 {

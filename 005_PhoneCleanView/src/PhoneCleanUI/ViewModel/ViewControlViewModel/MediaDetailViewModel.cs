@@ -2,6 +2,8 @@ using PhoneCleanUI.Model;
 using System;
 using System.Windows;
 
+using PhoneClean.Model.Entity;
+
 namespace PhoneCleanUI.ViewModel.ViewControlViewModel
 {
     /// <summary>

@@ -1,7 +1,4 @@
-using PhoneClean.Model.ModelAccess.Sqlite;
 using PhoneCleanUI.Command;
-using PhoneCleanUI.Common;
-using PhoneCleanUI.CustomControls.Resources.Item;
 using PhoneCleanUI.Utilities;
 using System;
 using System.Collections.Generic;
@@ -11,17 +8,11 @@ using System.Security.Cryptography.X509Certificates;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.ComponentModel;
-using PhoneCleanUI.ViewModel.UserControlViewModel;
-using PhoneCleanUI.ViewModel.WindowViewModel;
 using System.Windows.Media.Animation;
 using System.Data;
 using System.Security.Cryptography;
-using PhoneClean.Model.ModelAccess;
-using PhoneClean.Model;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using PhoneCleanUI.CustomControls.Resources;
-using PhoneCleanUI.Views.UserControlView;
 
 namespace PhoneCleanUI.ViewModel.ViewControlViewModel
 {

@@ -25,14 +25,11 @@ using ImobiePodLib;
 using PhoneCleanUI.Utilities;
 using PhoneCleanUI.View.Window;
 using ToolsHelper.RegisterInfo;
-using ToolsHelper.Localize.NativeName;
 using System.Management.Instrumentation;
 using PhoneCleanUI.ViewModel.Dialog;
-using PhoneCleanUI.View.AppView.DialogView;
 using PhoneCleanUI.View.Dialog;
 using PhoneCleanUI.Command;
 using IpodFileSystem;
-using PhoneCleanUI.ViewModel.WAMCViewModel;
 
 namespace PhoneCleanUI.ViewModel.ViewControlViewModel
 {

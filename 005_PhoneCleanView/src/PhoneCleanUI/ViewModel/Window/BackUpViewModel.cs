@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using PhoneCleanUI.Command;
+using PhoneCleanUI.View;
 using PhoneCleanUI.View.Window;
 using ToolsHelper.SysLog;
 using PhoneCleanUI.Utilities;
@@ -11,6 +12,7 @@ using System.Windows;
 using System.Threading;
 using CalrivioPodLib;
 using IPhoneConnector;
+using SysLog = ToolsHelper.SysLog;
 namespace PhoneCleanUI.ViewModel.Window
 {
     public class BackUpViewModel : ViewModelBase

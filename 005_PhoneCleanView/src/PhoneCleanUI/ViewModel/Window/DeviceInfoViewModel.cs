@@ -11,7 +11,6 @@ using PhoneCleanUI.Command;
 using PhoneCleanUI.Model;
 using PhoneCleanUI.Utilities;
 using PhoneCleanUI.View.Window;
-using PhoneCleanUI.View.SettingPage;
 using ImobiePodLib.Transfer.MediaTrans;
 
 namespace PhoneCleanUI.ViewModel.Window

@@ -12,6 +12,7 @@ using PhoneCleanUI.Utilities;
 using PhoneCleanUI.Command;
 using PhoneCleanUI.View.Window;
 using System.IO;
+using CommonTools = ToolsHelper.Tool.CommonTools;
 
 namespace PhoneCleanUI.ViewModel.Window
 {

@@ -6,7 +6,6 @@ using PhoneCleanUI.Command;
 
 using CalrivioPodLib;
 using PhoneCleanUI.Utilities;
-using PhoneCleanUI.Service;
 
 using ToolsHelper.RegisterInfo;
 using ToolsHelper.SysLog;

@@ -7,7 +7,6 @@ using PhoneCleanUI.DataAccess.BackUpRestore;
 using PhoneCleanUI.Utilities;
 using PhoneCleanUI.View.Window;
 using ToolsHelper.SysLog;
-using PhoneCleanUI.Utilities.RestoreManage;
 
 namespace PhoneCleanUI.ViewModel.Window
 {

@@ -8,8 +8,9 @@ using System.Text;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
-using ToolsHelper;
+using RegisterInfo = ToolsHelper.RegisterInfo;
 using ToolsHelper.SysLog;
+using ToolsHelper;
 
 namespace PhoneCleanUI.ViewModel.Window
 {

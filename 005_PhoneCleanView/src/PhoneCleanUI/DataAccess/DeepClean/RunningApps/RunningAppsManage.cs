@@ -1,6 +1,5 @@
 using IPhoneConnector;
 using ImobiePodLib.Applications;
-using ImobiePodLib.Files;
 using ImobiePodLib.Parsers;
 using ToolsHelper.Plist;
 using System;

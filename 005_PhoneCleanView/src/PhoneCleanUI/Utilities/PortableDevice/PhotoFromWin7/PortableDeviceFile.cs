@@ -1,8 +1,5 @@
 using PortableDeviceApiLib;
-using PortableDeviceTypesLib;
 
-using _tagpropertykey = PortableDeviceApiLib._tagpropertykey;
-using tag_inner_PROPVARIANT = PortableDeviceApiLib.tag_inner_PROPVARIANT;
 
 
 namespace PhoneCleanUI.Utilities.PortableDevice.PhotoFromWin7

@@ -1,6 +1,5 @@
 using PhoneCleanUI.Controls;
 using PhoneCleanUI.Utilities;
-using PhoneCleanUI.View.PopUp;
 using PhoneCleanUI.ViewModel.ControlViewModel;
 using PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel;
 using System.ComponentModel;

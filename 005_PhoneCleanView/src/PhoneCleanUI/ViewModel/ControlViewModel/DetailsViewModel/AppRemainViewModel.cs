@@ -7,8 +7,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using PhoneCleanUI.Command;
-using PhoneCleanUI.Language;
-using PhoneClean.Logic.Utilities;
 using PhoneCleanUI.Utilities;
 
 namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel

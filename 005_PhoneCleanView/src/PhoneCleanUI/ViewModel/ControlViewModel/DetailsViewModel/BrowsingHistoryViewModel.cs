@@ -1,5 +1,4 @@
 using PhoneCleanUI.DataAccess.DeepClean.SafariWebHistory;
-using PhoneCleanUI.ToolsInterface;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -9,15 +9,9 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using PhoneCleanUI.DataAccess.DeepClean.SafariWebHistory;
-using ImobiledeviceModel;
 using PhoneCleanUI.Command;
 using System.Collections.Concurrent;
 
-using CommonModel;
-using CalrivioLibrary;
-using PresentationLibrary;
-using PresentationLibrary.Controls;
-using PresentationLibrary.UserObjects;
 
 namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 {

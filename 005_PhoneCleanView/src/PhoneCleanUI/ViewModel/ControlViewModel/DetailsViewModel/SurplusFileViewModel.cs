@@ -7,9 +7,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using PhoneCleanUI.Command;
-using PhoneCleanUI.Language;
 using PhoneCleanUI.Utilities;
-using PhoneClean.Logic.Utilities;
 
 namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 {

@@ -1,7 +1,6 @@
 using ImobiePodLib;
 using PhoneCleanUI.Command;
 using PhoneCleanUI.DataAccess.QuickClean;
-using PhoneCleanUI.Utils;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Input;
 using PhoneCleanUI.Utilities;
 using PhoneCleanUI.Command;
-using PhoneCleanUI.View.RestorePage;
 using ImobiePodLib;
 
 namespace PhoneCleanUI.ViewModel.Window.RestoreControlViewModel

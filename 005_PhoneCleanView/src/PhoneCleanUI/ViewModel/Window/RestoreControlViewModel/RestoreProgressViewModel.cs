@@ -7,7 +7,6 @@ using ToolsHelper.SysLog;
 using PhoneCleanUI.Utilities;
 using IPhoneConnector;
 using ImobiePodLib;
-using PhoneCleanUI.ViewModel.Embedded;
 using System.Collections.ObjectModel;
 using PhoneCleanUI.DataAccess.BackUpRestore;
 using PhoneCleanUI.View.Window;

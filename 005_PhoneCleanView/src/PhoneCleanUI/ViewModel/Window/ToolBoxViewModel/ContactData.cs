@@ -1,5 +1,4 @@
 using PhoneCleanUI.Utilities;
-using PhoneCleanUI.View.Window.ToolBoxView;
 using System.Collections.Generic;
 
 namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel

@@ -1,5 +1,4 @@
 using PhoneCleanUI.Utilities;
-using PhoneCleanUI.View.Window.ToolBoxView;
 
 namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
 {
