@@ -1,4 +1,3 @@
-using DRSL;
 using System;
 using ToolsHelper.RegisterInfo;
 using ToolsHelper.SysLog;
@@ -6,7 +5,7 @@ using ToolsHelper.Tool;
 using System.IO;
 using DllRegSvrLibrary;
 using DllRegSvrLibrary.Register;
-using ToolsHelper.AESManager;
+using PhoneCleanView.Utilities.AESManager;
 
 namespace PhoneCleanDaemon
 {

@@ -2,8 +2,6 @@ using DllRegSvrLibrary.Register;
 using GoogleTracing;
 using Microsoft.Win32;
 using PhoneCleanView.Controls;
-using PhoneCleanView.Model.Control;
-using PhoneCleanView.Model.Model;
 using PhoneCleanView.Properties;
 using PhoneCleanView.Utilities;
 using PhoneCleanView.Utilities.RegisterTools;
@@ -33,7 +31,6 @@ using System.Windows.Threading;
 using ToolsHelper.RegisterInfo;
 using ToolsHelper.SysLog;
 using ToolsHelper.Tool;
-using ToolsHelper.WinTools;
 
 namespace PhoneCleanView
 {
@@ -1179,10 +1176,12 @@ namespace PhoneCleanView
                     if (AnalyzeConfig.getInstence().UpdateModel.IsAuto)
                     {
                         // InitUpdateData must run before ShowDialog so the window opens with the
-                        // version data filled in.
-                        vm.InitUpdateData();
+                        // version data filled in, and after windowObject is set, which its thread
+                        // stops the spinner of.
                         UpdateWindow updateWindow = new UpdateWindow();
                         updateWindow.DataContext = vm;
+                        vm.windowObject = updateWindow;
+                        vm.InitUpdateData();
                         if (caches.MainWindowVM != null && caches.MainWindowVM.MainWindowInstence != null)
                         {
                             updateWindow.Owner = caches.MainWindowVM.MainWindowInstence;
@@ -1232,6 +1231,7 @@ namespace PhoneCleanView
             {
                 window.Owner = caches.MainWindowVM.MainWindowInstence; 
             }
+            vm.windowObject = window;
             vm.InitUpdateData();
             window.ShowDialog();
         }

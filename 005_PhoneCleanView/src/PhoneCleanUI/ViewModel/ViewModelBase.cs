@@ -75,11 +75,7 @@ namespace PhoneCleanUI.ViewModel
             }
         }
 
-        protected void OnPropertyChanged<T>(System.Linq.Expressions.Expression<Func<T>> propertyExpression)
-        {
-            var member = propertyExpression.Body as System.Linq.Expressions.MemberExpression;
-            this.OnPropertyChanged(member.Member.Name);
-        }
+        protected void OnPropertyChanged<T>(System.Linq.Expressions.Expression<Func<T>> property) => OnPropertyChanged(((System.Linq.Expressions.MemberExpression)property.Body).Member.Name);
  
         #endregion // INotifyPropertyChanged Members
         #region IDisposable Members

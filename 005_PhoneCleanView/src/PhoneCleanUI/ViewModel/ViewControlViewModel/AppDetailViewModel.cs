@@ -1,13 +1,6 @@
-using PhoneCleanUI.Command;
 using System.Windows;
-using PhoneCleanUI.View;
-using System.Windows.Controls;
-using PhoneCleanUI.ViewModel;
-using PhoneCleanUI.Model;
-using PhoneCleanUI.Utilities;
 using System.Windows.Media.Imaging;
-using ToolsHelper.RegisterInfo;
-using ToolsHelper.Tool;
+using PhoneClean.Model;
 
 namespace PhoneCleanUI.ViewModel.ViewControlViewModel
 {
