@@ -188,6 +188,8 @@ namespace PhoneCleanView.ViewModel
                 return;
             }
             LogMessager.WriteInfo("Connected Device SerialNumber:" + iphone.SerialNumber);
+            // Tells the silent-clean service that this app holds the phone over USB.
+            DataAccess.SocketClient.SocketClientCom.getInstence().SendMessage(iphone.SerialNumber, 0);
             DeviceDataViewModel deviceData = null;
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
@@ -226,6 +228,7 @@ namespace PhoneCleanView.ViewModel
                 return;
             }
             LogMessager.WriteInfo("Disconnected Device SerialNumber:" + iphone.SerialNumber);
+            DataAccess.SocketClient.SocketClientCom.getInstence().SendMessage(iphone.SerialNumber, 1);
             needDeletePhotoIphone.Remove(iphone);
             RadioNotification.getInstence().OnDisconnectDeviceEvent(iphone.SerialNumber);
             if (ProgramCaches.CreateInstence().IsRestoring)
