@@ -33,7 +33,12 @@ namespace PhoneCleanView.Tests
 
         public string Root { get; private set; }
 
-        public IPhone Phone { get; private set; }
+        private IPhone _phone;
+
+        public IPhone Phone
+        {
+            get { return _phone ?? (_phone = new IPhone(this.Root)); }
+        }
 
         public string Library(string relative)
         {
@@ -73,7 +78,7 @@ namespace PhoneCleanView.Tests
         /// <summary>Backs the phone up and points the deep-clean tool at that backup.</summary>
         public ConfigureTool Backup()
         {
-            this.Phone = new IPhone(this.Root);
+            _phone = new IPhone(this.Root);
             MobileBackupService service = this.Phone.CreateMobileBackup();
             service.MobileBackup2(ExcuteEnum.EXCUTE_BACKUP, BackupRoot, null, false);
             ConfigureTool tool = ConfigureTool.CreateInstence();

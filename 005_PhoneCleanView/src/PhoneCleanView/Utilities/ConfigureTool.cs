@@ -376,13 +376,24 @@ namespace PhoneCleanView.Utilities
             dictionaryPlist[model.FileName] = item;
         }
 
+        /// <summary>
+        /// Marks the listed file whose device path ends with path (a web-app cache database).
+        /// </summary>
         public void UpdateWebAppCacheExecuteType(string path, ExecuteType executeType)
         {
-            string key = Path.GetFileName(path ?? "");
-            Dictionary<string, object> item;
-            if (dictionaryPlist.ContainsKey(key) && (item = dictionaryPlist[key] as Dictionary<string, object>) != null)
+            if (string.IsNullOrEmpty(path))
             {
-                item["ExecuteType"] = Convert.ToInt32(executeType);
+                return;
+            }
+            string devicePath = path.Replace('\\', '/');
+            foreach (object value in dictionaryPlist.Values)
+            {
+                Dictionary<string, object> item = value as Dictionary<string, object>;
+                string realFullName = item == null ? null : item["RealFullName"] as string;
+                if (!string.IsNullOrEmpty(realFullName) && (devicePath.EndsWith(realFullName, StringComparison.OrdinalIgnoreCase) || realFullName.EndsWith(devicePath, StringComparison.OrdinalIgnoreCase)))
+                {
+                    item["ExecuteType"] = Convert.ToInt32(executeType);
+                }
             }
         }
 
