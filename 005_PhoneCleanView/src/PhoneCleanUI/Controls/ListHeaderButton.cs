@@ -1,21 +1,10 @@
-using System.Windows;
-using System.Windows.Controls;
-
 namespace PhoneCleanUI.Controls
 {
     /// <summary>
-    /// Column header of the sortable lists; SortDirectionVal holds the direction the list is
-    /// sorted in ("Ascending" or "Descending").
+    /// Column header of the sortable lists: PhoneCleanView's ListHeaderButton (SortDirectionVal,
+    /// "Ascending" or "Descending"), under this app's namespace so its XAML prefix controls: finds it.
     /// </summary>
-    public class ListHeaderButton : Button
+    public class ListHeaderButton : PhoneCleanView.Controls.ListHeaderButton
     {
-        public static readonly DependencyProperty SortDirectionValProperty = DependencyProperty.Register(
-            "SortDirectionVal", typeof(string), typeof(ListHeaderButton), new FrameworkPropertyMetadata("Ascending"));
-
-        public string SortDirectionVal
-        {
-            get { return (string)GetValue(SortDirectionValProperty); }
-            set { SetValue(SortDirectionValProperty, value); }
-        }
     }
 }

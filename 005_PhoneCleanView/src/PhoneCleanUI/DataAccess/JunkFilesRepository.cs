@@ -8,6 +8,7 @@ using PhoneCleanUI.Model;
 using System.Threading;
 using PhoneCleanUI.Utilities;
 using ToolsHelper.SysLog;
+using JunkMediaRepository = PhoneClean.Model.ModelAccess.JunkMediaRepository;
 
 namespace PhoneCleanUI.DataAccess
 {

@@ -19,6 +19,7 @@ using ToolsHelper.Tool;
 using System.Threading;
 using System.Collections.ObjectModel;
 using CommonTools = PhoneCleanUI.Utilities.CommonTools;
+using UpdateDetailViewModel = PhoneClean.ViewModel.UpdateDetailViewModel;
 
 namespace PhoneCleanUI.ViewModel.ViewControlViewModel
 {

@@ -359,7 +359,7 @@ namespace PhoneCleanUI.ViewModel.ViewControlViewModel
         /// </summary>
         private List<AppDetailViewModel> GetCurrJunkFileAppList(ScanFileType scanfiletype)
         {
-            var scantemplist = ScanProgressvm.AppDetailList.FindAll(a => { return a._appInfo.ScanFolderName == scanfiletype.ToString() && a.AppFileCount > 0; });
+            var scantemplist = ScanProgressvm.AppDetailList.FindAll(a => { return (a._appInfo as PhoneCleanUI.Model.AppInfo)?.ScanFolderName == scanfiletype.ToString() && a.AppFileCount > 0; });
             if (scantemplist != null && scantemplist.Count > 0)
             {
                 // Filters a second time for AppFileCount != 0. Every item already has a count

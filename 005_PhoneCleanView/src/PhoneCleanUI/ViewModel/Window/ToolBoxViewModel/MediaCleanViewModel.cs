@@ -13,6 +13,7 @@ using PhoneCleanUI.Utilities;
 using PhoneCleanUI.DataAccess;
 using PhoneClean.Model.Entity;
 using ToolsHelper.SysLog;
+using JunkMediaRepository = PhoneClean.Model.ModelAccess.JunkMediaRepository;
 
 namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
 {
