@@ -59,6 +59,8 @@ namespace IPhoneConnector
             if (o is NSString str) return str.Content;
             if (o is NSData data) return data.Bytes;
             if (o is NSDate date) return date.Date;
+            // As the phone library's XML form of a keyed archive gives it: a dictionary holding CF$UID.
+            if (o is UID uid) return new Dictionary<string, object> { { "CF$UID", uid.Bytes.Aggregate(0L, (v, b) => (v << 8) | b) } };
             return o == null ? null : o.ToObject();
         }
 
@@ -74,10 +76,7 @@ namespace IPhoneConnector
             }
             if (value is List<object> l)
             {
-                NSArray na = new NSArray(l.Count);
-                for (int i = 0; i < l.Count; i++)
-                    na.SetValue(i, NSObject.Wrap(ToNative(l[i])));
-                return na;
+                return new NSArray(l.Select(x => NSObject.Wrap(ToNative(x))).ToArray());
             }
             if (value is int i32)
                 return (long)i32;

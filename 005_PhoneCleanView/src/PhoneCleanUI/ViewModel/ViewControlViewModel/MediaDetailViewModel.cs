@@ -2,6 +2,8 @@ using PhoneClean.Model.Entity;
 using System;
 using System.Windows;
 
+using PhoneClean.Model.Entity;
+
 namespace PhoneCleanUI.ViewModel.ViewControlViewModel
 {
     /// <summary>
