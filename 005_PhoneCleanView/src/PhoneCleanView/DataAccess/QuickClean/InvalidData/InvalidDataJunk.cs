@@ -116,12 +116,12 @@ namespace PhoneCleanView.DataAccess.QuickClean.InvalidData
                 abstractDeviceJunk.CaptureScanFileTotalCountEvent += deviceJunk_CaptureScanFileTotalCountEvent;
                 abstractDeviceJunk.CompleteEvent += deviceJunk_CompleteEvent;
                 abstractDeviceJunk.CleanJunkFilesData();
-                if (abstractDeviceJunk.ScanFileList != null
-                    && abstractDeviceJunk.ScanFileList.Count > 0)
+                if (abstractDeviceJunk.CleanFailedList != null
+                    && abstractDeviceJunk.CleanFailedList.Count > 0)
                 {
-                    // Cleaning appends the children's lists again, so ScanFileList can hold an
-                    // entry more than once after a scan followed by a clean.
-                    ScanFileList.AddRange(abstractDeviceJunk.ScanFileList);
+                    // The children's failures are gathered here, where the clean-fail log reads
+                    // them.
+                    CleanFailedList.AddRange(abstractDeviceJunk.CleanFailedList);
                 }
             }
             NoticeCleanComplete();
