@@ -4,6 +4,7 @@ using System.Data.SQLite;
 using System.IO;
 using IPhoneConnector;
 using PhoneCleanView.DataAccess;
+using PhoneCleanView.DataAccess.QuickClean.PhotoClean;
 
 namespace PhoneCleanView.Tests
 {
@@ -150,6 +151,8 @@ namespace PhoneCleanView.Tests
 
         public void Dispose()
         {
+            // As the end of a clean does: the device's temp copies go.
+            PhotoDBTool.CreateInstence().CleanDataCaches(this.Phone.SerialNumber);
             if (Directory.Exists(this.Root))
                 Directory.Delete(this.Root, true);
         }
