@@ -7,6 +7,7 @@ using PhoneCleanView.DataAccess.DeepClean.InternetClean.BrowsingHistoryDB;
 using PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCachesDB;
 using PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCookieDB;
 using PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariHistoryDB;
+using PhoneCleanView.DataAccess.DeepClean.InternetClean.WebMailDB;
 using PhoneCleanView.Utilities;
 using Xunit;
 
@@ -159,6 +160,32 @@ namespace PhoneCleanView.Tests
                 Assert.Equal(1, DeepCleanDevice.Count(Path.Combine(device.Root, "Library", "WebKit", "LocalStorage", "StorageTracker.db"), "Origins"));
                 Assert.Equal(1, DeepCleanDevice.Count(siteA, "ItemTable"));
                 Assert.False(File.Exists(Path.Combine(device.Root, "Library", "WebKit", "LocalStorage", "https_b.example_0.localstorage")));
+            }
+        }
+
+        [Fact]
+        public void WebMail_CheckedMailsLeaveTheCachedMailbox()
+        {
+            using (DeepCleanDevice device = new DeepCleanDevice())
+            {
+                device.Database("WebKit/Databases/Databases.db",
+                    "CREATE TABLE Databases (guid INTEGER PRIMARY KEY AUTOINCREMENT, origin TEXT, name TEXT, displayName TEXT, estimatedSize INTEGER, path TEXT);" +
+                    "INSERT INTO Databases (origin, name, displayName, estimatedSize, path) VALUES ('https_mail.google.com_0', 'mail', 'Gmail', 4096, 'https_mail.google.com_0/0000000000000001.db');");
+                string mailbox = device.Database("WebKit/Databases/https_mail.google.com_0/0000000000000001.db",
+                    "CREATE TABLE cached_messages (messageId TEXT, conversationid TEXT, subject TEXT, address_from TEXT, address_to TEXT, receivedDateMs REAL, localUpdate DATETIME);" +
+                    "INSERT INTO cached_messages VALUES ('m1', 'c1', 'Invoice', '[\"ann@example.com\"]', '[\"me@example.com\"]', 1577872800000, '2020-01-01 10:00:00'), ('m2', 'c2', 'Trip', '[\"bob@example.com\"]', '[\"me@example.com\"]', 1577959200000, '2020-01-02 10:00:00');");
+                ConfigureTool tool = device.Backup();
+
+                WebEmailHistory manage = new WebEmailHistory(device.Phone, tool.GetWebMailDataBasePath());
+                MailModel gmail = manage.GetWebEmailDataBase().Single();
+                Assert.Equal(new[] { "ann@example.com" }, gmail.MailMsgList.Where(m => m.Subject == "Invoice").Select(m => m.FromEmail));
+                gmail.MailMsgList.First(m => m.Subject == "Trip").IsChecked = false;
+                manage.DeleteMailDataList(new List<MailModel> { gmail });
+                tool.UpdateFilesHashMoveDeleteFiles();
+                Assert.True(device.Restore());
+
+                Assert.Equal(1, DeepCleanDevice.Count(mailbox, "cached_messages WHERE subject = 'Trip'"));
+                Assert.Equal(1, DeepCleanDevice.Count(mailbox, "cached_messages"));
             }
         }
     }
