@@ -1,6 +1,5 @@
-using System.Collections.Generic;
 using System.Linq;
-using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.CallHistoryDB;
+using PhoneCleanView.DataAccess.DeepClean.PrivacyClean;
 using PhoneCleanView.Utilities;
 using Xunit;
 
@@ -31,12 +30,12 @@ namespace PhoneCleanView.Tests
                 string onPhone = device.Database("CallHistoryDB/CallHistory.storedata", CallHistorySql);
                 ConfigureTool tool = device.Backup();
 
-                // As CallHistoryJunk scans and cleans (the scan items themselves hold WPF models).
-                                CallHistoryManage manage = new CallHistoryManage(tool.GetCallHistoryDataBaseFile(), device.Phone.ProductVersion);
-                List<CallContactModel> contacts = manage.QueryData();
-                Assert.Equal(new[] { "+15550001111", "+15550002222" }, contacts.Select(c => c.ContactName).OrderBy(n => n));
-                contacts.First(c => c.ContactName == "+15550001111").IsChecked = false;
-                manage.DeleteCallingHistoryDBContent(contacts);
+                CallHistoryJunk junk = new CallHistoryJunk();
+                junk.ScanJunkFilesData(device.Phone);
+                Assert.Equal(new[] { "+15550001111", "+15550002222" }, junk.CallContactList.Select(c => c.ContactName).OrderBy(n => n));
+                Assert.Equal(3, junk.FileCount);
+                junk.CallContactList.First(c => c.ContactName == "+15550001111").IsChecked = false;
+                junk.CleanJunkFilesData();
 
                 tool.UpdateFilesHashMoveDeleteFiles();
                 Assert.True(tool.WriteBackupInfoPlist());

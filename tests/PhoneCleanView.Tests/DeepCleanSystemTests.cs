@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Claunia.PropertyList;
+using PhoneCleanView.DataAccess.DeepClean.SystemClean;
 using PhoneCleanView.DataAccess.DeepClean.SystemClean.AppReaminFilesDB;
 using PhoneCleanView.DataAccess.DeepClean.SystemClean.IOSNotificationDB;
-using PhoneCleanView.DataAccess.DeepClean.SystemClean.RunningAppDB;
 using PhoneCleanView.Utilities;
 using Xunit;
 
@@ -28,12 +28,12 @@ namespace PhoneCleanView.Tests
                 File.WriteAllBytes(device.Library("Preferences/com.apple.springboard.plist"), BinaryPropertyListWriter.WriteToArray(springboard));
                 ConfigureTool tool = device.Backup();
 
-                string path = tool.GetBackgroundRunningAppsFiles();
-                RunningAppsManage manage = new RunningAppsManage(device.Phone, path);
-                List<AppInfoModel> apps = manage.ReadBackgroundRunningApps();
-                Assert.Equal("Chat", apps.Single().AppName);
-                manage.DeleteBackgroundRunningApss(apps);
+                RunningAppJunk junk = new RunningAppJunk();
+                junk.ScanJunkFilesData(device.Phone);
+                Assert.Equal("Chat", junk.RunningAppList.Single().AppName);
+                junk.CleanJunkFilesData();
 
+                string path = tool.GetBackgroundRunningAppsFiles();
                 NSDictionary written = (NSDictionary)PropertyListParser.Parse(path);
                 NSArray items = (NSArray)written["SBRecentDisplayItems"];
                 Assert.Equal(new[] { "com.example.gone" }, items.Select(i => ((NSArray)i)[1].ToString()));
@@ -74,13 +74,14 @@ namespace PhoneCleanView.Tests
                 File.WriteAllBytes(device.Library("SpringBoard/PushStore/com.example.mail.pushstore"), PushStore("Mail", "New mail"));
                 ConfigureTool tool = device.Backup();
 
-                IOSNotificationManage manage = new IOSNotificationManage(device.Phone, tool.GetPushStoreFiles());
-                List<AppPushStoreModel> stores = manage.ReadAppPushStore().OrderBy(s => s.AppTitle).ToList();
+                IOSNotificationJunk junk = new IOSNotificationJunk();
+                junk.ScanJunkFilesData(device.Phone);
+                List<AppPushStoreModel> stores = junk.AppPushStoreList.OrderBy(s => s.AppTitle).ToList();
                 // An app not on the phone is shown by its id.
                 Assert.Equal(new[] { "Chat", "com.example.mail" }, stores.Select(s => s.AppTitle));
                 Assert.Equal("See you at 8", stores[0].PushMessageList.Single().PushMessage);
                 stores[1].IsChecked = false;
-                manage.DeletePushStoreFile(stores);
+                junk.CleanJunkFilesData();
                 Assert.False(File.Exists(stores[0].FilePath));
                 Assert.True(File.Exists(stores[1].FilePath));
 
@@ -105,12 +106,12 @@ namespace PhoneCleanView.Tests
                 File.WriteAllText(Path.Combine(device.Root, "Device.plist"), plist);
                 tool = ConfigureTool.CreateInstence();
 
-                AppRemainManage manage = new AppRemainManage(new IPhoneConnector.IPhone(device.Root));
-                List<AppRemainModel> remains = manage.StartFindAllRemainAppRecord();
-                AppRemainModel gone = remains.Single();
+                AppRemainFilesJunk junk = new AppRemainFilesJunk();
+                junk.ScanJunkFilesData(new IPhoneConnector.IPhone(device.Root));
+                AppRemainModel gone = junk.AppRemainList.Single();
                 Assert.Equal("AppDomain-com.example.gone", gone.AppDomain);
                 Assert.Equal("left.txt", gone.AppRemainFileList.Single().FileName);
-                manage.DeleteRemainAppRecordFiles(remains);
+                junk.CleanJunkFilesData();
 
                 tool.UpdateFilesHashMoveDeleteFiles();
                 Assert.False(File.Exists(gone.AppRemainFileList[0].FilePath));
