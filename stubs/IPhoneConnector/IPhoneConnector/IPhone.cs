@@ -564,9 +564,13 @@ namespace IPhoneConnector
             return true;
         }
 
+        /// <summary>The phone restarts: the listener reports it gone, then connects it again.</summary>
         public void RestartUserDevice(bool restart)
         {
+            this.Restarting = restart;
         }
+
+        internal bool Restarting { get; set; }
 
         public void CloseRestartDeviceconnect()
         {

@@ -102,7 +102,7 @@ namespace ToolsHelper.PcCommunicateTool
             }
             List<KeyValuePair<string, IPhone>> gone;
             lock (Sync)
-                gone = ConnectedDevices.Where(d => !d.Value.Folder.Present || !roots.Any(r => System.IO.Path.GetFullPath(r) == d.Key)).ToList();
+                gone = ConnectedDevices.Where(d => d.Value.Restarting || !d.Value.Folder.Present || !roots.Any(r => System.IO.Path.GetFullPath(r) == d.Key)).ToList();
             foreach (KeyValuePair<string, IPhone> device in gone)
             {
                 lock (Sync)

@@ -449,6 +449,8 @@ namespace PhoneCleanView.ViewModel.Control.Restore
         private void RestoreComplete()
         {
             ProgramCaches windowVMCaches = ProgramCaches.CreateInstence();
+            // The phone is back with the restored data: scans and the device views take it again.
+            windowVMCaches.IsRestoring = false;
             MainWindowViewModel mainwindowVM = windowVMCaches.MainWindowVM;
             MainControlViewModel mainCtrviewmodel = mainwindowVM.MainControlVM;
             // Passes true to DisableMainNavBtn for the current scan type before the view is
