@@ -109,11 +109,11 @@ namespace PhoneCleanUI.DataAccess
             set { _scanFileList = value; }
         }
 
-        private List<PhoneCleanUI.DataAccess.DeepClean.DeviceSMS.SMSChatModel> _smsChatModel;
+        private List<PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB.SMSChatModel> _smsChatModel;
         /// <summary>
         /// _smsChatModel
         /// </summary>
-        public List<PhoneCleanUI.DataAccess.DeepClean.DeviceSMS.SMSChatModel> SmsChatModel
+        public List<PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB.SMSChatModel> SmsChatModel
         {
             get { return _smsChatModel; }
             set { _smsChatModel = value; }

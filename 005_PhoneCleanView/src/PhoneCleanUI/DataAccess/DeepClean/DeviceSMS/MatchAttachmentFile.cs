@@ -5,6 +5,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ToolsHelper.SysLog;
+using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB;
+using AttachmentModel = PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB.SMSAttachment;
 
 namespace PhoneCleanUI.DataAccess.DeepClean.DeviceSMS
 {

@@ -1,4 +1,5 @@
-using PhoneCleanUI.DataAccess.DeepClean.DeviceSMS;
+using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB;
+using AttachmentModel = PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB.SMSAttachment;
 using System.Windows;
 using System.Windows.Media.Imaging;
 

@@ -1,4 +1,5 @@
-using PhoneCleanUI.DataAccess.DeepClean.DeviceSMS;
+using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB;
+using AttachmentModel = PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB.SMSAttachment;
 using PhoneCleanUI.Utilities;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using PhoneCleanUI.Command;
-using PhoneCleanUI.DataAccess.DeepClean.DeviceSMS;
+using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB;
 using PhoneCleanUI.Utilities;
 
 namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
