@@ -1,10 +1,9 @@
 using System.Collections.Generic;
-using System.Data.SQLite;
-using CalrivioPodLib;
-using PhoneCleanUI.Utilities;
-using ToolsHelper.SysLog;
+using System;
+using System.Windows;
+using System.Windows.Media.Imaging;
 
-namespace PhoneCleanUI.DataAccess.DeepClean.DeviceSMS
+namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
 {
     /// <summary>
     /// One message row with its sizes, read state and attachments.
@@ -159,11 +158,105 @@ namespace PhoneCleanUI.DataAccess.DeepClean.DeviceSMS
             get { return _textMsgSize + _attachmentSize; }
         }
 
-        private List<AttachmentModel> _attachmentList = null;
-        public List<AttachmentModel> AttachmentList
+        private List<SMSAttachment> _attachmentList = null;
+        public List<SMSAttachment> AttachmentList
         {
             get { return _attachmentList; }
             set { _attachmentList = value; }
+        }
+
+        private int _handleId;
+        public int HandleId
+        {
+            get { return _handleId; }
+            set { _handleId = value; }
+        }
+
+        private bool _isFromMe;
+        public bool IsFromMe
+        {
+            get { return _isFromMe; }
+            set { _isFromMe = value; }
+        }
+
+        private bool _isDelivered;
+        public bool IsDelivered
+        {
+            get { return _isDelivered; }
+            set { _isDelivered = value; }
+        }
+
+        private bool _isTextMedia;
+        public bool IsTextMedia
+        {
+            get { return _isTextMedia; }
+            set { _isTextMedia = value; }
+        }
+
+        private bool _isHeartImg;
+        public bool IsHeartImg
+        {
+            get { return _isHeartImg; }
+            set { _isHeartImg = value; }
+        }
+
+        private string _bgColor;
+        public string BgColor
+        {
+            get { return _bgColor; }
+            set { _bgColor = value; }
+        }
+
+        private BitmapSource _contacctImage;
+        public BitmapSource ContacctImage
+        {
+            get { return _contacctImage; }
+            set { _contacctImage = value; }
+        }
+
+        private BitmapSource _messageImage;
+        public BitmapSource MessageImage
+        {
+            get { return _messageImage; }
+            set { _messageImage = value; }
+        }
+
+        private BitmapSource _imagePath;
+        public BitmapSource ImagePath
+        {
+            get { return _imagePath; }
+            set { _imagePath = value; }
+        }
+
+        private Visibility _isReadVisibility = Visibility.Collapsed;
+        public Visibility IsReadVisibility
+        {
+            get { return _isReadVisibility; }
+            set { _isReadVisibility = value; }
+        }
+
+        private Visibility _isSentVisibility = Visibility.Collapsed;
+        public Visibility IsSentVisibility
+        {
+            get { return _isSentVisibility; }
+            set { _isSentVisibility = value; }
+        }
+
+        private Visibility _isTextVisibility = Visibility.Visible;
+        public Visibility IsTextVisibility
+        {
+            get { return _isTextVisibility; }
+            set { _isTextVisibility = value; }
+        }
+
+        private DateTime? _groupMsgDate;
+        /// <summary>
+        /// Set on the first message of a group of messages shown under one date heading.
+        /// </summary>
+        public DateTime? GroupMsgDate
+        {
+            get { return _groupMsgDate; }
+            set { _groupMsgDate = value; }
         }
     }
     

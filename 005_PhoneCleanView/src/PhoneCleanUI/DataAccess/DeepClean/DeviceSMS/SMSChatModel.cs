@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace PhoneCleanUI.DataAccess.DeepClean.DeviceSMS
+namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
 {
     /// <summary>
     ///  每一个Chart对应一个Conversation, 没有识别出来的的对话的chart的rowid为填0,滑动看到到这个对话会问你新建Chat还是Merge
@@ -105,6 +105,69 @@ namespace PhoneCleanUI.DataAccess.DeepClean.DeviceSMS
         {
             get { return _msgModelList; }
             set { _msgModelList = value; }
+        }
+
+        private int _iMessageRowRowId = 0;
+        public int iMessageRowRowId
+        {
+            get { return _iMessageRowRowId; }
+            set { _iMessageRowRowId = value; }
+        }
+
+        private string _accountLogin = "";
+        public string AccountLogin
+        {
+            get { return _accountLogin; }
+            set { _accountLogin = value; }
+        }
+
+        private string _cacheRoomNames = "";
+        public string CacheRoomNames
+        {
+            get { return _cacheRoomNames; }
+            set { _cacheRoomNames = value; }
+        }
+
+        private int _chatStyle = 0;
+        public int ChatStyle
+        {
+            get { return _chatStyle; }
+            set { _chatStyle = value; }
+        }
+
+        private bool _isGroupMsg;
+        public bool IsGroupMsg
+        {
+            get { return _isGroupMsg; }
+            set { _isGroupMsg = value; }
+        }
+
+        private List<string> _addressList = new List<string>();
+        public List<string> AddressList
+        {
+            get { return _addressList; }
+            set { _addressList = value; }
+        }
+
+        private byte[] _imageBytes;
+        public byte[] ImageBytes
+        {
+            get { return _imageBytes; }
+            set { _imageBytes = value; }
+        }
+
+        private bool _isDeleteData;
+        public bool IsDeleteData
+        {
+            get { return _isDeleteData; }
+            set { _isDeleteData = value; }
+        }
+
+        private long _lastMsgDate;
+        public long LastMsgDate
+        {
+            get { return _lastMsgDate; }
+            set { _lastMsgDate = value; }
         }
     }
 }

@@ -741,7 +741,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
             {
                 if (item.MsgModelList != null && item.MsgModelList.Count > 0)
                 {
-                    List<MessageModel> removeList = item.MsgModelList.FindAll(m => m.IsCheck.HasValue && m.IsCheck.Value);
+                    List<MessageModel> removeList = item.MsgModelList.FindAll(m => m.IsChecked.HasValue && m.IsChecked.Value);
                     if (removeList != null && removeList.Count > 0)
                     {
                         totalCount += removeList.Count;
@@ -939,7 +939,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
                         }
                     }
                 }
-                if (message.IsCheck != null && message.IsCheck == true)
+                if (message.IsChecked != null && message.IsChecked == true)
                 {
                     DeleteMessageSqlBuilder.Append(message.RowId);
                     DeleteMessageSqlBuilder.Append(",");

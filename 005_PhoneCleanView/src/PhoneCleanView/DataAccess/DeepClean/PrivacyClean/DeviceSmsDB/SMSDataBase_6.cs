@@ -1355,7 +1355,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
             {
                 if (smsChatItem.MsgModelList != null && smsChatItem.MsgModelList.Count > 0)
                 {
-                    List<MessageModel> removeMsgList = smsChatItem.MsgModelList.FindAll(m => m.IsCheck.HasValue && m.IsCheck.Value);
+                    List<MessageModel> removeMsgList = smsChatItem.MsgModelList.FindAll(m => m.IsChecked.HasValue && m.IsChecked.Value);
                     if (removeMsgList != null && removeMsgList.Count > 0)
                     {
                         messageCount += removeMsgList.Count;
@@ -1777,7 +1777,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
                         }
                     }
                 }
-                if (msgModelItem.IsCheck != null && msgModelItem.IsCheck.Value)
+                if (msgModelItem.IsChecked != null && msgModelItem.IsChecked.Value)
                 {
                     sbSMSAtt.Append(msgModelItem.RowId);
                     sbSMSAtt.Append(",");
