@@ -7,7 +7,6 @@ using PhoneCleanUI.DataAccess.DeepClean.PushStore;
 using PhoneCleanUI.DataAccess.DeepClean.CallingHistory;
 using PhoneCleanUI.DataAccess.DeepClean.AppRemainFiles;
 using PhoneCleanUI.DataAccess.DeepClean.RunningApps;
-using PhoneCleanUI.DataAccess.DeepClean.SafariWebHistory;
 using PhoneCleanUI.DataAccess.DeepClean.WebAppCache;
 using PhoneCleanUI.DataAccess.DeepClean.SafariCookie;
 using PhoneCleanUI.DataAccess.DeepClean.DeviceSMS;

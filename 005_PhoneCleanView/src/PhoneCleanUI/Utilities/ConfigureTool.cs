@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using System.IO;
 using ImobiePodLib;
 using PhoneCleanUI.DataAccess.BackUpRestore;
-using PhoneCleanUI.DataAccess.DeepClean.DeviceSMS;
+using IPhoneConnector;
+using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB;
 using PhoneCleanUI.DataAccess.ManifestMBDB;
-using PhoneCleanUI.Model;
 
 namespace PhoneCleanUI.Utilities
 {
@@ -57,7 +57,8 @@ namespace PhoneCleanUI.Utilities
             FileManager.manifestCPath = manifestPath;
             IPod ipod = WindowObjectManage.CreateInstence().GetSelectDevicePodObject();
             ManifestData = new ManifestDataManage(ipod, BackupPath, manifestPath);
-            SmsDataBaseObject = new SMSDBAbstract { SMSDBPath = GetSMSDBPath() };
+            IPhone iphone = ipod != null ? ipod.FileSystem.GetProvider() as IPhone : null;
+            SmsDataBaseObject = iphone != null ? SMSHelperClass.CreateSMSDBClass(iphone, iphone.DeviceBaseInfo.DeviceUuid, GetSMSDBPath()) : null;
         }
 
         private string GetHomeFile(string relativePath)

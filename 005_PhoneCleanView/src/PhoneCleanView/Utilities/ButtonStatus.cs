@@ -29,7 +29,8 @@ namespace PhoneCleanView.Utilities {
         YesNO,
         NoButton,
         RetryCancel,
-        ContinueCancel
+        ContinueCancel,
+        Close
     }
 
     /// <summary>
@@ -436,13 +437,14 @@ namespace PhoneCleanView.Utilities {
     public enum ScanType
     {
         /// <summary>
-        /// None is last, so the default zero value is Quick.
+        /// None and Waiting are last, so the default zero value is Quick.
         /// </summary>
         Quick,
         Deep,
         ToolBox,
         BackUp,
-        None
+        None,
+        Waiting
     }
 
     /// <summary>

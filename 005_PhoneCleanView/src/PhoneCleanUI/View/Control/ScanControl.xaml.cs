@@ -55,11 +55,11 @@ namespace PhoneCleanUI.View.Control
             dt.Stop();
             if (_scanvm != null)
             {
-                if (_scanvm.ScanDataType == Utilities.ScanType.Quick)
+                if (_scanvm.ScanDataType == ScanType.Quick)
                 {
                     _scanvm.MainStartScanDeviceContent();
                 }
-                else if (_scanvm.ScanDataType == Utilities.ScanType.Deep)
+                else if (_scanvm.ScanDataType == ScanType.Deep)
                 {
                     // A deep scan goes straight to the result step only when the control was built
                     // for results.

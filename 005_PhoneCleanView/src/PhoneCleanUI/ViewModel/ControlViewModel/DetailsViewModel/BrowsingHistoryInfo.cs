@@ -1,4 +1,3 @@
-using PhoneCleanUI.DataAccess.DeepClean.SafariWebHistory;
 
 namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 {

@@ -1,4 +1,3 @@
-using PhoneCleanUI.DataAccess.DeepClean.SafariWebHistory;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

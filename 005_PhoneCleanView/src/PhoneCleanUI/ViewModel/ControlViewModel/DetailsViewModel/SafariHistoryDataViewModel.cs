@@ -47,9 +47,9 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
             set { _visitCount = value; OnPropertyChanged("VisitCount"); }
         }
 
-        private readonly PhoneCleanUI.DataAccess.DeepClean.SafariWebHistory.HistoryDataModel _history;
+        private readonly HistoryDataModel _history;
 
-        public SafariHistoryDataViewModel(PhoneCleanUI.DataAccess.DeepClean.SafariWebHistory.HistoryDataModel history)
+        public SafariHistoryDataViewModel(HistoryDataModel history)
         {
             _history = history;
         }

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using PhoneCleanUI.DataAccess.DeepClean.SafariWebHistory;
 using PhoneCleanUI.Command;
 using System.Collections.Concurrent;
 

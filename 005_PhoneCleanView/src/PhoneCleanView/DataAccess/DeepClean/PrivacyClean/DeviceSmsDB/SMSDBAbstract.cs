@@ -34,6 +34,11 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
             this.dbPath = DataBasePath;
         }
 
+        public string SMSDBPath
+        {
+            get { return dbPath; }
+        }
+
         public abstract void RemoveTrigger();
 
         public abstract void CreateTrigger();
