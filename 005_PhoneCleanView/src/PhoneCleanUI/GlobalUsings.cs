@@ -36,3 +36,4 @@ global using HistoryDataModel = PhoneCleanView.DataAccess.DeepClean.InternetClea
 global using WebAppCacheManage = PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCachesDB.WebAppCacheManage;
 global using NSArchiverFormatHelper = PhoneCleanView.DataAccess.DeepClean.SystemClean.IOSNotificationDB.NSArchiverFormatHelper;
 global using PushMessageModel = PhoneCleanView.DataAccess.DeepClean.SystemClean.IOSNotificationDB.PushMessageModel;
+global using VerifyAppInfo = PhoneCleanView.Model.VerifyAppInfo;

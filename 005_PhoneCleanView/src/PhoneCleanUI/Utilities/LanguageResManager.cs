@@ -15,7 +15,14 @@ namespace PhoneCleanUI.Utilities
     /// </summary>
     public static class LanguageResManager
     {
-        public static string Culture { get; set; }
+        /// <summary>
+        /// Kept in PhoneCleanView's LangResManager, which the shared AutoUpdate reads.
+        /// </summary>
+        public static string Culture
+        {
+            get { return PhoneCleanView.Utilities.LangResManager.Culture; }
+            set { PhoneCleanView.Utilities.LangResManager.Culture = value; }
+        }
         public static string ResourcePath { get; set; }
         public static string LocalLangPath { get; set; }
 

@@ -27,28 +27,17 @@ namespace PhoneCleanUI.Utilities
 
         public static string GetRoamingCatalogue()
         {
-            return ToolsHelper.Tool.CommonTools.GetAPPDATAPath();
+            return PhoneCleanView.Utilities.ToolsHelperView.GetRoamingCatalogue();
         }
 
         public static string GetStartupPath()
         {
-            return AppDomain.CurrentDomain.BaseDirectory;
+            return PhoneCleanView.Utilities.ToolsHelperView.GetStartupPath();
         }
 
         public static string GetTempFolderPath()
         {
-            string roamingFolderPath = GetRoamingCatalogue();
-            if (string.IsNullOrEmpty(roamingFolderPath))
-            {
-                LogMessager.WriteInfo("Roaming Catalogue Path Is Null!Error: GetTempFolderPath.");
-                return "";
-            }
-            string tempFolderPath = Path.Combine(roamingFolderPath, "TempFiles");
-            if (!Directory.Exists(tempFolderPath))
-            {
-                Directory.CreateDirectory(tempFolderPath);
-            }
-            return tempFolderPath;
+            return PhoneCleanView.Utilities.ToolsHelperView.GetTempFolderPath();
         }
 
         /// <summary>
@@ -102,21 +91,7 @@ namespace PhoneCleanUI.Utilities
         /// </summary>
         public static string AccordingiTunesPathGetLastLoseFile(string iTunesBackupPath, string serialNumber)
         {
-            if (string.IsNullOrEmpty(iTunesBackupPath))
-            {
-                return "";
-            }
-            string currentName = new DirectoryInfo(iTunesBackupPath).Name;
-            if (currentName.Contains(ProgramContains.BackupUDIDTag))
-            {
-                string preUdid = currentName.Split(ProgramContains.BackupUDIDTag[0])[0];
-                currentName = currentName.Replace(preUdid, serialNumber);
-            }
-            else
-            {
-                currentName = serialNumber;
-            }
-            return Path.Combine(GetRoamingCatalogue(), PathContains.LoseFileFolderName, currentName);
+            return PhoneCleanView.Utilities.ToolsHelperView.AccordingiTunesPathGetLastLoseFile(iTunesBackupPath, serialNumber);
         }
 
         #endregion
@@ -125,17 +100,7 @@ namespace PhoneCleanUI.Utilities
 
         public static void DeleteFolder(string deleteDirectory)
         {
-            try
-            {
-                if (!string.IsNullOrEmpty(deleteDirectory) && Directory.Exists(deleteDirectory))
-                {
-                    Directory.Delete(deleteDirectory, true);
-                }
-            }
-            catch (Exception ex)
-            {
-                LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.Error);
-            }
+            PhoneCleanView.Utilities.ToolsHelperView.DeleteFolder(deleteDirectory);
         }
 
         /// <summary>
@@ -143,21 +108,7 @@ namespace PhoneCleanUI.Utilities
         /// </summary>
         public static void DeleteNullFolder(string folderpath, IPhone _iphone)
         {
-            if (_iphone == null || string.IsNullOrEmpty(folderpath))
-            {
-                return;
-            }
-            try
-            {
-                if (_iphone.ItemExists(folderpath) && _iphone.GetItemsInDirectory(folderpath).Count == 0)
-                {
-                    _iphone.DeleteFolder(folderpath);
-                }
-            }
-            catch (Exception ex)
-            {
-                LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.Error);
-            }
+            PhoneCleanView.Utilities.ToolsHelperView.DeleteNullFolder(folderpath, _iphone);
         }
 
         /// <summary>
@@ -165,20 +116,7 @@ namespace PhoneCleanUI.Utilities
         /// </summary>
         public static object ReadBplistData(string filepath, IPhone iphone)
         {
-            if (iphone == null || string.IsNullOrEmpty(filepath) || !File.Exists(filepath))
-            {
-                return null;
-            }
-            try
-            {
-                byte[] targetData = iphone.FormatPlistToXMLData(File.ReadAllBytes(filepath));
-                return targetData != null ? PListReadWrite.readPlist(targetData) : null;
-            }
-            catch (Exception ex)
-            {
-                LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.Error);
-                return null;
-            }
+            return PhoneCleanView.Utilities.ToolsHelperView.ReadBplistData(filepath, iphone);
         }
 
         /// <summary>
@@ -186,19 +124,7 @@ namespace PhoneCleanUI.Utilities
         /// </summary>
         public static bool AgainCheckDeviceConnection(IPod ipod)
         {
-            if (ipod == null)
-            {
-                return false;
-            }
-            try
-            {
-                return ((IPhone)ipod.FileSystem.GetProvider()).ItemExists("/");
-            }
-            catch (Exception ex)
-            {
-                LogMessager.WriteInfo("Error message:" + ex.ToString());
-                return false;
-            }
+            return ipod != null && PhoneCleanView.Utilities.ToolsHelperView.AgainCheckDeviceConnection(ipod.FileSystem.GetProvider() as IPhone);
         }
 
         /// <summary>
@@ -207,24 +133,7 @@ namespace PhoneCleanUI.Utilities
         /// </summary>
         public static string GetDeviceBackupDate(string backPath, long timeZone)
         {
-            DateTime lastBackupTime = Directory.Exists(backPath) ? Directory.GetLastWriteTime(backPath) : DateTime.Now;
-            string infoplist = Path.Combine(backPath, FileNameFileExtension.Info);
-            if (File.Exists(infoplist))
-            {
-                try
-                {
-                    Dictionary<string, object> dic = PListReadWrite.readPlist(infoplist) as Dictionary<string, object>;
-                    if (dic != null && dic.ContainsKey("Last Backup Date") && dic["Last Backup Date"] is DateTime)
-                    {
-                        lastBackupTime = ((DateTime)dic["Last Backup Date"]).ToUniversalTime().AddSeconds(timeZone);
-                    }
-                }
-                catch (Exception ex)
-                {
-                    LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.Error);
-                }
-            }
-            return lastBackupTime.ToString("yyyy-MM-dd HH:mm");
+            return PhoneCleanView.Utilities.ToolsHelperView.GetDeviceBackupDate(backPath, timeZone).ToString("yyyy-MM-dd HH:mm");
         }
 
         #endregion

@@ -18,6 +18,11 @@ namespace PhoneCleanView.Model
             _iphone = iphone;
         }
 
+        public VerifyAppInfo(CalrivioPodLib.IPodBase ipod)
+            : this(ipod != null ? ipod.FileSystem.GetProvider() as IPhone : null)
+        {
+        }
+
         /// <summary>
         /// 开始验证扫描到的指定应用信息是否存在
         /// </summary>
@@ -37,6 +42,14 @@ namespace PhoneCleanView.Model
             return checkAppList;
         }
 
+        /// <summary>
+        /// The same check on the entries of a device library (a list of a type derived from ApplicationEntry).
+        /// </summary>
+        public List<T> StartVerifyApp<T>(List<T> scanAppList) where T : ApplicationEntry
+        {
+            List<ApplicationEntry> checkAppList = StartVerifyApp(scanAppList != null ? scanAppList.Cast<ApplicationEntry>().ToList() : null);
+            return checkAppList != null ? checkAppList.Cast<T>().ToList() : null;
+        }
 
         /// <summary>
         /// 获取校验后的所有应用信息
