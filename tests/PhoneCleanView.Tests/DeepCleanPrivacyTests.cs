@@ -1,12 +1,14 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using PhoneCleanView.DataAccess.DeepClean.PrivacyClean;
+using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB;
 using PhoneCleanView.Utilities;
 using Xunit;
 
 namespace PhoneCleanView.Tests
 {
-    /// <summary>Privacy clean: voicemails, their rows in the backed-up database and their recordings.</summary>
+    /// <summary>Privacy clean: notes, and voicemails with their recordings.</summary>
     [Collection("DeepClean")]
     public class DeepCleanPrivacyTests
     {
@@ -36,6 +38,33 @@ namespace PhoneCleanView.Tests
                 Assert.True(device.Restore());
                 Assert.Equal(1, DeepCleanDevice.Count(db, "voicemail WHERE sender = '+15550002222'"));
                 Assert.Equal(1, DeepCleanDevice.Count(db, "voicemail"));
+            }
+        }
+
+        [Fact]
+        public void CheckedNotes_LeaveTheNotesDatabase()
+        {
+            using (DeepCleanDevice device = new DeepCleanDevice())
+            {
+                string path = device.Database("Notes/NoteStore.sqlite",
+                    "CREATE TABLE Z_PRIMARYKEY (Z_ENT INTEGER PRIMARY KEY, Z_NAME VARCHAR, Z_SUPER INTEGER, Z_MAX INTEGER);" +
+                    "INSERT INTO Z_PRIMARYKEY VALUES (4, 'ICAttachment', 0, 0), (6, 'ICAttachmentPreviewImage', 0, 0), (11, 'ICMedia', 0, 0), (12, 'ICNote', 0, 2), (16, 'ICNoteData', 0, 2), (3, 'ICCloudSyncingObject', 0, 2), (2, 'ICCloudState', 0, 0), (17, 'ICNoteChange', 0, 0);" +
+                    "CREATE TABLE ZICCLOUDSYNCINGOBJECT (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, ZSNIPPET VARCHAR, ZTITLE1 VARCHAR, ZCREATIONDATE1 TIMESTAMP, ZMODIFICATIONDATE1 TIMESTAMP, ZCREATIONDATE TIMESTAMP, ZMODIFICATIONDATE TIMESTAMP, ZIDENTIFIER VARCHAR, ZIDENTIFIER4 VARCHAR, ZNEEDSINITIALFETCHFROMCLOUD INTEGER, ZMARKEDFORDELETION INTEGER, ZNOTEDATA INTEGER, ZFILESIZE INTEGER, ZNOTE INTEGER, ZMEDIA INTEGER, ZFILENAME VARCHAR, ZATTACHMENT INTEGER);" +
+                    "INSERT INTO ZICCLOUDSYNCINGOBJECT (Z_PK, Z_ENT, ZTITLE1, ZCREATIONDATE1, ZMODIFICATIONDATE1, ZIDENTIFIER, ZMARKEDFORDELETION, ZNOTEDATA) VALUES (1, 12, 'Bank PIN', 600000000, 600000000, 'n1', 0, 1), (2, 12, 'Groceries', 600000100, 600000100, 'n2', 0, 2);" +
+                    "CREATE TABLE ZICNOTEDATA (Z_PK INTEGER PRIMARY KEY, ZNOTE INTEGER, ZDATA BLOB);" +
+                    "INSERT INTO ZICNOTEDATA VALUES (1, 1, NULL), (2, 2, NULL);" +
+                    "CREATE TABLE ZICCLOUDSTATE (Z_PK INTEGER PRIMARY KEY, ZCLOUDSYNCINGOBJECT INTEGER);" +
+                    "CREATE TABLE ZICNOTECHANGE (Z_PK INTEGER PRIMARY KEY);" +
+                    "CREATE TABLE Z_4PREVIEWIMAGES (Z_4ATTACHMENTS INTEGER, Z_5PREVIEWIMAGES INTEGER);");
+
+                NoteManage manage = new NoteManage(device.Phone, path);
+                List<NoteModel> notes = manage.QueryData();
+                Assert.Equal(new[] { "Bank PIN", "Groceries" }, notes.Select(n => n.Title));
+                notes[0].IsCheck = true;
+                manage.DeleteNoteDBContent(notes);
+
+                Assert.Equal("Groceries", new NoteManage(device.Phone, path).QueryData().Single().Title);
+                Assert.Equal(1, DeepCleanDevice.Count(path, "ZICNOTEDATA"));
             }
         }
     }
