@@ -77,15 +77,15 @@ namespace PhoneCleanUI.Tests
 
                 SafariCookieJunk junk = new SafariCookieJunk();
                 junk.ScanJunkFilesData(device.Pod);
-                Assert.Equal(new[] { "example.com", "example.org" }, junk.CookiePageModel.CookiePageList.Select(p => p.PageName));
+                Assert.Equal(new[] { "example.com", "example.org" }, junk.CookiePageModel.CookiePageList.Select(p => p.CookieContentList[0].UrlText));
                 Assert.Equal(2, junk.FileCount);
 
                 junk.CookiePageModel.CookiePageList[1].IsChecked = false;
                 junk.CleanJunkFilesData();
                 device.Run(PipeType.Restore);
 
-                CookieModel left = new SafaricookieManage(device.Local("Library/Cookies/Cookies.binarycookies")).ReadBinaryCookieFile();
-                Assert.Equal(new[] { "example.org" }, left.CookiePageList.Select(p => p.PageName));
+                var left = new SafaricookieManage(device.Local("Library/Cookies/Cookies.binarycookies")).ReadBinaryCookieFile();
+                Assert.Equal(new[] { "example.org" }, left.CookiePageList.SelectMany(p => p.CookieContentList).Select(c => c.UrlText));
             }
         }
 

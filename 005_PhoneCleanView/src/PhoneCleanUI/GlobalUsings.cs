@@ -37,3 +37,4 @@ global using WebAppCacheManage = PhoneCleanView.DataAccess.DeepClean.InternetCle
 global using NSArchiverFormatHelper = PhoneCleanView.DataAccess.DeepClean.SystemClean.IOSNotificationDB.NSArchiverFormatHelper;
 global using PushMessageModel = PhoneCleanView.DataAccess.DeepClean.SystemClean.IOSNotificationDB.PushMessageModel;
 global using VerifyAppInfo = PhoneCleanView.Model.VerifyAppInfo;
+global using CookieModel = PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCookieDB.CookieModel;
