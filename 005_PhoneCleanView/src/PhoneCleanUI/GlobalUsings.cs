@@ -38,3 +38,5 @@ global using NSArchiverFormatHelper = PhoneCleanView.DataAccess.DeepClean.System
 global using PushMessageModel = PhoneCleanView.DataAccess.DeepClean.SystemClean.IOSNotificationDB.PushMessageModel;
 global using VerifyAppInfo = PhoneCleanView.Model.VerifyAppInfo;
 global using CookieModel = PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCookieDB.CookieModel;
+global using CacheGroupsModel = PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCachesDB.CacheGroupsModel;
+global using ResourceDataModel = PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCachesDB.ResourceDataModel;

@@ -1,4 +1,3 @@
-using PhoneCleanUI.DataAccess.DeepClean.WebAppCache;
 using PhoneCleanUI.Utilities;
 using System.Windows;
 using PhoneCleanUI.Command;

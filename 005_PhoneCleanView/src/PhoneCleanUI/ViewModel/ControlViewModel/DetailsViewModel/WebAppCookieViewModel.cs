@@ -1,5 +1,4 @@
 using PhoneCleanUI.Command;
-using PhoneCleanUI.DataAccess.DeepClean.WebAppCache;
 using PhoneCleanUI.Utilities;
 using System;
 using System.Collections.Generic;
@@ -101,7 +100,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
         /// ScanName is read immediately, so scanItem must not be null here even though later code
         /// checks it.
         /// </summary>
-        public WebAppCookieViewModel(List<PhoneCleanUI.DataAccess.DeepClean.WebAppCache.CacheGroupsModel> WebAppCacheList, ScanViewModel scanVm, ScanItemModel scanItem)
+        public WebAppCookieViewModel(List<CacheGroupsModel> WebAppCacheList, ScanViewModel scanVm, ScanItemModel scanItem)
         {
             _webAppCacheList = WebAppCacheList;
             _scanVm = scanVm;
