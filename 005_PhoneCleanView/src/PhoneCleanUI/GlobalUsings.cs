@@ -40,3 +40,5 @@ global using VerifyAppInfo = PhoneCleanView.Model.VerifyAppInfo;
 global using CookieModel = PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCookieDB.CookieModel;
 global using CacheGroupsModel = PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCachesDB.CacheGroupsModel;
 global using ResourceDataModel = PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCachesDB.ResourceDataModel;
+global using AppDetailFile = PhoneCleanView.Model.AppDetailFile;
+global using AppFolderModel = PhoneCleanView.Model.AppFolderModel;

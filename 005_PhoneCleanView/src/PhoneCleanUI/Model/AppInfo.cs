@@ -20,19 +20,4 @@ namespace PhoneCleanUI.Model
         public List<IPhoneFileInfo> AppJunkFilePath { get; set; } = new List<IPhoneFileInfo>();
         public List<IPhoneFileInfo> AppJunkFolderPath { get; set; } = new List<IPhoneFileInfo>();
     }
-
-    public class AppDetailFile
-    {
-        public bool IsCheck { get; set; }
-        public string FileName { get; set; }
-        public string FilePath { get; set; }
-        public string ShamFilePath { get; set; }
-        public bool IsSuspect { get; set; }
-        public long FileSize { get; set; }
-    }
-
-    public class AppFolderModel
-    {
-        public string FolderPath { get; set; }
-    }
 }

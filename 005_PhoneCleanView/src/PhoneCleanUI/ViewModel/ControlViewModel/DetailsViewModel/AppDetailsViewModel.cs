@@ -54,9 +54,9 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
             PhoneCleanUI.Model.AppInfo app = AppInfoList != null ? AppInfoList.FirstOrDefault(a => a.AppKey == appKey) : null;
             if (app != null)
             {
-                foreach (PhoneCleanUI.Model.AppDetailFile file in app.AppDetailList)
+                foreach (AppDetailFile file in app.AppDetailList)
                 {
-                    files.Add(new AppDetailFileViewModel { IsCheck = file.IsCheck, FileName = file.FileName, FilePath = file.FilePath, FileSize = file.FileSize });
+                    files.Add(new AppDetailFileViewModel { IsCheck = file.IsCheck == true, FileName = file.FileName, FilePath = file.FilePath, FileSize = file.FileSize });
                 }
             }
             FileList = files;
