@@ -1,16 +1,8 @@
-using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data.SQLite;
-using System.IO;
 using System.Linq;
-using System.Threading;
-using System.Windows;
 using System.Windows.Controls;
 using ImobiePodLib;
 using IPhoneConnector;
-using PhoneCleanUI.Utilities;
-using ToolsHelper.SysLog;
 
 namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
 {
@@ -18,18 +10,16 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
     /// The app shrink tool (jailbroken devices): the language folders of the installed apps other
     /// than English can be removed.
     /// </summary>
-    public class AppShrinkViewModel : ViewModelBase
+    public class AppShrinkViewModel : ToolListViewModel<AppShrinkDataModel>
     {
-        private readonly IPod _ipod;
         private readonly Dictionary<string, List<ShrinkDataModel>> _shrinkFiles = new Dictionary<string, List<ShrinkDataModel>>();
 
         public AppShrinkViewModel(IPod ipod)
+            : base(ipod)
         {
-            _ipod = ipod;
         }
 
         public Panel AnimationPanel { get; set; }
-        public WaitViewModel WaitVM { get; set; }
 
         private AppShrinkDetailViewModel _detailVM;
         public AppShrinkDetailViewModel DetailVM
@@ -38,71 +28,14 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
             set { _detailVM = value; OnPropertyChanged("DetailVM"); }
         }
 
-        public ObservableCollection<AppShrinkDataModel> ItemList { get; } = new ObservableCollection<AppShrinkDataModel>();
-
-        private bool? _isAllChecked = false;
-        public bool? IsAllChecked
+        protected override bool? IsItemChecked(AppShrinkDataModel item)
         {
-            get { return _isAllChecked; }
-            set { _isAllChecked = value; OnPropertyChanged("IsAllChecked"); }
+            return item.IsChecked;
         }
 
-        private void CheckAll(bool isChecked)
+        protected override void SetItemChecked(AppShrinkDataModel item, bool isChecked)
         {
-            foreach (AppShrinkDataModel item in ItemList)
-            {
-                item.IsChecked = isChecked;
-            }
-            IsAllChecked = isChecked;
-        }
-
-        private void UpdateAllChecked()
-        {
-            int checkedCount = ItemList.Count(i => i.IsChecked == true);
-            IsAllChecked = checkedCount == ItemList.Count && checkedCount > 0 ? true : (checkedCount == 0 ? (bool?)false : null);
-        }
-
-        /// <summary>
-        /// Fills the list on the UI thread, or shows the no-data note of the tool.
-        /// </summary>
-        private void ShowItems(IEnumerable<AppShrinkDataModel> items, ToolboxViewType toolType)
-        {
-            Application.Current.Dispatcher.Invoke(new Action(() =>
-            {
-                ItemList.Clear();
-                foreach (AppShrinkDataModel item in items)
-                {
-                    ItemList.Add(item);
-                }
-                if (WaitVM != null)
-                {
-                    if (ItemList.Count == 0)
-                    {
-                        WaitVM.SetNoDataMessage(toolType);
-                    }
-                    else
-                    {
-                        WaitVM.WaitVisible = Visibility.Collapsed;
-                    }
-                }
-            }));
-        }
-
-        private static void RunInBackground(Action action)
-        {
-            Thread thread = new Thread(() =>
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception ex)
-                {
-                    LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.Error);
-                }
-            });
-            thread.IsBackground = true;
-            thread.Start();
+            item.IsChecked = isChecked;
         }
 
         public bool VerifyIOSIsJailbreaked()
@@ -112,12 +45,12 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
 
         public void BaseCheckboxMethod(bool isChecked)
         {
-            CheckAll(isChecked);
+            BaseCheckedMethod(isChecked);
         }
 
         public void UpdateBaseCheckBoxState()
         {
-            UpdateAllChecked();
+            UpdateBaseCheckbox();
         }
 
         public void ScanAppShrink()
@@ -172,7 +105,7 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
                 }
                 ItemList.Remove(app);
             }
-            UpdateAllChecked();
+            UpdateBaseCheckbox();
         }
     }
 }

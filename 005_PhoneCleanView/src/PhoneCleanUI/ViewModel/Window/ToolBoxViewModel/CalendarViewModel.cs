@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows;
-using System.Windows.Controls;
 using ImobiePodLib;
 using IPhoneConnector;
 using PhoneCleanUI.Utilities;
-using ToolsHelper.SysLog;
 
 namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
 {
@@ -18,43 +14,28 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
     /// The calendar tool: reads the events of the device calendar database and deletes the
     /// checked ones from it.
     /// </summary>
-    public class CalendarViewModel : ViewModelBase
+    public class CalendarViewModel : ToolListViewModel<CalendarDataViewModel>
     {
         private const string CalendarDB = "/Library/Calendar/Calendar.sqlitedb";
-        private readonly IPod _ipod;
         private string _localDB;
 
         public CalendarViewModel(IPod ipod)
+            : base(ipod)
         {
-            _ipod = ipod;
         }
 
         public System.Windows.Window _calendarWindow;
-        public WaitViewModel WaitVM { get; set; }
 
-        public ObservableCollection<CalendarDataViewModel> ItemList { get; } = new ObservableCollection<CalendarDataViewModel>();
-
-        private bool? _isAllChecked = false;
-        public bool? IsAllChecked
+        protected override bool? IsItemChecked(CalendarDataViewModel item)
         {
-            get { return _isAllChecked; }
-            set { _isAllChecked = value; OnPropertyChanged("IsAllChecked"); }
+            return item.IsChecked;
         }
 
-        private void CheckAll(bool isChecked)
+        protected override void SetItemChecked(CalendarDataViewModel item, bool isChecked)
         {
-            foreach (CalendarDataViewModel item in ItemList)
-            {
-                item.IsChecked = isChecked;
-            }
-            IsAllChecked = isChecked;
+            item.IsChecked = isChecked;
         }
 
-        private void UpdateAllChecked()
-        {
-            int checkedCount = ItemList.Count(i => i.IsChecked == true);
-            IsAllChecked = checkedCount == ItemList.Count && checkedCount > 0 ? true : (checkedCount == 0 ? (bool?)false : null);
-        }
         /// <summary>
         /// False while the device keeps this data in iCloud, which a clean on the device can't reach.
         /// </summary>
@@ -62,16 +43,6 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
         {
             IPhone phone = _ipod.FileSystem.GetProvider() as IPhone;
             return phone == null || !phone.IsOpeniCloud();
-        }
-
-        public void BaseCheckedMethod(bool isChecked)
-        {
-            CheckAll(isChecked);
-        }
-
-        public void UpdateBaseCheckbox()
-        {
-            UpdateAllChecked();
         }
 
         /// <summary>
@@ -84,7 +55,7 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
 
         public void ReadCalendarContent()
         {
-            Thread thread = new Thread(() =>
+            RunInBackground(() =>
             {
                 List<CalendarDataViewModel> events = new List<CalendarDataViewModel>();
                 try
@@ -117,31 +88,11 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
                         SQLiteConnection.ClearAllPools();
                     }
                 }
-                catch (Exception ex)
+                finally
                 {
-                    LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.Error);
+                    ShowItems(events, ToolboxViewType.Calendar);
                 }
-                Application.Current.Dispatcher.Invoke(new Action(() =>
-                {
-                    foreach (CalendarDataViewModel item in events)
-                    {
-                        ItemList.Add(item);
-                    }
-                    if (WaitVM != null)
-                    {
-                        if (ItemList.Count == 0)
-                        {
-                            WaitVM.SetNoDataMessage(ToolboxViewType.Calendar);
-                        }
-                        else
-                        {
-                            WaitVM.WaitVisible = Visibility.Collapsed;
-                        }
-                    }
-                }));
             });
-            thread.IsBackground = true;
-            thread.Start();
         }
 
         private static string CommonToolsDate(object value)
@@ -179,7 +130,7 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
             }
             SQLiteConnection.ClearAllPools();
             _ipod.FileSystem.CopyFileToDevice(_localDB, CalendarDB);
-            UpdateAllChecked();
+            UpdateBaseCheckbox();
         }
     }
 }

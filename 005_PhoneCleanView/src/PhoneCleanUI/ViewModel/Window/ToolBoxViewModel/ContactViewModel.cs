@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
-using System.Threading;
-using System.Windows;
-using System.Windows.Controls;
 using ImobiePodLib;
 using IPhoneConnector;
 using PhoneCleanUI.Utilities;
-using ToolsHelper.SysLog;
 
 namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
 {
@@ -29,86 +24,28 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
     /// The contacts tool: lists the contacts of the device address book and deletes the checked
     /// ones from it.
     /// </summary>
-    public class ContactViewModel : ViewModelBase
+    public class ContactViewModel : ToolListViewModel<ContactItemViewModel>
     {
         private const string AddressBookDB = "/Library/AddressBook/AddressBook.sqlitedb";
-        private readonly IPod _ipod;
         private string _localDB;
 
         public ContactViewModel(IPod ipod)
+            : base(ipod)
         {
-            _ipod = ipod;
         }
 
         public System.Windows.Window contactWindow;
-        public WaitViewModel WaitVM { get; set; }
 
-        public ObservableCollection<ContactItemViewModel> ItemList { get; } = new ObservableCollection<ContactItemViewModel>();
-
-        private bool? _isAllChecked = false;
-        public bool? IsAllChecked
+        protected override bool? IsItemChecked(ContactItemViewModel item)
         {
-            get { return _isAllChecked; }
-            set { _isAllChecked = value; OnPropertyChanged("IsAllChecked"); }
+            return item.IsChecked;
         }
 
-        private void CheckAll(bool isChecked)
+        protected override void SetItemChecked(ContactItemViewModel item, bool isChecked)
         {
-            foreach (ContactItemViewModel item in ItemList)
-            {
-                item.IsChecked = isChecked;
-            }
-            IsAllChecked = isChecked;
+            item.IsChecked = isChecked;
         }
 
-        private void UpdateAllChecked()
-        {
-            int checkedCount = ItemList.Count(i => i.IsChecked == true);
-            IsAllChecked = checkedCount == ItemList.Count && checkedCount > 0 ? true : (checkedCount == 0 ? (bool?)false : null);
-        }
-
-        /// <summary>
-        /// Fills the list on the UI thread, or shows the no-data note of the tool.
-        /// </summary>
-        private void ShowItems(IEnumerable<ContactItemViewModel> items, ToolboxViewType toolType)
-        {
-            Application.Current.Dispatcher.Invoke(new Action(() =>
-            {
-                ItemList.Clear();
-                foreach (ContactItemViewModel item in items)
-                {
-                    ItemList.Add(item);
-                }
-                if (WaitVM != null)
-                {
-                    if (ItemList.Count == 0)
-                    {
-                        WaitVM.SetNoDataMessage(toolType);
-                    }
-                    else
-                    {
-                        WaitVM.WaitVisible = Visibility.Collapsed;
-                    }
-                }
-            }));
-        }
-
-        private static void RunInBackground(Action action)
-        {
-            Thread thread = new Thread(() =>
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception ex)
-                {
-                    LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.Error);
-                }
-            });
-            thread.IsBackground = true;
-            thread.Start();
-        }
         /// <summary>
         /// False while the device keeps this data in iCloud, which a clean on the device can't reach.
         /// </summary>
@@ -120,12 +57,12 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
 
         public void BaseCheckBoxMethod(bool isChecked)
         {
-            CheckAll(isChecked);
+            BaseCheckedMethod(isChecked);
         }
 
         public void UpdateBaseCheckBoxState()
         {
-            UpdateAllChecked();
+            UpdateBaseCheckbox();
         }
 
         public void CleanViewData()
@@ -185,7 +122,7 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
             }
             SQLiteConnection.ClearAllPools();
             _ipod.FileSystem.CopyFileToDevice(_localDB, AddressBookDB);
-            UpdateAllChecked();
+            UpdateBaseCheckbox();
         }
     }
 }

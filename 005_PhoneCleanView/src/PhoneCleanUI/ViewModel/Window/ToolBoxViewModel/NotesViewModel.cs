@@ -1,16 +1,5 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data.SQLite;
-using System.IO;
-using System.Linq;
-using System.Threading;
-using System.Windows;
-using System.Windows.Controls;
 using ImobiePodLib;
 using IPhoneConnector;
-using PhoneCleanUI.Utilities;
-using ToolsHelper.SysLog;
 
 namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
 {

@@ -1,18 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data.SQLite;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows;
-using System.Windows.Controls;
 using ImobiePodLib;
-using IPhoneConnector;
 using PhoneCleanUI.Utilities;
 using PhoneCleanUI.Utilities.PhotosCameraRoll;
 using PhoneCleanUI.Utilities.PhotosLibrary;
-using ToolsHelper.SysLog;
 
 namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
 {
@@ -20,96 +14,27 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
     /// The photo clean tool: the camera-roll photos of the device photo database; the checked ones
     /// are deleted from the device, in the editions that include it.
     /// </summary>
-    public class PhotoCleanViewModel : ViewModelBase
+    public class PhotoCleanViewModel : ToolListViewModel<PhotoModel>
     {
         private const string PhotosDB = "/PhotoData/Photos.sqlite";
-        private readonly IPod _ipod;
         private readonly bool _isCharge;
 
         public PhotoCleanViewModel(IPod ipod, bool isCharge)
+            : base(ipod)
         {
-            _ipod = ipod;
             _isCharge = isCharge;
         }
 
         public System.Windows.Window _photoCleanWindow;
-        public WaitViewModel WaitVM { get; set; }
 
-        public ObservableCollection<PhotoModel> ItemList { get; } = new ObservableCollection<PhotoModel>();
-
-        private bool? _isAllChecked = false;
-        public bool? IsAllChecked
+        protected override bool? IsItemChecked(PhotoModel item)
         {
-            get { return _isAllChecked; }
-            set { _isAllChecked = value; OnPropertyChanged("IsAllChecked"); }
+            return item.IsChecked;
         }
 
-        private void CheckAll(bool isChecked)
+        protected override void SetItemChecked(PhotoModel item, bool isChecked)
         {
-            foreach (PhotoModel item in ItemList)
-            {
-                item.IsChecked = isChecked;
-            }
-            IsAllChecked = isChecked;
-        }
-
-        private void UpdateAllChecked()
-        {
-            int checkedCount = ItemList.Count(i => i.IsChecked == true);
-            IsAllChecked = checkedCount == ItemList.Count && checkedCount > 0 ? true : (checkedCount == 0 ? (bool?)false : null);
-        }
-
-        /// <summary>
-        /// Fills the list on the UI thread, or shows the no-data note of the tool.
-        /// </summary>
-        private void ShowItems(IEnumerable<PhotoModel> items, ToolboxViewType toolType)
-        {
-            Application.Current.Dispatcher.Invoke(new Action(() =>
-            {
-                ItemList.Clear();
-                foreach (PhotoModel item in items)
-                {
-                    ItemList.Add(item);
-                }
-                if (WaitVM != null)
-                {
-                    if (ItemList.Count == 0)
-                    {
-                        WaitVM.SetNoDataMessage(toolType);
-                    }
-                    else
-                    {
-                        WaitVM.WaitVisible = Visibility.Collapsed;
-                    }
-                }
-            }));
-        }
-
-        private static void RunInBackground(Action action)
-        {
-            Thread thread = new Thread(() =>
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception ex)
-                {
-                    LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.Error);
-                }
-            });
-            thread.IsBackground = true;
-            thread.Start();
-        }
-
-        public void BaseCheckedMethod(bool isChecked)
-        {
-            CheckAll(isChecked);
-        }
-
-        public void UpdateBaseCheckbox()
-        {
-            UpdateAllChecked();
+            item.IsChecked = isChecked;
         }
 
         public void LoadPhotoData()
