@@ -3,26 +3,27 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
 using ImobiePodLib;
 using mbdbdump;
 using ToolsHelper.SysLog;
+using BackupManifest = PhoneCleanView.DataAccess.ManifestMBDB.ManifestDataManage;
 
 namespace PhoneCleanUI.DataAccess.ManifestMBDB
 {
     /// <summary>
     /// Reads and edits the manifest of a device backup (Manifest.db, or Manifest.mbdb before iOS 10):
     /// which files of which domain the backup holds and where each is stored. Removing data takes
-    /// its records out of the manifest, so a restore of the backup leaves it off the device.
+    /// its records out of the manifest, so a restore of the backup leaves it off the device. The
+    /// manifest file is read and written by PhoneCleanView's ManifestDataManage; the records to remove
+    /// are only marked until ResetWriteRemoveDataMBDB, so a copy kept before then is the whole manifest.
     /// </summary>
     public class ManifestDataManage
     {
         private readonly IPod _ipod;
         private readonly string _backupPath;
         private readonly string _manifestPath;
+        private BackupManifest _manifest;
         private List<ManifestDataModel> _records;
-        private readonly Dictionary<string, byte[]> _mbdbRecords = new Dictionary<string, byte[]>();
         private readonly HashSet<string> _removeKeys = new HashSet<string>();
 
         public ManifestDataManage(IPod ipod, string backupPath, string manifestPath)
@@ -30,6 +31,7 @@ namespace PhoneCleanUI.DataAccess.ManifestMBDB
             this._ipod = ipod;
             this._backupPath = backupPath;
             this._manifestPath = manifestPath;
+            this._manifest = new BackupManifest(backupPath, manifestPath);
         }
 
         private bool IsManifestDb
@@ -43,7 +45,7 @@ namespace PhoneCleanUI.DataAccess.ManifestMBDB
             {
                 if (_records == null)
                 {
-                    _records = File.Exists(_manifestPath) ? (IsManifestDb ? ReadManifestDb() : ReadMbdb()) : new List<ManifestDataModel>();
+                    _records = _manifest.FindRecords(null, "").Select(r => CreateRecord(r.key, r.Domain, r.Path, IsManifestDb ? r.Flag == 2 : (r.Mode & 0xF000) == 0x4000)).ToList();
                 }
                 return _records;
             }
@@ -62,75 +64,6 @@ namespace PhoneCleanUI.DataAccess.ManifestMBDB
             model.IsFileExist = !isFolder && File.Exists(stored);
             model.FileSize = model.IsFileExist ? new FileInfo(stored).Length : 0;
             return model;
-        }
-
-        private List<ManifestDataModel> ReadManifestDb()
-        {
-            List<ManifestDataModel> list = new List<ManifestDataModel>();
-            using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + _manifestPath))
-            {
-                conn.Open();
-                using (SQLiteCommand cmd = new SQLiteCommand("SELECT fileID, domain, relativePath, flags FROM Files", conn))
-                using (SQLiteDataReader reader = cmd.ExecuteReader())
-                {
-                    while (reader.Read())
-                    {
-                        list.Add(CreateRecord(reader.GetString(0), reader.GetString(1), reader.GetString(2), Convert.ToInt64(reader.GetValue(3)) == 2));
-                    }
-                }
-            }
-            SQLiteConnection.ClearAllPools();
-            return list;
-        }
-
-        private List<ManifestDataModel> ReadMbdb()
-        {
-            List<ManifestDataModel> list = new List<ManifestDataModel>();
-            byte[] data = File.ReadAllBytes(_manifestPath);
-            int pos = 6;
-            while (pos < data.Length)
-            {
-                int start = pos;
-                string domain = ReadString(data, ref pos);
-                string path = ReadString(data, ref pos);
-                ReadString(data, ref pos);
-                ReadString(data, ref pos);
-                ReadString(data, ref pos);
-                int mode = (data[pos] << 8) | data[pos + 1];
-                pos += 2 + 8 + 4 + 4 + 4 + 4 + 4 + 8 + 1;
-                int properties = data[pos++];
-                for (int i = 0; i < properties; i++)
-                {
-                    ReadString(data, ref pos);
-                    ReadString(data, ref pos);
-                }
-                string fileKey = FileId(domain, path);
-                _mbdbRecords[fileKey] = data.Skip(start).Take(pos - start).ToArray();
-                list.Add(CreateRecord(fileKey, domain, path, (mode & 0xF000) == 0x4000));
-            }
-            return list;
-        }
-
-        private static string ReadString(byte[] data, ref int pos)
-        {
-            int length = (data[pos] << 8) | data[pos + 1];
-            pos += 2;
-            if (length == 0xFFFF)
-            {
-                return null;
-            }
-            string s = Encoding.UTF8.GetString(data, pos, length);
-            pos += length;
-            return s;
-        }
-
-        private static string FileId(string domain, string relativePath)
-        {
-            using (SHA1 sha = SHA1.Create())
-            {
-                byte[] hash = sha.ComputeHash(Encoding.UTF8.GetBytes(domain + "-" + relativePath));
-                return string.Concat(hash.Select(b => b.ToString("x2")));
-            }
         }
 
         /// <summary>
@@ -268,40 +201,12 @@ namespace PhoneCleanUI.DataAccess.ManifestMBDB
             }
             try
             {
-                if (IsManifestDb)
+                _manifest.RemoveFileRecords(_removeKeys);
+                if (!_manifest.ResetWriteRemoveDataMBDB())
                 {
-                    using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + _manifestPath))
-                    {
-                        conn.Open();
-                        using (SQLiteTransaction tran = conn.BeginTransaction())
-                        {
-                            foreach (string key in _removeKeys)
-                            {
-                                using (SQLiteCommand cmd = new SQLiteCommand("DELETE FROM Files WHERE fileID = @fileID", conn, tran))
-                                {
-                                    cmd.Parameters.AddWithValue("@fileID", key);
-                                    cmd.ExecuteNonQuery();
-                                }
-                            }
-                            tran.Commit();
-                        }
-                    }
-                    SQLiteConnection.ClearAllPools();
-                }
-                else
-                {
-                    byte[] header = File.ReadAllBytes(_manifestPath).Take(6).ToArray();
-                    using (FileStream fs = File.Create(_manifestPath))
-                    {
-                        fs.Write(header, 0, header.Length);
-                        foreach (KeyValuePair<string, byte[]> record in _mbdbRecords.Where(r => !_removeKeys.Contains(r.Key)))
-                        {
-                            fs.Write(record.Value, 0, record.Value.Length);
-                        }
-                    }
+                    return false;
                 }
                 _records = null;
-                _mbdbRecords.Clear();
                 _removeKeys.Clear();
                 return true;
             }
@@ -341,8 +246,8 @@ namespace PhoneCleanUI.DataAccess.ManifestMBDB
             {
                 SQLiteConnection.ClearAllPools();
                 File.Copy(manifestCopyPath, _manifestPath, true);
+                _manifest = new BackupManifest(_backupPath, _manifestPath);
                 _records = null;
-                _mbdbRecords.Clear();
             }
         }
 

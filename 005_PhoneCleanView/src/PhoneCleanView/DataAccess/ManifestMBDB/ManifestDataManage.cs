@@ -482,6 +482,11 @@ namespace PhoneCleanView.DataAccess.ManifestMBDB
             RemoveRecords(r => r.key == fileKey);
         }
 
+        public void RemoveFileRecords(ICollection<string> fileKeys)
+        {
+            RemoveRecords(r => fileKeys.Contains(r.key));
+        }
+
         public void DeleteAppDomain(string domain, bool isDB)
         {
             _isDB = isDB;
