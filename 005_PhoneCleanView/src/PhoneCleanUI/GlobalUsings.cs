@@ -42,3 +42,4 @@ global using CacheGroupsModel = PhoneCleanView.DataAccess.DeepClean.InternetClea
 global using ResourceDataModel = PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCachesDB.ResourceDataModel;
 global using AppDetailFile = PhoneCleanView.Model.AppDetailFile;
 global using AppFolderModel = PhoneCleanView.Model.AppFolderModel;
+global using CalendarDataViewModel = PhoneCleanView.ViewModel.Control.ToolsBoxDetail.CalendarDataViewModel;

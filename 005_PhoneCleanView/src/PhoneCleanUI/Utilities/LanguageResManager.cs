@@ -99,20 +99,7 @@ namespace PhoneCleanUI.Utilities
 
         public static string GetResourceValue(string ResourceName)
         {
-            object resourceVal = null;
-            try
-            {
-                if (Application.Current == null)
-                {
-                    return "";
-                }
-                resourceVal = Application.Current.TryFindResource(ResourceName);
-            }
-            catch (Exception ex)
-            {
-                LogMessager.WriteInfo("TryFindResource Exception:" + ex.Message);
-            }
-            return resourceVal != null ? resourceVal.ToString() : "";
+            return PhoneCleanView.Utilities.LangResManager.GetResourceValue(ResourceName);
         }
 
         public static bool GetResourceBoolValue(string ResourceName)

@@ -74,13 +74,15 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
                                 {
                                     events.Add(new CalendarDataViewModel
                                     {
-                                        RowId = Convert.ToInt32(reader[0]),
+                                        EventID = Convert.ToString(reader[0]),
                                         Summary = Convert.ToString(reader[1]),
                                         Location = Convert.ToString(reader[2]),
                                         StartDate = CommonToolsDate(reader[3]),
                                         EndDate = CommonToolsDate(reader[4]),
                                         Description = Convert.ToString(reader[5]),
-                                        IsEnabledExpaned = !string.IsNullOrEmpty(Convert.ToString(reader[5]))
+                                        IsEnabledExpaned = !string.IsNullOrEmpty(Convert.ToString(reader[5])),
+                                        BgColorVal = "#FFFFFF",
+                                        SourceColor = "#FFFFFF"
                                     });
                                 }
                             }
@@ -122,7 +124,7 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
                 {
                     using (SQLiteCommand cmd = new SQLiteCommand("DELETE FROM CalendarItem WHERE ROWID = @rowId", conn))
                     {
-                        cmd.Parameters.AddWithValue("@rowId", item.RowId);
+                        cmd.Parameters.AddWithValue("@rowId", Convert.ToInt64(item.EventID));
                         cmd.ExecuteNonQuery();
                     }
                     ItemList.Remove(item);
