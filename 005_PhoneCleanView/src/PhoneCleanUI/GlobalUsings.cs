@@ -43,3 +43,4 @@ global using ResourceDataModel = PhoneCleanView.DataAccess.DeepClean.InternetCle
 global using AppDetailFile = PhoneCleanView.Model.AppDetailFile;
 global using AppFolderModel = PhoneCleanView.Model.AppFolderModel;
 global using CalendarDataViewModel = PhoneCleanView.ViewModel.Control.ToolsBoxDetail.CalendarDataViewModel;
+global using AppRemainFileModel = PhoneCleanView.DataAccess.DeepClean.SystemClean.AppReaminFilesDB.AppRemainFileModel;
