@@ -26,7 +26,7 @@ namespace PhoneCleanUI.Utilities
         public static string ResourcePath { get; set; }
         public static string LocalLangPath { get; set; }
 
-        private const string DefaultLangPath = "/PhoneCleanUI;component/Language/en-US.xaml";
+        private const string DefaultLangPath = "/Resources/Langs/Resource.xaml";
 
         public static string GetCultureValues()
         {
