@@ -6,8 +6,10 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
+using System.Xml.Linq;
 using DllRegSvrLibrary.Register;
 using PhoneCleanDaemon.DataAccess;
 using PhoneCleanDaemon.DataBaseModel;
@@ -145,6 +147,37 @@ namespace PhoneCleanDaemon.Tests
                 }
             }
         }
+        /// <summary>The en-US text of a key of PhoneCleanView's Resources/Langs/Resource.xaml (WPF, so read as XML).</summary>
+        private static string EnglishText(string key, [CallerFilePath] string testFile = "")
+        {
+            string xaml = Path.Combine(Path.GetDirectoryName(testFile), "../../005_PhoneCleanView/src/PhoneCleanView/Resources/Langs/Resource.xaml");
+            return XDocument.Load(xaml).Root.Elements().Single(e => (string)e.Attribute(XName.Get("Key", "http://schemas.microsoft.com/winfx/2006/xaml")) == key).Value;
+        }
+
+        [Fact]
+        public void OptionSwitchedOffInPhoneCleanSettings_IsNotCleanedByTheDaemon()
+        {
+            using (TestDevice device = new TestDevice(Apps))
+            {
+                string crash = device.Add("CrashReporter/app.ips", 70);
+                // PhoneCleanView's CommonSettingViewModel.SetScanItem (WPF) saves the switch under the
+                // item's text (scan_<item>) in <mode>.ini of the device's setting folder.
+                SoftwareInfo.ProgramAppName = "PhoneClean";
+                string mode = PhoneCleanView.Utilities.CleanTypeEnum.SilentClean.ToString();
+                string itemName = EnglishText("scan_" + PhoneCleanView.Utilities.ScanChildItem.CrashLogJunk.ToString().ToLower());
+                Win32API.WritePrivateProfileString(mode, itemName, "false", Path.Combine(PhoneCleanView.Utilities.ToolsHelperView.GetSettingConfigPath(device.Serial), mode + ".ini"));
+
+                // The daemon's DeviceWindowVM.CreateViewQuickCleanOptions (WPF) reads "Crash Log" there
+                // and cleans it unless it is saved as false.
+                SoftwareInfo.ProgramAppName = "SilentCleanServer";
+                StringBuilder option = new StringBuilder(500);
+                Win32API.GetPrivateProfileString("SilentClean", "Crash Log", null, option, 500, ToolsHelpeView.GetPhoneCleanItemsConfigPath(device.Serial));
+                if (string.IsNullOrEmpty(option.ToString()) || Convert.ToBoolean(option.ToString()))
+                    CreateCleaner("CrashLogJunk").ScanJunkFilesData(device.Phone);
+                Assert.True(File.Exists(crash));
+            }
+        }
+
         [Fact]
         public void SocketRoundTrip_AppCommandsReachTheDaemon_DaemonStatesReachTheApp()
         {
