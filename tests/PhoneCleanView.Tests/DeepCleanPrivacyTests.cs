@@ -4,6 +4,7 @@ using System.Linq;
 using PhoneCleanView.DataAccess.DeepClean.PrivacyClean;
 using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB;
 using PhoneCleanView.Utilities;
+using ToolsHelper.RegisterInfo;
 using Xunit;
 
 namespace PhoneCleanView.Tests
@@ -38,6 +39,35 @@ namespace PhoneCleanView.Tests
                 Assert.True(device.Restore());
                 Assert.Equal(1, DeepCleanDevice.Count(db, "voicemail WHERE sender = '+15550002222'"));
                 Assert.Equal(1, DeepCleanDevice.Count(db, "voicemail"));
+            }
+        }
+
+        [Fact]
+        public void UnregisteredCopy_KeepsTheCheckedVoicemailsOfThisProItem()
+        {
+            Assert.False(SoftwareInfo.getInstence().IsRegister);
+            CleanPROConfig pro = CleanPROConfig.CreateInstence();
+            pro.GetWebPhoneCleanPROSettings();
+            using (DeepCleanDevice device = new DeepCleanDevice())
+            {
+                device.Database("Voicemail/voicemail.db",
+                    "CREATE TABLE voicemail (ROWID INTEGER PRIMARY KEY AUTOINCREMENT, remote_uid INTEGER, date INTEGER, token TEXT, sender TEXT, callback_num TEXT, duration INTEGER, expiration INTEGER, trashed_date INTEGER, flags INTEGER);" +
+                    "INSERT INTO voicemail (remote_uid, date, token, sender, callback_num, duration, expiration, trashed_date, flags) VALUES (1, 1600000000, 't1', '+15550001111', '+15550001111', 12, 0, 0, 0);");
+                string caches = Path.Combine(device.Root, "Media", "Library", "Caches");
+                Directory.CreateDirectory(caches);
+                File.WriteAllText(Path.Combine(caches, "1.amr"), "first");
+                ConfigureTool tool = device.Backup();
+
+                VoiceMailJunk junk = new VoiceMailJunk();
+                junk.ScanJunkFilesData(device.Phone);
+                junk.VoiceMailList[0].IsCheck = true;
+                // As the clean does for an unregistered copy: a PRO item is unchecked first.
+                Assert.True(pro.CheckCleanItemIsPRO(junk.GetType().Name));
+                junk.ChangeFilesCheckStatus(false);
+                junk.CleanJunkFilesData();
+
+                Assert.True(File.Exists(Path.Combine(caches, "1.amr")));
+                Assert.Equal(1, DeepCleanDevice.Count(tool.GetVoiceMailDataBaseFile(), "voicemail"));
             }
         }
 

@@ -150,6 +150,16 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean
         public override void ChangeFilesCheckStatus(bool? isChecked)
         {
             bool checkResult = !isChecked.HasValue || isChecked.Value;
+            if (this.SuspendStateList != null)
+            {
+                foreach (SuspendStateModel state in this.SuspendStateList)
+                {
+                    foreach (PageEntriesList entries in state.PageEntriesList)
+                    {
+                        entries.IsChecked = checkResult;
+                    }
+                }
+            }
             if (this.ScanFileList != null)
             {
                 foreach (ScanFileInfo item in this.ScanFileList)

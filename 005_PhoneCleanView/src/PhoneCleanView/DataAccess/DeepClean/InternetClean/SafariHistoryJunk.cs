@@ -155,6 +155,13 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean
         public override void ChangeFilesCheckStatus(bool? isChecked)
         {
             bool checkResult = (!isChecked.HasValue || isChecked.Value);
+            if (this.HistoryDataList != null)
+            {
+                foreach (HistoryDataModel history in this.HistoryDataList)
+                {
+                    history.IsChecked = checkResult;
+                }
+            }
             if (this.ScanFileList != null)
             {
                 foreach (ScanFileInfo item in this.ScanFileList)

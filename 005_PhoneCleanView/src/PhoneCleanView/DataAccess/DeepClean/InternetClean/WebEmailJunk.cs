@@ -142,6 +142,19 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean
         public override void ChangeFilesCheckStatus(bool? isChecked)
         {
             bool checkResult = !isChecked.HasValue || isChecked.Value;
+            if (this.MailModelList != null)
+            {
+                foreach (MailModel mail in this.MailModelList)
+                {
+                    if (mail.MailMsgList != null)
+                    {
+                        foreach (MailMessage message in mail.MailMsgList)
+                        {
+                            message.IsChecked = checkResult;
+                        }
+                    }
+                }
+            }
             if (this.ScanFileList != null)
             {
                 foreach (ScanFileInfo item in this.ScanFileList)

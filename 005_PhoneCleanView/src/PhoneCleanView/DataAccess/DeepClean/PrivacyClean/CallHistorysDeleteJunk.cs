@@ -145,6 +145,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean
         public override void ChangeFilesCheckStatus(bool? isChecked)
         {
             bool newChecked = !isChecked.HasValue || isChecked.Value;
+            IsCleanDeleteData = newChecked;
             if (ScanFileList != null)
             {
                 foreach (ScanFileInfo fileInfo in ScanFileList)

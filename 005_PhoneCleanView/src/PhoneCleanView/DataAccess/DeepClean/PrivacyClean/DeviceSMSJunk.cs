@@ -198,6 +198,13 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean
         {
             // A null argument counts as checked, so only an explicit false clears the boxes.
             bool newChecked = !isChecked.HasValue || isChecked.Value;
+            if (SmsChatList != null)
+            {
+                foreach (SMSChatModel chat in SmsChatList)
+                {
+                    chat.IsChecked = newChecked;
+                }
+            }
             if(ScanFileList != null)
             {
                 foreach (ScanFileInfo fileInfo in ScanFileList)

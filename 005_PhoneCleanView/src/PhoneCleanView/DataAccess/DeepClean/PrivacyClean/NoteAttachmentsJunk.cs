@@ -177,6 +177,13 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean
         {
             // Null counts as checked.
             bool newChecked = !isChecked.HasValue || isChecked.Value;
+            if (NoteAttachmentList != null)
+            {
+                foreach (NoteAttachment attachment in NoteAttachmentList)
+                {
+                    attachment.IsCheck = newChecked;
+                }
+            }
             if(ScanFileList != null)
             {
                 foreach (ScanFileInfo fileInfo in ScanFileList)

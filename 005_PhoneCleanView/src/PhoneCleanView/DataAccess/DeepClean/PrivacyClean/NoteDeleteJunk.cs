@@ -168,6 +168,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean
         {
             // Null counts as checked; only false clears the boxes.
             bool newChecked = !isChecked.HasValue || isChecked.Value;
+            IsCleanDeleteData = newChecked;
             if(ScanFileList != null)
             {
                 foreach (ScanFileInfo fileInfo in ScanFileList)

@@ -192,6 +192,13 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean
         {
             // Null counts as checked.
             bool newChecked = !isChecked.HasValue || isChecked.Value;
+            if (SmsAttachmentList != null)
+            {
+                foreach (SMSAttachment attachment in SmsAttachmentList)
+                {
+                    attachment.IsChecked = newChecked;
+                }
+            }
             if(ScanFileList != null)
             {
                 foreach (ScanFileInfo fileInfo in ScanFileList)

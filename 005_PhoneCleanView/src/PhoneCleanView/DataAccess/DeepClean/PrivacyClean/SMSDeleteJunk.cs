@@ -186,6 +186,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean
         {
             // A null (mixed) state is treated as checked.
             bool checkStatus = (isChecked == null || isChecked == true) ? true : false;
+            IsCleanDeleteData = checkStatus;
             if (ScanFileList != null)
             {
                 foreach (ScanFileInfo appScanFile in ScanFileList)

@@ -163,6 +163,13 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean
         {
             // A null (indeterminate) value counts as checked.
             bool checkStatus = (isChecked == null || isChecked == true) ? true : false;
+            if (VoiceMailList != null)
+            {
+                foreach (VoiceMailModel voiceMail in VoiceMailList)
+                {
+                    voiceMail.IsCheck = checkStatus;
+                }
+            }
             if (ScanFileList != null)
             {
                 foreach (ScanFileInfo appScanFile in ScanFileList)

@@ -133,6 +133,14 @@ namespace PhoneCleanView.DataAccess.DeepClean.SystemClean
 
         public override void ChangeFilesCheckStatus(bool? isChecked)
         {
+            bool newChecked = !isChecked.HasValue || isChecked.Value;
+            if (this.AppRemainList != null)
+            {
+                foreach (AppRemainModel remain in this.AppRemainList)
+                {
+                    remain.IsChecked = newChecked;
+                }
+            }
         }
     }
 }

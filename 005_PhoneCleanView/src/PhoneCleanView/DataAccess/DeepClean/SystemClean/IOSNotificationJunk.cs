@@ -136,6 +136,14 @@ namespace PhoneCleanView.DataAccess.DeepClean.SystemClean
 
         public override void ChangeFilesCheckStatus(bool? isChecked)
         {
+            bool newChecked = !isChecked.HasValue || isChecked.Value;
+            if (AppPushStoreList != null)
+            {
+                foreach (AppPushStoreModel store in AppPushStoreList)
+                {
+                    store.IsChecked = newChecked;
+                }
+            }
         }
     }
 }
