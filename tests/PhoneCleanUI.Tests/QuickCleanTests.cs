@@ -35,7 +35,7 @@ namespace PhoneCleanUI.Tests
             }
         }
 
-        private static object Execute(string db, string sql)
+        internal static object Execute(string db, string sql)
         {
             using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + db))
             {

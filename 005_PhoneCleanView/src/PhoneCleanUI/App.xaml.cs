@@ -89,6 +89,9 @@ namespace PhoneCleanUI
                 // The app exits only on an explicit Shutdown call, not when the splash dialog
                 // closes.
                 this.ShutdownMode = System.Windows.ShutdownMode.OnExplicitShutdown;
+                // The edition (SoftwareData beside the exe, else Free) is set before the splash
+                // reads it.
+                ConfigDataManage.CreateInstence().OnStartupInitData();
                 SplashWindow splsh = null;
                 
                 splsh = new SplashWindow();

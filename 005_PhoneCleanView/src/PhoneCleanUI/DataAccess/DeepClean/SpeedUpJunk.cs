@@ -10,7 +10,7 @@ namespace PhoneCleanUI.DataAccess.DeepClean
 {
     /// <summary>
     /// Shows a staged progress bar while scanning; it cleans nothing itself, and CleanJunkFilesData
-    /// always throws.
+    /// only reports the clean complete.
     /// </summary>
     public class SpeedUpJunk : AbstractDeviceJunk
     {
@@ -55,7 +55,7 @@ namespace PhoneCleanUI.DataAccess.DeepClean
 
         public override void CleanJunkFilesData()
         {
-            throw new NotImplementedException();
+            this.NoticeCleanComplete();
         }
     }
 }

@@ -590,14 +590,15 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel
                     this.ScanTips = LanguageResManager.GetResourceValue("text_id_42");
                 })
                );
-                string entryExecuteAssemblyName = "PhoneClean";
+                string entryExecuteAssemblyName = "PhoneCleanUI";
                 string ns;
                 try
                 {
                     ns = GetFullAssemblyName(ScanItem.ClassName);
                     // The type name is built from the scan mode and the item's class name, then
-                    // loaded by reflection from the "PhoneClean" assembly. For example, a Deep
-                    // scan of "SpeedUpJunk" loads "PhoneCleanUI.DataAccess.DeepClean.SpeedUpJunk".
+                    // loaded by reflection from this program's assembly, "PhoneCleanUI". For
+                    // example, a Deep scan of "SpeedUpJunk" loads
+                    // "PhoneCleanUI.DataAccess.DeepClean.SpeedUpJunk".
                     // A failed load is only logged, so the scan for this item does not start.
                     this.deviceJunk = (AbstractDeviceJunk)Assembly.Load(entryExecuteAssemblyName).CreateInstance(ns);
                 }

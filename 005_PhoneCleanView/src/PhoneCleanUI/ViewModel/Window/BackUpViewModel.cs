@@ -589,6 +589,9 @@ namespace PhoneCleanUI.ViewModel.Window
                         // inline.
                         this.db_ProgressValueEvent(100);
                         ToolsHelper.SysLog.LogMessager.WriteInfo("Create Info Plist Complete!");
+                        // The finished backup is dated and named in ConfigureTool, which the deep
+                        // scan and the restore open.
+                        this.UpdateLastBackUpFolderName();
 
                         if (BackupRestore != null)
                         {
@@ -924,13 +927,13 @@ namespace PhoneCleanUI.ViewModel.Window
                )
             {
                 long selectDeviceTimeZone = _ipod.DeviceInfo.TimeZoneOffsetFromUTC;
-                string lastBackupDate = ToolsHelpeView.GetDeviceBackupDate(infoplistPath, selectDeviceTimeZone);
+                string lastBackupDate = ToolsHelpeView.GetDeviceBackupDate(infoplistPath, selectDeviceTimeZone).Replace(":", "-");
 
 
                 DirectoryInfo olddi = new DirectoryInfo(infoplistPath);
-                // The folder is renamed to the UUID, a dash and the device's last backup date. The
-                // date comes from the device's UTC offset. ConfigureTool records the new name
-                // before the move.
+                // The folder is renamed to the UUID, a dash and the device's last backup date (its
+                // colons made dashes, as BackupPrepareWork names it). The date comes from the
+                // device's UTC offset. ConfigureTool records the new name before the move.
                 string newname = this.DeviceUUID + "-" + lastBackupDate;
                 string newfoldername = PhoneCleanUI.DataAccess.BackUpRestore.HelperClass.CreateInfoPlistOutPutPath(newname);
                 PhoneCleanUI.Utilities.ConfigureTool ct = PhoneCleanUI.Utilities.ConfigureTool.CreateInstence();
