@@ -457,6 +457,7 @@ namespace PhoneCleanUI.ViewModel
             CheckUpdateViewModel checkUpdateVM = new CheckUpdateViewModel();
             UpdateView updateView = new UpdateView();
             checkUpdateVM.updateFrm = updateView;
+            checkUpdateVM.TxtTips = updateView.txtTips;
             updateView.DataContext = checkUpdateVM;
             if (MainWindowObject != null)
             {

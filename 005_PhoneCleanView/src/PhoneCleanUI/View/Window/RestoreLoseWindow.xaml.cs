@@ -35,6 +35,8 @@ namespace PhoneCleanUI.View.Window
             var winModel = DataContext as RestoreLoseViewModel;
             if (winModel != null)
             {
+                // The view model closes this window once the lost files are back.
+                winModel.RestoreLoseObject = this;
                 // Recovery runs on its own thread so Loaded returns and the window can draw; UI
                 // updates from that work must go through the dispatcher.
                 var thread = new Thread(() => winModel.StartRestoreLoseFiles());

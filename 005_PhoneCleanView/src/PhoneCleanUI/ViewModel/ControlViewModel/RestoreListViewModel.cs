@@ -36,6 +36,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel
                 item.RowID = rowId++;
                 item.FolderName = folder.Name;
                 item.FolderPath = folder.FullName;
+                item.RestoreSize = folder.GetFiles("*", SearchOption.AllDirectories).Sum(f => f.Length);
                 item.RestoreName = ipod.DeviceInfo.DeviceName;
                 item.BackupDate = ToolsHelpeView.GetDeviceBackupDate(folder.FullName, ipod.DeviceInfo.TimeZoneOffsetFromUTC);
                 item.FromAddress = backupRoot;

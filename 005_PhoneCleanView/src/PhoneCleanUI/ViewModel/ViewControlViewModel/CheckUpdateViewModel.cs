@@ -560,9 +560,7 @@ namespace PhoneCleanUI.ViewModel.ViewControlViewModel
                     {
                         if (this.UpgradeDetailViewList != null && this.UpgradeDetailViewList.Count > 0)
                         {
-                            // TxtTips is only assigned by the automatic path, so on a manual check
-                            // that came first this line sees null, throws, and the exception is
-                            // logged.
+                            // The manual check's caller hands TxtTips over with the window.
                             this.TxtTips.Height = 0;
                         }
 

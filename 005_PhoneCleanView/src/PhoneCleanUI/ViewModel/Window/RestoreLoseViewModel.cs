@@ -330,7 +330,9 @@ namespace PhoneCleanUI.ViewModel.Window
                     System.IO.File.Delete(procedureInfoPath);
                     if (RestoreLoseObject != null)
                     {
-                        RestoreLoseObject.Close();
+                        // Runs on the restore thread or the reconnect notice, so the window is
+                        // closed on its own thread.
+                        RestoreLoseObject.Dispatcher.Invoke(new Action(() => RestoreLoseObject.Close()));
                     }
                 }
                 catch (Exception e)
