@@ -129,6 +129,15 @@ namespace PhoneCleanUI.View.Window.ToolBoxWindow
             }
         }
 
+        private void DeleteBtn_Click(object sender, RoutedEventArgs e)
+        {
+            CalendarViewModel viewModel = this.DataContext as CalendarViewModel;
+            if (viewModel != null)
+            {
+                viewModel.DeleteCheckedEvents();
+            }
+        }
+
         private void ControlRowShowHide(CalendarDataViewModel calendarDataVM)
         {
             // Rows with IsEnabledExpaned false never toggle.

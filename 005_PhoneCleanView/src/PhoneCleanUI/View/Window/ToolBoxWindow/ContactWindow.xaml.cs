@@ -113,5 +113,14 @@ namespace PhoneCleanUI.View.Window.ToolBoxWindow
             }
         }
         #endregion
+
+        private void DeleteBtn_Click(object sender, RoutedEventArgs e)
+        {
+            var dataModel = this.DataContext as ContactViewModel;
+            if (dataModel != null)
+            {
+                dataModel.DeleteCheckedContacts();
+            }
+        }
     }
 }
