@@ -143,6 +143,28 @@ namespace PhoneCleanUI.View.Window.ToolBoxWindow
                 }
             }
         }
+
+        /// <summary>
+        /// A file ticked in the detail list sets its app's check state, then the select-all box.
+        /// </summary>
+        private void DetailCheckBox_Click(object sender, RoutedEventArgs e)
+        {
+            AppShrinkViewModel dataModel = this.DataContext as AppShrinkViewModel;
+            if (null != dataModel && null != dataModel.DetailVM)
+            {
+                dataModel.DetailVM.UpdateCheckBoxState();
+                dataModel.UpdateBaseCheckBoxState();
+            }
+        }
+
+        private void ShrinkBtn_Click(object sender, RoutedEventArgs e)
+        {
+            AppShrinkViewModel dataModel = this.DataContext as AppShrinkViewModel;
+            if (null != dataModel)
+            {
+                dataModel.ShrinkCheckedApps();
+            }
+        }
         #endregion
     }
 }
