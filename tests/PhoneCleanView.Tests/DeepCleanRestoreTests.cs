@@ -1,13 +1,17 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using PhoneCleanView.DataAccess.DeepClean.PrivacyClean;
 using PhoneCleanView.Utilities;
+using ToolsHelper.Plist;
 using Xunit;
 
 namespace PhoneCleanView.Tests
 {
     /// <summary>
     /// Deep clean from end to end: the phone is backed up, a scan item edits its database in the
-    /// backup, the changed backup is written back to the phone.
+    /// backup, the changed backup is written back to the phone. The program's copy of the backup's
+    /// Info.plist keeps its GUID, by which the Restore screen finds that copy.
     /// </summary>
     [Collection("DeepClean")]
     public class DeepCleanRestoreTests
@@ -29,6 +33,8 @@ namespace PhoneCleanView.Tests
             {
                 string onPhone = device.Database("CallHistoryDB/CallHistory.storedata", CallHistorySql);
                 ConfigureTool tool = device.Backup();
+                object guid = ((Dictionary<string, object>)PListReadWrite.readPlist(Path.Combine(DeepCleanDevice.BackupRoot, device.Id, "Info.plist")))["GUID"];
+                Assert.Equal(guid, ((Dictionary<string, object>)PListReadWrite.readPlist(Path.Combine(ToolsHelperView.GetMobieBackupPath(device.Id, "Backup"), "Info.plist")))["GUID"]);
 
                 CallHistoryJunk junk = new CallHistoryJunk();
                 junk.ScanJunkFilesData(device.Phone);

@@ -131,7 +131,7 @@ namespace IPhoneConnector
             return null;
         }
 
-        internal static void WriteInfo(IPhone phone, string backupPath)
+        internal static void WriteInfo(IPhone phone, string backupPath, string programVersion = null)
         {
             DeviceFolder f = phone.Folder;
             DateTime now = DateTime.UtcNow;
@@ -156,8 +156,11 @@ namespace IPhoneConnector
                 { "Target Type", "Device" },
                 { "Phone Number", f.Get("PhoneNumber", "") },
                 { "Last Backup Date", now },
+                { "GUID", Guid.NewGuid().ToString("N").ToUpperInvariant() },
                 { "Installed Applications", f.Applications.Keys.Cast<object>().ToList() }
             };
+            if (programVersion != null)
+                info.Add("PhoneClean Version", programVersion);
             PlistData.WriteXmlFile(Path.Combine(backupPath, "Info.plist"), info);
             PlistData.WriteXmlFile(Path.Combine(backupPath, "Manifest.plist"), new Dictionary<string, object>
             {

@@ -1,6 +1,7 @@
 // Stand-in for the media library's Info.plist writer: writes the device's Info.plist (and the
 // Manifest.plist and Status.plist beside it) into the device's backup folder.
 using System.IO;
+using System.Reflection;
 using IPhoneConnector;
 
 namespace CalrivioPodLib.Parsers.Backup
@@ -23,7 +24,7 @@ namespace CalrivioPodLib.Parsers.Backup
         public void CreateInfoPlistToBackUpFolder()
         {
             Directory.CreateDirectory(_backupFolder);
-            DeviceBackupWriter.WriteInfo(_phone, _backupFolder);
+            DeviceBackupWriter.WriteInfo(_phone, _backupFolder, Assembly.GetEntryAssembly().GetName().Version.ToString());
             if (ProgressMessageEvent != null)
                 ProgressMessageEvent("Complete", _backupFolder);
         }
