@@ -19,6 +19,14 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel
     {
         public ObservableCollection<RestoreDataViewModel> RestoreDataList { get; } = new ObservableCollection<RestoreDataViewModel>();
 
+        /// <summary>
+        /// Back to the scan options, as the toolbox's Back does.
+        /// </summary>
+        public System.Windows.Input.ICommand BackCommand
+        {
+            get { return new RelayCommand(param => ToolBoxViewModel.BackupView()); }
+        }
+
         public void LoadDeviceRestoreList()
         {
             RestoreDataList.Clear();

@@ -257,10 +257,10 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel
             object detail = null;
             if (junk.ScanAppResult != null)
             {
-                AppDetailsViewModel appDetails = new AppDetailsViewModel { AppInfoList = junk.ScanAppResult };
+                AppDetailsViewModel appDetails = new AppDetailsViewModel { AppInfoList = junk.ScanAppResult, ScanVM = this };
                 foreach (PhoneCleanUI.Model.AppInfo app in junk.ScanAppResult)
                 {
-                    appDetails.ItemList.Add(new ScanAppFileViewModel { IsCheck = app.IsCheck, AppKey = app.AppKey, AppName = app.AppName, JunkFileCount = app.JunkFileCount, JunkFileSize = app.JunkFileSize, FileCount = app.JunkFileCount, FileSize = app.JunkFileSize });
+                    appDetails.ItemList.Add(new ScanAppFileViewModel { AppInfo = app, IsCheck = app.IsCheck, AppKey = app.AppKey, AppName = app.AppName, JunkFileCount = app.JunkFileCount, JunkFileSize = app.JunkFileSize, FileCount = app.JunkFileCount, FileSize = app.JunkFileSize });
                 }
                 detail = appDetails;
             }

@@ -152,7 +152,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel
 		{
 			get
 			{
-				return new RelayCommand(param => this.BackupView());
+				return new RelayCommand(param => BackupView());
 			}
 			set
 			{
@@ -415,7 +415,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel
 		/// <summary>
 		/// 备份
 		/// </summary>
-		private void BackupView()
+		internal static void BackupView()
 		{
 			FrameSliderAnimation frameView = FrameSliderAnimation.CreateInstence();
 			if (frameView.FrameView != null)

@@ -45,6 +45,16 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 
         public System.Collections.Generic.List<PhoneCleanUI.Model.AppInfo> AppInfoList { get; set; }
 
+        public ScanViewModel ScanVM { get; set; }
+
+        /// <summary>
+        /// Back from the details to the progress of the scan and its Clean button.
+        /// </summary>
+        public System.Windows.Input.ICommand BackCommand
+        {
+            get { return new PhoneCleanUI.Command.RelayCommand(param => { ScanVM.StartAnimation(0); ScanVM.StartListTitleBg(700); }); }
+        }
+
         /// <summary>
         /// Shows the junk files of one app.
         /// </summary>

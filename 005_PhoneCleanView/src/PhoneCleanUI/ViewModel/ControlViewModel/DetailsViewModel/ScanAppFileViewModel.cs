@@ -14,8 +14,9 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
         public bool IsCheck
         {
             get { return _isCheck; }
-            set { _isCheck = value; OnPropertyChanged("IsCheck"); }
+            set { _isCheck = value; if (AppInfo != null) AppInfo.IsCheck = value; OnPropertyChanged("IsCheck"); }
         }
+        public PhoneCleanUI.Model.AppInfo AppInfo { get; set; }
         private string _appKey;
         public string AppKey
         {
