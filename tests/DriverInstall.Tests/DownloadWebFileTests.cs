@@ -74,6 +74,18 @@ namespace DriverInstall.Tests
         }
 
         [Fact]
+        public void SecondDownloadToTheSamePathGivesTheWholeFileAgain()
+        {
+            DownloadWebFile downloader = new DownloadWebFile();
+            string filePath = Path.Combine(folder, "DriverSetup.exe");
+
+            Assert.True(downloader.DownlodToPC(filePath, baseUrl + "DriverSetup.exe"));
+            Assert.True(downloader.DownlodToPC(filePath, baseUrl + "DriverSetup.exe"));
+
+            Assert.Equal(content, File.ReadAllBytes(filePath));
+        }
+
+        [Fact]
         public void MissingFileFailsTheCheckAndWritesNothing()
         {
             DownloadWebFile downloader = new DownloadWebFile();

@@ -55,6 +55,7 @@ namespace DriverInstall.Utilities
         /// <param name="filePath">文件路径</param>
         public bool DownlodToPC(string filePath, string url)
         {
+            InitClass();
             HttpWebRequest httpRequest = (HttpWebRequest)HttpWebRequest.Create(url);
             HttpWebResponse httpResponse = null;
             
@@ -73,9 +74,9 @@ namespace DriverInstall.Utilities
             {
                 totalByte = httpResponse.ContentLength;
 
-                // A zero length is reported as a failed file check, which also keeps the
+                // A zero or unknown length is reported as a failed file check, which also keeps the
                 // percentage division from dividing by zero.
-                if (totalByte != 0)
+                if (totalByte > 0)
                 {
                     string totalByteString = ConvertByte(totalByte);
 
@@ -90,9 +91,9 @@ namespace DriverInstall.Utilities
                         try
                         {
                             st = httpResponse.GetResponseStream();//主机 返回请求到的数据
-                            // Append mode adds the downloaded bytes after any content filePath
+                            // Create mode replaces any content filePath
                             // already has.
-                            so = new System.IO.FileStream(filePath, System.IO.FileMode.Append, System.IO.FileAccess.Write, System.IO.FileShare.Write);
+                            so = new System.IO.FileStream(filePath, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Write);
                         }
                         catch
                         {

@@ -90,7 +90,7 @@ namespace DriverInstall.ViewModel
                 {
                     string fileName = Path.GetFileName(new Uri(url).LocalPath);
                     string filePath = Path.Combine(Path.GetTempPath(), string.IsNullOrEmpty(fileName) ? "DriverSetup.exe" : fileName);
-                    // DownlodToPC appends, so a file left by an earlier run is removed first.
+                    // A file left by an earlier run is removed first.
                     if (File.Exists(filePath))
                     {
                         File.Delete(filePath);
