@@ -185,11 +185,11 @@ namespace PhoneClean.Utilities.MediaTool
 
             if (header.frameSize == 1)
             {
-                if (frame_data.Count < 8 + position2)
+                if (frame_data.Count < 16 + position2)
                     throw new IOException("Not enough data in box header.");
 
                 header.headerSize += 8u;
-                header.frameSize = frame_data.Mid(position2, 8).ToULong();
+                header.frameSize = frame_data.Mid(position2 + 8, 8).ToULong();
                 position2 += 8;
             }
 
