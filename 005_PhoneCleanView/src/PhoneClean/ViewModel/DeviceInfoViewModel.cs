@@ -235,6 +235,8 @@ namespace PhoneClean.ViewModel
             {
                 Thread threadRefresh = new Thread(new ThreadStart(() =>
                     {
+                        try
+                        {
                         _ipod.RefreshDeviceInfo();
                         Thread.Sleep(100);
                         _deviceinfo = new DeviceInfo();
@@ -257,6 +259,10 @@ namespace PhoneClean.ViewModel
                                 ProgressBarWidth = 0;
                             }
                         }));
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }));
                 threadRefresh.Start();
             }
