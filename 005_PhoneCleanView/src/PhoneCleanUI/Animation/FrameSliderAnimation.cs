@@ -119,8 +119,9 @@ namespace PhoneCleanUI.Animation
             Storyboard.SetTargetProperty(thicknessAnim, new PropertyPath(FrameworkElement.MarginProperty));
 
             storyboard = new Storyboard();
+            Storyboard slideStoryboard = storyboard;
             storyboard.Children.Add(thicknessAnim);
-            storyboard.Completed += new EventHandler(storyboard_Completed);
+            storyboard.Completed += (s, e) => { if (storyboard == slideStoryboard) storyboard_Completed(s, e); };
             // SnapshotAndReplace takes over from any slide still running, starting at its current
             // margin. The last argument makes the storyboard controllable, which lets Remove be
             // called on it later.
