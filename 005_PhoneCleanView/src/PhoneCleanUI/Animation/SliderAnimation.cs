@@ -133,7 +133,7 @@ namespace PhoneCleanUI.Animation
                 ThicknessAnimationUsingKeyFrames buttonAnimation = new ThicknessAnimationUsingKeyFrames();
                 EasingThicknessKeyFrame efk = null;
                 CircleEase circleEase = new CircleEase();
-                efk = new EasingThicknessKeyFrame(targetThick, KeyTime.FromTimeSpan(TimeSpan.FromSeconds(0.5)));
+                efk = new EasingThicknessKeyFrame(targetbtnThick, KeyTime.FromTimeSpan(TimeSpan.FromSeconds(0.5)));
                 efk.EasingFunction = circleEase;
                 buttonAnimation.KeyFrames.Add(efk);
                 Storyboard.SetTargetProperty(buttonAnimation, new PropertyPath(Panel.MarginProperty));
