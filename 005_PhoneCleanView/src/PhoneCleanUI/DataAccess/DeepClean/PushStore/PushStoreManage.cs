@@ -208,10 +208,11 @@ namespace PhoneCleanUI.DataAccess.DeepClean.PushStore
                 {
                     //解析到的推送Model
                     PushMessageModel pushMsgModel = new PushMessageModel();
-                    // If an element is not a Dictionary<string, object>, dict is null and the
-                    // ContainsKey calls below throw. This method is called outside any try block,
-                    // so that exception ends the whole scan.
+                    // An element that is not a Dictionary<string, object> is skipped, since this
+                    // method is called outside any try block.
                     var dict = obj as Dictionary<string, object>;
+                    if (dict == null)
+                        continue;
                     //推送的消息
                     if (dict.ContainsKey("AppNotificationMessage"))
                         pushMsgModel.PushMessage = dict["AppNotificationMessage"] != null ? dict["AppNotificationMessage"].ToString() : "";
