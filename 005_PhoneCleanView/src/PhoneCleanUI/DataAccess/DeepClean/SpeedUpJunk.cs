@@ -42,6 +42,7 @@ namespace PhoneCleanUI.DataAccess.DeepClean
                 DispatcherTimer dispatcherTimer = sender as DispatcherTimer;
                 dispatcherTimer.Stop();
                 this.NoticeScanComplete();
+                return;
             }
             // Each tick adds 25, so progress reads 25, 50, 75, 100 and the stop check passes on
             // the fifth tick, 0.5 s after start. Since 25 divides 100 exactly, the == 100 test is
