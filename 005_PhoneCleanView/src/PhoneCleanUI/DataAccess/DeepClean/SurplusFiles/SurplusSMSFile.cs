@@ -28,6 +28,7 @@ namespace PhoneCleanUI.DataAccess.DeepClean.SurplusFiles
         private IPod _ipod;
         private bool _isHighVersion;
         private string _dbPath = "";
+        private bool _attachmentInfoParseFailed = false;
 
         /// <summary>
         /// Chooses the database layout from the device's OS version. A null device leaves
@@ -624,6 +625,7 @@ namespace PhoneCleanUI.DataAccess.DeepClean.SurplusFiles
         private List<string> QueryChatMessageTable()
         {
             List<string> attachmentGUidList = new List<string>();
+            _attachmentInfoParseFailed = false;
             StringBuilder sqlStr = new StringBuilder();
             sqlStr.Append("SELECT madrid_attachmentInfo FROM message");
             using (SQLiteCommand cmd = new SQLiteCommand(sqlStr.ToString(), _dbConnection))
@@ -664,6 +666,7 @@ namespace PhoneCleanUI.DataAccess.DeepClean.SurplusFiles
                             {                                
                                 ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}",
                                   ex.StackTrace, ex.Message), LogMessager.LogMessageType.ERROR);
+                                _attachmentInfoParseFailed = true;
                             }
                         }
                     }
@@ -681,6 +684,10 @@ namespace PhoneCleanUI.DataAccess.DeepClean.SurplusFiles
             List<string> allAttachmentGuid = QueryAllAttachmentsData();
             //从短信表中查询出来的数据
             List<string> chatmessageList = QueryChatMessageTable();
+            if (_attachmentInfoParseFailed)
+            {
+                return;
+            }
             // With no attachment references found in message, every madrid_attachment row is
             // deleted in the else branch below.
             if (chatmessageList != null && chatmessageList.Count() > 0)
