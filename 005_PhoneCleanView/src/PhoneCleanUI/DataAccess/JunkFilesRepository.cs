@@ -101,7 +101,8 @@ namespace PhoneCleanUI.DataAccess
 
       if (_ipod != null && ScanPathList != null && ScanPathList.Count > 0 && !IsCancel)
       {
-        MessageEvent(LanguageResManager.GetResourceValue("Message_ScanAppJunk_Start"));
+        if (MessageEvent != null)
+            MessageEvent(LanguageResManager.GetResourceValue("Message_ScanAppJunk_Start"));
         
         // Every non-media scan type is run against every app; the media entry is split off and
         // handed on to JunkMediaRepository instead of being scanned here.
@@ -196,10 +197,10 @@ namespace PhoneCleanUI.DataAccess
           if (ScanFilesCompletedEvent != null)
               ScanFilesCompletedEvent(this);
         }
-        else if (AppEntryList == null)
+        else
         {
           string ErrorMessage = LanguageResManager.GetResourceValue("ScanProgress_Error");
-          if (ErrorMessageEvent != null)
+          if (AppEntryList == null && ErrorMessageEvent != null)
               ErrorMessageEvent(ErrorMessage);
 
           if (CompletedEvent != null)
