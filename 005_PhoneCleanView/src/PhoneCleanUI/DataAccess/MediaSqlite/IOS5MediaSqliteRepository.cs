@@ -114,9 +114,8 @@ namespace PhoneCleanUI.DataAccess.MediaSqlite
                     {
                         while (reader.Read())
                         {
-                            // Rows with a null base path are skipped; the location column is not
-                            // checked and a null there ends the read through the catch.
-                            if (!reader.IsDBNull(1))
+                            // Rows with a null base path or a null location are skipped.
+                            if (!reader.IsDBNull(1) && !reader.IsDBNull(2))
                             {
                                 long itemPId = reader.GetInt64(0);
                                 // Path joins base path and location with "/", e.g. "a/b" and
@@ -135,6 +134,7 @@ namespace PhoneCleanUI.DataAccess.MediaSqlite
             }
             catch (System.Exception )
             {          
+                throw;
             }
             finally
             {
