@@ -35,6 +35,28 @@ namespace PhoneCleanUI.Tests
             }
         }
 
+        [Fact]
+        public void OldRadioHistoryWithoutADateIsListedAndTheScanCompletes()
+        {
+            using (TestDevice device = new TestDevice("6.1", new string[0]))
+            {
+                string db = device.Local("Media/Radio/Radio.db");
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(db));
+                Execute(db, "create table ZTRACK (Z_PK integer, ZALBUM text, ZARTIST text, ZTITLE text, ZSTORE_ID integer);"
+                    + "create table ZTRACKHISTORY (Z_PK integer, ZTRACK_STORE_ID integer, ZDATE real, ZSTATION_NAME text);"
+                    + "insert into ZTRACK values (1, 'Album A', 'Artist A', 'Song A', 100), (2, 'Album B', 'Artist B', 'Song B', 200);"
+                    + "insert into ZTRACKHISTORY values (10, 100, 400000000.0, 'Station A'), (11, 200, null, 'Station B');");
+
+                RadioTempJunk junk = new RadioTempJunk();
+                bool completed = false;
+                junk.CompleteEvent += () => completed = true;
+                junk.ScanJunkFilesData(device.Pod);
+
+                Assert.True(completed);
+                Assert.Equal(new[] { "Song A", "Song B" }, junk.RadioHistoryList.Select(r => r.TitleText).OrderBy(t => t));
+            }
+        }
+
         internal static object Execute(string db, string sql)
         {
             using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + db))

@@ -321,8 +321,8 @@ namespace PhoneCleanUI.DataAccess.QuickClean
                                 item.TitleText = objDataReader["ZTITLE"] != null ? objDataReader["ZTITLE"].ToString() : "";
                                 NoticeTipMessage(item.TitleText);
                                 // Column 6 is ZDATE in this SELECT's order, so reordering the
-                                // columns breaks this read. A NULL date throws here.
-                                item.HistoryDate = objDataReader.GetDouble(6);
+                                // columns breaks this read. A NULL date is read as 0.
+                                item.HistoryDate = objDataReader.IsDBNull(6) ? 0 : objDataReader.GetDouble(6);
                                 item.StationName = objDataReader["ZSTATION_NAME"] != null ? objDataReader["ZSTATION_NAME"].ToString() : "";
                                 RadioHistoryList.Add(item);
 
@@ -493,14 +493,15 @@ namespace PhoneCleanUI.DataAccess.QuickClean
             {
                 if (_ipod.FileSystem.FileExists(sourcePath))
                 {
-                    // A missing or failed copy is only logged, so a scan can go on with a partial
-                    // set of files.
+                    // A missing file is skipped. A failed copy clears the database path, so no
+                    // partial set of files is used or written back.
                     _ipod.FileSystem.CopyFileFromDevice(sourcePath, targetPath);
                 }
             }
             catch (Exception)
             {
                 LogMessager.WriteInfo("Copy RadioDB Error!");
+                _localDBPath = "";
             }
         }
 
