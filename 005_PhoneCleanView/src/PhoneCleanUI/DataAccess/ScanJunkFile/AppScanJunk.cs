@@ -31,7 +31,7 @@ namespace PhoneCleanUI.DataAccess.ScanJunkFile
 
         /// <summary>
         /// A null ipod leaves every field unset, and a non-iOS device leaves _iphone null.
-        /// ExecuteScan_AppInfo does not check for this and would fail at the first app connection.
+        /// ExecuteScan_AppInfo then treats every app connection as failed.
         /// </summary>
         public AppScanJunk(CalrivioPodLib.IPod ipod)
         {
@@ -137,7 +137,7 @@ namespace PhoneCleanUI.DataAccess.ScanJunkFile
                     CurrCount++;
                     NoticeProgress();  //显示扫描后文件数和文件大小设备第几个Application和总共几个Application 
                     //少数应用不连接会导致，缓存相关文件获取出现乱码，这里要做处理
-                    if (_iphone.AppConnection(appEntry.AppKey))
+                    if (_iphone != null && _iphone.AppConnection(appEntry.AppKey))
                     {
                         // An AppInfo is created only after a successful connection. Failed apps
                         // are logged and absent from the result.
