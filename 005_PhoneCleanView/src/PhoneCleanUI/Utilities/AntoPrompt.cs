@@ -220,8 +220,11 @@ namespace PhoneCleanUI.Utilities
             else
             {
                 // Reached when no helper process showed up during polling. If pc has already
-                // exited, Kill throws an InvalidOperationException here.
-                pc.Kill();
+                // exited, it is left alone.
+                if (!pc.HasExited)
+                {
+                    pc.Kill();
+                }
                 return UpdateStatueEnum.Failed;
             }
 
@@ -265,12 +268,11 @@ namespace PhoneCleanUI.Utilities
                     doc = XDocument.Load(reader);
                 }
                 IEnumerable<XDocument> XmlSoftnode = null;
-                // This selects the owning document, not the element. So ss is the whole file, and
-                // the later Descendants calls search every newsinfo, not only the one matching the
-                // version.
+                // This wraps the matching element in its own document. So ss holds only the
+                // newsinfo matching the version, and the later Descendants calls search only it.
                 XmlSoftnode = from order in doc.Descendants("newsinfo")
                              where (string)order.Attribute("version") == QueryVersion
-                             select order.Document;
+                             select new XDocument(order);
                 XDocument ss = XmlSoftnode.FirstOrDefault();
                 if (ss != null)
                 {
@@ -278,7 +280,7 @@ namespace PhoneCleanUI.Utilities
                     m_Info.Version = ss.Descendants("newsinfo").Select(node => (string)node.Attribute("version")).FirstOrDefault();
                     IEnumerable<XDocument> XmlSoftDoc = from customer in ss.Descendants("software")
                                                         where (string)customer.Attribute("name") == QueryXmlNodeName
-                                                        select customer.Document;
+                                                        select new XDocument(customer);
                     XDocument resultXml = XmlSoftDoc.FirstOrDefault();
                     if (resultXml == null)
                     {
