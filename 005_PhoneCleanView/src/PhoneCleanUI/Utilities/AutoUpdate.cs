@@ -318,7 +318,7 @@ namespace PhoneCleanUI.Utilities
             if (webResponse != null)
             {
                 Stream stream = webResponse.GetResponseStream();
-                Stream fileStream = new FileStream(FilePath, FileMode.Append, FileAccess.Write, FileShare.Write);
+                Stream fileStream = new FileStream(FilePath, FileMode.Create, FileAccess.Write, FileShare.Write);
 
                 long length = 0;
                 byte[] bytes = new byte[1024];
