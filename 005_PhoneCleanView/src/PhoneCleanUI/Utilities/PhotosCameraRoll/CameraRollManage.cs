@@ -26,15 +26,14 @@ namespace PhoneCleanUI.Utilities.PhotosCameraRoll
         /// <returns></returns>
         private int GetDeviceVersion()
         {
-            // Only the first character is parsed, so "10.x" yields 1, and any version from 10
-            // upward is mis-read. A non-digit gives 0.
+            // The part before the first dot is parsed as the major version. A non-number gives 0.
             int deviceVersion = 0;
             string deviceIOSVersion = _ipod.DeviceInfo.Version;
             if (!string.IsNullOrEmpty(deviceIOSVersion))
             {
                 try
                 {
-                    deviceVersion = Convert.ToInt32(deviceIOSVersion[0].ToString());
+                    deviceVersion = Convert.ToInt32(deviceIOSVersion.Split('.')[0]);
                 }
                 catch (Exception)
                 {
