@@ -651,13 +651,15 @@ namespace PhoneCleanUI.Utilities.PhotosLibrary
                 }
             }
 
-            // Each album adds " OR ...", which assumes a WHERE was already opened by one of the
-            // two keys above.
+            // Each album adds " OR ...", or opens the WHERE itself when neither of the two keys
+            // above did.
             if (PhotoAlbumList != null && PhotoAlbumList.Count > 0)
             {
+                bool hasWhere = CrAlbumKey > 0 || PsAlbumKey > 0;
                 foreach (PhotoAlbumInfo PAInfo in PhotoAlbumList)
                 {
-                    queryAssetsUUID.Append(" OR ");
+                    queryAssetsUUID.Append(hasWhere ? " OR " : " WHERE ");
+                    hasWhere = true;
                     queryAssetsUUID.Append(QueryCmd);
                     queryAssetsUUID.Append(PAInfo.Zkey);
                 }
