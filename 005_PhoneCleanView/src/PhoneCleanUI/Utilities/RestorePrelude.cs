@@ -661,9 +661,9 @@ namespace PhoneCleanUI.Utilities
             bool isReplaceFile = false;
 
             string fileName = "Manifest.mbdb";
-            // Assumes the saved path ends with "Manifest-backup.mbdb"; otherwise Replace changes
-            // nothing and the copy targets the same file.
-            string newMultiRestoreMDBDPath = this._multiRestoreMDBDPath.Replace("Manifest-backup.mbdb", fileName);
+            // Assumes the saved path ends with "Manifest-backup.mbdb" or "Manifest-Duplicate.mbdb";
+            // otherwise Replace changes nothing and the copy targets the same file.
+            string newMultiRestoreMDBDPath = this._multiRestoreMDBDPath.Replace("Manifest-backup.mbdb", fileName).Replace("Manifest-Duplicate.mbdb", fileName);
             try
             {
                 if (File.Exists(newMultiRestoreMDBDPath))
