@@ -128,7 +128,7 @@ namespace PhoneCleanUI.Utilities
             bool status = false;
             SoftwareInfo sowinfo = SoftwareInfo.getInstence();
             string section = sowinfo.ProgramBaseInfo.AppName.ToString();
-            StringBuilder sb = new StringBuilder();
+            StringBuilder sb = new StringBuilder(300);
             string configPath = Path.Combine(CommonTools.GetRoamingCatalogue(), "AppVendorConfig\\ConfigReg.ini");
             if (File.Exists(configPath))
             {
