@@ -148,9 +148,9 @@ namespace PhoneCleanUI.Utilities.VoiceMemos
                         {
                             RecordingModel record = new RecordingModel();
                             // SQLite returns DBNull rather than null for NULL columns, so these
-                            // checks do not prevent a conversion error on a NULL value.
-                            record.Zpk = sdr["Z_PK"] != null ? Convert.ToInt32(sdr["Z_PK"]) : 0;
-                            record.Pid = sdr["ZITUNESPERSISTENTID"] != null ? Int64.Parse(sdr["ZITUNESPERSISTENTID"].ToString()) : 0;
+                            // checks compare against DBNull.Value.
+                            record.Zpk = sdr["Z_PK"] != DBNull.Value ? Convert.ToInt32(sdr["Z_PK"]) : 0;
+                            record.Pid = sdr["ZITUNESPERSISTENTID"] != DBNull.Value ? Int64.Parse(sdr["ZITUNESPERSISTENTID"].ToString()) : 0;
                             decimal cDate = 0;
                             try
                             {
@@ -163,7 +163,7 @@ namespace PhoneCleanUI.Utilities.VoiceMemos
                                 cDate = 0;
                             }
                             record.Zdate = cDate;
-                            double duration = sdr["ZDURATION"] != null ? Convert.ToDouble(sdr["ZDURATION"].ToString()) : 0;
+                            double duration = sdr["ZDURATION"] != DBNull.Value ? Convert.ToDouble(sdr["ZDURATION"].ToString()) : 0;
                             // duration：-1 whether it’s a paused voice
                             if (duration == -1)
                             {
