@@ -522,12 +522,11 @@ namespace PhoneCleanUI.View
             SoftwareInfo softInfo = SoftwareInfo.getInstence();
             string appName = softInfo.ProgramBaseInfo.AppName.ToString();
 
-            StringBuilder buff = new StringBuilder();
+            StringBuilder buff = new StringBuilder(400);
             if (File.Exists(configPath))
             {
                 string KeyName = string.Format("Lang_{0}", "Culture");
-                // The StringBuilder uses its default capacity, while the declared buffer size is
-                // 400 characters.
+                // The StringBuilder capacity matches the declared buffer size of 400 characters.
                 Win32API.GetPrivateProfileString(appName, KeyName, null, buff, 400, configPath);
                 if (buff != null && !string.IsNullOrEmpty(buff.ToString()))
                 {
