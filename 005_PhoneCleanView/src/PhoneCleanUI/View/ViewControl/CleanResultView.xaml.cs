@@ -131,6 +131,11 @@ namespace PhoneCleanUI.View.ViewControl
                     wb.Navigate(new Uri(LikeUrl));
                     wbo.OnSizeLocationChanged();
                 }
+                else
+                {
+                    wbo.Show();
+                    wbo.OnSizeLocationChanged();
+                }
 
 
                 // The share browser is only made when recommendations are off; isLoadBrowser is
