@@ -200,7 +200,6 @@ namespace PhoneCleanUI.View.Window
 		            double left = this.Left + point.X + this.Owner.Left;
 		            double top = this.Top + point.Y + this.Owner.Top;
 		            //构建透明控件
-		            this.wbo = new WebBrowserOverlay(advertBrowsers, left, top);
 		            wbo = new WebBrowserOverlay(advertBrowsers, 0, 0);
 		            wb = wbo.WebBrowser;
 		            wb.Width = width + 50; //这里+50是为了让浏览器控件大一点，让水平垂直滚动条隐藏掉
