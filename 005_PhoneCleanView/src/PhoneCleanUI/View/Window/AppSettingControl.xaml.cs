@@ -48,7 +48,7 @@ namespace PhoneCleanUI.View.Window
                         }
                         // A new ButtonAnimation is made per click, and the handler is detached on
                         // completion so each instance reports only once.
-                        buttonanimation.AnimatinCompletedEvent += buttonanimation_AnimatinCompletedEvent;
+                        new AnimationCompletion(appInfovm, buttonanimation);
                         buttonanimation.StartAnimation(appInfovm.IsNotScan, backImage);
                     }
                 }
@@ -61,6 +61,25 @@ namespace PhoneCleanUI.View.Window
             if (appInfovm != null) appInfovm.ButtonThickness = thickness;
 
             buttonanimation.AnimatinCompletedEvent -= buttonanimation_AnimatinCompletedEvent;
+        }
+
+        private sealed class AnimationCompletion
+        {
+            private readonly AppInfoViewModel vm;
+            private readonly ButtonAnimation animation;
+
+            public AnimationCompletion(AppInfoViewModel vm, ButtonAnimation animation)
+            {
+                this.vm = vm;
+                this.animation = animation;
+                animation.AnimatinCompletedEvent += OnCompleted;
+            }
+
+            private void OnCompleted(Thickness thickness)
+            {
+                if (vm != null) vm.ButtonThickness = thickness;
+                animation.AnimatinCompletedEvent -= OnCompleted;
+            }
         }
     }
 }
