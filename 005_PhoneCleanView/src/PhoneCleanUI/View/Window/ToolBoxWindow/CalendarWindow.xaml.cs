@@ -172,11 +172,14 @@ namespace PhoneCleanUI.View.Window.ToolBoxWindow
         private void TextBlock_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             TextBlock textBlock = sender as TextBlock;
-            // The trimmed text is the URL. Blank or whitespace-only text opens nothing.
+            // The trimmed text is the URL. Only an absolute http or https address opens; any
+            // other text opens nothing.
             string url = textBlock.Text.Trim();
-            if (!string.IsNullOrEmpty(url))
+            Uri uri;
+            if (!string.IsNullOrEmpty(url) && Uri.TryCreate(url, UriKind.Absolute, out uri)
+                && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
             {
-                ToolsHelpeView.OpenURL_shellMethod(url);
+                ToolsHelpeView.OpenURL_shellMethod(uri.AbsoluteUri);
             }
         }
     }
