@@ -217,10 +217,10 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
                 if (checkEnumarable != null && checkEnumarable.Count() > 0)
                 {
                     IEnumerable<AppRemainInfoModel> parentCountChecked = AppRemainVMList.Where(a => a.ParentKey == 0);
-                    // The header box is ticked only when the number of ticked rows equals the
-                    // number of app rows. For example, with 2 apps having 3 files in total and
-                    // every row ticked, 5 ticked rows do not match 2 app rows.
-                    if (checkEnumarable.Count() == parentCountChecked.Count())
+                    // The header box is ticked only when every row, app and file, is ticked.
+                    // For example, with 2 apps having 3 files in total and every row ticked,
+                    // 5 ticked rows match the 5 rows listed.
+                    if (checkEnumarable.Count() == AppRemainVMList.Count)
                     {
                         this.BaseChecked = true;
                     }
