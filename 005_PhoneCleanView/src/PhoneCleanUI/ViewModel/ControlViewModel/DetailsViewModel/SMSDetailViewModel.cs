@@ -162,10 +162,9 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
                     MessageViewModel messageVM = new MessageViewModel();
                     messageVM.MsgItem = msgItem;
                     messageVM.RowID = msgItem.RowId;
-                    // Throws if the chat state is indeterminate (null), because .Value is read on
-                    // an empty nullable.
-                    messageVM.IsChecked = _isChatCheck.Value;
-                    msgItem.IsChecked = _isChatCheck;
+                    // An indeterminate (null) chat state keeps each message's own tick.
+                    messageVM.IsChecked = _isChatCheck ?? msgItem.IsChecked;
+                    msgItem.IsChecked = messageVM.IsChecked;
                     messageVM.MsgText = msgItem.MsgText;
                     messageVM.MsgDate = msgItem.MsgDateText;
                     messageVM.MsgReadDate = msgItem.MsgReadDate;
@@ -398,27 +397,35 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
                 if (ItemVMList.Count() == _msgVMCollection.Count)
                 {
                     AllChecked = true;
-                    // Dereferences _smsDataItem and _smsVM without null checks.
-                    _smsDataItem.IsChecked = true;
-                    _smsVM.ControlAllCheckState();
+                    // The chat record and the list view are updated only when they are present.
+                    if (_smsDataItem != null)
+                        _smsDataItem.IsChecked = true;
+                    if (_smsVM != null)
+                        _smsVM.ControlAllCheckState();
                     return;
                 }
                 else if (ItemVMList.Count() > 0)//不是全部选中，则要取消全选框
                 {
-                    _smsDataItem.IsChecked = null;
-                    _smsVM.ControlAllCheckState();
+                    if (_smsDataItem != null)
+                        _smsDataItem.IsChecked = null;
+                    if (_smsVM != null)
+                        _smsVM.ControlAllCheckState();
                 }
                 else//表示全没选中
                 {
-                    _smsVM.IsAllCheck = false;
-                    _smsDataItem.IsChecked = false;
+                    if (_smsVM != null)
+                        _smsVM.IsAllCheck = false;
+                    if (_smsDataItem != null)
+                        _smsDataItem.IsChecked = false;
                 }
                 AllChecked = false;
             }
             else
             {
-                _smsVM.IsAllCheck = false;
-                _smsDataItem.IsChecked = false;
+                if (_smsVM != null)
+                    _smsVM.IsAllCheck = false;
+                if (_smsDataItem != null)
+                    _smsDataItem.IsChecked = false;
                 AllChecked = false;
             }
         }
