@@ -155,9 +155,9 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
                     foreach (ResourceDataModel resource in resourceList)
                     {
                         WebAppCookieData cookieData = new WebAppCookieData();
-                        // Needs a non-null parent state; a cache arriving with IsChecked null
-                        // throws here.
-                        cookieData.IsChecked = new bool?(ParentWebAppCookie.IsChecked.Value);
+                        // Follows the parent state; a cache arriving with IsChecked null keeps
+                        // each resource's own state.
+                        cookieData.IsChecked = ParentWebAppCookie.IsChecked.HasValue ? new bool?(ParentWebAppCookie.IsChecked.Value) : resource.IsChecked;
                         cookieData.IsChildData = true;
                         cookieData.ResourceId = resource.ResourceId;
                         cookieData.ParentId = ParentWebAppCookie.CacheId;
