@@ -1614,10 +1614,14 @@ namespace PhoneCleanUI.ViewModel
 
                     string value = "";
 
+                    this.IsLastScanEnabled = true;
+                    this.IsLastCleanEnabled = true;
+                    this.IsLastBackupEnabled = true;
+
                     if (CleanRecordData.ContainsKey(recordScan))
                     {
                         // An entry present with an empty value shows the "no record" text, but its
-                        // link keeps its current enabled state.
+                        // link stays enabled.
                         value = CleanRecordData[recordScan].ToString();
                         if (string.IsNullOrEmpty(value))
                         {
