@@ -195,12 +195,11 @@ namespace PhoneCleanUI.ViewModel.ViewControlViewModel
            {
                return this._stateString;
            }
-           // Raises "ScanState", not "StateString", so a binding on StateString does not refresh
-           // when this is set; bindings on ScanState refresh instead.
+           // Raises "StateString", so a binding on StateString refreshes when this is set.
            set
            {
                this._stateString = value;
-               OnPropertyChanged("ScanState");
+               OnPropertyChanged("StateString");
            }
        }
    }
