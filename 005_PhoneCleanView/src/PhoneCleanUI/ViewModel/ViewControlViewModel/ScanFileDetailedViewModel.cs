@@ -231,7 +231,7 @@ namespace PhoneCleanUI.ViewModel.ViewControlViewModel
                             // The header box is ticked only when every item is ticked. For
                             // example, 3 of 4 ticked gives false.
                             var itemsToCheck = AppTempList.FindAll(a => { return a.IsChecked; });
-                            if (itemsToCheck != null && itemsToCheck.Count == AppTempList.Count)
+                            if (isCheckItem && itemsToCheck != null && itemsToCheck.Count == AppTempList.Count)
                                 _isTempCheckBox = true;
                             else
                                 _isTempCheckBox = false;
@@ -327,7 +327,7 @@ namespace PhoneCleanUI.ViewModel.ViewControlViewModel
             if (MarkLeftmargin == 0)
             {
                 var itemsToCheck = MediaList.FindAll(m => { return m.IsChecked; });
-                if (itemsToCheck != null && MediaList.Count == itemsToCheck.Count)
+                if ((isCheckItem || MediaList.Count == 0) && itemsToCheck != null && MediaList.Count == itemsToCheck.Count)
                     _isMediaCheckBox = true;
                 else
                     _isMediaCheckBox = false;
