@@ -291,6 +291,8 @@ namespace PhoneCleanUI.ViewModel.ViewControlViewModel
                             // bodyContent and pathzip. It reads _windowIntPtr and ZipFileOutPut
                             // when it runs, not when it is created.
                             Thread t = new Thread(() => {
+                              try
+                              {
                                 string url = LanguageResManager.GetResourceValue("logfile_url");
                                 // If the native SendMail export returns true, the job is done. If
                                 // it returns false, the code falls back to the user's default mail
@@ -305,14 +307,18 @@ namespace PhoneCleanUI.ViewModel.ViewControlViewModel
                                 // with no escaping. Any "&", "?" or "#" in the localized text
                                 // becomes part of the URI syntax.
                                 string cmdParam = "mailto:" + url + "?" + "subject=" + subject + "&" + "body=" + bodyContent;
-                                // ShellExecute returns a handle value rather than throwing. The
-                                // catch block below only covers exceptions raised while setting up
-                                // the thread, not failures inside it.
+                                // ShellExecute returns a handle value rather than throwing. Failures
+                                // inside the thread are logged by the thread's own catch block.
                                 ShellExecute(_windowIntPtr, "open", cmdParam, pathzip, null, 1);
                                 if (!string.IsNullOrEmpty(ZipFileOutPut))
                                 {
                                     ShellExecute(_windowIntPtr, "open", ZipFileOutPut, null, null, 1);
                                 }
+                              }
+                              catch (Exception threadEx)
+                              {
+                                  LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", threadEx.StackTrace, threadEx.Message));
+                              }
                             });
                             t.Start();
                         }                        
