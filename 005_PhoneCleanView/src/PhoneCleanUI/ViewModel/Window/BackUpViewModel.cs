@@ -432,14 +432,12 @@ namespace PhoneCleanUI.ViewModel.Window
                     {
                         try
                         {
-                            // ProgressVal holds the running total of all reported values, not the
-                            // latest percentage. PercentageVal above shows the raw value.
-                            double newprogressVal = this.ProgressVal + progressval;
-                            // The segment check uses the running sum, not the value just reported.
-                            // A segment lights only when that sum is even and fewer than 50 are
-                            // lit, at most one per event. For example, reports of 2 and 4 give
-                            // sums 2 and 6, and each lights one segment.
-                            if (newprogressVal % 2 == 0 && progressNum < 50)
+                            // ProgressVal holds the latest reported percentage, the same value
+                            // PercentageVal above shows.
+                            double newprogressVal = progressval;
+                            // Each segment stands for 2 percent. Segments are lit until the lit
+                            // count matches the reported value, up to 50.
+                            while (progressNum < 50 && progressNum < (int)(newprogressVal / 2))
                             {
                                 this.ProgressVMList[progressNum].ProgressImage = @"/Resources/Image/BackUpImage/bule.png";
                                 progressNum++;
@@ -951,6 +949,7 @@ namespace PhoneCleanUI.ViewModel.Window
 
         private void SetDeviceShowImage()
         {
+            if (_ipod == null) return;
             string devicename = _ipod.DeviceInfo.ProType;
             // iPad is checked before iPhone, and anything else falls back to the iPod image.
             if (devicename.Contains("iPad"))
