@@ -377,6 +377,8 @@ namespace PhoneCleanUI.ViewModel.Window.RestoreControlViewModel
                     catch (Exception backEx)
                     {
                         LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", backEx.StackTrace, backEx.Message), LogMessager.LogMessageType.Error);
+                        _errorMessage = backEx.Message;
+                        SetGraveErrorMessage(_errorMessage);
                     }
                 }
                 else
@@ -443,7 +445,7 @@ namespace PhoneCleanUI.ViewModel.Window.RestoreControlViewModel
                     // A segment turns blue only when the running sum lands on an even number. With
                     // 10 that happens, and the next of the 50 segments created in CreateProgress
                     // is filled. _progressNum is the index of the next gray segment.
-                    if (_currProgressVal % 2 == 0)
+                    if (_currProgressVal % 2 == 0 && _progressNum < ProgressVMList.Count)
                     {
                         ProgressVMList[_progressNum].ProgressImage = "/Resources/Image/BackUpImage/bule.png";
                         _progressNum++;
@@ -488,7 +490,7 @@ namespace PhoneCleanUI.ViewModel.Window.RestoreControlViewModel
                 IsEmergeError = true;
                 ErrorMsgID = messID;
                 //match the error code
-                if (parms != null && parms.First() != null)
+                if (parms != null && parms.Length > 0 && parms.First() != null)
                 {
                     ErrorCode = parms.First().ToString();
                 }
