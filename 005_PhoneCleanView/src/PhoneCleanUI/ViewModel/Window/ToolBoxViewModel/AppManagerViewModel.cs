@@ -530,8 +530,8 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
             }
         }
         /// <summary>
-        /// Shows its own unowned dialog instead of going through PopNoticeWindow, and it never sets
-        /// isoperating. The all-complete handler still clears the flag.
+        /// Shows its own unowned dialog instead of going through PopNoticeWindow, and it sets
+        /// isoperating before starting the batch. The all-complete handler clears the flag.
         /// </summary>
         public void UnistallSingleApp(AppInfo appinfo)
         {
@@ -547,6 +547,7 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
                     ConfigDataManage manage = ConfigDataManage.CreateInstence();
                     if (manage.FunctionExecuteVerfiy(FunctionType.Toolbox, VerifyType.Clean))
                     {
+                        isoperating = true;
                         List<ApplicationEntry> selectedapps = new List<ApplicationEntry>();
                         Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
