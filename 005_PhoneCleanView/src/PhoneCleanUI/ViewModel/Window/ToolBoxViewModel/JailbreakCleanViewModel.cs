@@ -866,7 +866,10 @@ namespace PhoneCleanUI.ViewModel.Window.ToolBoxViewModel
 
                                     //删除清理文件数据
                                     int itemIndex = FileDataList.IndexOf(item);
-                                    FileDataList.RemoveAt(itemIndex);
+                                    if(itemIndex >= 0)
+                                    {
+                                        FileDataList.RemoveAt(itemIndex);
+                                    }
                                 });
                             }
 
