@@ -183,6 +183,8 @@ namespace PhoneCleanView
             {
                 Thread thread = new Thread(new ThreadStart(() =>
                 {
+                    try
+                    {
                     StringBuilder systemLog = new StringBuilder();
                     EventLog eventLog = new EventLog("Application");
                     EventLogEntryCollection eventEntries = eventLog.Entries;
@@ -206,6 +208,11 @@ namespace PhoneCleanView
                     if (systemLog.Length > 0)
                     {
                         LogMessager.WriteInfo(systemLog.ToString());
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        LogMessager.WriteInfo("WriteSystemLog Exception:" + ex.Message);
                     }
                 }));
                 thread.Start();
