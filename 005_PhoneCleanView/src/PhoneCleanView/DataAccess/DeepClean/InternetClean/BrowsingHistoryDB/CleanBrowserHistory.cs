@@ -426,10 +426,9 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.BrowsingHistoryDB
                     {
                         string sqlFrist = "";
                         string sqlSecond = "";
-                        // When every listed tab is selected, the tables and the id counter are
-                        // emptied; this relies on the list matching the table, since _totalCount
-                        // is the list size, not the row count.
-                        if (listChecked.Count == _totalCount)
+                        // When every listed tab is selected and the list covers every row of the
+                        // table, the tables and the id counter are emptied.
+                        if (listChecked.Count == _totalCount && _totalCount == GetHistoryCount())
                         {
                             sqlFrist = "delete from tabs;delete from browser_windows";
                             sqlSecond = "delete from sqlite_sequence";
