@@ -639,7 +639,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCachesDB
                                 cgModel.Origin = sReader["origin"] == null ? "" : sReader["origin"].ToString();
                                 // Runs a nested query on the same connection while this reader is
                                 // still open.
-                                cgModel.ResourceDataList = ReadWebAppCacheResource(cgModel.GroupsId);
+                                cgModel.ResourceDataList = ReadWebAppCacheResource(cgModel.CacheId);
                                 if (cgModel.ResourceDataList != null && cgModel.ResourceDataList.Count > 0)
                                 {
                                     cgModel.CacheCount = cgModel.ResourceDataList.Count;
@@ -679,7 +679,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCachesDB
                 // one group.
                 sqlBuilder.Append("SELECT a.id,a.url,a.statusCode,a.responseURL,a.mimeType,a.textEncodingName,a.headers,b.id as did,b.data FROM CacheResources as a,CacheResourceData as b where a.data==b.id");
                 sqlBuilder.Append(" and a.id in (SELECT resource FROM CacheEntries WHERE cache in (");
-                // GroupsId is passed here, but the value is matched against CacheEntries.cache.
+                // The cache id passed here is matched against CacheEntries.cache.
                 sqlBuilder.Append(cacheId);
                 sqlBuilder.Append("))");
                 using (SQLiteCommand cmd = new SQLiteCommand(sqlBuilder.ToString(), _webAppCache))
