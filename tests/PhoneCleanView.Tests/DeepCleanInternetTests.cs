@@ -131,6 +131,31 @@ namespace PhoneCleanView.Tests
         }
 
         [Fact]
+        public void Cookies_RemovingAMiddleCookieKeepsTheLaterOnesReadable()
+        {
+            using (DeepCleanDevice device = new DeepCleanDevice())
+            {
+                string path = device.Library("Cookies/Cookies.binarycookies");
+                File.WriteAllBytes(path, CookieFile(Cookie(".a.example", "first", "1"), Cookie(".tracker.example", "id", "123456"), Cookie(".shop.example", "cart", "4")));
+
+                SafariCookieManage manage = new SafariCookieManage(path);
+                CookieModel cookies = manage.ReadBinaryCookieFile();
+                List<CookieContentModel> read = cookies.CookiePageList.Single().CookieContentList;
+                read[0].IsChecked = false;
+                read[2].IsChecked = false;
+                manage.DeletePageCookie(cookies);
+
+                List<CookieContentModel> kept = new SafariCookieManage(path).ReadBinaryCookieFile().CookiePageList.Single().CookieContentList;
+                Assert.Equal(new[] { ".a.example", ".shop.example" }, kept.Select(c => c.UrlText));
+                Assert.Equal(new[] { "1", "4" }, kept.Select(c => c.ValueText));
+                // The page-size table matches the page written: the file less its 12-byte
+                // header and 8-byte trailer.
+                byte[] file = File.ReadAllBytes(path);
+                Assert.Equal(file.Length - 12 - 8, BitConverter.ToInt32(file.Skip(8).Take(4).Reverse().ToArray(), 0));
+            }
+        }
+
+        [Fact]
         public void WebSiteStorage_CheckedSitesLeaveTheBackup()
         {
             using (DeepCleanDevice device = new DeepCleanDevice())

@@ -37,8 +37,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCookieDB
         }
 
         /// <summary>
-        /// Offset of this record from the start of its page, as read from the page's offset table;
-        /// the writer rebuilds that table from it.
+        /// Offset of this record from the start of its page, as read from the page's offset table.
         /// </summary>
         private int _cookieOffset;          //Cookie Offset
 

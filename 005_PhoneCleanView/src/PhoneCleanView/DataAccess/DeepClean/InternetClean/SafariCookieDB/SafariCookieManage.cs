@@ -384,12 +384,19 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCookieDB
 
                 BinaryWriter binaryWriter = new BinaryWriter(stream);
 
-                this.WriteCookieData(binaryWriter, CookieModelItem);
+                try
+                {
+                    this.WriteCookieData(binaryWriter, CookieModelItem);
+                    isSucc = true;
+                }
+                catch (Exception ex)
+                {
+                    isSucc = false;
+                    LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.Error);
+                }
 
                 binaryWriter.Close();
                 stream.Close();
-
-                isSucc = true;
             }
 
             return isSucc;
@@ -436,6 +443,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCookieDB
                 catch (Exception ex)
                 {
                     LogMessager.WriteInfo(String.Format("Stack:{0},Message:{1}", ex.StackTrace, ex.Message));
+                    throw;
                 }
 
             }
@@ -456,15 +464,16 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCookieDB
                 // Size of the page's fixed prefix: header and count (8), the offset table (4 per
                 // cookie) and the trailing 4 bytes. Example: 3 cookies give 24.
                 int length = 8 + CookiePageItem.CookieCount * 4 + 4;
-                // Shift that moves the first remaining record right after the offset table; the
-                // other offsets move by the same amount, so the gaps between records are kept.
-                int firstOffset = CookiePageItem.CookieContentList[0].CookieOffset - length;
+                // The first record starts right after the offset table; records are written
+                // back to back, so each next offset adds the previous record's size.
+                int nextOffset = length;
 
                 foreach (CookieContentModel CookieContentItem in CookiePageItem.CookieContentList)
                 {
                     // Page-internal integers are written with the default little-endian
                     // BinaryWriter, matching ReadInt32 on read.
-                    binaryWriter.Write(CookieContentItem.CookieOffset - firstOffset);
+                    binaryWriter.Write(nextOffset);
+                    nextOffset += CookieContentItem.CookieSize;
                 }
 
                 if (CookiePageItem.UnkonwByte != null && CookiePageItem.UnkonwByte.Length > 0)
@@ -629,7 +638,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCookieDB
                         {
                             CookiePageItem.CookieCount = CookiePageItem.CookieCount - 1;
 
-                            CookiePageItem.PageSize = CookiePageItem.PageSize - CookieContentItem.CookieSize;
+                            CookiePageItem.PageSize = CookiePageItem.PageSize - CookieContentItem.CookieSize - 4;
 
                             CookiePageItem.CookieContentList.Remove(CookieContentItem);
 
