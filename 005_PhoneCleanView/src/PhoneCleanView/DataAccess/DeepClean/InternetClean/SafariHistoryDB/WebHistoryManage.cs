@@ -591,24 +591,12 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariHistoryDB
         #region  Delete History
 
         /// <summary>
-        /// Deletes the file before writing, so if serializing or converting fails the file stays
-        /// deleted and nothing replaces it.
+        /// Deletes the file only once the converted bytes are ready, so if serializing or
+        /// converting fails the original file stays in place.
         /// </summary>
         public bool WriteBinaryHistoryPlist()
         {
             bool ok = true;
-            if (File.Exists(dbPath))
-            {
-                try
-                {
-                    File.Delete(dbPath);
-                }
-                catch (Exception ex)
-                {
-                    LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.ERROR);
-                    ok = false;
-                }
-            }
             if (historydata==null)
             {
                 ok = false;
@@ -628,6 +616,10 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariHistoryDB
                             byte[] bts = this._iphone.FormatPlistFromXMLData(bytesBinaryPlist);
                             if (bts != null && bts.Length != 0)
                             {
+                                if (File.Exists(dbPath))
+                                {
+                                    File.Delete(dbPath);
+                                }
                                 FileStream fstream1 = File.Create(dbPath);
                                 BinaryWriter w1 = new BinaryWriter(fstream1);
                                 w1.Write(bts);
