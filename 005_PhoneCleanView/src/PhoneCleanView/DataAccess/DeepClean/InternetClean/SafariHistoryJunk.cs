@@ -104,6 +104,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean
             if (_isScanData)
             {
                 this.Webhistory.DeepCleanSizeAndCountEvent -= new AbstractDataDB.DeepCleanSizeAndCountHandler(webhistory_WebHistoryCountSizeEvent);
+                this.Webhistory.CleanFailedInfoEvent -= new AbstractDataDB.CleanFailedInfoHandler(this.CleanFailedInfoEvent);
             }
             else
             {
