@@ -29,7 +29,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean
                     && System.IO.File.Exists(_path))
                 {
                     Webmail = new WebEmailHistory(_iphone, _path);
-                    this.CurrScanObj = this.Webhistory;
+                    this.CurrScanObj = this.Webmail;
 
                     Webmail.CallMessageEvent += new AbstractDataDB.CallMessageHandler(Webmail_NoticeMessageEvent);
                     Webmail.DeepCleanSizeAndCountEvent += new AbstractDataDB.DeepCleanSizeAndCountHandler(Webmail_NoticeMailDataEvent);
