@@ -216,9 +216,10 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.CallHistoryDB
                                     foreach (string PhoneNumber in chatModel.AddressList)
                                     {
                                         string ContactName = "";
-                                        if (address.Contains(PhoneNumber))
+                                        TempContactModel match = tempContacts.Find(c => c.ContactAddress.Any(a => a.Contains(PhoneNumber)));
+                                        if (match != null)
                                         {
-                                            ContactName = temp.ContactName;
+                                            ContactName = match.ContactName;
                                         }
                                         if (!string.IsNullOrEmpty(ContactName))
                                         {
@@ -238,6 +239,8 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.CallHistoryDB
                                         // entry.
                                         chatModel.ContactName = sb.ToString().Substring(0, sb.ToString().Length - 1);
                                     }
+                                    IsExist = true;
+                                    break;
                                 }
                                 else
                                 {
