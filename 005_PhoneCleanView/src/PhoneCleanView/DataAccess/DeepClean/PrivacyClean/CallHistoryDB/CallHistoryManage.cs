@@ -765,6 +765,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.CallHistoryDB
             sbcmd.Append(deleteWhereSql);
             sbcmd.Append(")");
 
+            bool deleted = false;
             try
             {
                 using (SQLiteCommand targetCmd = new SQLiteCommand(dbConnection))
@@ -774,6 +775,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.CallHistoryDB
                     // actually deleted.
                     if (targetCmd.ExecuteNonQuery() > 0)
                     {
+                        deleted = true;
                         if (currentVersion != null)
                         {
                             if (currentVersion.Major >= 12)
@@ -802,6 +804,12 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.CallHistoryDB
             catch (Exception e)
             {
                 LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", e.StackTrace, e.Message), LogMessager.LogMessageType.Error);
+                // Only a failed delete is passed on; a failure in the cleanup after the rows are
+                // gone (e.g. the Core Data tables missing on the old schema) is only logged.
+                if (!deleted)
+                {
+                    throw;
+                }
             }
         }
 
@@ -835,8 +843,8 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.CallHistoryDB
                 {
                     string callhandle = "Handle";
                     targetCmd.CommandText = "update Z_PRIMARYKEY set Z_MAX=(select max(Z_PK) from ZHANDLE) where Z_NAME=@Z_NAME";
-                    // The command is reused, so a second AddWithValue call with the same name adds
-                    // another parameter. The parameter bound first is the one that takes effect.
+                    // The command is reused, so its parameters are cleared before the next
+                    // statement binds the same name again.
                     targetCmd.Parameters.AddWithValue("@Z_NAME", callhandle);
                     targetCmd.ExecuteNonQuery();
                 }
@@ -845,6 +853,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.CallHistoryDB
 
             callrecord = "CallRecord";
             targetCmd.CommandText = "update Z_PRIMARYKEY set Z_MAX=(select max(Z_PK) from ZCALLRECORD) where Z_NAME=@Z_NAME";
+            targetCmd.Parameters.Clear();
             targetCmd.Parameters.AddWithValue("@Z_NAME", callrecord);
             targetCmd.ExecuteNonQuery();
 
