@@ -152,9 +152,9 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
 
                         AttchamentSize += AttachmentItem.AttachDetailList.Sum(a => a.FileSize);
                         AttachmentCount += AttachmentItem.AttachDetailList.Count;
-                        // AttchamentSize is the running total so far, not this attachment's own
-                        // sum.
-                        AttachmentItem.AttachmentSize = AttchamentSize;
+                        // Each attachment gets its own sum and count.
+                        AttachmentItem.AttachmentSize = AttachmentItem.AttachDetailList.Sum(a => a.FileSize);
+                        AttachmentItem.AttachmentCount = AttachmentItem.AttachDetailList.Count;
                     }
                 }
             }
