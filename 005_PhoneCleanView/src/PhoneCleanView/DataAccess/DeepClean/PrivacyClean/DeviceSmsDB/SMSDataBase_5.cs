@@ -784,6 +784,10 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
                 // newest-message and msg_pieces updates in the middle of a bulk delete;
                 // CreateTrigger restores them afterwards. RemoveTrigger rethrows if any trigger is
                 // missing, and that exception is not caught here.
+                try
+                {
+                try
+                {
                 RemoveTrigger();
                 bool IsHadChatTableData = true;
                 _currCount = 0;
@@ -853,8 +857,12 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
                 {
                     UpdateSqlite_Sequence_Properties();
                 }
+                }
+                finally
+                {
                 // Triggers are recreated before VACUUM so compaction runs on the restored schema.
                 CreateTrigger();
+                }
                 StringBuilder sqlBuilder = new StringBuilder();
                 sqlBuilder.Append("VACUUM");
                 try
@@ -868,7 +876,11 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
                 {
                     LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.Error);
                 }
+                }
+                finally
+                {
                 CloseDBCon();
+                }
             }
             // Opening and closing again after the close; the same pattern appears in
             // DeleteSafeSMSDBContent.
