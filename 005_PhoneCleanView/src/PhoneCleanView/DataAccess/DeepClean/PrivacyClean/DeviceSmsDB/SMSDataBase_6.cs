@@ -1146,7 +1146,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
                                     // 121: when that byte is 129, the length comes from bytes
                                     // 122-123 via BytesToInt and the text starts at 124. Otherwise
                                     // byte 121 is the length and the text starts at 122.
-                                    if (a != null && a.Length > 100)
+                                    if (a != null && a.Length > 121 && (a[121] != 129 || a.Length > 123))
                                     {
                                         int strNum = 0;
                                         if (a[121] == 129)
@@ -1159,6 +1159,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
                                         {
                                             strNum = a[121];
                                         }
+                                        strNum = Math.Min(strNum, a.Length - (a[121] == 129 ? 124 : 122));
                                         byte[] bsText = new byte[strNum];
                                         if (a[121] == 129)
                                         {
@@ -1427,8 +1428,8 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
                             NoticeProgressEvent(5);
                             foreach (SMSChatModel smsChatItem in RemoveChatList)
                             {
-                                // When skipping, every chat is reported as a failure, but the bulk
-                                // delete below still runs.
+                                // When skipping, every chat is reported as a failure, and the bulk
+                                // delete below does not run.
                                 if (IsSkip)//跳过
                                 {
                                     CleanFailInfo info = new CleanFailInfo();
@@ -1450,6 +1451,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
                                 }
                             }
 
+                            if (!IsSkip)
                             try
                             {
                                 NoticeProgressEvent(25);
@@ -1524,8 +1526,8 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
                                             }
 
                                             // The handle join rows are removed only after the chat
-                                            // row itself was deleted. This clears those handles'
-                                            // links to every chat, not just this one.
+                                            // row itself was deleted. Only those handles' links to
+                                            // chats that no longer exist are cleared.
                                             if (result > 0)
                                             {
                                                 try
@@ -2042,7 +2044,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
             }
             int result = 0;
             StringBuilder sql = new StringBuilder();
-            sql.Append("delete from chat_handle_join where handle_id in (");
+            sql.Append("delete from chat_handle_join where chat_id not in (select ROWID from chat) and handle_id in (");
             sql.Append(sqlWhen);
             sql.Append(")");
             using (SQLiteCommand cmd = new SQLiteCommand(sql.ToString(), dbConnection))
