@@ -34,9 +34,10 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean
             {
                 ConfigureTool config = ConfigureTool.CreateInstence();
                 dbfilePath = config.GetNoteDataBaseFile();
+                NoteAttachmentList = null;
 
-                // With no path or no file, no NoteManage is built and NoteAttachmentList keeps its
-                // earlier value.
+                // With no path or no file, no NoteManage is built and NoteAttachmentList stays
+                // null.
                 if (!string.IsNullOrEmpty(dbfilePath) && File.Exists(dbfilePath))
                 {
                     // Each scan builds a new NoteManage and replaces Note, so handlers attached to
@@ -59,7 +60,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean
                             // here and is handled like a failed query, leaving the list null.
                             System.Version vser = new Version(iphone.DeviceBaseInfo.ProductVersion);
                             // Attachments are queried only on 9.0.0 or later; on older versions
-                            // the list keeps its earlier value.
+                            // the list stays null.
                             if (vser >= new Version("9.0.0"))
                             {
                                 NoteAttachmentList = Note.QueryNoteAttachmentContent();
