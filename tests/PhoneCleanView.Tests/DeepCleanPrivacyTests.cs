@@ -97,5 +97,35 @@ namespace PhoneCleanView.Tests
                 Assert.Equal(1, DeepCleanDevice.Count(path, "ZICNOTEDATA"));
             }
         }
+
+        [Fact]
+        public void NotesMarkedForDeletion_GoButOtherObjectsMarkedSoStay()
+        {
+            using (DeepCleanDevice device = new DeepCleanDevice())
+            {
+                string path = device.Database("Notes/NoteStore.sqlite",
+                    "CREATE TABLE Z_PRIMARYKEY (Z_ENT INTEGER PRIMARY KEY, Z_NAME VARCHAR, Z_SUPER INTEGER, Z_MAX INTEGER);" +
+                    "INSERT INTO Z_PRIMARYKEY VALUES (4, 'ICAttachment', 0, 0), (6, 'ICAttachmentPreviewImage', 0, 0), (9, 'ICFolder', 0, 4), (11, 'ICMedia', 0, 0), (12, 'ICNote', 0, 3), (16, 'ICNoteData', 0, 3), (3, 'ICCloudSyncingObject', 0, 4), (2, 'ICCloudState', 0, 0), (17, 'ICNoteChange', 0, 0);" +
+                    "CREATE TABLE ZICCLOUDSYNCINGOBJECT (Z_PK INTEGER PRIMARY KEY, Z_ENT INTEGER, ZSNIPPET VARCHAR, ZTITLE1 VARCHAR, ZTITLE2 VARCHAR, ZCREATIONDATE1 TIMESTAMP, ZMODIFICATIONDATE1 TIMESTAMP, ZCREATIONDATE TIMESTAMP, ZMODIFICATIONDATE TIMESTAMP, ZIDENTIFIER VARCHAR, ZIDENTIFIER4 VARCHAR, ZNEEDSINITIALFETCHFROMCLOUD INTEGER, ZMARKEDFORDELETION INTEGER, ZNOTEDATA INTEGER, ZFILESIZE INTEGER, ZNOTE INTEGER, ZMEDIA INTEGER, ZFILENAME VARCHAR, ZATTACHMENT INTEGER);" +
+                    "INSERT INTO ZICCLOUDSYNCINGOBJECT (Z_PK, Z_ENT, ZTITLE1, ZTITLE2, ZCREATIONDATE1, ZMODIFICATIONDATE1, ZIDENTIFIER, ZMARKEDFORDELETION, ZNOTEDATA) VALUES (1, 12, 'Bank PIN', NULL, 600000000, 600000000, 'n1', 0, 1), (2, 12, 'Groceries', NULL, 600000100, 600000100, 'n2', 0, 2), (3, 12, 'Old draft', NULL, 600000200, 600000200, 'n3', 1, 3), (4, 9, NULL, 'Recipes', 600000300, 600000300, 'f1', 1, NULL);" +
+                    "CREATE TABLE ZICNOTEDATA (Z_PK INTEGER PRIMARY KEY, ZNOTE INTEGER, ZDATA BLOB);" +
+                    "INSERT INTO ZICNOTEDATA VALUES (1, 1, NULL), (2, 2, NULL), (3, 3, NULL);" +
+                    "CREATE TABLE ZICCLOUDSTATE (Z_PK INTEGER PRIMARY KEY, ZCLOUDSYNCINGOBJECT INTEGER);" +
+                    "CREATE TABLE ZICNOTECHANGE (Z_PK INTEGER PRIMARY KEY);" +
+                    "CREATE TABLE Z_4PREVIEWIMAGES (Z_4ATTACHMENTS INTEGER, Z_5PREVIEWIMAGES INTEGER);");
+
+                NoteManage manage = new NoteManage(device.Phone, path);
+                List<NoteModel> notes = manage.QueryData();
+                Assert.Equal(new[] { "Bank PIN", "Groceries" }, notes.Select(n => n.Title));
+                notes[0].IsCheck = true;
+                manage.DeleteNoteDBContent(notes);
+
+                // The note already marked for deletion goes with the checked one; the folder
+                // (another entity) marked so stays.
+                Assert.Equal(0, DeepCleanDevice.Count(path, "ZICCLOUDSYNCINGOBJECT WHERE Z_PK IN (1, 3)"));
+                Assert.Equal(1, DeepCleanDevice.Count(path, "ZICCLOUDSYNCINGOBJECT WHERE Z_PK = 4"));
+                Assert.Equal(1, DeepCleanDevice.Count(path, "ZICCLOUDSYNCINGOBJECT WHERE Z_PK = 2"));
+            }
+        }
     }
 }

@@ -55,7 +55,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
 
             // Databases from 9.0.0 on use the ZICCLOUDSYNCINGOBJECT layout. Older ones use ZNOTE
             // and ZNOTEBODY.
-            if (_iosVersion >= new System.Version("9.0.0"))
+            if (_iosVersion.Major >= 9)
             {
                 listNotes = QueryHightDB();
             }
@@ -979,7 +979,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
             List<NoteModel> list = new List<NoteModel>();
             if (OpenDBCon())
             {                
-                if (_iosVersion >= new System.Version("9.0.0"))
+                if (_iosVersion.Major >= 9)
                 {
                     QueryTablePragma("ZICCLOUDSYNCINGOBJECT");
                     QueryHightDeleteData(list);
@@ -1429,7 +1429,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                 {
                     _currCount = 0;
                     _totalCount = noteList.Count;
-                    if (_iosVersion >= new System.Version("9.0.0"))
+                    if (_iosVersion.Major >= 9)
                     {
                         CommonDeleteHightData(noteList);
                     }
@@ -1542,7 +1542,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
             List<int> deleteIds = new List<int>();
             StringBuilder sqlString = new StringBuilder();
 
-            using (SQLiteCommand cmd = new SQLiteCommand(string.Format(@"SELECT Z_PK from ZICCLOUDSYNCINGOBJECT where ZMARKEDFORDELETION=1 AND Z_ENT =9"),
+            using (SQLiteCommand cmd = new SQLiteCommand(string.Format(@"SELECT Z_PK from ZICCLOUDSYNCINGOBJECT where ZMARKEDFORDELETION=1 AND Z_ENT =(select Z_ENT FROM Z_PRIMARYKEY WHERE Z_NAME='ICNote')"),
                 dbConnection))
             {
                 using (var reader = cmd.ExecuteReader())
@@ -1638,7 +1638,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
             int resultNum = 0;
 
             string MMSTable = "";
-            if (_iosVersion >= new System.Version("9.0.0"))
+            if (_iosVersion.Major >= 9)
             {
                 MMSTable = "ZICCLOUDSYNCINGOBJECT";
             }
@@ -1690,9 +1690,12 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                         cmd.ExecuteNonQuery();
                     }
 
-                    // Z_MAX in Z_PRIMARYKEY is reset to the current highest Z_PK of each table
-                    // after the delete.
-                    UpdateHigthPrimerKey(cmd);
+                    // On the newer layout, Z_MAX in Z_PRIMARYKEY is reset to the current highest
+                    // Z_PK of each table after the delete.
+                    if (_iosVersion.Major >= 9)
+                    {
+                        UpdateHigthPrimerKey(cmd);
+                    }
                 }
             }
             catch (Exception ex)
