@@ -306,8 +306,9 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.VoiceMailDB
             }
             catch (Exception e)
             {
-                // SQL errors are only logged, so the caller still counts the item as cleaned.
+                // SQL errors are logged and passed on, so the caller reports the item as failed.
                 ToolsHelper.SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", e.StackTrace, e.Message), ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
+                throw;
             }
         }
 
