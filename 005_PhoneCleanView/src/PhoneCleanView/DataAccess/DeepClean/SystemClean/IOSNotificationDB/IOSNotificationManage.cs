@@ -137,10 +137,12 @@ namespace PhoneCleanView.DataAccess.DeepClean.SystemClean.IOSNotificationDB
             if (NotificationlistGroup != null && NotificationlistGroup.Count > 0) {
                 foreach (object nitem in NotificationlistGroup) {
                     PushMessageModel pushmsgItem = new PushMessageModel();
-                    // The cast result is used without a null check. An element that is not a
-                    // dictionary throws, and the caller catches only the decoding step, not this
-                    // one.
+                    // An element that is not a dictionary is passed over, since the caller catches
+                    // only the decoding step, not this one.
                     Dictionary<string, object> dic = nitem as Dictionary<string, object>;
+                    if (dic == null) {
+                        continue;
+                    }
                     if (dic.ContainsKey("AppNotificationMessage")) {
                         pushmsgItem.PushMessage = dic["AppNotificationMessage"] != null ? dic["AppNotificationMessage"].ToString() : "";
                     }
