@@ -134,10 +134,11 @@ namespace PhoneCleanView.DataAccess.DeepClean.SystemClean.IOSNotificationDB
                 throw new Exception("unknown className.");
             }
 
-            // Unlisted class names, NSString among them, yield null. Their values are then dropped
+            // Unlisted class names yield null. Their values are then dropped
             // by the callers, which skip nulls.
             switch (className) {
                 case "NSMutableArray":
+                case "NSArray":
                     obj = AnalyzeContentToArray(dictionary);
                     break;
                 case "NSMutableDictionary":
@@ -148,7 +149,12 @@ namespace PhoneCleanView.DataAccess.DeepClean.SystemClean.IOSNotificationDB
                     obj = AnalyzeContentToDate(dictionary);
                     break;
                 case "NSMutableData":
+                case "NSData":
                     obj = AnalyzeContentToNSData(dictionary);
+                    break;
+                case "NSMutableString":
+                case "NSString":
+                    obj = dictionary.ContainsKey("NS.string") ? dictionary["NS.string"] : null;
                     break;
             }
 
