@@ -62,6 +62,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.InvalidData
             abstractDeviceJunk.CaptureProgressEvent -= deviceJunk_CaptureProgressEvent;
             abstractDeviceJunk.CaptureMessageEvent -= deviceJunk_CaptureMessageEvent;
             abstractDeviceJunk.CaptureFileCountSizeEvent -= deviceJunk_CaptureFileCountSizeEvent;
+            abstractDeviceJunk.CaptureFileCountSizeEvent -= deviceJunk_CleanFileCountSizeEvent;
             abstractDeviceJunk.CaptureScanFileTotalCountEvent -= deviceJunk_CaptureScanFileTotalCountEvent;
             abstractDeviceJunk.CompleteEvent -= deviceJunk_CompleteEvent;
         }
@@ -86,7 +87,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.InvalidData
             this.FileSize = this.FileSize + fileSize;
             this.FileTotalCount = this.FileCount;
 
-            NoticeFileCountAndSize(fileCount, 0, this.FileSize);
+            NoticeFileCountAndSize(this.FileCount, 0, this.FileSize);
         }
 
         /// <summary>
