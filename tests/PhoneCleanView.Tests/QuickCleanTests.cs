@@ -98,6 +98,22 @@ namespace PhoneCleanView.Tests
         }
 
         [Fact]
+        public void InvalidData_MusicWithoutWalFile_IsCheckedAgainstTheLibrary()
+        {
+            using (QuickCleanDevice device = new QuickCleanDevice())
+            {
+                device.MediaLibrary();
+                // After a checkpoint the phone keeps no -wal file beside the library.
+                System.IO.File.Delete(device.Path("Media/iTunes_Control/iTunes/MediaLibrary.sqlitedb-wal"));
+                device.File("Media/iTunes_Control/Music/F00/orphan.mp3", "orphan");
+
+                AbstractDeviceJunk invalid = device.Scan("InvalidData.InvalidDataJunk").Single();
+
+                Assert.Equal(new[] { "/iTunes_Control/Music/F00/orphan.mp3" }, invalid.ScanFileList.Select(f => f.FilePath));
+            }
+        }
+
+        [Fact]
         public void Photos_CachesArtworkOtherTrashAndEdited_AreFoundAndRemovedFromDeviceAndDatabase()
         {
             using (QuickCleanDevice device = new QuickCleanDevice())

@@ -34,6 +34,8 @@ namespace PhoneCleanView.DataAccess.QuickClean.InvalidData
             _mediaDBPath = new List<string>();
             if (OpenDBCon())
             {
+                try
+                {
                 if (CheckTableExist("item"))
                 {
                     LogMessager.WriteInfo("--------------Query MediaDB Datas---------------");
@@ -73,7 +75,16 @@ namespace PhoneCleanView.DataAccess.QuickClean.InvalidData
                         }
                     }
                 }
-                CloseDBCon();
+                }
+                catch (Exception ex)
+                {
+                    LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.Error);
+                    _mediaDBPath = null;
+                }
+                finally
+                {
+                    CloseDBCon();
+                }
             }
             LogMessager.WriteInfo("--------------Query MediaDB Datas End---------------");
         }
@@ -181,16 +192,18 @@ namespace PhoneCleanView.DataAccess.QuickClean.InvalidData
             string _sourceWAL = "/iTunes_Control/iTunes/MediaLibrary.sqlitedb-wal";
             string _sourceSHM = "/iTunes_Control/iTunes/MediaLibrary.sqlitedb-shm";
 
-            // The database, its -wal and its -shm file must all exist and are copied together,
-            // because committed rows can still sit in the WAL file. If any one is missing, no list
-            // is loaded and every scanned file counts as invalid.
-            if (_iphone.ItemExists(_sourceDBPath)&&_iphone.ItemExists(_sourceWAL) && _iphone.ItemExists(_sourceSHM))
+            // The database is copied together with its -wal and -shm files when they exist,
+            // because committed rows can still sit in the WAL file. If the database is missing or
+            // cannot be copied, no list is loaded and the folder is not scanned.
+            if (_iphone.ItemExists(_sourceDBPath))
             {
                 try
                 {
                     _iphone.CopyFileFromDevice(_sourceDBPath, _localDBPath);
-                    _iphone.CopyFileFromDevice(_sourceWAL, _localWAL);
-                    _iphone.CopyFileFromDevice(_sourceSHM, _localSHM);
+                    if (_iphone.ItemExists(_sourceWAL))
+                        _iphone.CopyFileFromDevice(_sourceWAL, _localWAL);
+                    if (_iphone.ItemExists(_sourceSHM))
+                        _iphone.CopyFileFromDevice(_sourceSHM, _localSHM);
                     _ExistsDB = true;
                 }
                 catch (Exception e)
@@ -225,8 +238,11 @@ namespace PhoneCleanView.DataAccess.QuickClean.InvalidData
                     if (CheckMediaDB())
                     {
                         QueryMediaDBData();
+                        if (_mediaDBPath != null)
+                        {
+                            ScanDirectoryInfo(_scanPath);
+                        }
                     }
-                    ScanDirectoryInfo(_scanPath);
                 }
             }
             NoticeScanComplete();
