@@ -114,6 +114,20 @@ namespace PhoneCleanView.Tests
         }
 
         [Fact]
+        public void InvalidData_PhotoLibraryWithoutAssetTable_ReportsNoPhoto()
+        {
+            using (QuickCleanDevice device = new QuickCleanDevice())
+            {
+                device.Sql("Media/PhotoData/Photos.sqlite", "CREATE TABLE Z_METADATA(Z_VERSION INTEGER)");
+                device.File("Media/DCIM/100APPLE/IMG_0001.JPG", "photo");
+
+                AbstractDeviceJunk invalid = device.Scan("InvalidData.InvalidDataJunk").Single();
+
+                Assert.Empty(invalid.ScanFileList);
+            }
+        }
+
+        [Fact]
         public void Photos_CachesArtworkOtherTrashAndEdited_AreFoundAndRemovedFromDeviceAndDatabase()
         {
             using (QuickCleanDevice device = new QuickCleanDevice())

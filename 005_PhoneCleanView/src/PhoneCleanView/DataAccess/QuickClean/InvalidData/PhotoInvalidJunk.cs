@@ -30,8 +30,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.InvalidData
         private void QueryPhotoDBData()
         {
             // Rebuilt on every call. If the database cannot be opened or the asset table is
-            // missing, the list stays empty, and every photo-extension file found is then treated
-            // as invalid.
+            // missing, the list stays empty, and no file is then treated as invalid.
             _photoDBPath = new List<string>();
             if (OpenDBCon())
             {
@@ -374,8 +373,8 @@ namespace PhoneCleanView.DataAccess.QuickClean.InvalidData
             }
             if (!string.IsNullOrEmpty(syncFilePath))
             {
-                // An empty list means nothing can be matched, so every photo path is reported
-                // invalid.
+                // An empty list means the database could not be read, so no photo path is
+                // reported invalid.
                 if (_photoDBPath != null && _photoDBPath.Count > 0)
                 {
                     foreach (string iphonePath in _photoDBPath)
@@ -389,7 +388,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.InvalidData
                 }
                 else
                 {
-                    bresult = true;
+                    bresult = false;
                 }
             }
             else
