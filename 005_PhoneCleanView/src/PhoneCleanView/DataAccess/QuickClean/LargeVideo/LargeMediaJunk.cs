@@ -770,6 +770,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.LargeVideo
                                 else
                                 {
                                     transaction.Rollback(); 
+                                    RemoveVideoList.Clear();
                                 }
                             }
                             //复制数据库与别的文件后再关闭数据库
