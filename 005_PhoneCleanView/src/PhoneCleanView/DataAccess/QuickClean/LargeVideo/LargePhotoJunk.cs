@@ -182,7 +182,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.LargeVideo
                                         break;
                                     }
                                     var assetid = reader["assetID"] != null ? Convert.ToInt32(reader["assetID"]) : 0;
-                                    var addtionid = reader["addtionID"] != null ? Convert.ToInt32(reader["addtionID"]) : 0;
+                                    var addtionid = reader["addtionID"] != DBNull.Value ? Convert.ToInt32(reader["addtionID"]) : 0;
                                     var filename = reader["ZFILENAME"] != null ? reader["ZFILENAME"].ToString() : "";
                                     var filedir = reader["ZDIRECTORY"] != null ? reader["ZDIRECTORY"].ToString() : "";
                                     double videolen = 0;
@@ -192,7 +192,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.LargeVideo
                                         // NULL gives a length of 0.
                                         videolen = reader["ZDURATION"] != DBNull.Value ? double.Parse(reader["ZDURATION"].ToString()) : 0;
                                     }
-                                    var filesize = reader["ZORIGINALFILESIZE"] != null ? long.Parse(reader["ZORIGINALFILESIZE"].ToString()) : 0;
+                                    var filesize = reader["ZORIGINALFILESIZE"] != DBNull.Value ? long.Parse(reader["ZORIGINALFILESIZE"].ToString()) : 0;
                                     // A row needs both a directory and a file name to form a
                                     // device path such as "/DCIM/100APPLE/IMG_0001.MOV".
                                     if (!string.IsNullOrEmpty(filename) && !string.IsNullOrEmpty(filedir))
