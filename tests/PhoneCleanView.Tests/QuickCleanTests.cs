@@ -128,6 +128,22 @@ namespace PhoneCleanView.Tests
         }
 
         [Fact]
+        public void ArtworkCaches_FilesInSubfolders_AreListedOnceAndCleaned()
+        {
+            using (QuickCleanDevice device = new QuickCleanDevice())
+            {
+                device.File("Media/iTunes_Control/iTunes/Artwork/Caches/320x320/a/c2.jpg", "art2");
+
+                AbstractDeviceJunk artwork = device.Scan("PhotoClean.ArtworkCachesJunk").Single();
+
+                Assert.Equal(1, artwork.FileCount);
+                Assert.Equal(4, artwork.FileSize);
+                Clean(new[] { artwork });
+                Assert.False(device.Exists("Media/iTunes_Control/iTunes/Artwork/Caches/320x320/a/c2.jpg"));
+            }
+        }
+
+        [Fact]
         public void Photos_CachesArtworkOtherTrashAndEdited_AreFoundAndRemovedFromDeviceAndDatabase()
         {
             using (QuickCleanDevice device = new QuickCleanDevice())

@@ -63,7 +63,8 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                         {
                             continue;
                         }
-                        List<IPhoneFileInfo> folderlist = ScanDirectoryInfo(_scanPath, true);
+                        _folderPath.Add(_scanPath);
+                        List<IPhoneFileInfo> folderlist = ScanDirectoryInfo(_scanPath, false);
                         if (folderlist == null || folderlist.Count <= 0)
                             continue;
                         ArtworkList.AddRange(folderlist);
