@@ -144,6 +144,24 @@ namespace PhoneCleanView.Tests
         }
 
         [Fact]
+        public void FilteredPhoto_OriginalAndEditChecked_RemovesItsOwnAssetRow()
+        {
+            using (QuickCleanDevice device = new QuickCleanDevice())
+            {
+                device.Photos();
+
+                AbstractDeviceJunk filter = device.Scan("PhotoClean.FilterPhotoJunk").Single();
+                filter.PhotoCleanDatas.Single().IsThumCheck = true;
+                Clean(new[] { filter });
+                RestorePhotos(device);
+
+                Assert.False(device.Exists("Media/DCIM/100APPLE/IMG_0006.JPG"));
+                Assert.Equal(0, device.Count("Media/PhotoData/Photos.sqlite", "ZASSET WHERE Z_PK = 6"));
+                Assert.Equal(5, device.Count("Media/PhotoData/Photos.sqlite", "ZASSET"));
+            }
+        }
+
+        [Fact]
         public void Photos_CachesArtworkOtherTrashAndEdited_AreFoundAndRemovedFromDeviceAndDatabase()
         {
             using (QuickCleanDevice device = new QuickCleanDevice())

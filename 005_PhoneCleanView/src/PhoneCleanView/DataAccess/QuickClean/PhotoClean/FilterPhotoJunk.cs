@@ -902,7 +902,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                     if (imgWidth > 256)
                     {
                         converImage.DecodePixelWidth = 256;
-                        converImage.DecodePixelHeight = (int)(imgHeight * (342 / imgWidth));
+                        converImage.DecodePixelHeight = (int)(imgHeight * (256 / imgWidth));
                     }
                 }
                 else if (imgHeight > 342)
@@ -1056,17 +1056,17 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                     ////影响ZT_ZPERSON_ZFACECOUNT_ZDETECTEDFACE_ZPERSON_UPDATE_INCREMENT
                     int a14 = ZT_ZPERSON_ZFACECOUNT_ZDETECTEDFACE_ZPERSON_UPDATE_INCREMENT_Trigger(command, true);
 
-                    // The attribute row and the asset row are both keyed by the same Zpk value.
-                    // That value is column 0 of the scan query, which is b.Z_PK.
+                    // The attribute row is keyed by the Zpk value and the asset row by the Asset value.
+                    // Zpk is column 0 of the scan query, which is b.Z_PK.
                     string deleteSql = @"delete from ZADDITIONALASSETATTRIBUTES  WHERE Z_PK = @Z_PK";
                     command.CommandText = deleteSql;
                     command.Parameters.AddWithValue("@Z_PK", photoEntity.Zpk);
                     count = command.ExecuteNonQuery();
                     LogMessager.WriteInfo("delete 1:" + count.ToString());
 
-                    string deleteSql2 = @"delete from ZASSET  WHERE Z_PK = @Z_PK ";
+                    string deleteSql2 = @"delete from ZASSET  WHERE Z_PK = @ZASSET_PK ";
                     command.CommandText = deleteSql2;
-                    command.Parameters.AddWithValue("@Z_PK", photoEntity.Zpk);
+                    command.Parameters.AddWithValue("@ZASSET_PK", photoEntity.Asset);
                     count = command.ExecuteNonQuery();
                     LogMessager.WriteInfo("delete 2:" + count.ToString());
 
@@ -1173,9 +1173,9 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                     count = command.ExecuteNonQuery();
                     LogMessager.WriteInfo("delete 1:" + count.ToString());
 
-                    string deleteSql2 = @"delete from ZGENERICASSET  WHERE Z_PK = @Z_PK ";
+                    string deleteSql2 = @"delete from ZGENERICASSET  WHERE Z_PK = @ZASSET_PK ";
                     command.CommandText = deleteSql2;
-                    command.Parameters.AddWithValue("@Z_PK", photoEntity.Zpk);
+                    command.Parameters.AddWithValue("@ZASSET_PK", photoEntity.Asset);
                     count = command.ExecuteNonQuery();
                     LogMessager.WriteInfo("delete 2:" + count.ToString());
 
