@@ -36,9 +36,14 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                         if (deviceFileStream != null && deviceFileStream.Length > 0)
                         {
                             byte[] deviceFileBuffer = new byte[deviceFileStream.Length];
-                            // A single Read may return fewer bytes than asked, so the tail of the
-                            // buffer can stay zero for a large file.
-                            deviceFileStream.Read(deviceFileBuffer, 0, deviceFileBuffer.Length);
+                            // A single Read may return fewer bytes than asked, so reading repeats
+                            // until the buffer is full or the stream ends.
+                            int totalRead = 0;
+                            int bytesRead;
+                            while (totalRead < deviceFileBuffer.Length && (bytesRead = deviceFileStream.Read(deviceFileBuffer, totalRead, deviceFileBuffer.Length - totalRead)) > 0)
+                            {
+                                totalRead += bytesRead;
+                            }
 
                             using (MemoryStream ms = new MemoryStream(deviceFileBuffer))
                             {
