@@ -294,10 +294,12 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                             NoticeFileCountAndSize(checkedFiles.Count, 0, cleanFileSize);
                             if (isSucceed)
                             {
-                                // This deletes the last partial batch. Its return value is not
-                                // checked, so the commit below runs whatever it returns.
-                                photoDBTool.DeletePhotos(_dbConnection, assetsBuilder, addAssetsBuilder, this._version);
-                                trans.Commit();
+                                // This deletes the last partial batch. A result of -1 rolls the
+                                // transaction back instead of committing it.
+                                if (photoDBTool.DeletePhotos(_dbConnection, assetsBuilder, addAssetsBuilder, this._version) == -1)
+                                    trans.Rollback();
+                                else
+                                    trans.Commit();
                             }
                             else
                             {
