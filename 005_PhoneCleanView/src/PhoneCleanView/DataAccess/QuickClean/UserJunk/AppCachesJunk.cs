@@ -32,6 +32,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.UserJunk
             var appcachResult = Abstractscan.ExecuteScan_AppInfo(appCachesPath);
 
             //扫描结果存储
+            this.ScanAppResult = null;
             if (appcachResult != null && appcachResult.Count > 0)
             {
                 //先筛选出不为0的应用程序
