@@ -59,9 +59,9 @@ namespace PhoneCleanView.DataAccess.QuickClean.UserJunk
         //实时扫描获取信息
         void Abstractscan_ScanFileInfoEvent(int fileCount, int suspectCount, long fileSize)
         {
-            // CleanFailCount is set to the same reported file count on every update, during
+            // CleanFailCount follows the number of files recorded as failed to clean, during
             // scanning as well as cleaning.
-            this.CleanFailCount = fileCount;
+            this.CleanFailCount = CleanFailedList != null ? CleanFailedList.Count : 0;
             FileCount = fileCount;
             FileSize = fileSize;
             NoticeFileCountAndSize(fileCount, suspectCount, fileSize);
