@@ -293,7 +293,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.UserJunk
                                 NoticeTipMessage(rhm.TitleText);
                                 // Read by ordinal 6, which is ZDATE in the select list above;
                                 // reordering the columns breaks this.
-                                rhm.HistoryDate = reader.GetDouble(6);
+                                rhm.HistoryDate = reader.IsDBNull(6) ? 0 : reader.GetDouble(6);
                                 rhm.StationName = reader["ZSTATION_NAME"] != null ? reader["ZSTATION_NAME"].ToString() : "";
                                 RadioHistoryList.Add(rhm);
 
