@@ -162,6 +162,29 @@ namespace PhoneCleanView.Tests
         }
 
         [Fact]
+        public void Scan_ItemThatCannotBeCreated_IsPassedOverAndTheScanCompletes()
+        {
+            using (QuickCleanDevice device = new QuickCleanDevice())
+            {
+                device.File("Media/Downloads/part.tmp", "12345");
+                List<ScanItemModel> list = new List<ScanItemModel>
+                {
+                    new ScanItemModel { ClassName = "UserJunk.NoSuchJunk", AssemblyPath = "PhoneCleanView.DataAccess.QuickClean.UserJunk.NoSuchJunk" },
+                    new ScanItemModel { ClassName = "UserJunk.DownloadTempJunk", AssemblyPath = "PhoneCleanView.DataAccess.QuickClean.UserJunk.DownloadTempJunk" }
+                };
+                List<AbstractDeviceJunk> scanned = new List<AbstractDeviceJunk>();
+                bool complete = false;
+                ScanDeviceData scan = new ScanDeviceData(list, device.Phone);
+                scan.ScanItemCompleteEvent += (model, junk) => scanned.Add(junk);
+                scan.ScanCompleteEvnet += () => complete = true;
+                scan.LoopScan();
+
+                Assert.True(complete);
+                Assert.Equal(5, scanned.Single().FileSize);
+            }
+        }
+
+        [Fact]
         public void Photos_CachesArtworkOtherTrashAndEdited_AreFoundAndRemovedFromDeviceAndDatabase()
         {
             using (QuickCleanDevice device = new QuickCleanDevice())

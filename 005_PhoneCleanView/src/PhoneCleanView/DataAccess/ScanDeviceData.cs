@@ -142,11 +142,24 @@ namespace PhoneCleanView.DataAccess
                 catch (Exception ex)
                 {
                     LogMessager.WriteInfo("Stack Error:" + ex.StackTrace + "，Error Message:" + ex.Message);
+                    deviceJunk_CompleteEvent();
                 }
             }
             else
             {
                 LogMessager.WriteInfo("Assembly Load " + currProgramName + " CreateInstance " + _scanItemModel.AssemblyPath + " Failed.");
+                if (_isStop || _scanIndex == (_classNameList.Count - 1))
+                {
+                    if (ScanCompleteEvnet != null)
+                    {
+                        ScanCompleteEvnet();
+                    }
+                }
+                else
+                {
+                    _scanIndex++;
+                    LoopScan();
+                }
             }
 
         }
