@@ -161,6 +161,30 @@ namespace PhoneCleanView.Tests
             Assert.True(((Dictionary<string, object>)reread.AllCalendarsDic["c2"]).ContainsKey(CalendarsManager.DOMAIN_CALENDARS_EVENT));
         }
 
+        [Fact]
+        public void CalendarAlarm_IsAttachedOnlyToItsOwnEvent()
+        {
+            WriteSync("com.apple.Calendars",
+                new Dictionary<string, object> { { "c1", Record(CalendarsManager.DOMAIN_CALENDAR, "title", "Home") } },
+                new Dictionary<string, object>
+                {
+                    { "e1", Record(CalendarsManager.DOMAIN_CALENDARS_EVENT, "calendar", Ids("c1"), "summary", "Dentist") },
+                    { "e2", Record(CalendarsManager.DOMAIN_CALENDARS_EVENT, "calendar", Ids("c1"), "summary", "Lunch") }
+                },
+                new Dictionary<string, object>
+                {
+                    { "a1", Record(CalendarsManager.DOMAIN_CALENDARS_DISPLAYALARM, "owner", Ids("e1"), "triggerduration", 600) }
+                });
+
+            CalendarsManager manager = new CalendarsManager(new IPhone(_device));
+            manager.OpenMobileSync();
+            manager.QueryAllCalendars();
+            manager.CloseMobileSync();
+            Dictionary<string, object> events = (Dictionary<string, object>)((Dictionary<string, object>)manager.AllCalendarsDic["c1"])[CalendarsManager.DOMAIN_CALENDARS_EVENT];
+            Assert.True(((Dictionary<string, object>)events["e1"]).ContainsKey(CalendarsManager.DOMAIN_CALENDARS_DISPLAYALARM));
+            Assert.False(((Dictionary<string, object>)events["e2"]).ContainsKey(CalendarsManager.DOMAIN_CALENDARS_DISPLAYALARM));
+        }
+
         private static void Exec(string file, params string[] sql)
         {
             using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + file + ";Version=3;"))

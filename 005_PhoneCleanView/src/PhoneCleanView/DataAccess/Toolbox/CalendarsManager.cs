@@ -231,9 +231,10 @@ namespace PhoneCleanView.DataAccess.Toolbox
                         }
                         else
                         {
+                            List<Object> ownerIDs = null;
                             if (tempInfoDic1.ContainsKey(ITEM_OWNER_KEY))
                             {
-                                List<Object> ownerIDs = (List<Object>)tempInfoDic1[ITEM_OWNER_KEY];
+                                ownerIDs = (List<Object>)tempInfoDic1[ITEM_OWNER_KEY];
                             }
                             foreach (var calID in AllCalendarsDic.Keys)
                             {
@@ -253,7 +254,7 @@ namespace PhoneCleanView.DataAccess.Toolbox
                                         foreach (string refv in keysList)
                                         {
                                             Dictionary<string, object> dicEvenInfo = (Dictionary<string, object>)evenIDInfoDic[refv];
-                                            if (dicEvenInfo != null)
+                                            if (dicEvenInfo != null && ownerIDs != null && ownerIDs.Contains(refv))
                                             {
                                                 if (dicEvenInfo.ContainsKey(entityName))
                                                 {
@@ -328,12 +329,14 @@ namespace PhoneCleanView.DataAccess.Toolbox
             Com_String = PListReadWrite.writeXml(new List<object> { "SDMessageAcknowledgeChangesFromDevice",
                                                               "com.apple.Calendars"});
             // Pending changes must be acknowledged until a reply holds a false boolean before
-            // changes can be sent; replies without one, including null, keep looping.
+            // changes can be sent; replies without one keep looping, and a null reply ends the call with false.
             bool ackIsOver = false;
             while (!ackIsOver)
             {
 
                 replyObj = SendMessageGetReply(Com_String);
+                if (replyObj == null)
+                    return false;
                 if (replyObj != null)
                 {
                     foreach (object obj in replyObj)
@@ -379,6 +382,7 @@ namespace PhoneCleanView.DataAccess.Toolbox
             if (Directory.Exists(copyFilePath))
                 Directory.Delete(copyFilePath, true);
             Directory.CreateDirectory(copyFilePath);
+            calendarFilePath = null;
             string cacheFilePath = Path.Combine(copyFilePath, "UserDataBase.cpio.gz");
             bool isSuccess = false;
             // The fetch is tried up to three times; success only means the archive file exists.
