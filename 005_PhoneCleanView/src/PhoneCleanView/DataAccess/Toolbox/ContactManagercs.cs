@@ -314,10 +314,14 @@ namespace PhoneCleanView.DataAccess.Toolbox
                 do
                 {
                     replyMessage = SendMessageGetReply(sendMessage, true);
+                    if (replyMessage == null)
+                    {
+                        break;
+                    }
                     if (replyMessage != null)
                     {
-                        // The device sends this reply once it has no more records to give. It is
-                        // the only way out of this loop.
+                        // The device sends this reply once it has no more records to give. It
+                        // ends this loop, as does a missing reply.
                         if (replyMessage[0].ToString().Trim() == "SDMessageDeviceReadyToReceiveChanges")
                         {
                             break;
@@ -468,7 +472,7 @@ namespace PhoneCleanView.DataAccess.Toolbox
                                     // increNum numbers the entries of one domain message from
                                     // zero. It is reset before every domain is sent.
                                     increNum = 0;
-                                    PostAddExtraToContact(domain.Key, addContent, pid);
+                                    PostAddExtraToContact(domain.Key, new Dictionary<string, object>() { { item.Key, type } }, pid);
                                 }
                             }
                         }
@@ -519,6 +523,10 @@ namespace PhoneCleanView.DataAccess.Toolbox
             while (!isbreak)
             {
                 replyMessage = SendMessageGetReply(sendMessage, true);
+                if (replyMessage == null)
+                {
+                    break;
+                }
                 if (replyMessage != null)
                 {
                     foreach (object item in replyMessage)
@@ -700,6 +708,8 @@ namespace PhoneCleanView.DataAccess.Toolbox
             }
             Directory.CreateDirectory(cacheFile);
             string cacheFilePath = Path.Combine(cacheFile, "UserDataBase.cpio.gz");
+            addressBookFilePath = null;
+            addressBookImagesFilePath = null;
             bool isSucess = false;
             // Fetching the archive is tried up to three times. It counts as done once the archive
             // file exists on disk.
@@ -2703,7 +2713,10 @@ namespace PhoneCleanView.DataAccess.Toolbox
                             if (!string.IsNullOrEmpty(birthday))
                             {
                                 //解析时间格式
-                                DateTime birDateTime = DataAccess.Parsers.Helpers.GetDateTimeFromTimeStamp((uint)(Convert.ToDouble(birthday)));
+                                double birSeconds = Convert.ToDouble(birthday);
+                                DateTime birDateTime = birSeconds < 0
+                                    ? DataAccess.Parsers.Helpers.GetDateTimeFromTimeStamp(0).AddSeconds(birSeconds)
+                                    : DataAccess.Parsers.Helpers.GetDateTimeFromTimeStamp((uint)birSeconds);
                                 contactBasicInfo[RECORD_BIRTHDAY] = birDateTime;
                             }
                             string job = reader.IsDBNull(12)
@@ -2767,9 +2780,9 @@ namespace PhoneCleanView.DataAccess.Toolbox
         private object GetContactImage(int ContactRowID)
         {
             object obj = null;
-            // This throws if the images database was not found, because the connection is then
-            // null.
-            if (_addressBookImagesConnection.State == ConnectionState.Open)
+            // When the images database was not found the connection is null, and no image is
+            // read.
+            if (_addressBookImagesConnection != null && _addressBookImagesConnection.State == ConnectionState.Open)
             {
                 StringBuilder sql = new StringBuilder();
                 sql.Append("SELECT data FROM ABFullSizeImage WHERE record_id =@record_id");
