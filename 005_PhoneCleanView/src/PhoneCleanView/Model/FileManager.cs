@@ -80,7 +80,7 @@ namespace PhoneCleanView.Model
                         if (!string.IsNullOrEmpty(fileName) && fileName.ToLower() != "backupinfo.plist")
                         {
                             string copyToFile = "";
-                            if (currentVersion.Major >= 10)
+                            if (currentVersion.Major >= 10 && !string.Equals(Path.GetDirectoryName(str), calrivioPath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar), StringComparison.OrdinalIgnoreCase))
                             {
                                 copyToFile = Path.Combine(Path.Combine(iTunesPath, fileName.Substring(0, 2)), fileName);
                             }
