@@ -19,12 +19,12 @@ namespace PhoneCleanView.Utilities
         }
 
         /// <summary>
-        /// Loads the connector from a fixed path and creates its listener; nothing happens if the
+        /// Loads the connector from the application directory and creates its listener; nothing happens if the
         /// file is absent, and the created instance is not kept.
         /// </summary>
         public void LoadIPhoneConnectory()
         {
-            string path = @"C:\Users\developer\Documents\calriVio Project\PhoneClean 4.0 Formal New\PhoneClean Formal - new\PhoneClean Formal\IPhoneConnector_x64\bin\Debug\calriVioConnector.dll";
+            string path = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "calriVioConnector.dll");
             if (File.Exists(path))
             {
                 ass = Assembly.LoadFile(path);
