@@ -411,6 +411,11 @@ namespace PhoneCleanView.Utilities
                                             }
                                             if (childPhotoInfo.Type == FileType.Directory)
                                             {
+                                                var destScanPhotoData = childPhotoInfo.Path.Replace("PhotoData_1", "PhotoData");
+                                                if (!this._iphone.IsDirectory(destScanPhotoData))
+                                                {
+                                                    this._iphone.CreateDirectory(destScanPhotoData);
+                                                }
                                                 //收集子目录，进行下一轮目录扫描
                                                 childDirInfo.Add(childPhotoInfo);
                                             }
