@@ -53,13 +53,10 @@ namespace PhoneCleanView.View.Control
                 Storyboard.SetTarget(opacity, img_1);
                 Storyboard.SetTargetProperty(opacity, new PropertyPath(Image.OpacityProperty));
                 storyboard.Children.Add(opacity);
-                // Each storyboard is begun, paused at once and removed right away, so the image
-                // keeps its base Opacity and Margin unless a clock has already applied a value.
+                // Each storyboard is begun and runs to its end; FillBehavior.Stop then returns the
+                // image to its base Opacity and Margin.
                 img_1.BeginStoryboard(storyboard);
-                storyboard.Pause();
-                storyboard.Remove(img_1);
-                // A fresh instance is needed because the previous one has just been removed from
-                // img_1.
+                // A fresh instance is needed for the margin animation.
                 storyboard = new Storyboard();
                 storyboard.FillBehavior = FillBehavior.Stop;
                 ThicknessAnimation margin = new ThicknessAnimation();
@@ -70,8 +67,6 @@ namespace PhoneCleanView.View.Control
                 Storyboard.SetTargetProperty(margin, new PropertyPath(Image.MarginProperty));
                 storyboard.Children.Add(margin);
                 img_1.BeginStoryboard(storyboard);
-                storyboard.Pause();
-                storyboard.Remove(img_1);
             }
         }
 
@@ -94,8 +89,6 @@ namespace PhoneCleanView.View.Control
                 Storyboard.SetTargetProperty(opacity, new PropertyPath(Image.OpacityProperty));
                 storyboard.Children.Add(opacity);
                 img_2.BeginStoryboard(storyboard);
-                storyboard.Pause();
-                storyboard.Remove(img_2);
                 storyboard = new Storyboard();
                 storyboard.FillBehavior = FillBehavior.Stop;
                 ThicknessAnimation margin = new ThicknessAnimation();
@@ -106,8 +99,6 @@ namespace PhoneCleanView.View.Control
                 Storyboard.SetTargetProperty(margin, new PropertyPath(Image.MarginProperty));
                 storyboard.Children.Add(margin);
                 img_2.BeginStoryboard(storyboard);
-                storyboard.Pause();
-                storyboard.Remove(img_2);
             }
         }
 
@@ -129,8 +120,6 @@ namespace PhoneCleanView.View.Control
                 Storyboard.SetTargetProperty(opacity, new PropertyPath(Image.OpacityProperty));
                 storyboard.Children.Add(opacity);
                 img_3.BeginStoryboard(storyboard);
-                storyboard.Pause();
-                storyboard.Remove(img_3);
                 storyboard = new Storyboard();
                 storyboard.FillBehavior = FillBehavior.Stop;
                 ThicknessAnimation margin = new ThicknessAnimation();
@@ -142,8 +131,6 @@ namespace PhoneCleanView.View.Control
                 storyboard.Children.Add(margin);
                 img_3.BeginStoryboard(storyboard);
                 img_3.Visibility = Visibility.Visible;
-                storyboard.Pause();
-                storyboard.Remove(img_3);
             }
         }
 
@@ -301,11 +288,11 @@ namespace PhoneCleanView.View.Control
                 storyboard1.Children.Clear();
                 storyboard1.Completed -= new EventHandler(storyboard_CompletedCircle);
             }
-            // If the field is null, the control has been unloaded; a new storyboard is created
-            // anyway, so a late Completed still restarts the loop.
+            // If the field is null, the control has been unloaded, so a late Completed does not
+            // restart the loop.
             if (storyboard1 == null)
             {
-                storyboard1 = new Storyboard();
+                return;
             }
             boImg.Opacity = 1;
             if (storyboard1 != null)
