@@ -42,7 +42,7 @@ namespace PhoneCleanView.View.Control
             // once for each load.
             _storyboard.Children.Add(animation);
             _storyboard.RepeatBehavior = RepeatBehavior.Forever;
-            panelProgress.BeginStoryboard(_storyboard);
+            panelProgress.BeginStoryboard(_storyboard, HandoffBehavior.SnapshotAndReplace, true);
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
