@@ -245,11 +245,15 @@ namespace PhoneCleanView.View.Control {
 
         /// <summary>
         /// Setting this flag stops only the ring pulses from repeating. The block glide timer is
-        /// not stopped here.
+        /// stopped here as well and starts again when the control is loaded.
         /// </summary>
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
             this._isStop = true;
+            if (this._timer != null)
+            {
+                this._timer.Stop();
+            }
         }
     }
 }
