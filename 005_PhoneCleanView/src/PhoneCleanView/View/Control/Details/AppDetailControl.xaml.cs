@@ -237,9 +237,9 @@ namespace PhoneCleanView.View.Control.Details
                     {
                         viewModel.ParentItemVM.CleanFileSize = 0;
                     }
-                    // The parent takes this app's state rather than the app header's three-state
+                    // The parent takes the app header's three-state
                     // value.
-                    viewModel.ParentItemVM.IsCheck = itemCheckBox.IsChecked;
+                    viewModel.ParentItemVM.IsCheck = this._appCheckbox.IsChecked;
                 }
             }
         }
