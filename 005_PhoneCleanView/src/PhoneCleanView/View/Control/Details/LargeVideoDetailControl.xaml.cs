@@ -89,39 +89,46 @@ namespace PhoneCleanView.View.Control.Details
                 return;
             int panelbeginindex = 0;
             int count = 0;
+            // The items are read in the order the list view shows them, so a sort is respected.
+            List<LargeVideoViewModel> sortedList = null;
+            Application.Current.Dispatcher.Invoke(
+                new Action(
+                    delegate()
+                    {
+                        sortedList = this.largeVideo.Items.Cast<LargeVideoViewModel>().ToList();
+                    }));
 
             if (panelPhotoVM != null && panelPhotoVM.Count > 0)
             {
                 LargeVideoViewModel photovm = panelPhotoVM[0];
                 // The first realized item gives where the visible range starts; IndexOf returns -1
                 // if it is not in the list, which the j < 0 checks skip.
-                panelbeginindex = pdvm.LargeVideoList.IndexOf(photovm);
+                panelbeginindex = sortedList.IndexOf(photovm);
                 count = panelPhotoVM.Count;
             }
-            // This list is shared by all scroll threads, so overlapping scrolls can clear and fill
-            // it at the same time.
-            gridViewPhotoList.Clear();
+            // Each call fills its own list, so overlapping scrolls do not share it.
+            List<LargeVideoViewModel> gridViewPhotoList = new List<LargeVideoViewModel>();
             // The visible range is clamped to the list end, e.g. start 18, count 6, length 20
             // loads items 18 and 19.
-            if (count + panelbeginindex <= pdvm.LargeVideoList.Count)
+            if (count + panelbeginindex <= sortedList.Count)
             {
                 for (int j = panelbeginindex; j < count + panelbeginindex; j++)
                 {
                     if (j < 0)
                         continue;
-                    LargeVideoViewModel photo = pdvm.LargeVideoList[j];
+                    LargeVideoViewModel photo = sortedList[j];
                     if (photo != null)
                         gridViewPhotoList.Add(photo);
                 }
             }
             else
             {
-                for (int j = panelbeginindex; j < pdvm.LargeVideoList.Count; j++)
+                for (int j = panelbeginindex; j < sortedList.Count; j++)
                 {
                     if (j < 0)
                         continue;
 
-                    gridViewPhotoList.Add(pdvm.LargeVideoList[j]);
+                    gridViewPhotoList.Add(sortedList[j]);
                 }
             }
 
