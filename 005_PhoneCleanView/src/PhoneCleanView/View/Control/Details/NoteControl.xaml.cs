@@ -215,7 +215,7 @@ namespace PhoneCleanView.View.Control.Details
             {
                 if (verticalOffset + viewportHeight >= extentHeight)
                 {
-                    UserCachesDetailViewModel viewModel = this.DataContext as UserCachesDetailViewModel;
+                    NoteDetailViewModel viewModel = this.DataContext as NoteDetailViewModel;
                     if (viewModel != null)
                     {
                         viewModel.ChangeDetailFileListData();
