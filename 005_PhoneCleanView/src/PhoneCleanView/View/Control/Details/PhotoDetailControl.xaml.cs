@@ -61,7 +61,7 @@ namespace PhoneCleanView.View.Control.Details
                             panelPhotoVM.Add(p);
                         }
                     });
-                    LoadPhotoThumbnail(viewModel, panelPhotoVM);
+                    lock (gridViewPhotoList) LoadPhotoThumbnail(viewModel, panelPhotoVM);
                 });
                 thumbThread.Start();
             }
@@ -94,7 +94,7 @@ namespace PhoneCleanView.View.Control.Details
                             panelPhotoVM.Add(p);
                         }
                     });
-                    LoadWrapPhotoThumbnail(photoViewModel, panelPhotoVM);
+                    lock (photoList) LoadWrapPhotoThumbnail(photoViewModel, panelPhotoVM);
                 });
                 wrapthumbThread.Start();
             }
