@@ -111,6 +111,7 @@ namespace PhoneCleanView.View.Control.FreeGuid
             if (this.apearStart2 != null)
             {
                 this.apearStart2.Children.Clear();
+                this.apearStart2.Completed -= apearStart2_Completed;
             }
             if (this.apearStart3 != null)
             {
@@ -119,6 +120,7 @@ namespace PhoneCleanView.View.Control.FreeGuid
             if (this.apearStart4 != null)
             {
                 this.apearStart4.Children.Clear();
+                this.apearStart4.Completed -= apearStart4_Completed;
             }
             if (this.disapearStart1 != null)
             {
@@ -135,6 +137,7 @@ namespace PhoneCleanView.View.Control.FreeGuid
             if (this.disapearStart4 != null)
             {
                 disapearStart4.Children.Clear();
+                disapearStart4.Completed -= disapearStart4_Completed;
             }
             this.apearStart1 = null;
             this.apearStart2 = null;
@@ -181,6 +184,10 @@ namespace PhoneCleanView.View.Control.FreeGuid
         /// </summary>
         void apearStart2_Completed(object sender, EventArgs e)
         {
+            if (this.apearStart2 == null)
+            {
+                return;
+            }
             if (this.apearStart3 == null)
             {
                 this.apearStart3 = new Storyboard();
@@ -208,6 +215,10 @@ namespace PhoneCleanView.View.Control.FreeGuid
         /// </summary>
         void apearStart4_Completed(object sender, EventArgs e)
         {
+            if (this.apearStart4 == null)
+            {
+                return;
+            }
             if (this.apearStart1 != null)
             {
                 this.apearStart1.Children.Clear();
@@ -281,6 +292,10 @@ namespace PhoneCleanView.View.Control.FreeGuid
         /// </summary>
         void disapearStart4_Completed(object sender, EventArgs e)
         {
+            if (this.disapearStart4 == null)
+            {
+                return;
+            }
 
             if (this.disapearStart1 != null)
             {
