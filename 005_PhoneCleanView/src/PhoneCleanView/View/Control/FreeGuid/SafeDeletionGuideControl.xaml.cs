@@ -22,12 +22,15 @@ namespace PhoneCleanView.View.Control.FreeGuid
 
         Storyboard nationOpacityStory;
 
+        bool animationStopped;
+
         public SafeDeletionGuideControl()
         {
             InitializeComponent();
         }
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            animationStopped = false;
             NationFileAnimation();
         }
 
@@ -52,6 +55,10 @@ namespace PhoneCleanView.View.Control.FreeGuid
             // Completed handling has finished.
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
+                    if (animationStopped)
+                    {
+                        return;
+                    }
                     DoubleAnimation animation = new DoubleAnimation(0, new Duration(TimeSpan.FromSeconds(3)));
                     Storyboard.SetTarget(animation, this.fileImg);
                     Storyboard.SetTargetProperty(animation, new PropertyPath(UIElement.OpacityProperty));
@@ -87,6 +94,10 @@ namespace PhoneCleanView.View.Control.FreeGuid
         /// </summary>
         void expandLineStory_Completed(object sender, EventArgs e)
         {
+            if (animationStopped)
+            {
+                return;
+            }
             if (nationFileStory != null)
             {
                 nationFileStory.Children.Clear();
@@ -155,6 +166,7 @@ namespace PhoneCleanView.View.Control.FreeGuid
         /// </summary>
         public void StopAllAnimation()
         {
+            animationStopped = true;
             if (nationFileStory != null)
             {
                 nationFileStory.Children.Clear();
