@@ -55,24 +55,41 @@ namespace PhoneCleanView.View.Control.FreeGuid
         /// </summary>
         public void StopAllAnimation()
         {
+            if (this.timer != null)
+            {
+                this.timer.Stop();
+                this.timer.Tick -= timer_Tick;
+                this.timer = null;
+            }
+            if (this.timer1 != null)
+            {
+                this.timer1.Stop();
+                this.timer1.Tick -= timer1_Tick;
+                this.timer1 = null;
+            }
             if (this.deviceFloatDownAnimation != null)
             {
+                this.deviceFloatDownAnimation.Stop(this.deviceImg);
                 this.deviceFloatDownAnimation.Children.Clear();
             }
             if (this.deviceFloatUpAnimation != null)
             {
+                this.deviceFloatUpAnimation.Stop(this.deviceImg);
                 this.deviceFloatUpAnimation.Children.Clear();
             }
             if (this.expand_circularbg_storyboard != null)
             {
+                this.expand_circularbg_storyboard.Stop(this.boImg);
                 this.expand_circularbg_storyboard.Children.Clear();
             }
             if (this.expand_circularbg_storyboard2 != null)
             {
+                this.expand_circularbg_storyboard2.Stop(this.bo1Img);
                 this.expand_circularbg_storyboard2.Children.Clear();
             }
             if (this.expand_circularbg_storyboard3 != null)
             {
+                this.expand_circularbg_storyboard3.Stop(this.bo2Img);
                 this.expand_circularbg_storyboard3.Children.Clear();
             }
             this.deviceFloatDownAnimation = null;
@@ -106,7 +123,7 @@ namespace PhoneCleanView.View.Control.FreeGuid
                 this.deviceFloatDownAnimation.Completed += deviceFloatAnimation_Completed;
                 // SnapshotAndReplace takes over from any clock still running on Margin, starting
                 // from the current animated value. That keeps the float from jumping.
-                deviceImg.BeginStoryboard(deviceFloatDownAnimation, HandoffBehavior.SnapshotAndReplace);
+                deviceImg.BeginStoryboard(deviceFloatDownAnimation, HandoffBehavior.SnapshotAndReplace, true);
 
                 ExpandContinueBoImage();
             }
@@ -118,6 +135,10 @@ namespace PhoneCleanView.View.Control.FreeGuid
         /// </summary>
         private void deviceFloatAnimation_Completed(object sender, EventArgs e)
         {
+            if (this.deviceFloatDownAnimation == null)
+            {
+                return;
+            }
             if (this.deviceFloatDownAnimation != null)
             {
                 // Unhook before clearing, so reusing this storyboard in StartAnimation does not
@@ -137,7 +158,7 @@ namespace PhoneCleanView.View.Control.FreeGuid
                 Storyboard.SetTargetProperty(deviceFloatAnimation, new PropertyPath(Border.MarginProperty));
                 deviceFloatUpAnimation.Children.Add(deviceFloatAnimation);
                 this.deviceFloatUpAnimation.Completed += deviceFloatUpAnimation_Completed;
-                deviceImg.BeginStoryboard(deviceFloatUpAnimation, HandoffBehavior.SnapshotAndReplace);
+                deviceImg.BeginStoryboard(deviceFloatUpAnimation, HandoffBehavior.SnapshotAndReplace, true);
             }
         }
 
@@ -147,6 +168,10 @@ namespace PhoneCleanView.View.Control.FreeGuid
         /// </summary>
         private void deviceFloatUpAnimation_Completed(object sender, EventArgs e)
         {
+            if (this.deviceFloatUpAnimation == null)
+            {
+                return;
+            }
             if (this.deviceFloatUpAnimation != null)
             {
                 this.deviceFloatUpAnimation.Completed -= deviceFloatUpAnimation_Completed;
@@ -190,7 +215,7 @@ namespace PhoneCleanView.View.Control.FreeGuid
 
                 // Replacing on start drops any earlier clocks on this ring's scale and opacity, so
                 // overlapping starts do not stack.
-                boImg.BeginStoryboard(expand_circularbg_storyboard, HandoffBehavior.SnapshotAndReplace);
+                boImg.BeginStoryboard(expand_circularbg_storyboard, HandoffBehavior.SnapshotAndReplace, true);
             }
 
             timer = new DispatcherTimer();
@@ -234,7 +259,7 @@ namespace PhoneCleanView.View.Control.FreeGuid
 
                 expand_circularbg_storyboard2.Completed += expand_bo_storyboard2_Completed;
 
-                bo1Img.BeginStoryboard(expand_circularbg_storyboard2, HandoffBehavior.SnapshotAndReplace);
+                bo1Img.BeginStoryboard(expand_circularbg_storyboard2, HandoffBehavior.SnapshotAndReplace, true);
             }
             timer1 = new DispatcherTimer();
             timer1.Interval = TimeSpan.FromSeconds(1);
@@ -279,7 +304,7 @@ namespace PhoneCleanView.View.Control.FreeGuid
 
                 expand_circularbg_storyboard3.Completed += expand_circularbg_storyboard3_Completed;
 
-                bo2Img.BeginStoryboard(expand_circularbg_storyboard3, HandoffBehavior.SnapshotAndReplace);
+                bo2Img.BeginStoryboard(expand_circularbg_storyboard3, HandoffBehavior.SnapshotAndReplace, true);
             }
         }
 
@@ -289,6 +314,10 @@ namespace PhoneCleanView.View.Control.FreeGuid
         /// </summary>
         private void expand_circularbg_storyboard_Completed(object sender, EventArgs e)
         {
+            if (expand_circularbg_storyboard == null)
+            {
+                return;
+            }
             if (expand_circularbg_storyboard != null)
             {
                 expand_circularbg_storyboard.Children.Clear();
@@ -322,7 +351,7 @@ namespace PhoneCleanView.View.Control.FreeGuid
 
                 expand_circularbg_storyboard.Completed += expand_circularbg_storyboard_Completed;
 
-                boImg.BeginStoryboard(expand_circularbg_storyboard, HandoffBehavior.SnapshotAndReplace);
+                boImg.BeginStoryboard(expand_circularbg_storyboard, HandoffBehavior.SnapshotAndReplace, true);
             }
         }
         /// <summary>
@@ -331,6 +360,10 @@ namespace PhoneCleanView.View.Control.FreeGuid
         /// </summary>
         private void expand_bo_storyboard2_Completed(object sender, EventArgs e)
         {
+            if (expand_circularbg_storyboard2 == null)
+            {
+                return;
+            }
             if (expand_circularbg_storyboard2 != null)
             {
                 expand_circularbg_storyboard2.Children.Clear();
@@ -358,7 +391,7 @@ namespace PhoneCleanView.View.Control.FreeGuid
 
                 expand_circularbg_storyboard2.Completed += expand_bo_storyboard2_Completed;
 
-                bo1Img.BeginStoryboard(expand_circularbg_storyboard2, HandoffBehavior.SnapshotAndReplace);
+                bo1Img.BeginStoryboard(expand_circularbg_storyboard2, HandoffBehavior.SnapshotAndReplace, true);
             }
 
         }
@@ -369,6 +402,10 @@ namespace PhoneCleanView.View.Control.FreeGuid
         /// </summary>
         private void expand_circularbg_storyboard3_Completed(object sender, EventArgs e)
         {
+            if (expand_circularbg_storyboard3 == null)
+            {
+                return;
+            }
             if (expand_circularbg_storyboard3 != null)
             {
                 expand_circularbg_storyboard3.Children.Clear();
@@ -403,7 +440,7 @@ namespace PhoneCleanView.View.Control.FreeGuid
 
                 expand_circularbg_storyboard3.Completed += expand_circularbg_storyboard3_Completed;
 
-                bo2Img.BeginStoryboard(expand_circularbg_storyboard3, HandoffBehavior.SnapshotAndReplace);
+                bo2Img.BeginStoryboard(expand_circularbg_storyboard3, HandoffBehavior.SnapshotAndReplace, true);
             }
         }
     }
