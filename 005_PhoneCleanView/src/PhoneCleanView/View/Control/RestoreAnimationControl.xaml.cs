@@ -462,6 +462,7 @@ namespace PhoneCleanView.View.Control
             }
             if (_restoreWaittingStoryBoard4 != null)
             {
+                _restoreWaittingStoryBoard4.Completed -= _restoreWaittingStoryBoard4_Completed;
                 _restoreWaittingStoryBoard4 = null;
             }
             if (_restoreWaittingStoryBoard5 != null)
