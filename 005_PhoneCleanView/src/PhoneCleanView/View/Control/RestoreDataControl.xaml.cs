@@ -102,6 +102,7 @@ namespace PhoneCleanView.View.Control
                 if (deviceBackupList.ActualHeight == 196) return;
                 RestoreDataViewModel vm = DataContext as RestoreDataViewModel;
                 if (vm != null) vm.DeviceBackupHeight = 196;
+                devicePanel.Visibility = Visibility.Visible;
                 // Expansion always starts from 0, because the list is expanded only after a
                 // collapse.
                 animation = new DoubleAnimation(0, 196, new Duration(TimeSpan.FromSeconds(0.2)));
