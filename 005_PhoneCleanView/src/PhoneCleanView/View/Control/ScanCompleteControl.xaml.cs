@@ -346,8 +346,7 @@ namespace PhoneCleanView.View.Control
 
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {                
-                // Kept in a field because the Completed handler has no other way to reach the
-                // control that was animated.
+                // Kept in a field as the control that was most recently animated.
                 _ItemCheckBox = checkBoxItem;
 
                 ScanItemClassModel _ItemClassModel = checkBoxItem.DataContext as ScanItemClassModel;
@@ -396,7 +395,16 @@ namespace PhoneCleanView.View.Control
                 // button has finished growing.
                 if(isExpand)
                 {
-                    expand_narrow_cleanBtn_storyboard.Completed += scaleTransform_storyboard_Completed;
+                    Storyboard storyboard = expand_narrow_cleanBtn_storyboard;
+                    EventHandler completed = null;
+                    completed = (s, args) =>
+                    {
+                        storyboard.Completed -= completed;
+                        ScanItemClassModel itemModel = checkBoxItem.DataContext as ScanItemClassModel;
+                        itemModel.CleaningVisual = Visibility.Visible;
+                        itemModel.IsStartAnimation = true;
+                    };
+                    storyboard.Completed += completed;
                 }
 
                 checkBoxItem.BeginStoryboard(expand_narrow_cleanBtn_storyboard, HandoffBehavior.SnapshotAndReplace);
