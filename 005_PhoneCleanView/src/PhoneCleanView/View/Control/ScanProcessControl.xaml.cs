@@ -36,6 +36,10 @@ namespace PhoneCleanView.View.Control
 
         private void StartAnimation()
         {
+            if (_storyboard == null)
+            {
+                _storyboard = new Storyboard();
+            }
             ThicknessAnimation animation = new ThicknessAnimation();
             // Sliding the strip in from -330 to 0 and repeating forever gives a steady looping
             // motion; the pattern width in the panel must match 330 or the loop will visibly jump.
