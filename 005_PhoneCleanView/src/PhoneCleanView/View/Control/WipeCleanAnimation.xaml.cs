@@ -334,11 +334,12 @@ namespace PhoneCleanView.View.Control
         }
 
         /// <summary>
-        /// Stops the storyboards held in the fields so the repeating animations end when the
+        /// Removes the animations from the digit images so the repeating animations end when the
         /// control leaves the tree. Each field holds the storyboard started last for its column.
         /// </summary>
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
+            ClearNumberTextAnimations();
             if (_numberTextStoryBoard1 != null)
             {
                 _numberTextStoryBoard1.Stop();
@@ -358,6 +359,21 @@ namespace PhoneCleanView.View.Control
             {
                 _numberTextStoryBoard4.Stop();
                 _numberTextStoryBoard4 = null;
+            }
+        }
+
+        private void ClearNumberTextAnimations()
+        {
+            string[] _names = { "AinmationText_1", "AinmationText_2", "AinmationText_3", "AinmationText_4",
+                "AinmationText_1_1", "AinmationText_2_1", "AinmationText_3_1", "AinmationText_4_1" };
+            foreach (string _name in _names)
+            {
+                Image _image = this.FindName(_name) as Image;
+                if (_image != null)
+                {
+                    _image.BeginAnimation(Image.OpacityProperty, null);
+                    _image.BeginAnimation(Image.MarginProperty, null);
+                }
             }
         }
     }
