@@ -51,7 +51,7 @@ namespace PhoneCleanView.View.Control
             System.Windows.Media.Animation.Storyboard.SetTargetProperty(_moveAnimation, new PropertyPath(WipeCleanProgressControl.MarginProperty));
             _storyboard.Children.Add(_moveAnimation);
             _storyboard.RepeatBehavior = System.Windows.Media.Animation.RepeatBehavior.Forever;
-            panelProgress.BeginStoryboard(_storyboard);
+            _storyboard.Begin(panelProgress, true);
         }
 
         /// <summary>
