@@ -54,7 +54,7 @@ namespace PhoneCleanView.View.Control
             // The strip repeats until StopAnimation or RemoveProgressAnimation takes the
             // storyboard off.
             processBar_storyboard.RepeatBehavior = RepeatBehavior.Forever; //无限循环
-            panelProgress.BeginStoryboard(processBar_storyboard);
+            panelProgress.BeginStoryboard(processBar_storyboard, HandoffBehavior.SnapshotAndReplace, true);
         }
 
         public void StopAnimation()
@@ -91,7 +91,7 @@ namespace PhoneCleanView.View.Control
         {
             if (processBar_storyboard != null)
             {
-                processBar_storyboard.Remove(progressBorder);//这样才能停住
+                processBar_storyboard.Remove(panelProgress);//这样才能停住
                 processBar_storyboard = null;
             }
         }
@@ -137,7 +137,7 @@ namespace PhoneCleanView.View.Control
 
             leftRestoreImgMargin_storyboard.Children.Add(animation);
             leftRestoreImgMargin_storyboard.Children.Add(animationDouble);
-            leftImg.BeginStoryboard(leftRestoreImgMargin_storyboard);
+            leftImg.BeginStoryboard(leftRestoreImgMargin_storyboard, HandoffBehavior.SnapshotAndReplace, true);
         }
 
         /// <summary>
@@ -180,7 +180,7 @@ namespace PhoneCleanView.View.Control
             // Stop drops the animated values when the sweep ends. The light falls back to the
             // opacity 0 set in the markup and stays hidden until the next sweep.
             lightRestoreImgMargin_storyboard.FillBehavior = System.Windows.Media.Animation.FillBehavior.Stop;
-            light.BeginStoryboard(lightRestoreImgMargin_storyboard);
+            light.BeginStoryboard(lightRestoreImgMargin_storyboard, HandoffBehavior.SnapshotAndReplace, true);
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace PhoneCleanView.View.Control
 
             leftRestoreImgFadein_storyboard.Children.Add(animation);
             leftRestoreImgFadein_storyboard.Children.Add(animationDouble);
-            leftImg.BeginStoryboard(leftRestoreImgFadein_storyboard);
+            leftImg.BeginStoryboard(leftRestoreImgFadein_storyboard, HandoffBehavior.SnapshotAndReplace, true);
         }
         void leftRestoreImgFadein_storyboard_Completed(object sender, EventArgs e)
         {
