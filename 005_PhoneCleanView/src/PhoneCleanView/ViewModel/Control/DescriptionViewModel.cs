@@ -32,6 +32,10 @@ namespace PhoneCleanView.ViewModel.Control
         private ObservableCollection<DescriptionDataModel> _descriptionCollection =
             new ObservableCollection<DescriptionDataModel>();
 
+        private ScanEnum _lastScanEnum;
+
+        private DeviceDataViewModel _lastDeviceDataVM;
+
         /// <summary>
         ///     Initializes a new instance of the <see cref="DescriptionViewModel" /> class.
         /// </summary>
@@ -50,6 +54,8 @@ namespace PhoneCleanView.ViewModel.Control
             {
                 return;
             }
+            _lastScanEnum = scanEnum;
+            _lastDeviceDataVM = deviceDataVM;
             // The list is cleared and refilled in place, so views bound to this collection
             // instance keep their binding; a null device leaves the old items untouched.
             DescriptionCollection.Clear();
@@ -161,14 +167,13 @@ namespace PhoneCleanView.ViewModel.Control
         /// </summary>
         public void RefreshViewResource()
         {
-            // Every item, whatever scan type built it, is given the quick-clean sandbox title and
-            // prompt; image paths and thickness are left as they are.
+            // The list is rebuilt from the scan type and device that last built it, so every item
+            // gets its own title and prompt; image paths and thickness are set as on creation.
             if (DescriptionCollection != null && DescriptionCollection.Count > 0)
             {
-                foreach (DescriptionDataModel model in DescriptionCollection)
+                if (_lastDeviceDataVM != null)
                 {
-                    model.ItemTitle = LangResManager.GetResourceValue("IMB_Quick_Clean_Connect_Title_2");
-                    model.Description = LangResManager.GetResourceValue("IMB_Quick_Clean_Connect_Prompt_2");
+                    CreateScanDescriptionCollection(_lastScanEnum, _lastDeviceDataVM);
                 }
             }
         }
