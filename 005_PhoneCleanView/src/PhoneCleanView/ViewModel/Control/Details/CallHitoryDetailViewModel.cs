@@ -204,11 +204,13 @@ namespace PhoneCleanView.ViewModel.Control.Details
                     {
                         callHistroyDataItem.IsCheck = ParentItemVM.IsCheck.Value;
                     }
-                    // Only a checked contact starts with all its calls marked for cleaning.
-                    // Unchecked and partial contacts start at 0.
+                    // A checked contact starts with all its calls marked for cleaning, a partial
+                    // contact with its checked calls, and an unchecked contact at 0.
                     callHistroyDataItem.CleanCallCount = callHistroyDataItem.IsCheck == true
                         ? callHistroyDataItem.CallHistoryCount
-                        : 0;
+                        : callHistroyDataItem.IsCheck == null && callContactItem.CallHistoryList != null
+                            ? callContactItem.CallHistoryList.Count(c => c.IsChecked == true)
+                            : 0;
                     callHistroyDataItem.ClickCleanItemCheck = new RelayCommand(
                         parameter => { ChangeCheckBoxState(callHistroyDataItem); });
                     CallHitoryContactList.Add(callHistroyDataItem);
@@ -235,10 +237,10 @@ namespace PhoneCleanView.ViewModel.Control.Details
             // With no contacts, CleanFileCount is left as it was and is not reset to 0.
             if (CallHitoryContactList != null && CallHitoryContactList.Count > 0)
             {
-                // Only fully checked contacts add to the count. For example, a checked contact
-                // with 5 clean calls and a partial contact with 2 gives 5. Partial contacts count
-                // only through their per-call updates.
-                int count = CallHitoryContactList.Where(c => c.IsCheck == true).Sum(p => p.CleanCallCount);
+                // Checked and partial contacts add to the count. For example, a checked contact
+                // with 5 clean calls and a partial contact with 2 gives 7. Unchecked contacts are
+                // left out.
+                int count = CallHitoryContactList.Where(c => c.IsCheck != false).Sum(p => p.CleanCallCount);
                 ParentItemVM.CleanFileCount = count;
             }
         }
@@ -420,14 +422,14 @@ namespace PhoneCleanView.ViewModel.Control.Details
                         // header check boxes and the count are still refreshed in every case.
                         if (parentState.DeviceJunkName == ParentItemVM.DeviceJunkName)
                         {
-                            foreach (var callContactItem in CallHitoryContactList)
+                            foreach (var callContactItem in Application.Current.Dispatcher.Invoke(() => CallHitoryContactList.ToList()))
                             {
                                 callContactItem.IsCheck = checkBoxStatus;
                                 callContactItem.CleanCallCount = checkBoxStatus
                                     ? callContactItem.CallHistoryCount
                                     : 0;
                             }
-                            foreach (var detailItem in CallDetailList)
+                            foreach (var detailItem in Application.Current.Dispatcher.Invoke(() => CallDetailList.ToList()))
                             {
                                 detailItem.IsCheck = checkBoxStatus;
                             }
@@ -497,7 +499,7 @@ namespace PhoneCleanView.ViewModel.Control.Details
             // Every contact is re-evaluated after a toggle to derive the header's three states:
             // all checked gives true, none gives false, and any mix gives null.
             List<CallHistoryContactModel> subCheckList = CallHitoryContactList.ToList().FindAll(
-                itemFile => (bool)itemFile.IsCheck);
+                itemFile => itemFile.IsCheck == true);
             int checkOrDisCheckCount = subCheckList != null ? subCheckList.Count() : 0;
             if (checkOrDisCheckCount == CallHitoryContactList.Count())
             {
@@ -571,7 +573,7 @@ namespace PhoneCleanView.ViewModel.Control.Details
                         _allDetailCheckBox.IsChecked = true;
                     }
                     _selectedCallHistoryContact.IsCheck = true;
-                    ParentItemVM.IsCheck = true;
+                    ParentItemVM.IsCheck = _callContactList.All(c => c.IsChecked == true) ? true : (bool?)null;
                 }
                 else if (count == 0)
                 {
@@ -580,7 +582,7 @@ namespace PhoneCleanView.ViewModel.Control.Details
                         _allDetailCheckBox.IsChecked = false;
                     }
                     _selectedCallHistoryContact.IsCheck = false;
-                    ParentItemVM.IsCheck = false;
+                    ParentItemVM.IsCheck = _callContactList.All(c => c.IsChecked == false) ? false : (bool?)null;
                 }
                 else if (count < _sortDetailFileList.Count() && count != 0)
                 {
@@ -638,7 +640,11 @@ namespace PhoneCleanView.ViewModel.Control.Details
                         itemdata.CallHistoryCount = 0;
                         itemdata.LastCallDate = 0;
                     }
-                    itemdata.CleanCallCount = itemdata.CallHistoryCount;
+                    itemdata.CleanCallCount = itemdata.IsCheck == true
+                        ? itemdata.CallHistoryCount
+                        : itemdata.IsCheck == null && contactItem.CallHistoryList != null
+                            ? contactItem.CallHistoryList.Count(c => c.IsChecked == true)
+                            : 0;
                     itemdata.ClickCleanItemCheck = new RelayCommand(
                         parameter => { ChangeCheckBoxState(itemdata); });
                     // Application.Current is null during shutdown. Loading stops there instead of
