@@ -50,6 +50,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
             {
                 BrowsingHistoryInfoList.Clear();
             }
+            _pageEntriesItemList.Clear();
 
             if (DetailInstance != null)
             {
@@ -86,7 +87,8 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
                 return;
             }
             var PageEntriesListItem = SuspendStateItem.PageEntriesList;
-            int i = 0;
+            // Counts rows across all suspend states, so the visible list stays a leading slice.
+            int i = BrowsingHistoryInfoList.Count;
             if (PageEntriesListItem != null && PageEntriesListItem.Count > 0)
             {
                 foreach (var Item in PageEntriesListItem)
@@ -121,6 +123,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
                         ChangeCheckBoxState(childbhItem);
                     });
                     BrowsingHistoryInfoList.Add(childbhItem);
+                    i++;
                 }
             }
             else
