@@ -204,7 +204,9 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
                     // otherwise only the other item's stored groups are updated.
                     if (parentState.DeviceJunkName == ParentItemVM.DeviceJunkName)
                     {
-                        foreach (SafariCachesModel item in CookieDataList)
+                        List<SafariCachesModel> rows = null;
+                        Application.Current.Dispatcher.Invoke(new Action(() => rows = CookieDataList.ToList()));
+                        foreach (SafariCachesModel item in rows)
                         {
                             item.IsCheck = checkBoxStatus;
                         }
@@ -213,20 +215,21 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
                         // count CreateInitData produces.
                         if (checkBoxStatus)
                         {
-                            var itemList = from p in CookieDataList where (bool)p.IsCheck == true && p.IsChildData select p;
+                            var itemList = from p in rows where (bool)p.IsCheck == true && p.IsChildData select p;
                             ParentItemVM.CleanFileCount = itemList.Count();
                         }
                         else
                         { ParentItemVM.CleanFileCount = 0; }
 
-                        foreach (CacheGroupsModel parentItem in _webAppCacheList)
+                        foreach (CacheGroupsModel parentItem in _webAppCacheList ?? new List<CacheGroupsModel>())
                         {
+                            parentItem.IsChecked = checkBoxStatus;
                             List<ResourceDataModel> resourceList = parentItem.ResourceDataList;
                             if (resourceList != null && resourceList.Count > 0)
                             {
                                 foreach (var item in resourceList)
                                 {
-                                    parentItem.IsChecked = checkBoxStatus;
+                                    item.IsChecked = checkBoxStatus;
                                 }
 
                             }
@@ -385,21 +388,22 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
         }
 
         /// <summary>
-        /// Loads the next page of up to pageSize groups; pages start at CookieDataList.Count, which
-        /// also includes child rows already added.
+        /// Loads the next page of up to pageSize groups; pages start at the number of group rows
+        /// already in CookieDataList.
         /// </summary>
         public void ChangeSafariCachesListData()
         {
-            // Nothing more to load once the row count reaches the number of groups.
-            if (CookieDataList.Count >= _webAppCacheList.Count())
+            // Nothing more to load once the group row count reaches the number of groups.
+            int loadedGroups = CookieDataList.Count(p => !p.IsChildData);
+            if (loadedGroups >= _webAppCacheList.Count())
             {
                 return;
             }
 
-            // E.g. with 350 rows loaded the loop covers indexes 350 to 649 of the group list.
-            int pageTotal = CookieDataList.Count + pageSize;
+            // E.g. with 350 groups loaded the loop covers indexes 350 to 649 of the group list.
+            int pageTotal = loadedGroups + pageSize;
             int i = 0;
-            for (int x = CookieDataList.Count; x < pageTotal; x++)
+            for (int x = loadedGroups; x < pageTotal; x++)
             {
                 if (x < _webAppCacheList.Count)
                 {
@@ -445,8 +449,8 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
                     {
                         break;
                     }
-                    // Group rows are added on the UI thread by the dispatcher, while the child
-                    // rows below are added directly on the calling thread.
+                    // Group rows and the child rows below are added on the UI thread by the
+                    // dispatcher.
                     Application.Current.Dispatcher.Invoke(new Action(() => CookieDataList.Add(itemdata)));
 
                     List<ResourceDataModel> resourceList = item.ResourceDataList;
@@ -488,7 +492,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
                             subItemdata.ChildContentVisible = Visibility.Visible;
 
                             subItemdata.ContentRowVisible = Visibility.Collapsed;
-                            CookieDataList.Add(subItemdata);
+                            Application.Current.Dispatcher.Invoke(new Action(() => CookieDataList.Add(subItemdata)));
                             i++;
                         }
                     }
