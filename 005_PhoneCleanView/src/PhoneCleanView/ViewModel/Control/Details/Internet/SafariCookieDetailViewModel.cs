@@ -21,8 +21,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
         private PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariCookieDB.CookieModel _cookieModel;
         /// <summary>
         /// Flat copy of every cookie row across all pages, used as the source for paging in
-        /// ChangeSafariCookieListData. CreateInitData appends to it without clearing, so a second
-        /// call adds the same rows again.
+        /// ChangeSafariCookieListData. CreateInitData clears and refills it on each call.
         /// </summary>
         List<CookieContentModel> _cookieContentList = new List<CookieContentModel>();
         /// <summary>
@@ -78,6 +77,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
             }
 
             _cookieModel = ParentItemVM.DeviceItemJunk.CookiePageModel;
+            _cookieContentList.Clear();
 
             if (_cookieModel != null)
             {
@@ -178,8 +178,8 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
         public override void ChangeCheckBoxState(ParentItemViewModel parentState)
         {
             // The work runs off the UI thread. Only the _allDetailCheckBox update is marshalled
-            // back to the UI thread, while row IsCheck changes and collection enumeration happen
-            // on this worker thread.
+            // back to the UI thread, while row IsCheck changes happen on this worker thread over a
+            // copy of the loaded rows taken on the UI thread.
             global::System.Threading.Thread t1 = new global::System.Threading.Thread(() =>
             {
                 lock (lockParentChecked)
@@ -196,7 +196,12 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
                     // matches acts on it.
                     if (parentState.DeviceJunkName == ParentItemVM.DeviceJunkName)
                     {
-                        foreach (SafariCookieDetailModel item in SafariCookieList)
+                        List<SafariCookieDetailModel> loadedItems = null;
+                        global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                        {
+                            loadedItems = SafariCookieList.ToList();
+                        }));
+                        foreach (SafariCookieDetailModel item in loadedItems)
                         {
                             item.IsCheck = checkBoxStatus;
                         }
@@ -224,7 +229,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
                         // CreateInitData.
                         if (checkBoxStatus)
                         {
-                            ParentItemVM.CleanFileCount = SafariCookieList.Where(p => p.IsCheck == true).Count();
+                            ParentItemVM.CleanFileCount = loadedItems.Where(p => p.IsCheck == true).Count();
                         }
                         else
                         {
