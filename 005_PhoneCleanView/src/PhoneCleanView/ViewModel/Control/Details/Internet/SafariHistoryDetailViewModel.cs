@@ -143,14 +143,19 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
 
                     if (parentState.DeviceJunkName == ParentItemVM.DeviceJunkName)
                     {
-                        foreach (SafariHistoryDetailModel item in SafariHistoryDataList)
+                        List<SafariHistoryDetailModel> loadedRows = null;
+                        global::System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                        {
+                            loadedRows = SafariHistoryDataList.ToList();
+                        }));
+                        foreach (SafariHistoryDetailModel item in loadedRows)
                         {
                             item.IsCheck = checkBoxStatus;
                         }
 
                         // Rows not yet loaded get the state set directly on their models, so later
                         // pages show it. Loaded rows already write through via IsCheck.
-                        if (SafariHistoryDataList.Count > 300)
+                        if (loadedRows.Count > 300)
                         {
                             foreach (HistoryDataModel item in _historyDataList)
                             {
@@ -161,7 +166,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
 
                         if (checkBoxStatus)
                         {
-                            ParentItemVM.CleanFileCount = SafariHistoryDataList.Where(p => p.IsCheck == true).Count();
+                            ParentItemVM.CleanFileCount = loadedRows.Where(p => p.IsCheck == true).Count();
                         }
                         else
                         {
