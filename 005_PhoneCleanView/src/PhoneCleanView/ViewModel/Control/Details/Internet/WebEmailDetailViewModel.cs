@@ -50,12 +50,12 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
             {
                 return;
             }
-            // Clearing keeps rows from a previous call from being added twice; _mailMsgList is not
-            // cleared, so repeated calls append the same messages again.
+            // Clearing keeps rows and messages from a previous call from being added twice.
             if (null != MailDataList && MailDataList.Count > 0)
             {
                 MailDataList.Clear();
             }
+            _mailMsgList.Clear();
             _mailModelList = ParentItemVM.DeviceItemJunk.MailModelList;
             if (_mailModelList != null && _mailModelList.Count > 0)
             {
@@ -113,8 +113,8 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
                                  // Without a ToEmail the recipient is cut from MailTo, from the
                                  // first double quote up to the first colon. For "\"a\":b" that
                                  // gives "\"a\"" (index 0, length 3). If either character is
-                                 // missing, or the colon comes first, Substring throws.
-                                 string mailTo = mailMsg.MailTo.Substring(mailMsg.MailTo.IndexOf('"'), mailMsg.MailTo.IndexOf(':') -  mailMsg.MailTo.IndexOf('"'));
+                                 // missing, or the colon comes first, the whole MailTo is used.
+                                 string mailTo = CutMailTo(mailMsg.MailTo);
                                 mailvm.ToEmailAddress = mailTo;
                             }
                             else
@@ -158,8 +158,12 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
                         bool checkBoxStatus = !parentState.IsCheck.HasValue || parentState.IsCheck.Value;
                         if (parentState.DeviceJunkName == ParentItemVM.DeviceJunkName)
                         {
-
-                            foreach (MailDetailModel mailModel in MailDataList)
+                            List<MailDetailModel> rows = null;
+                            Application.Current.Dispatcher.Invoke(new Action(() =>
+                                {
+                                    rows = MailDataList.ToList();
+                                }));
+                            foreach (MailDetailModel mailModel in rows)
                             {
                                 mailModel.IsCheck = checkBoxStatus;
                             }
@@ -250,6 +254,17 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
             }
         }
        
+        private static string CutMailTo(string mailTo)
+        {
+            int quote = mailTo.IndexOf('"');
+            int colon = mailTo.IndexOf(':');
+            if (quote < 0 || colon < quote)
+            {
+                return mailTo;
+            }
+            return mailTo.Substring(quote, colon - quote);
+        }
+
         /// <summary>
         /// Number of rows added on each load-more call; matches the first-page limit.
         /// </summary>
@@ -289,9 +304,9 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
 
                     if (string.IsNullOrEmpty(mailMsg.ToEmail))
                     {
-                        // Same recipient cut as in CreateInitData, with the same exceptions when a
+                        // Same recipient cut as in CreateInitData, with the whole MailTo used when a
                         // quote or colon is missing.
-                        string mailTo = mailMsg.MailTo.Substring(mailMsg.MailTo.IndexOf('"'), mailMsg.MailTo.IndexOf(':') - mailMsg.MailTo.IndexOf('"'));
+                        string mailTo = CutMailTo(mailMsg.MailTo);
                         itemdata.ToEmailAddress = mailTo;
                     }
                     else
