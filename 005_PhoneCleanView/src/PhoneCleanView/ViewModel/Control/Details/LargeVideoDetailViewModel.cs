@@ -64,7 +64,7 @@ namespace PhoneCleanView.ViewModel.Control.Details {
             var videoThread = new Thread(() => {
 
                 // Copied with ToList so that sorting and looping do not touch the junk's own list.
-                _scanVideoFiles = ParentItemVM.DeviceItemJunk.ScanFileList.ToList();
+                _scanVideoFiles = ParentItemVM.DeviceItemJunk.ScanFileList == null ? null : ParentItemVM.DeviceItemJunk.ScanFileList.ToList();
 
                 if (_scanVideoFiles != null && _scanVideoFiles.Count > 0) {
 
@@ -99,9 +99,9 @@ namespace PhoneCleanView.ViewModel.Control.Details {
                             if (Math.Abs(itemFile.PlayTime - itemFile.TotalTime) < 0.0001) {
                                 itemdata.PlayTimeText = LangResManager.GetResourceValue("IMB_Common_Text_id_34");
                             } else {
-                                // Progress ratio rounded to 2 places, then scaled. For example, 45
-                                // s of 120 s gives 0.375, rounded to 0.38, shown as 38%.
-                                itemdata.PlayTimeText = LangResManager.GetResourceValue("IMB_Common_Text_id_32") + " " + Math.Round(itemFile.PlayTime / itemFile.TotalTime, 2) * 100 + "%"; 
+                                // Progress ratio scaled to a percent, then rounded. For example, 45
+                                // s of 120 s gives 37.5, shown as 38%.
+                                itemdata.PlayTimeText = LangResManager.GetResourceValue("IMB_Common_Text_id_32") + " " + (itemFile.TotalTime > 0 ? Math.Round(itemFile.PlayTime / itemFile.TotalTime * 100) : 0) + "%"; 
                             }
 
                         } else {
@@ -212,7 +212,9 @@ namespace PhoneCleanView.ViewModel.Control.Details {
                     bool checkBoxStatus = parentItemVM.IsCheck == null ? true : (bool)parentItemVM.IsCheck;
 
                     if (parentItemVM.DeviceJunkName == ParentItemVM.DeviceJunkName) {
-                        foreach (var itemData in LargeVideoList) {
+                        List<LargeVideoViewModel> videoItems = null;
+                        Application.Current.Dispatcher.Invoke(() => { videoItems = LargeVideoList.ToList(); });
+                        foreach (var itemData in videoItems) {
                             // Item setters run on the worker thread; each one writes through to
                             // its ScanFileInfo.
                             itemData.IsCheck = checkBoxStatus;
