@@ -431,7 +431,12 @@ namespace PhoneCleanView.ViewModel.Control.Details
                         // for the next load.
                         if (this.ParentItemVM.DeviceJunkName == parentItemVM.DeviceJunkName)
                         {
-                            foreach (PhotoFilterItemViewModel fileVM in this.ScanFilterPhotoList)
+                            List<PhotoFilterItemViewModel> filterRows = null;
+                            Application.Current.Dispatcher.Invoke((Action)(() =>
+                            {
+                                filterRows = this.ScanFilterPhotoList.ToList();
+                            }));
+                            foreach (PhotoFilterItemViewModel fileVM in filterRows)
                             {
                                 // Setting the row ticks does not run the click commands, so
                                 // CleanFileSize is not updated by select-all.
@@ -446,9 +451,9 @@ namespace PhoneCleanView.ViewModel.Control.Details
                         }
                         else
                         {
-                            if (this.ParentItemVM.DeviceItemJunk == null)
+                            if (parentItemVM.DeviceItemJunk == null)
                                 return;
-                            List<PhotoCleanData> photoDatas = this.ParentItemVM.DeviceItemJunk.PhotoCleanDatas;
+                            List<PhotoCleanData> photoDatas = parentItemVM.DeviceItemJunk.PhotoCleanDatas;
                             if (photoDatas != null && photoDatas.Count > 0)
                             {
                                 foreach (var fileInfo in photoDatas)
@@ -463,16 +468,21 @@ namespace PhoneCleanView.ViewModel.Control.Details
                     {
                         if (this.ParentItemVM.DeviceJunkName == parentItemVM.DeviceJunkName)
                         {
-                            foreach (PhotoItemViewModel fileVM in this.ScanPhotoList)
+                            List<PhotoItemViewModel> photoRows = null;
+                            Application.Current.Dispatcher.Invoke((Action)(() =>
+                            {
+                                photoRows = this.ScanPhotoList.ToList();
+                            }));
+                            foreach (PhotoItemViewModel fileVM in photoRows)
                             {
                                 fileVM.IsCheck = isChecked;
                             }
                         }
                         else
                         {
-                            if (this.ParentItemVM.DeviceItemJunk == null)
+                            if (parentItemVM.DeviceItemJunk == null)
                                 return;
-                            List<ScanFileInfo> fileInfos = this.ParentItemVM.DeviceItemJunk.ScanFileList;
+                            List<ScanFileInfo> fileInfos = parentItemVM.DeviceItemJunk.ScanFileList;
                             if (fileInfos != null && fileInfos.Count > 0)
                             {
                                 foreach (var fileInfo in fileInfos)
