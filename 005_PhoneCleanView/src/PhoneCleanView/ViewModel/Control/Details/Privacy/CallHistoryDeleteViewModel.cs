@@ -174,7 +174,10 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
             _selectedCallHistoryContact = callItem;
             if (_selectedCallHistoryContact != null)
             {
-                _selectedCallHistoryContact.CallContactItem.CallHistoryList.OrderByDescending(call => call.Date).ToList();
+                if (_selectedCallHistoryContact.CallContactItem != null && _selectedCallHistoryContact.CallContactItem.CallHistoryList != null)
+                {
+                    _selectedCallHistoryContact.CallContactItem.CallHistoryList.OrderByDescending(call => call.Date).ToList();
+                }
 
                 CreateCallHistoryDataCollection(_selectedCallHistoryContact);
             }
@@ -198,6 +201,10 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
                     CallDetailList.Clear();
                 }
             }));
+            if (contactItem.CallContactItem.CallHistoryList == null)
+            {
+                return;
+            }
             double dateTicks = 0.0;
             _sortDetailFileList = contactItem.CallContactItem.CallHistoryList.OrderByDescending(detail => detail.Date).ToList();
             for (int index = 0; index < _sortDetailFileList.Count(); index++)
