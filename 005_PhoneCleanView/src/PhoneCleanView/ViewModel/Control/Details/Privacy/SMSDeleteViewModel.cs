@@ -35,6 +35,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
         private BitmapSource defaultImage;
         public List<SMSChatModel> _smsChatList;
         private List<MessageModel> _smsMessageList;
+        private int _messageLoadVersion;
 
         public SMSDeleteViewModel()
         {
@@ -178,6 +179,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
                 MessageList.Clear();
             }
 
+            int loadVersion = Interlocked.Increment(ref _messageLoadVersion);
             Thread getMessageThread;
             getMessageThread = new Thread(new ThreadStart(() =>
             {
@@ -189,7 +191,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
                     isIMessage = true;
                 }
 
-                _smsMessageList = contactItem.GetMessages(contactItem.IsNewDate);
+                List<MessageModel> smsMessageList = contactItem.GetMessages(contactItem.IsNewDate);
                 BitmapSource contactImage = null;
 
                 // The bitmaps are created on the UI thread, so they belong to the dispatcher that
@@ -209,10 +211,10 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
                         contactImage = defaultImage;
                     }
                 }));
-                if (_smsMessageList != null && this._smsMessageList.Count > 0)
+                if (smsMessageList != null && smsMessageList.Count > 0)
                 {
                     int rowIndex = 0;
-                    foreach (MessageModel message in _smsMessageList)
+                    foreach (MessageModel message in smsMessageList)
                     {
                         // Only the first 101 messages (indexes 0 to 100) get bubbles and
                         // attachment icons. Every message is still added at the end. For example,
@@ -319,7 +321,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
                 }
                 // All messages are added in a single dispatcher call after decorating, so the list
                 // fills at once. Adding stops if the application is closing.
-                if (_smsMessageList != null)
+                if (smsMessageList != null)
                 {
                     if (Application.Current == null)
                     {
@@ -327,7 +329,11 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
                     }
                     Application.Current.Dispatcher.Invoke(new Action(() => 
                     {
-                        foreach (MessageModel d in _smsMessageList)
+                        if (loadVersion != _messageLoadVersion)
+                        {
+                            return;
+                        }
+                        foreach (MessageModel d in smsMessageList)
                         {
                             this.MessageList.Add(d);
                         }
@@ -443,8 +449,8 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
         }
 
         /// <summary>
-        /// Returns null when the backup path is empty, the file is missing or empty, or an
-        /// IOException occurs. Only IOException is caught here.
+        /// Returns null when the backup path is empty, the file is missing or empty, or reading
+        /// or decoding the file fails.
         /// </summary>
         public ThumbnailData GetAttachThumbnailData(AttachDetailModel attachModel)
         {
@@ -467,7 +473,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
                         }
                     }
                 }
-                catch (IOException e)
+                catch (Exception e)
                 {
                     LogMessager.WriteInfo("get backup attach thumbnail error" + e);
                 }
