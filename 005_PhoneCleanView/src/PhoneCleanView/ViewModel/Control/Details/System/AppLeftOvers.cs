@@ -70,6 +70,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.System
                         }
                         appRemainItem.AppDomainTitle = item.AppDomain;
                         appRemainItem.TotalCount = item.FileCount;
+                        appRemainItem.FileSize = item.FileSize;
 
                         if (item.FileSize == 0)
                         {
@@ -100,6 +101,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.System
                                 // ticking a child writes into the parent app's IsChecked.
                                 AppLeftOverDetailModel childItem = new AppLeftOverDetailModel(item);
                                 childItem.ParentKey = appRemainItem.ItemKey;
+                                childItem.IsCheck = appRemainItem.IsCheck;
                                 childItem.FileName = temp.FileName;
                                 childItem.ParentRowsVisible = global::System.Windows.Visibility.Collapsed;
                                 childItem.ChildRowsVisible = global::System.Windows.Visibility.Visible;
