@@ -205,7 +205,9 @@ namespace PhoneCleanView.ViewModel.Control.Details
                     // then the file info for rows not yet loaded.
                     if (parentItemVM.DeviceJunkName == this.ParentItemVM.DeviceJunkName)
                     {
-                        foreach (ItemDataModel item in ScanUserFileList)
+                        List<ItemDataModel> loadedRows = null;
+                        Application.Current.Dispatcher.Invoke(new Action(() => loadedRows = ScanUserFileList.ToList()));
+                        foreach (ItemDataModel item in loadedRows)
                         {
                             item.IsCheck = checkBoxStatus;
                         }
