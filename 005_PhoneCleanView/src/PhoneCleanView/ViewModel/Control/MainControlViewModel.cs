@@ -1255,9 +1255,9 @@ namespace PhoneCleanView.ViewModel.Control
         /// </summary>
         private int VeriryExcuteScan()
         {
-            // Returns the first value from VerifyRestoreExcute, or 0 when there is no progress
-            // view model. On -1 the check runs again, but the repeated result is not used. The
-            // caller still gets -1 and does not scan.
+            // Returns the value from VerifyRestoreExcute, or 0 when there is no progress
+            // view model. On -1 the check runs again until it gives another value, which is
+            // returned.
             int restoreResult = 0;
             if (ScanProcessVM != null)
             {
@@ -1265,9 +1265,9 @@ namespace PhoneCleanView.ViewModel.Control
             }
             if(restoreResult != 0)
             {
-                if (restoreResult == -1)
+                while (restoreResult == -1)
                 {
-                    VeriryExcuteScan();
+                    restoreResult = ScanProcessVM.VerifyRestoreExcute();
                 }
             }
 
