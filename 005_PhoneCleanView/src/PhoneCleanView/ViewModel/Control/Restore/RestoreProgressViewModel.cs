@@ -142,9 +142,9 @@ namespace PhoneCleanView.ViewModel.Control.Restore
                         {
                             backupService = _iPhone.CreateMobileBackup();
                         }
-                        // Handlers are attached on every call but removed only when a restore
-                        // completes or a device-backup error arrives, so after a service error a
-                        // retry adds a second set of handlers to the same service.
+                        // Handlers are attached on every call; any set left from an earlier run on
+                        // the same service is removed first, so each handler is attached once.
+                        CleanRestoreEvent();
                         backupService.ProgressValueEvent += new MobileBackupService.ProgressValueHandler(backupService_ProgressValueEvent);
                         backupService.ProgressErrorMessageEvent += new MobileBackupService.ProgressErrorMessageHandler(backupService_ProgressErrorMessageEvent);
                         backupService.RestoreCompleteEvent += new MobileBackupService.RestoreCompeleteHandler(backupService_BackUpCompleteEvent);
