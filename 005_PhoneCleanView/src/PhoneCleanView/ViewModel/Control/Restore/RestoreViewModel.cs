@@ -145,7 +145,10 @@ namespace PhoneCleanView.ViewModel.Control.Restore
         public void RestoreMain()
         {
             ToolsHelper.SysLog.LogMessager.WriteInfo("Rename EasyLoseFile!");
-            NoticeMessageEvent(LangResManager.GetResourceValue("IMB_Restore_Prepare"));
+            if (NoticeMessageEvent != null)
+            {
+                NoticeMessageEvent(LangResManager.GetResourceValue("IMB_Restore_Prepare"));
+            }
             _waitDataVm = new WaitDataViewModel(_iPhone, this, WaitState.Preparing, _isEraseDevice);
             _waitDataVm.RenameEasyLoseFilesForDevice();
         }
