@@ -113,6 +113,10 @@ namespace PhoneCleanView.ViewModel.Control.Restore
                 //check device connection.
                 if (!ToolsHelperView.AgainCheckDeviceConnection(iphone))
                 {
+                    if (_mainwindowvm == null)
+                    {
+                        _mainwindowvm = ProgramCaches.CreateInstence().MainWindowVM;
+                    }
                     if (_mainwindowvm != null && _mainwindowvm.MenuTabControlVM!=null && _mainwindowvm.MenuTabControlVM.CurrDeviceData!=null)
                     {
                         iphone = _mainwindowvm.MenuTabControlVM.CurrDeviceData._iphone;
@@ -191,7 +195,8 @@ namespace PhoneCleanView.ViewModel.Control.Restore
                 }
                 // Checks the device that the main window currently holds, not the _iphone captured
                 // by the constructor, so an earlier reconnect is taken into account.
-                bExist = ToolsHelperView.AgainCheckDeviceConnection(_mainwindowvm.MenuTabControlVM.CurrDeviceData._iphone);
+                bExist = _mainwindowvm != null && _mainwindowvm.MenuTabControlVM != null && _mainwindowvm.MenuTabControlVM.CurrDeviceData != null
+                    && ToolsHelperView.AgainCheckDeviceConnection(_mainwindowvm.MenuTabControlVM.CurrDeviceData._iphone);
                 LogMessager.WriteInfo("WaitData Check Device Connection Result:" + bExist);
                 if (bExist)
                 {
@@ -541,7 +546,7 @@ namespace PhoneCleanView.ViewModel.Control.Restore
                     if (mainCtrviewmodel.ScanCompleteControl != null)
                     {
                         ScanCompleteViewModel scctrl = mainCtrviewmodel.ScanCompleteControl.DataContext as ScanCompleteViewModel;
-                        if (scctrl != null)
+                        if (scctrl != null && _restorevm != null)
                         {
                             // Hands the size, count and item list from the restore view model to
                             // the scan complete view.
