@@ -209,6 +209,11 @@ namespace PhoneCleanView.ViewModel.Control
         /// </summary>
         private bool isRestarting = true;
 
+        /// <summary>
+        /// Set when the restore reports an error. The backup folder is then kept.
+        /// </summary>
+        private bool _restoreFailed = false;
+
         public RestoreAnimationControlViewModel(IPhone iphone)
         {
             this._iPhone = iphone;
@@ -255,8 +260,9 @@ namespace PhoneCleanView.ViewModel.Control
                 this.ProgressErrorMessageEvent(errcode, errDescription);
             }
 
-            // An error also ends on the completion screen, so the backup folder is deleted on
-            // failure as well as on success.
+            // An error also ends on the completion screen, but the backup folder is kept on
+            // failure because it may still hold data that was not restored.
+            this._restoreFailed = true;
             WipeCleanComplete();
         }
 
@@ -488,7 +494,10 @@ namespace PhoneCleanView.ViewModel.Control
                     this._currentDeviceFolder = Path.Combine(backupFolder, this._iPhone.DeviceBaseInfo.DeviceUuid);
                 }
             }
-            DeleteFolder(this._currentDeviceFolder);
+            if (!this._restoreFailed)
+            {
+                DeleteFolder(this._currentDeviceFolder);
+            }
         }
 
         /// <summary>
