@@ -1148,14 +1148,15 @@ namespace PhoneCleanView.ViewModel.Control
             Thread tempThread = new Thread(() =>
             {
                 string manifestPath = "";
-                // BackupVersion must parse as a Version. An empty or malformed value throws on
-                // this thread and the window is never closed.
-                Version currVersion=new Version(exportPhotoModel.BackupVersion);
+                // When BackupVersion does not parse as a Version, the presence of Manifest.db
+                // decides which layout is used.
+                Version currVersion;
+                bool hasVersion = Version.TryParse(exportPhotoModel.BackupVersion, out currVersion);
                 bool isIOS10Version = false;
                 // Major version 10 and above uses Manifest.db, with files stored in subfolders
                 // named after the first two characters of the key. Earlier versions use
                 // Manifest.mbdb with files stored flat.
-                if (currVersion.Major >= 10)
+                if (hasVersion ? currVersion.Major >= 10 : File.Exists(Path.Combine(exportPhotoModel.FolderPath, "Manifest.db")))
                 {
                     isIOS10Version = true;
                     manifestPath = Path.Combine(exportPhotoModel.FolderPath, "Manifest.db");
@@ -1857,7 +1858,7 @@ namespace PhoneCleanView.ViewModel.Control
             bool result = false;
             if (!string.IsNullOrEmpty(backupPath) && Directory.Exists(backupPath))
             {
-                if (File.Exists(Path.Combine(backupPath, "Manifest.mbdb")))
+                if (File.Exists(Path.Combine(backupPath, "Manifest.mbdb")) || File.Exists(Path.Combine(backupPath, "Manifest.db")))
                 {
                     result = true;
                 }
