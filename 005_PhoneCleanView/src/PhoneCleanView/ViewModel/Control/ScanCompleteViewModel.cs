@@ -146,7 +146,7 @@ namespace PhoneCleanView.ViewModel.Control
                                 CleanControlViewModel cleanVM = CleanningControl.DataContext as CleanControlViewModel;
                                 if (cleanVM != null)
                                 {
-                                    cleanVM.CleanningFileTypeName = CleanningFileTypeName;
+                                    cleanVM.CleanningFileTypeName = value;
                                 }
                             }
                         }));
@@ -179,7 +179,7 @@ namespace PhoneCleanView.ViewModel.Control
                                 {
                                     // Progress is scaled to the progress bar width: a progress of
                                     // 0.5 gives 165.
-                                    cleanVM.CleanningProgressWidth = CleanningProgress * 330;
+                                    cleanVM.CleanningProgressWidth = value * 330;
                                 }
                             }
                         }));
