@@ -66,17 +66,16 @@ namespace PhoneCleanView.ViewModel.Control
         /// </summary>
         private string assemblyText = "PhoneCleanView.DataAccess.{0}.{1}";
         /// <summary>
-        /// This is a field, not a local, so it keeps its value between items and between calls. It
-        /// starts true, and each item's setting only overwrites it when the .ini returns a
-        /// non-empty value. When a key is missing or empty, the item inherits the last value read,
-        /// possibly from an earlier mode.
+        /// This is a field, not a local. It is set back to true before each main item's key is
+        /// read, and that item's setting only overwrites it when the .ini returns a non-empty
+        /// value. When a key is missing or empty, the item is treated as enabled.
         /// </summary>
         private bool isJunkEnable = true;
         private Dictionary<string, ScanFatherEnum> _itemDictionary = new Dictionary<string, ScanFatherEnum>();
 
         /// <summary>
         /// Rebuilds ScanItems for the given mode and returns that same list. Items are added in a
-        /// fixed order, and only those whose setting reads true, or is inherited as true, are
+        /// fixed order, and only those whose setting reads true, or is missing or empty, are
         /// included. If enumType matches none of the four cases, the list comes back empty. When
         /// settingConfigPath is null, no file name is combined and the null path is passed on to
         /// GetPrivateProfileString.
@@ -118,13 +117,12 @@ namespace PhoneCleanView.ViewModel.Control
 
         /// <summary>
         /// Builds the quick-clean items. When isSandBox is true, the three app junk items (caches,
-        /// cookies, temp) are left out entirely, and their settings are not even read. In that
-        /// case, the remaining items start from whatever isJunkEnable held before.
+        /// cookies, temp) are left out entirely, and their settings are not even read.
         /// </summary>
         private void CreateQuickItems(bool isSandBox) {
             // This buffer is shared by every key read in this method, with room for up to 500
             // characters. Each read rewrites its contents. An absent key with a null default
-            // leaves an empty string, which the length checks below treat as "keep the previous
+            // leaves an empty string, which the length checks below treat as "keep the default
             // value".
             StringBuilder keyValue = new StringBuilder(500);
             if (_settingConfigPath != null) {
@@ -134,6 +132,7 @@ namespace PhoneCleanView.ViewModel.Control
             {
                 //app caches=======
                 keyName = string.Format("scan_{0}", ScanChildItem.AppCachesJunk.ToString().ToLower());
+                isJunkEnable = true;
                 // The .ini key is the localized display name, not the "scan_..." resource key
                 // itself. A settings file written under one UI language may therefore not match
                 // keys looked up under another.
@@ -155,6 +154,7 @@ namespace PhoneCleanView.ViewModel.Control
 
                 ////app cookies============
                 keyName = string.Format("scan_{0}", ScanChildItem.AppCookiesJunk.ToString().ToLower());
+                isJunkEnable = true;
                 scanItemName = LangResManager.GetResourceValue(keyName);
                 ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
                 if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -169,6 +169,7 @@ namespace PhoneCleanView.ViewModel.Control
                 }
                 ////app temp============
                 keyName = string.Format("scan_{0}", ScanChildItem.AppTempJunk.ToString().ToLower());
+                isJunkEnable = true;
                 scanItemName = LangResManager.GetResourceValue(keyName);
                 ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
                 if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -185,6 +186,7 @@ namespace PhoneCleanView.ViewModel.Control
 
             //crash=====
             keyName = string.Format("scan_{0}", ScanChildItem.CrashLogJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -201,6 +203,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //download =====
             keyName = string.Format("scan_{0}", ScanChildItem.DownloadTempJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -215,6 +218,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //radio
             keyName = string.Format("scan_{0}", ScanChildItem.RadioTempJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -232,6 +236,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //storageJunk=====
             keyName = string.Format("scan_{0}", ScanChildItem.StorageJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -247,6 +252,7 @@ namespace PhoneCleanView.ViewModel.Control
 
             //InvalidDataJunk
             keyName = string.Format("scan_{0}", ScanChildItem.InvalidDataJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -263,6 +269,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //photo caches
             keyName = string.Format("scan_{0}", ScanChildItem.PhotoCachesJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -277,6 +284,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //artwork caches
             keyName = string.Format("scan_{0}", ScanChildItem.ArtworkCachesJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -291,6 +299,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //other photo Junk
             keyName = string.Format("scan_{0}", ScanChildItem.OtherPhotoJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -305,6 +314,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //Photos Trash Junk
             keyName = string.Format("scan_{0}", ScanChildItem.PhotosTrashJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -319,6 +329,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //filter photo
             keyName = string.Format("scan_{0}", ScanChildItem.FilterPhotoJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -333,6 +344,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //large media junk
             keyName = string.Format("scan_{0}", ScanChildItem.LargeMediaJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -349,6 +361,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //large photo Junk
             keyName = string.Format("scan_{0}", ScanChildItem.LargePhotoJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("QuickClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -371,6 +384,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //browsing history
             keyName = string.Format("scan_{0}", ScanChildItem.BrowsingHistoryJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("InternetClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -386,6 +400,7 @@ namespace PhoneCleanView.ViewModel.Control
 
             //Safari caches ======
             keyName = string.Format("scan_{0}", ScanChildItem.SafariCachesJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("InternetClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -400,6 +415,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //safari cookies
             keyName = string.Format("scan_{0}", ScanChildItem.SafariCookieJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("InternetClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -414,6 +430,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //safari history
             keyName = string.Format("scan_{0}", ScanChildItem.SafariHistoryJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("InternetClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -428,6 +445,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //webemail======
             keyName = string.Format("scan_{0}", ScanChildItem.WebEmailJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("InternetClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -453,6 +471,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //call history ======
             keyName = string.Format("scan_{0}", ScanChildItem.CallHistoryJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -493,6 +512,7 @@ namespace PhoneCleanView.ViewModel.Control
 
             //contact ====
             keyName = string.Format("scan_{0}", ScanChildItem.ContactJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -507,6 +527,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //device sms =======
             keyName = string.Format("scan_{0}", ScanChildItem.DeviceSMSJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -559,6 +580,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //note =====
             keyName = string.Format("scan_{0}", ScanChildItem.NoteJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -607,6 +629,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //voice =====
             keyName = string.Format("scan_{0}", ScanChildItem.VoiceMailJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("PrivacyClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -629,6 +652,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
             //running app
             keyName = string.Format("scan_{0}", ScanChildItem.RunningAppJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("SystemClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -644,6 +668,7 @@ namespace PhoneCleanView.ViewModel.Control
 
             //app data
             keyName = string.Format("scan_{0}", ScanChildItem.AppRemainFilesJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("SystemClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
@@ -660,6 +685,7 @@ namespace PhoneCleanView.ViewModel.Control
             }
              //ios notification
             keyName = string.Format("scan_{0}", ScanChildItem.IOSNotificationJunk.ToString().ToLower());
+            isJunkEnable = true;
             scanItemName = LangResManager.GetResourceValue(keyName);
             ToolsHelper.Tool.Win32API.GetPrivateProfileString("SystemClean", scanItemName, null, keyValue, 500, _settingConfigPath);
             if (keyValue.Length > 0 && keyValue != null && keyValue.Length > 0) {
