@@ -1180,6 +1180,10 @@ namespace PhoneCleanView.ViewModel.Control
             // A quick scan is paused while the confirmation is open. Declining resumes it.
             if (_scanEnum == ScanEnum.Quick)
             {
+                if (_scanDeviceData == null)
+                {
+                    return;
+                }
                 _scanDeviceData.Suspend();
                 if (!PhoneCleanView.Utilities.ToolsHelperView.OpenConfirmWindow(promptInfo, ButtonType.YesNO, true))
                 {
@@ -1197,7 +1201,21 @@ namespace PhoneCleanView.ViewModel.Control
             }
             else if (PhoneCleanView.Utilities.ToolsHelperView.OpenConfirmWindow(promptInfo, ButtonType.YesNO, true))
             {
-                backupVM.CancelBackupCommandMethod();
+                if (_scanDeviceData != null && !caches.IsBackup)
+                {
+                    _isStop = true;
+                    _scanDeviceData.CaptureProgressEvent -= deviceJunk_CaptureProgressEvent;
+                    _scanDeviceData.CaptureMessageEvent -= deviceJunk_CaptureMessageEvent;
+                    _scanDeviceData.CaptureFileCountSizeEvent -= deviceJunk_CaptureFileCountSizeEvent;
+                    _scanDeviceData.CaptureScanFileTotalCountEvent -= deviceJunk_CaptureScanFileTotalCountEvent;
+                    _scanDeviceData.ScanItemCompleteEvent -= deviceJunk_ScanItemCompleteEvent;
+                    _scanDeviceData.ScanCompleteEvnet -= deviceJunk_CompleteEvent;
+                    _scanDeviceData.StopScan();
+                }
+                else
+                {
+                    backupVM.CancelBackupCommandMethod();
+                }
                 StartOverCommandMethod();
             }
         }
