@@ -273,7 +273,7 @@ namespace PhoneCleanView.ViewModel.Control.Setting
 				CustomFolderSelect = true;
 				IsiTunesFolderSelect = false;
 			}
-			ToolsHelperView.WriteBackupConfigInfoToPlist(BackupSaveType.BackupPath, itunesBackupPath);
+			ToolsHelperView.WriteBackupConfigInfoToPlist(BackupSaveType.BackupPath, BackupPath);
 		}
 
 		private void ChooseBackupPath()
