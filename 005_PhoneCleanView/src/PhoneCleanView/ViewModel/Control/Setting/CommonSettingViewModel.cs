@@ -276,9 +276,9 @@ namespace PhoneCleanView.ViewModel.Control.Setting
                     settingItem.Scankey = item.Key;
                     MatchingItemContent(settingItem, item.Key);
                     settingItem.IsChecked = item.Value;
-                    // A new file is seeded with true for every item, while the on-screen state
-                    // takes the dictionary default.
-                    Win32API.WritePrivateProfileString(scanEnum.ToString(), settingItem.ItemName, "true", configPath);
+                    // A new file is seeded with the dictionary default for every item, matching
+                    // the on-screen state.
+                    Win32API.WritePrivateProfileString(scanEnum.ToString(), settingItem.ItemName, item.Value.ToString().ToLower(), configPath);
                     settingItem.SettingCommand = new RelayCommand(param =>
                     {
                         SetScanItem(settingItem);
