@@ -334,6 +334,7 @@ namespace PhoneCleanView.ViewModel.Control.Setting
             System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 LoadingText = Visibility.Visible;
+                DeviceCapacityList.Clear();
             }));
             // Device queries and file copies block for a long time, so they run on a named
             // background thread. Scalar properties are set from this thread, while
@@ -452,6 +453,8 @@ namespace PhoneCleanView.ViewModel.Control.Setting
                     // columns become "" or 0 below, and rows without a path are skipped.
                     string commandText = "select a.media_type, b.file_size, b.location, c.path " +
                                          "from item a left join item_extra b on a.item_pid=b.item_pid left join base_location c on a.base_location_id=c.base_location_id";
+                    try
+                    {
                     using (SQLiteCommand cmd = new SQLiteCommand(commandText, dbConnection))
                     {
                         using (SQLiteDataReader sqlDataReader = cmd.ExecuteReader())
@@ -503,6 +506,11 @@ namespace PhoneCleanView.ViewModel.Control.Setting
                                 }
                             }
                         }
+                    }
+                    }
+                    catch (Exception ep)
+                    {
+                        LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ep.StackTrace, ep.Message), LogMessager.LogMessageType.Error);
                     }
                 }
                 this.CloseDBCon();
@@ -764,6 +772,8 @@ namespace PhoneCleanView.ViewModel.Control.Setting
                     // fixed names set in the field initializer and the constructor.
                     string commandText = "select b.Z_PK,b.ZORIGINALFILESIZE,a.ZDIRECTORY,a.ZFILENAME from " + _assetTable + " as a left join ZADDITIONALASSETATTRIBUTES b ON a.zadditionalattributes=b.Z_PK where " +
                                            "a.ZDIRECTORY is not null and ZFILENAME is not null";
+                    try
+                    {
                     using (SQLiteCommand cmd = new SQLiteCommand(commandText, dbConnection))
                     {
                         using (SQLiteDataReader sqlDataReader = cmd.ExecuteReader())
@@ -792,6 +802,11 @@ namespace PhoneCleanView.ViewModel.Control.Setting
                                 }
                             }
                         }
+                    }
+                    }
+                    catch (Exception ep)
+                    {
+                        LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ep.StackTrace, ep.Message), LogMessager.LogMessageType.Error);
                     }
                 }
                 this.CloseDBCon();
