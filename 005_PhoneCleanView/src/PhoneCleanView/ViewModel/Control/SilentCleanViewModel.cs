@@ -865,6 +865,10 @@ namespace PhoneCleanView.ViewModel.Control
                     // For a USB connection the panel always shows the already-USB state, whatever
                     // the limit checks would say.
                     DeviceDataViewModel deviceVM = mainWin.MenuTabControlVM.FindDeviceDataViewModel(this._serialnumber);
+                    if (deviceVM == null)
+                    {
+                        return;
+                    }
                     //判断当前设备连接方式
                     if (deviceVM.ConnectType == ConnectEnum.UsbConnect)
                     {
