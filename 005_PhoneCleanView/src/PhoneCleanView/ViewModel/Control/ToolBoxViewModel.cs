@@ -194,9 +194,10 @@ namespace PhoneCleanView.ViewModel.Control
                         AppManagerVM = new AppManagerViewModel(_iPhone, this);
                     AppManagerVM.LoadApps();
 
-                    // The handler is added again on every visit to the same tool, so after n
-                    // visits one Back runs ToolBoxVM_BackEvent n times. Each case here repeats
-                    // this pattern.
+                    // The handler is removed before it is added, so one Back runs
+                    // ToolBoxVM_BackEvent once however often the tool is visited. Each case here
+                    // repeats this pattern.
+                    AppManagerVM.BackEvent -= new ToolboxVMBase.BackHandler(ToolBoxVM_BackEvent);
                     AppManagerVM.BackEvent += new ToolboxVMBase.BackHandler(ToolBoxVM_BackEvent);
                     // Assigning ToolBoxVM after loading lets the bound view switch to a tool whose
                     // data load has already been called.
@@ -209,6 +210,7 @@ namespace PhoneCleanView.ViewModel.Control
                         CalendarVM = new CalendarViewModel(_iPhone);
                     CalendarVM.ReadCalendarContent();
 
+                    CalendarVM.BackEvent -= new ToolboxVMBase.BackHandler(ToolBoxVM_BackEvent);
                     CalendarVM.BackEvent += new ToolboxVMBase.BackHandler(ToolBoxVM_BackEvent);
                     ToolBoxVM = CalendarVM;
 
@@ -219,6 +221,7 @@ namespace PhoneCleanView.ViewModel.Control
                         PhotoVM = new PhotoCleanViewModel(_iPhone);
                     PhotoVM.LoadPhotoData();
 
+                    PhotoVM.BackEvent -= new ToolboxVMBase.BackHandler(ToolBoxVM_BackEvent);
                     PhotoVM.BackEvent += new ToolboxVMBase.BackHandler(ToolBoxVM_BackEvent);
                     ToolBoxVM = PhotoVM;
 
@@ -229,6 +232,7 @@ namespace PhoneCleanView.ViewModel.Control
                         ContactVM = new ContactViewModel(_iPhone);
                     ContactVM.RevealDataMain();
 
+                    ContactVM.BackEvent -= new ToolboxVMBase.BackHandler(ToolBoxVM_BackEvent);
                     ContactVM.BackEvent += new ToolboxVMBase.BackHandler(ToolBoxVM_BackEvent);
                     ToolBoxVM = ContactVM;
 
@@ -239,6 +243,7 @@ namespace PhoneCleanView.ViewModel.Control
                         MediaCleanVM = new MediaCleanViewModel(_iPhone);
                     MediaCleanVM.LoadedMediaCleanData();
 
+                    MediaCleanVM.BackEvent -= new ToolboxVMBase.BackHandler(ToolBoxVM_BackEvent);
                     MediaCleanVM.BackEvent += new ToolboxVMBase.BackHandler(ToolBoxVM_BackEvent);
                     ToolBoxVM = MediaCleanVM;
 
@@ -249,6 +254,7 @@ namespace PhoneCleanView.ViewModel.Control
                         MediaRepairVM = new MediaRepairViewModel(_iPhone);
                     MediaRepairVM.LoadedMediaCleanData();
 
+                    MediaRepairVM.BackEvent -= new ToolboxVMBase.BackHandler(ToolBoxVM_BackEvent);
                     MediaRepairVM.BackEvent += new ToolboxVMBase.BackHandler(ToolBoxVM_BackEvent);
                     ToolBoxVM = MediaRepairVM;
 
@@ -259,6 +265,7 @@ namespace PhoneCleanView.ViewModel.Control
                         NotesVM = new NoteCleanViewModel(_iPhone);
                     NotesVM.ReadDeviceNotes();
 
+                    NotesVM.BackEvent -= new ToolboxVMBase.BackHandler(ToolBoxVM_BackEvent);
                     NotesVM.BackEvent += new ToolboxVMBase.BackHandler(ToolBoxVM_BackEvent);
                     ToolBoxVM = NotesVM;
 
