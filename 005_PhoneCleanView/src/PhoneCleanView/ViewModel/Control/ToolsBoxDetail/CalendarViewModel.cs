@@ -547,7 +547,12 @@ namespace PhoneCleanView.ViewModel.Control.ToolsBoxDetail
                         // The no-data state appears once the last row has been removed.
                         if (this.CalendarDataVmList.Count == 0)
                         {
+                            this.CountCalendarInfo = "";
                             this.NoDataVisual = Visibility.Visible;
+                        }
+                        else
+                        {
+                            this.CountCalendarInfo = "(" + this.CalendarDataVmList.Count.ToString() + " " + LangResManager.GetResourceValue("IMB_ToolBox_Text_12") + ")";
                         }
                         
                         if (null != calendarControl)
