@@ -674,13 +674,14 @@ namespace PhoneCleanView.ViewModel.Control.ToolsBoxDetail
                 if (IconByte != null && IconByte.Length != 0)
                 {
                     System.Drawing.Image iconImage = null;
+                    System.Drawing.Bitmap bitmapImage = null;
                     using (var ms = new MemoryStream(IconByte))
                     {
                         ms.Write(IconByte, 0, IconByte.Length);
+                        ms.Position = 0;
                         iconImage = System.Drawing.Image.FromStream(ms, true);
-
+                        bitmapImage = new System.Drawing.Bitmap(iconImage);
                     }
-                    System.Drawing.Bitmap bitmapImage = new System.Drawing.Bitmap(iconImage);
 
                     result = ImageHelper.TransForm(bitmapImage);
                     bitmapImage.Dispose();
@@ -739,7 +740,7 @@ namespace PhoneCleanView.ViewModel.Control.ToolsBoxDetail
             if (ContactRevealList != null && ContactRevealList.Count > 0)
             {
                 var item = from r in ContactRevealList
-                           where r.GroupKey.Contains(contactKey)
+                           where ("," + r.GroupKey).Contains("," + contactKey + ",")
                            select r;
                 if (item != null && item.Count() > 0)
                 {
@@ -1021,7 +1022,7 @@ namespace PhoneCleanView.ViewModel.Control.ToolsBoxDetail
                         if (clickItem != null)
                         {
                             clickItem.IsMainIcon = true;
-                            ContactData mergeItem = parentItem.MergeContactList.First();
+                            ContactData mergeItem = parentItem.MergeContactList.FirstOrDefault();
                             if (mergeItem != null)
                             {
                                 mergeItem.UserIcon = clickItem.UserIcon;
