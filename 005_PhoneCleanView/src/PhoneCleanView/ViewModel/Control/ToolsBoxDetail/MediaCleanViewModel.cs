@@ -588,6 +588,8 @@ namespace PhoneCleanView.ViewModel.Control.ToolsBoxDetail
             if (selectedMediaList != null && selectedMediaList.Count() > 0)
             {
                 List<MediaDataModel> deleteMediaList = new List<MediaDataModel>();
+                this._similarList = null;
+                this._notRepairList = null;
 
                 IEnumerable<MediaDataModel> similarMediaList = selectedMediaList.Where(f => f.IsSimilar);
                 IEnumerable<MediaDataModel> notRepairMediaList = selectedMediaList.Where(f => f.IsNotRepair);
