@@ -232,7 +232,18 @@ namespace PhoneCleanView.ViewModel.Control.ToolsBoxDetail
 
                 // Nothing more is loaded when the device library could not be opened.
                 if (_iPod == null)
+                {
+                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    {
+                        if (mediaRepairControl != null)
+                        {
+                            mediaRepairControl.StopRenderTransform();
+                        }
+
+                        NoDataVisual = Visibility.Visible;
+                    }));
                     return;
+                }
 
                 List<TrackStatus> mediaList = null;
                 try
