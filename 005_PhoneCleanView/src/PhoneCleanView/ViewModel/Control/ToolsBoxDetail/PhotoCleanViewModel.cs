@@ -414,13 +414,20 @@ namespace PhoneCleanView.ViewModel.Control.ToolsBoxDetail
 					foreach (PhotoInfoViewModel vmItem in photoList)
 					{
 						// Photos whose file is already gone stay in the list.
-						if (_iPhone.ItemExists(vmItem.PhotoPath))
+						try
 						{
-							_iPhone.DeleteItem(vmItem.PhotoPath);
-							Application.Current.Dispatcher.Invoke(delegate
+							if (_iPhone.ItemExists(vmItem.PhotoPath))
 							{
-								PhotoVmList.Remove(vmItem);
-							});
+								_iPhone.DeleteItem(vmItem.PhotoPath);
+								Application.Current.Dispatcher.Invoke(delegate
+								{
+									PhotoVmList.Remove(vmItem);
+								});
+							}
+						}
+						catch (Exception ex)
+						{
+							LogMessager.Write($"StackTrace:{ex.StackTrace}---Message:{ex.Message}", LogMessager.LogMessageType.Error);
 						}
 					}
 				}
