@@ -110,14 +110,14 @@ namespace PhoneCleanView.ViewModel.Control.ToolsBoxDetail
 		}
 
 		/// <summary>
-		/// Clears the tips and shows both the wait and no-data panels.
+		/// Clears the tips and shows only the wait panel.
 		/// </summary>
 		public void SetRestartMessage()
 		{
 			TipsMessage = "";
 			WaitVisible = Visibility.Visible;
 			CompleteVisible = Visibility.Collapsed;
-			NoDataVisible = Visibility.Visible;
+			NoDataVisible = Visibility.Collapsed;
 		}
 
 		/// <summary>
