@@ -682,14 +682,16 @@ namespace PhoneCleanView.ViewModel.Control
             if (CustomizedVersionHelper.softwareVersion == EnumVersion.ProxyVersion_JP)
             {
                 CleanBackUpEvent();
-                //wait for user to confirm whether to continue erase data
-                _threadReset.WaitOne();
-                if (_isStopErase == true)
-                {
-                    //if user choose stop, then return
-                    return;
-                }
             }
+            //wait for user to confirm whether to continue erase data
+            _threadReset.WaitOne();
+            if (_isStopErase == true)
+            {
+                //if user choose stop, then return
+                _threadReset.Set();
+                return;
+            }
+            _threadReset.Set();
             if (Application.Current != null)
             {
                 Application.Current.Dispatcher.Invoke(new Action(() =>
