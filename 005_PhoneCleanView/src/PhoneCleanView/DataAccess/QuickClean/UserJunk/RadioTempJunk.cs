@@ -461,6 +461,8 @@ namespace PhoneCleanView.DataAccess.QuickClean.UserJunk
                 catch (Exception ex)
                 {
                     LogMessager.WriteDebug(string.Format("copy MediaLibraryDBWal File from Device error!---StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message));
+                    // Without this side file the database copy is incomplete, so it is not used.
+                    _localDBPath = "";
                 }
             }
             if (_iphone.ItemExists(fileSHMPath))
@@ -472,9 +474,11 @@ namespace PhoneCleanView.DataAccess.QuickClean.UserJunk
                 catch (Exception ex)
                 {
                     LogMessager.WriteDebug(string.Format("copy MediaLibraryDBShm File from Device error!---StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message));
+                    // Without this side file the database copy is incomplete, so it is not used.
+                    _localDBPath = "";
                 }
             }
-            if (_iphone.ItemExists(fileDBPath))
+            if (!String.IsNullOrEmpty(_localDBPath) && _iphone.ItemExists(fileDBPath))
             {
                 try
                 {
