@@ -252,7 +252,7 @@ namespace PhoneCleanUI.ViewModel.ViewControlViewModel
                         if (MarkLeftmargin == 0)
                         {
                             var itemsToCheck = AppCachesList.FindAll(a => { return a.IsChecked; });
-                            if (itemsToCheck != null && itemsToCheck.Count == AppCachesList.Count)
+                            if (isCheckItem && itemsToCheck != null && itemsToCheck.Count == AppCachesList.Count)
                                 _isCachesCheckBox = true;
                             else
                                 _isCachesCheckBox = false;
@@ -272,7 +272,7 @@ namespace PhoneCleanUI.ViewModel.ViewControlViewModel
                         if (MarkLeftmargin == 0)
                         {
                             var itemsToCheck = CookiesList.FindAll(a => { return a.IsChecked; });
-                            if (itemsToCheck != null && itemsToCheck.Count == CookiesList.Count)
+                            if (isCheckItem && itemsToCheck != null && itemsToCheck.Count == CookiesList.Count)
                                 _isCookiesCheckBox = true;
                             else
                                 _isCookiesCheckBox = false;
