@@ -441,11 +441,11 @@ namespace PhoneCleanUI.ViewModel.Window.RestoreControlViewModel
                     PercentageVal = progressval + "%";//Current progress percentage
 
                     //The current progress of the progress bar value
-                    double _currProgressVal = ProgressVal + progressval;
-                    // A segment turns blue only when the running sum lands on an even number. With
-                    // 10 that happens, and the next of the 50 segments created in CreateProgress
-                    // is filled. _progressNum is the index of the next gray segment.
-                    if (_currProgressVal % 2 == 0 && _progressNum < ProgressVMList.Count)
+                    double _currProgressVal = progressval;
+                    // Each of the 50 segments created in CreateProgress stands for 2 percent. Segments
+                    // are filled until their count matches the reported value. _progressNum is the
+                    // index of the next gray segment.
+                    while (_progressNum < ProgressVMList.Count && _progressNum < (int)(_currProgressVal / 2))
                     {
                         ProgressVMList[_progressNum].ProgressImage = "/Resources/Image/BackUpImage/bule.png";
                         _progressNum++;
