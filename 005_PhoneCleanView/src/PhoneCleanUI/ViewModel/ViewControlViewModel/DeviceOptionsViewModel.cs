@@ -419,7 +419,7 @@ namespace PhoneCleanUI.ViewModel.ViewControlViewModel
                 {
                     SoftwareInfo softwareInfo = SoftwareInfo.getInstence();
                     string section = softwareInfo.ProgramBaseInfo.AppName.ToString();
-                    StringBuilder sb = new StringBuilder();
+                    StringBuilder sb = new StringBuilder(300);
                     Win32API.GetPrivateProfileString(section, "SendUsagedata", null, sb, 300, configPath);
                     if (sb != null && !string.IsNullOrEmpty(sb.ToString()))
                     {
