@@ -202,7 +202,7 @@ namespace PhoneCleanUI.View.Information
         {
             SoftwareInfo soft = SoftwareInfo.getInstence();
             string appname = soft.ProgramBaseInfo.AppName.ToString();
-            StringBuilder itemdisplay = new StringBuilder();
+            StringBuilder itemdisplay = new StringBuilder(300);
             StringBuilder counter = new StringBuilder();
 
             string key = triggeritem.NewsId;
