@@ -59,9 +59,9 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean
                             // ProductVersion must parse as a version; a malformed value throws
                             // here and is handled like a failed query, leaving the list null.
                             System.Version vser = new Version(iphone.DeviceBaseInfo.ProductVersion);
-                            // Attachments are queried only on 9.0.0 or later; on older versions
-                            // the list stays null.
-                            if (vser >= new Version("9.0.0"))
+                            // Attachments are queried only on major version 9 or later; on older
+                            // versions the list stays null.
+                            if (vser.Major >= 9)
                             {
                                 NoteAttachmentList = Note.QueryNoteAttachmentContent();
                             }
