@@ -418,11 +418,15 @@ namespace PhoneCleanView.DataAccess.Toolbox
             sendMessage = PListReadWrite.writeXml(new List<object>() { "SDMessageAcknowledgeChangesFromDevice", "com.apple.Contacts" });
             bool isbreak = false;
             // The acknowledgement is sent again until a reply holds a boolean false, which means
-            // the device has no more pending changes. A device that never sends false keeps this
-            // loop running.
+            // the device has no more pending changes. A missing reply ends the loop; a device that
+            // replies but never sends false keeps it running.
             while (!isbreak)
             {
                 replyMessage = SendMessageGetReply(sendMessage, true);
+                if (replyMessage == null)
+                {
+                    break;
+                }
                 if (replyMessage != null)
                 {
                     foreach (object item in replyMessage)
@@ -620,6 +624,10 @@ namespace PhoneCleanView.DataAccess.Toolbox
             while (!isbreak)
             {
                 replyMessage = SendMessageGetReply(sendMessage, true);
+                if (replyMessage == null)
+                {
+                    break;
+                }
                 if (replyMessage != null)
                 {
                     foreach (object item in replyMessage)
