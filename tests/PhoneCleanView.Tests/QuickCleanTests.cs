@@ -114,6 +114,20 @@ namespace PhoneCleanView.Tests
         }
 
         [Fact]
+        public void InvalidData_MediaLibraryWithoutItemTable_ReportsNoMusic()
+        {
+            using (QuickCleanDevice device = new QuickCleanDevice())
+            {
+                device.Sql("Media/iTunes_Control/iTunes/MediaLibrary.sqlitedb", "CREATE TABLE base_location(base_location_id INTEGER PRIMARY KEY, path TEXT)");
+                device.File("Media/iTunes_Control/Music/F00/song.mp3", "song");
+
+                AbstractDeviceJunk invalid = device.Scan("InvalidData.InvalidDataJunk").Single();
+
+                Assert.Empty(invalid.ScanFileList);
+            }
+        }
+
+        [Fact]
         public void InvalidData_PhotoLibraryWithoutAssetTable_ReportsNoPhoto()
         {
             using (QuickCleanDevice device = new QuickCleanDevice())

@@ -435,8 +435,8 @@ namespace PhoneCleanView.DataAccess.QuickClean.InvalidData
         /// <returns></returns>
         private bool DetermineIsinvalid(string syncFilePath)
         {
-            // With no database paths loaded, every non-empty path is reported as invalid; an empty
-            // path is never reported.
+            // With no database paths loaded (the database could not be opened or has no item
+            // table), no path is reported as invalid; an empty path is never reported.
             bool bl = true;
             if (!string.IsNullOrEmpty(syncFilePath))
             {
@@ -455,7 +455,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.InvalidData
                 }
                 else
                 {
-                    bl = true;
+                    bl = false;
                 }
                 
             }
