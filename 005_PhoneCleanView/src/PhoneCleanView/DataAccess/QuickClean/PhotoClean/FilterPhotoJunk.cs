@@ -834,7 +834,12 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                                     // one byte array.
                                     byte[] buffer = new byte[outStreams.Length];
                                     ////读取文件
-                                    outStreams.Read(buffer, 0, buffer.Length);
+                                    int totalRead = 0;
+                                    int bytesRead;
+                                    while (totalRead < buffer.Length && (bytesRead = outStreams.Read(buffer, totalRead, buffer.Length - totalRead)) > 0)
+                                    {
+                                        totalRead += bytesRead;
+                                    }
                                     using (MemoryStream ms = new MemoryStream(buffer))
                                     {
                                         data = this.GetThumbnailDataFromStream(ms, buffer);
