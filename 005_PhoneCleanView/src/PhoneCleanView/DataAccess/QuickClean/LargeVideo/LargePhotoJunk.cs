@@ -751,7 +751,12 @@ namespace PhoneCleanView.DataAccess.QuickClean.LargeVideo
                         if (handle != null && handle.Length > 0)
                         {
                             realData = new byte[handle.Length];
-                            handle.Read(realData, 0, realData.Length);
+                            int totalRead = 0;
+                            int bytesRead;
+                            while (totalRead < realData.Length && (bytesRead = handle.Read(realData, totalRead, realData.Length - totalRead)) > 0)
+                            {
+                                totalRead += bytesRead;
+                            }
                         }
                     }
                 }
