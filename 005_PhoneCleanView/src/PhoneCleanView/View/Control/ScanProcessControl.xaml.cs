@@ -50,7 +50,7 @@ namespace PhoneCleanView.View.Control
             Storyboard.SetTargetProperty(animation, new PropertyPath(FrameworkElement.MarginProperty));
             _storyboard.Children.Add(animation);
             _storyboard.RepeatBehavior = RepeatBehavior.Forever;
-            panelProgress.BeginStoryboard(_storyboard);
+            panelProgress.BeginStoryboard(_storyboard, HandoffBehavior.SnapshotAndReplace, true);
         }
 
         public void StopAnimation()
