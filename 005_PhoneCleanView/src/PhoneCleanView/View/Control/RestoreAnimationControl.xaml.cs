@@ -491,7 +491,7 @@ namespace PhoneCleanView.View.Control
             _storyboard.Children.Add(animation);
             _storyboard.RepeatBehavior = RepeatBehavior.Forever;
 
-            panelProgress.BeginStoryboard(_storyboard);
+            panelProgress.BeginStoryboard(_storyboard, HandoffBehavior.SnapshotAndReplace, true);
         }
         #endregion
 
@@ -541,7 +541,7 @@ namespace PhoneCleanView.View.Control
             StopWaittingAnimation();
             if (_storyboard != null)
             {
-                _storyboard.Stop();
+                _storyboard.Stop(panelProgress);
                 _storyboard = null;
             }
         }
