@@ -115,7 +115,7 @@ namespace PhoneCleanView.ViewModel.Control
                                 CleanControlViewModel cleanVM = CleanningControl.DataContext as CleanControlViewModel;
                                 if (cleanVM != null)
                                 {
-                                    cleanVM.CleanningFileName = CleanningFileName;
+                                    cleanVM.CleanningFileName = value;
                                 }
                             }
                         }));
