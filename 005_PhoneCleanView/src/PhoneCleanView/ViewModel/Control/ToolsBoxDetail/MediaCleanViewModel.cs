@@ -293,6 +293,15 @@ namespace PhoneCleanView.ViewModel.Control.ToolsBoxDetail
                 this.CreateIPod();
                 if (this._iPod == null)
                 {
+                    Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        if (this.mediaCleanControl != null)
+                        {
+                            this.mediaCleanControl.StopRenderTransform();
+                        }
+
+                        NoDataVisual = Visibility.Visible;
+                    });
                     return;
                 }
 
