@@ -396,6 +396,9 @@ namespace PhoneCleanView.ViewModel.Control.ToolsBoxDetail
                             }
                         }
 
+                        // The count text is rebuilt from the rows left after deletion.
+                        CountNoteInfo = NotesDataVmList.Count > 0 ? "(" + NotesDataVmList.Count.ToString() + " " + LangResManager.GetResourceValue("SELLEVEX_ToolBox_Text_12") + ")" : "";
+
                         // After deletion the first remaining row is selected. The no-data view is
                         // shown only when no rows are left.
                         if (dataView != null && NotesDataVmList.Count > 0)
