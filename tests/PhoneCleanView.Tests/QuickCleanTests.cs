@@ -98,6 +98,107 @@ namespace PhoneCleanView.Tests
         }
 
         [Fact]
+        public void InvalidData_MusicWithoutWalFile_IsCheckedAgainstTheLibrary()
+        {
+            using (QuickCleanDevice device = new QuickCleanDevice())
+            {
+                device.MediaLibrary();
+                // After a checkpoint the phone keeps no -wal file beside the library.
+                System.IO.File.Delete(device.Path("Media/iTunes_Control/iTunes/MediaLibrary.sqlitedb-wal"));
+                device.File("Media/iTunes_Control/Music/F00/orphan.mp3", "orphan");
+
+                AbstractDeviceJunk invalid = device.Scan("InvalidData.InvalidDataJunk").Single();
+
+                Assert.Equal(new[] { "/iTunes_Control/Music/F00/orphan.mp3" }, invalid.ScanFileList.Select(f => f.FilePath));
+            }
+        }
+
+        [Fact]
+        public void InvalidData_MediaLibraryWithoutItemTable_ReportsNoMusic()
+        {
+            using (QuickCleanDevice device = new QuickCleanDevice())
+            {
+                device.Sql("Media/iTunes_Control/iTunes/MediaLibrary.sqlitedb", "CREATE TABLE base_location(base_location_id INTEGER PRIMARY KEY, path TEXT)");
+                device.File("Media/iTunes_Control/Music/F00/song.mp3", "song");
+
+                AbstractDeviceJunk invalid = device.Scan("InvalidData.InvalidDataJunk").Single();
+
+                Assert.Empty(invalid.ScanFileList);
+            }
+        }
+
+        [Fact]
+        public void InvalidData_PhotoLibraryWithoutAssetTable_ReportsNoPhoto()
+        {
+            using (QuickCleanDevice device = new QuickCleanDevice())
+            {
+                device.Sql("Media/PhotoData/Photos.sqlite", "CREATE TABLE Z_METADATA(Z_VERSION INTEGER)");
+                device.File("Media/DCIM/100APPLE/IMG_0001.JPG", "photo");
+
+                AbstractDeviceJunk invalid = device.Scan("InvalidData.InvalidDataJunk").Single();
+
+                Assert.Empty(invalid.ScanFileList);
+            }
+        }
+
+        [Fact]
+        public void ArtworkCaches_FilesInSubfolders_AreListedOnceAndCleaned()
+        {
+            using (QuickCleanDevice device = new QuickCleanDevice())
+            {
+                device.File("Media/iTunes_Control/iTunes/Artwork/Caches/320x320/a/c2.jpg", "art2");
+
+                AbstractDeviceJunk artwork = device.Scan("PhotoClean.ArtworkCachesJunk").Single();
+
+                Assert.Equal(1, artwork.FileCount);
+                Assert.Equal(4, artwork.FileSize);
+                Clean(new[] { artwork });
+                Assert.False(device.Exists("Media/iTunes_Control/iTunes/Artwork/Caches/320x320/a/c2.jpg"));
+            }
+        }
+
+        [Fact]
+        public void FilteredPhoto_OriginalAndEditChecked_RemovesItsOwnAssetRow()
+        {
+            using (QuickCleanDevice device = new QuickCleanDevice())
+            {
+                device.Photos();
+
+                AbstractDeviceJunk filter = device.Scan("PhotoClean.FilterPhotoJunk").Single();
+                filter.PhotoCleanDatas.Single().IsThumCheck = true;
+                Clean(new[] { filter });
+                RestorePhotos(device);
+
+                Assert.False(device.Exists("Media/DCIM/100APPLE/IMG_0006.JPG"));
+                Assert.Equal(0, device.Count("Media/PhotoData/Photos.sqlite", "ZASSET WHERE Z_PK = 6"));
+                Assert.Equal(5, device.Count("Media/PhotoData/Photos.sqlite", "ZASSET"));
+            }
+        }
+
+        [Fact]
+        public void Scan_ItemThatCannotBeCreated_IsPassedOverAndTheScanCompletes()
+        {
+            using (QuickCleanDevice device = new QuickCleanDevice())
+            {
+                device.File("Media/Downloads/part.tmp", "12345");
+                List<ScanItemModel> list = new List<ScanItemModel>
+                {
+                    new ScanItemModel { ClassName = "UserJunk.NoSuchJunk", AssemblyPath = "PhoneCleanView.DataAccess.QuickClean.UserJunk.NoSuchJunk" },
+                    new ScanItemModel { ClassName = "UserJunk.DownloadTempJunk", AssemblyPath = "PhoneCleanView.DataAccess.QuickClean.UserJunk.DownloadTempJunk" }
+                };
+                List<AbstractDeviceJunk> scanned = new List<AbstractDeviceJunk>();
+                bool complete = false;
+                ScanDeviceData scan = new ScanDeviceData(list, device.Phone);
+                scan.ScanItemCompleteEvent += (model, junk) => scanned.Add(junk);
+                scan.ScanCompleteEvnet += () => complete = true;
+                scan.LoopScan();
+
+                Assert.True(complete);
+                Assert.Equal(5, scanned.Single().FileSize);
+            }
+        }
+
+        [Fact]
         public void Photos_CachesArtworkOtherTrashAndEdited_AreFoundAndRemovedFromDeviceAndDatabase()
         {
             using (QuickCleanDevice device = new QuickCleanDevice())

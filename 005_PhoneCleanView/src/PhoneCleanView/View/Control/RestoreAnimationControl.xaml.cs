@@ -462,6 +462,7 @@ namespace PhoneCleanView.View.Control
             }
             if (_restoreWaittingStoryBoard4 != null)
             {
+                _restoreWaittingStoryBoard4.Completed -= _restoreWaittingStoryBoard4_Completed;
                 _restoreWaittingStoryBoard4 = null;
             }
             if (_restoreWaittingStoryBoard5 != null)
@@ -490,7 +491,7 @@ namespace PhoneCleanView.View.Control
             _storyboard.Children.Add(animation);
             _storyboard.RepeatBehavior = RepeatBehavior.Forever;
 
-            panelProgress.BeginStoryboard(_storyboard);
+            panelProgress.BeginStoryboard(_storyboard, HandoffBehavior.SnapshotAndReplace, true);
         }
         #endregion
 
@@ -540,7 +541,7 @@ namespace PhoneCleanView.View.Control
             StopWaittingAnimation();
             if (_storyboard != null)
             {
-                _storyboard.Stop();
+                _storyboard.Stop(panelProgress);
                 _storyboard = null;
             }
         }

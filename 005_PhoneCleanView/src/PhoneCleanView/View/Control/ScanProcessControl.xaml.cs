@@ -36,6 +36,10 @@ namespace PhoneCleanView.View.Control
 
         private void StartAnimation()
         {
+            if (_storyboard == null)
+            {
+                _storyboard = new Storyboard();
+            }
             ThicknessAnimation animation = new ThicknessAnimation();
             // Sliding the strip in from -330 to 0 and repeating forever gives a steady looping
             // motion; the pattern width in the panel must match 330 or the loop will visibly jump.
@@ -46,7 +50,7 @@ namespace PhoneCleanView.View.Control
             Storyboard.SetTargetProperty(animation, new PropertyPath(FrameworkElement.MarginProperty));
             _storyboard.Children.Add(animation);
             _storyboard.RepeatBehavior = RepeatBehavior.Forever;
-            panelProgress.BeginStoryboard(_storyboard);
+            panelProgress.BeginStoryboard(_storyboard, HandoffBehavior.SnapshotAndReplace, true);
         }
 
         public void StopAnimation()

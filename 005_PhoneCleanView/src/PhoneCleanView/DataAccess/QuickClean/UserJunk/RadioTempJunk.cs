@@ -293,7 +293,7 @@ namespace PhoneCleanView.DataAccess.QuickClean.UserJunk
                                 NoticeTipMessage(rhm.TitleText);
                                 // Read by ordinal 6, which is ZDATE in the select list above;
                                 // reordering the columns breaks this.
-                                rhm.HistoryDate = reader.GetDouble(6);
+                                rhm.HistoryDate = reader.IsDBNull(6) ? 0 : reader.GetDouble(6);
                                 rhm.StationName = reader["ZSTATION_NAME"] != null ? reader["ZSTATION_NAME"].ToString() : "";
                                 RadioHistoryList.Add(rhm);
 
@@ -461,6 +461,8 @@ namespace PhoneCleanView.DataAccess.QuickClean.UserJunk
                 catch (Exception ex)
                 {
                     LogMessager.WriteDebug(string.Format("copy MediaLibraryDBWal File from Device error!---StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message));
+                    // Without this side file the database copy is incomplete, so it is not used.
+                    _localDBPath = "";
                 }
             }
             if (_iphone.ItemExists(fileSHMPath))
@@ -472,9 +474,11 @@ namespace PhoneCleanView.DataAccess.QuickClean.UserJunk
                 catch (Exception ex)
                 {
                     LogMessager.WriteDebug(string.Format("copy MediaLibraryDBShm File from Device error!---StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message));
+                    // Without this side file the database copy is incomplete, so it is not used.
+                    _localDBPath = "";
                 }
             }
-            if (_iphone.ItemExists(fileDBPath))
+            if (!String.IsNullOrEmpty(_localDBPath) && _iphone.ItemExists(fileDBPath))
             {
                 try
                 {

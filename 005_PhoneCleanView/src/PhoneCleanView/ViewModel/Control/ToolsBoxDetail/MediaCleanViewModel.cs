@@ -293,6 +293,15 @@ namespace PhoneCleanView.ViewModel.Control.ToolsBoxDetail
                 this.CreateIPod();
                 if (this._iPod == null)
                 {
+                    Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        if (this.mediaCleanControl != null)
+                        {
+                            this.mediaCleanControl.StopRenderTransform();
+                        }
+
+                        NoDataVisual = Visibility.Visible;
+                    });
                     return;
                 }
 
@@ -588,6 +597,8 @@ namespace PhoneCleanView.ViewModel.Control.ToolsBoxDetail
             if (selectedMediaList != null && selectedMediaList.Count() > 0)
             {
                 List<MediaDataModel> deleteMediaList = new List<MediaDataModel>();
+                this._similarList = null;
+                this._notRepairList = null;
 
                 IEnumerable<MediaDataModel> similarMediaList = selectedMediaList.Where(f => f.IsSimilar);
                 IEnumerable<MediaDataModel> notRepairMediaList = selectedMediaList.Where(f => f.IsNotRepair);
