@@ -5,7 +5,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using C0710_ChatRoom_Server;
 using ToolsHelper.SysLog;
 
 namespace PhoneCleanDaemon.SocketService

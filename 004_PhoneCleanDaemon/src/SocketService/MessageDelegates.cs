@@ -1,4 +1,4 @@
-namespace C0710_ChatRoom_Server
+namespace PhoneCleanDaemon.SocketService
 {
     /// <summary>
     /// 这个定义了一个关闭信息的委托
