@@ -126,11 +126,11 @@ namespace PhoneCleanDaemon.ViewModel
             if (IsValidate)
             {
                 //表示校验
-                bool isOpticsWifi1 = false;
-                bool isOpticsWifi2 = false;
-                bool isOpticsWifi3 = false;
-                SocketDevicesData.CreateInstence().ValidateWifiScanStatus(_iPhone.SerialNumber, ref isOpticsWifi3, ref isOpticsWifi1, ref isOpticsWifi2);
-                if (isOpticsWifi3 || isOpticsWifi1 || !isOpticsWifi2)
+                bool isScan = false;
+                bool isClean = false;
+                bool isCleanComplete = false;
+                SocketDevicesData.CreateInstence().ValidateWifiScanStatus(_iPhone.SerialNumber, ref isCleanComplete, ref isScan, ref isClean);
+                if (isCleanComplete || isScan || !isClean)
                 {
                     IsScan = false;
                 } else
