@@ -92,7 +92,7 @@ namespace PhoneCleanDaemon.Tests
                 // The app's "do not scan" list (AppSettingConfig.plist) keeps com.test.kept.
                 string settingDir = Path.Combine(CommonTools.GetAPPDATAPath(), "calriVioConfig");
                 Directory.CreateDirectory(settingDir);
-                File.WriteAllText(ToolsHelpeView.GeAppSettingtConfigFilePath(device.Serial),
+                File.WriteAllText(ToolsHelpeView.GetAppSettingConfigFilePath(device.Serial),
                     "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<plist version=\"1.0\"><dict><key>NotScanApp</key><array><string>com.test.kept</string></array></dict></plist>");
 
                 SocketCommnication server = StartServer();

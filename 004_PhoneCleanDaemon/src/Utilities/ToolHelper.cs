@@ -345,7 +345,7 @@ namespace PhoneCleanDaemon.Utilities
         /// Unlike GetCalrivioBackupSettingConfigPath, this returns "" unless calriVioConfig already
         /// exists, and only the device subfolder is created.
         /// </summary>
-        public static string GeAppSettingtConfigFilePath(string SerialNumber)
+        public static string GetAppSettingConfigFilePath(string SerialNumber)
         {
             string retString = "";
             try

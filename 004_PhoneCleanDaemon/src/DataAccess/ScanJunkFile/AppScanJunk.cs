@@ -31,7 +31,7 @@ namespace PhoneCleanDaemon.DataAccess.ScanJunkFile
         public AppScanJunk(IPhone iphone)
         {
             this._iphone = iphone;
-            this._settingConfigPath = ToolsHelpeView.GeAppSettingtConfigFilePath(this._iphone.SerialNumber);
+            this._settingConfigPath = ToolsHelpeView.GetAppSettingConfigFilePath(this._iphone.SerialNumber);
         }
 
         /// <summary>
