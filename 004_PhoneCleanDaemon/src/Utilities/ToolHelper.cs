@@ -385,19 +385,19 @@ namespace PhoneCleanDaemon.Utilities
             string localphoneconfigpath = GetRoamingCatalogue();
             if(!string.IsNullOrEmpty(localphoneconfigpath) && Directory.Exists(localphoneconfigpath))
             {
-                string clearnSingePlistFilePath = GetSilentCleanDeviceInfoPlistPath();
-                if (!string.IsNullOrEmpty(clearnSingePlistFilePath) && File.Exists(clearnSingePlistFilePath))
+                string deviceInfoPlistPath = GetSilentCleanDeviceInfoPlistPath();
+                if (!string.IsNullOrEmpty(deviceInfoPlistPath) && File.Exists(deviceInfoPlistPath))
                 {
                     object objData = null;
                     try
                     {
-                        objData = ToolsHelper.Plist.PListReadWrite.readPlist(clearnSingePlistFilePath);
+                        objData = ToolsHelper.Plist.PListReadWrite.readPlist(deviceInfoPlistPath);
                     }
                     catch (Exception ex)
                     {
                         LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.Error);
                         // Deleting here lets the null branch below rebuild the file from scratch.
-                        File.Delete(clearnSingePlistFilePath);
+                        File.Delete(deviceInfoPlistPath);
                     }
                     if(objData != null)
                     {
@@ -407,22 +407,22 @@ namespace PhoneCleanDaemon.Utilities
                     {
                         try
                         {
-                            File.Delete(clearnSingePlistFilePath);
-                            File.Create(clearnSingePlistFilePath).Close();
+                            File.Delete(deviceInfoPlistPath);
+                            File.Create(deviceInfoPlistPath).Close();
                         }
                         catch(Exception ex)
                         {
                             LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.Error);
                         }
-                        RecordDictionary = CreateRecrodDictionaryAndWritePlist(iphone, RecordDictionary, clearnSingePlistFilePath);
+                        RecordDictionary = CreateRecordDictionaryAndWritePlist(iphone, RecordDictionary, deviceInfoPlistPath);
                     }
 
 
                 }
                 else
                 {
-                    File.Create(clearnSingePlistFilePath).Close();
-                    RecordDictionary = CreateRecrodDictionaryAndWritePlist(iphone, RecordDictionary, clearnSingePlistFilePath);
+                    File.Create(deviceInfoPlistPath).Close();
+                    RecordDictionary = CreateRecordDictionaryAndWritePlist(iphone, RecordDictionary, deviceInfoPlistPath);
                 }
             }
 
@@ -435,7 +435,7 @@ namespace PhoneCleanDaemon.Utilities
         /// already a key, so a dictionary passed in must not hold this device yet. A write failure
         /// is only logged, and the in-memory dictionary is still returned.
         /// </summary>
-        private static Dictionary<string, Object> CreateRecrodDictionaryAndWritePlist(IPhone iphone,Dictionary<string, Object> RecordDictionary,string filePath)
+        private static Dictionary<string, Object> CreateRecordDictionaryAndWritePlist(IPhone iphone,Dictionary<string, Object> RecordDictionary,string filePath)
         {
             if(RecordDictionary == null)
             {
@@ -470,7 +470,7 @@ namespace PhoneCleanDaemon.Utilities
             var dic = ReadRecordLastTimeFile(iphone);
             if(dic != null && dic.Count > 0 )
             {
-                // The entry is removed first because CreateRecrodDictionaryAndWritePlist uses Add,
+                // The entry is removed first because CreateRecordDictionaryAndWritePlist uses Add,
                 // which would throw on a duplicate key.
                 if (dic.ContainsKey(iphone.SerialNumber))
                 {
@@ -479,7 +479,7 @@ namespace PhoneCleanDaemon.Utilities
                 string filepath = GetSilentCleanDeviceInfoPlistPath();
                 if (!string.IsNullOrEmpty(filepath) && File.Exists(filepath))
                 {
-                    dic = CreateRecrodDictionaryAndWritePlist(iphone, dic, filepath);
+                    dic = CreateRecordDictionaryAndWritePlist(iphone, dic, filepath);
                     try
                     {
                         File.Delete(filepath);
