@@ -16,7 +16,7 @@ namespace DriverInstall.ViewModel
     public class MainWindowViewModel : INotifyPropertyChanged
     {
         private Window mainWindow = null;
-        private long senderWindowIntper = 0;
+        private long senderWindowHandle = 0;
         private string downloadUrl = "";
         private DownloadWebFile downloader = null;
         private bool isBusy = false;
@@ -61,7 +61,7 @@ namespace DriverInstall.ViewModel
             string[] args = window is MainWindow ? ((MainWindow)window).Args : new string[0];
             if (args.Length > 0)
             {
-                long.TryParse(args[0], out senderWindowIntper);
+                long.TryParse(args[0], out senderWindowHandle);
             }
             // The address PhoneCleanView passes wins over the one in the language dictionary.
             downloadUrl = args.Length > 1 ? args[1] : LanguageResManager.GetResourceValue("Url_Driver_Download");
@@ -152,7 +152,7 @@ namespace DriverInstall.ViewModel
         private void Finish(bool installSuccess, string failedMessage)
         {
             isBusy = false;
-            ContactWithSender.SendMessage("", senderWindowIntper, installSuccess ? "install_success" : "install_failed");
+            ContactWithSender.SendMessage("", senderWindowHandle, installSuccess ? "install_success" : "install_failed");
             if (!string.IsNullOrEmpty(failedMessage))
             {
                 MessageWindow messageWindow = new MessageWindow();
