@@ -20,7 +20,7 @@ namespace PhoneCleanDaemon.DataAccess.QuickClean
         /// Only these roots are cleaned, each checked with ItemExists first. DisposableCaches sets
         /// this to null, so a later scan on the same instance would throw.
         /// </summary>
-        private String[] TempArray = new String[] { "/DCIM/.THMB", "/iTunes_Control/iTunes/Artwork/Caches", "/Books/Thumbnails" };
+        private String[] ScanRoots = new String[] { "/DCIM/.THMB", "/iTunes_Control/iTunes/Artwork/Caches", "/Books/Thumbnails" };
 
         private IPhone _iphone;
 
@@ -35,12 +35,12 @@ namespace PhoneCleanDaemon.DataAccess.QuickClean
             {
                 if (ScanFileList == null)
                     ScanFileList = new List<ScanFileInfo>();
-                for (int i = 0; i < TempArray.Length; i++)
+                for (int i = 0; i < ScanRoots.Length; i++)
                 {
                     // A missing root is passed over silently.
-                    if (_iphone.ItemExists(TempArray[i]))
+                    if (_iphone.ItemExists(ScanRoots[i]))
                     {
-                        StartScanPhotoTHMB(TempArray[i]);
+                        StartScanPhotoTHMB(ScanRoots[i]);
                     }
                 }
             }
@@ -102,7 +102,7 @@ namespace PhoneCleanDaemon.DataAccess.QuickClean
                     String childDirectory = _iphone.GetDirectoryBuffer(strDestPath, hDirecorty);
                     if (!string.IsNullOrEmpty(childDirectory))
                     {
-                        // Only recursive calls record the folder path, so the roots in TempArray
+                        // Only recursive calls record the folder path, so the roots in ScanRoots
                         // are never added.
                         if (isRecursion)
                             _folderPath.Add(scanPath);
@@ -227,8 +227,8 @@ namespace PhoneCleanDaemon.DataAccess.QuickClean
         public override void DisposableCaches()
         {
             // Drops the root list as well as the results, so this instance cannot scan again.
-            if (TempArray != null && TempArray.Length > 0)
-                TempArray = null;
+            if (ScanRoots != null && ScanRoots.Length > 0)
+                ScanRoots = null;
             if (ScanFileList != null && ScanFileList.Count > 0)
             {
                 ScanFileList.Clear();
