@@ -128,7 +128,6 @@ namespace Core.Tracing.GA4.Utilities
                 }
 
                 HttpWebResponse rsp = req.GetResponse() as HttpWebResponse;
-                var statusText = rsp.StatusCode.ToString();
                 string charset = rsp.CharacterSet;
                 //读取服务器端返回的消息
                 Encoding encod = Encoding.UTF8;
@@ -150,7 +149,7 @@ namespace Core.Tracing.GA4.Utilities
                     {
                         using (StreamReader resStream = new StreamReader(stream, encod))
                         {
-                            string result = resStream.ReadToEnd();
+                            resStream.ReadToEnd();
                         }
                     }
                 }

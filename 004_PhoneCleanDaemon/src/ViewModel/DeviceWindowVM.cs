@@ -354,7 +354,6 @@ namespace PhoneCleanDaemon.ViewModel
                 option.Key = i;
                 option.KeyName = item.Key;
                 option.LoadClassName = item.Value;
-                string keyname = item.Key;
                 //调整，先获取已经选择的选项清单
                 StringBuilder sb = new StringBuilder(500);
                 Win32API.GetPrivateProfileString("SilentClean", item.Key, null, sb, 500,optionConfigPath);

@@ -92,8 +92,7 @@ namespace PhoneCleanDaemon.DataAccess.QuickClean
             // Stays null if the folder cannot be opened or its first entry is empty; callers check
             // for null.
             List<IPhoneFileInfo> FolderFileInfo = null;
-            String strShowPath = scanPath;
-            String strDestPath = _iphone.GetFullPath(strShowPath);
+            String strDestPath = _iphone.GetFullPath(scanPath);
             IntPtr hDirecorty = _iphone.GetDirectoryHandle(strDestPath);
             if (hDirecorty != IntPtr.Zero)
             {
