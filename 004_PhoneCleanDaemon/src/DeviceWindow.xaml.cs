@@ -93,11 +93,11 @@ namespace PhoneCleanDaemon
             {
                double ScreenWidth = System.Windows.Forms.SystemInformation.WorkingArea.Width;
                double ScreenHeight = ScreenWidth - 6;
-               System.Windows.Media.Animation.DoubleAnimation wAnimation = new System.Windows.Media.Animation.DoubleAnimation(ScreenWidth - 250, ScreenHeight, (System.Windows.Duration)System.TimeSpan.FromSeconds(0.4));
-               border.BeginAnimation(System.Windows.Window.LeftProperty, (System.Windows.Media.Animation.AnimationTimeline)wAnimation);
+               System.Windows.Media.Animation.DoubleAnimation wAnimation = new System.Windows.Media.Animation.DoubleAnimation(ScreenWidth - 250, ScreenHeight, System.TimeSpan.FromSeconds(0.4));
+               border.BeginAnimation(System.Windows.Window.LeftProperty, wAnimation);
 
-               System.Windows.Media.Animation.DoubleAnimation hAnimation = new System.Windows.Media.Animation.DoubleAnimation(1, 0, (System.Windows.Duration)System.TimeSpan.FromSeconds(0.4));
-               border.BeginAnimation(System.Windows.Window.OpacityProperty, (System.Windows.Media.Animation.AnimationTimeline)hAnimation);
+               System.Windows.Media.Animation.DoubleAnimation hAnimation = new System.Windows.Media.Animation.DoubleAnimation(1, 0, System.TimeSpan.FromSeconds(0.4));
+               border.BeginAnimation(System.Windows.Window.OpacityProperty, hAnimation);
                 this._timer.Stop();
             }
         }

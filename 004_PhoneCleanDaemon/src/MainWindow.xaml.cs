@@ -262,7 +262,7 @@ namespace PhoneCleanDaemon
                 GC.Collect();
                 // The device has already been torn down on the UI thread by this point, and the
                 // collection and working-set limit run afterwards to release its memory.
-                CommonTools.SetMaxWorkingSpace((long)140867880);
+                CommonTools.SetMaxWorkingSpace(140867880);
             }
         }
 
