@@ -178,20 +178,20 @@ namespace PhoneCleanDaemon.Utilities
             try
             {
                 LogMessager.WriteInfo("-------Update iTunes AutomaticallySync Value-------");
-                Register ress = new Register(subKey, RegDomain.CurrentUser);
-                if (ress.IsSubKeyExist())
+                Register reg = new Register(subKey, RegDomain.CurrentUser);
+                if (reg.IsSubKeyExist())
                 {
-                    if (ress.IsRegeditKeyExist(keyName))
+                    if (reg.IsRegeditKeyExist(keyName))
                     {
-                        var ret = ress.ReadRegeditKey(keyName);
+                        var ret = reg.ReadRegeditKey(keyName);
                         var retNum = ret != null ? ret.ToString() : "";
                         if (retNum == "0")
                         {
-                            ress.WriteRegeditKey(keyName, "1");
+                            reg.WriteRegeditKey(keyName, "1");
                         }
                         else
                         {
-                            ress.WriteRegeditKey(keyName, "0");
+                            reg.WriteRegeditKey(keyName, "0");
                         }
                     }
                 }
