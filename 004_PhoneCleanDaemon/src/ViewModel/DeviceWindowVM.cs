@@ -126,11 +126,11 @@ namespace PhoneCleanDaemon.ViewModel
             if (IsValidate)
             {
                 //表示校验
-                bool isOpticsWifi1 = false;
-                bool isOpticsWifi2 = false;
-                bool isOpticsWifi3 = false;
-                SocketDevicesData.CreateInstence().ValidateWifiScanStatus(_iPhone.SerialNumber, ref isOpticsWifi3, ref isOpticsWifi1, ref isOpticsWifi2);
-                if (isOpticsWifi3 || isOpticsWifi1 || !isOpticsWifi2)
+                bool isScan = false;
+                bool isClean = false;
+                bool isCleanComplete = false;
+                SocketDevicesData.CreateInstence().ValidateWifiScanStatus(_iPhone.SerialNumber, ref isCleanComplete, ref isScan, ref isClean);
+                if (isCleanComplete || isScan || !isClean)
                 {
                     IsScan = false;
                 } else
@@ -354,7 +354,6 @@ namespace PhoneCleanDaemon.ViewModel
                 option.Key = i;
                 option.KeyName = item.Key;
                 option.LoadClassName = item.Value;
-                string keyname = item.Key;
                 //调整，先获取已经选择的选项清单
                 StringBuilder sb = new StringBuilder(500);
                 Win32API.GetPrivateProfileString("SilentClean", item.Key, null, sb, 500,optionConfigPath);
