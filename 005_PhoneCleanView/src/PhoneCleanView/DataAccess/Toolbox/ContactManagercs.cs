@@ -2253,7 +2253,7 @@ namespace PhoneCleanView.DataAccess.Toolbox
                         }
                         // Entries are keyed 0, 1, 2 and so on in send order. The counter is shared
                         // with the caller, which resets it before each domain.
-                        string keys = (string)string.Format("{0}", increNum);
+                        string keys = string.Format("{0}", increNum);
                         increNum++;
                         itemDic[keys] = wideBackDic;
                     }
@@ -2456,7 +2456,7 @@ namespace PhoneCleanView.DataAccess.Toolbox
                     {
                         foreach (string contactKey in orgContacts.Keys.ToList())
                         {
-                            string keys = (string)string.Format("{0}", increNum);
+                            string keys = string.Format("{0}", increNum);
                             if (modifyContact.ContainsKey(contactKey))//需要修改的域  数据中存在	修改数据
                             {
                                 Dictionary<string, object> orgDomainInfo = (Dictionary<string, object>)orgContacts[contactKey];//修改前的域内容
@@ -2531,7 +2531,7 @@ namespace PhoneCleanView.DataAccess.Toolbox
                         foreach (KeyValuePair<string, object> item2 in modifyContact)
                         {
                             // Each new entry takes the next entry number after the existing ones.
-                            string keys = (string)string.Format("{0}", increNum);
+                            string keys = string.Format("{0}", increNum);
                             increNum++;
                             itemDic[keys] = modifyContact[item2.Key];
                         }
