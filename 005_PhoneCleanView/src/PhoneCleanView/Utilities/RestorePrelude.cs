@@ -391,8 +391,6 @@ namespace PhoneCleanView.Utilities
         /// </summary>
         private void DeleteSpecifiedDirectoryContent()
         {
-            StringBuilder fileAllRadius = new StringBuilder();
-
             this._iphone.DeleteItem(PATH_DCIM);
             this._iphone.DeleteItem(PATH_PHOTOSTREAMSDATA);
         }
