@@ -302,7 +302,7 @@ namespace PhoneCleanView.Utilities
                 seconds /= 1000;
             }
             //分钟数
-            long min = (long)seconds / 60;
+            long min = seconds / 60;
             //总时数
             long hours = min / 60;
             // Minutes are reduced modulo the hour. For example, 3725 s gives 62 min, then 1 h and

@@ -432,7 +432,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.CallHistoryDB
             // Only the low 16 bits of flags select the call kind; for example 0x10005 & 65535
             // gives 5, so it is treated as an outgoing call. A value matching no case leaves
             // CallingType at its default value.
-            switch ((int) (65535 & callingHistoryItem.Flags))
+            switch (65535 & callingHistoryItem.Flags)
             {
                 case 0:
                 case 4:

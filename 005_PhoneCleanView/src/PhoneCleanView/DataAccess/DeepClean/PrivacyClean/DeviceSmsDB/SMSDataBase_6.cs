@@ -1260,7 +1260,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
             int num = 0;
             if (data.Length == 3)
             {
-                num = (int)(data[2] * 256 + data[1]);
+                num = data[2] * 256 + data[1];
             }
             return num;
         }

@@ -64,28 +64,28 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.VoiceMailDB
         private Double _date;
         public Double Date
         {
-            get { return (Double)_date; }
+            get { return _date; }
             set { _date = value; }
         }
 
         private Double _duration;
         public Double Duration
         {
-            get { return (Double)_duration; }
+            get { return _duration; }
             set { _duration = value; }
         }
 
         private Double _expiration;
         public Double Expiration
         {
-            get { return (Double)_expiration; }
+            get { return _expiration; }
             set { _expiration = value; }
         }
 
         private Double _trashedDate;
         public Double TrashedDate
         {
-            get { return (Double)_trashedDate; }
+            get { return _trashedDate; }
             set { _trashedDate = value; }
         }
 
