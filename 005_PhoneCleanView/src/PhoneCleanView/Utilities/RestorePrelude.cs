@@ -124,7 +124,7 @@ namespace PhoneCleanView.Utilities
         private long ComputeRestoreContentSize()
         {
             long size = 0L;
-            long reaSize = 0L;
+            long realSize = 0L;
             var deviceUUID = this._iphone.DeviceBaseInfo.DeviceUuid;
 
             string backupPath = ToolsHelperView.GetBackupPath();
@@ -146,7 +146,7 @@ namespace PhoneCleanView.Utilities
                             try
                             {
                                 var fileInfo = new FileInfo(file);
-                                reaSize += fileInfo.Length;
+                                realSize += fileInfo.Length;
                                 fileInfo = null;
                             }
                             catch { }
@@ -155,7 +155,7 @@ namespace PhoneCleanView.Utilities
                 }
             }
             GC.Collect();
-            ToolsHelper.SysLog.LogMessager.WriteInfo("Backup Real Size:" + reaSize.ToString());
+            ToolsHelper.SysLog.LogMessager.WriteInfo("Backup Real Size:" + realSize.ToString());
             this.CreateManifestInstence();
             size = ConfigureTool.CreateInstence().ManifestData.ComputeBackupSize();
             ToolsHelper.SysLog.LogMessager.WriteInfo("Backup - MBDB Size:" + size.ToString());
