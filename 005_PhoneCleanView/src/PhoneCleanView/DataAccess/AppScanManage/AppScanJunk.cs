@@ -559,16 +559,16 @@ namespace PhoneCleanView.DataAccess.AppScanManage
         /// </summary>
         private int ComputeCleanFilesTotalCount(List<AppInfo> CleanAppList)
         {
-            int totaCount = 0;
+            int totalCount = 0;
             foreach (AppInfo appInfo in CleanAppList)
             {
                 if (appInfo.AppDetailList != null && appInfo.AppDetailList.Count > 0)
                 {
                     List<AppDetailFile> detailList = appInfo.AppDetailList.FindAll(a => a.IsCheck != null && a.IsCheck.Value);
-                    totaCount += detailList.Count;
+                    totalCount += detailList.Count;
                 }
             }
-            return totaCount;
+            return totalCount;
         }
 
 
