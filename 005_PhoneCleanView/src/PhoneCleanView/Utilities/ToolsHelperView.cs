@@ -1522,7 +1522,7 @@ namespace PhoneCleanView.Utilities
                             LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.Error);
                         }
 
-                        RecordDictionary = CreateRecrodDictionaryAndWritePlist(seriaNum, RecordDictionary, filePath);
+                        RecordDictionary = CreateRecordDictionaryAndWritePlist(seriaNum, RecordDictionary, filePath);
                         
                     }
                 }
@@ -1530,7 +1530,7 @@ namespace PhoneCleanView.Utilities
                 {
                     try
                     {
-                        RecordDictionary = CreateRecrodDictionaryAndWritePlist(seriaNum, RecordDictionary, filePath);
+                        RecordDictionary = CreateRecordDictionaryAndWritePlist(seriaNum, RecordDictionary, filePath);
                     }
                     catch
                     {
@@ -1551,7 +1551,7 @@ namespace PhoneCleanView.Utilities
         /// 创建记录配置文件字典，并写入到plist文件中
         /// </summary>
         /// <returns></returns>
-        private static Dictionary<string, object> CreateRecrodDictionaryAndWritePlist(string seriaNum, Dictionary<string, object> RecordDictionary, string filePath)
+        private static Dictionary<string, object> CreateRecordDictionaryAndWritePlist(string seriaNum, Dictionary<string, object> RecordDictionary, string filePath)
         {
             // This placeholder is what callers see until a real date is written for scan, clean or
             // backup.
