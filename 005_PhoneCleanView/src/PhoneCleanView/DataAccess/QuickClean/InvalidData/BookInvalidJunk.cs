@@ -360,15 +360,15 @@ namespace PhoneCleanView.DataAccess.QuickClean.InvalidData
                     TotalCount = checkedFileList.Count;
                     // Once skip is set, every remaining entry is recorded as a failure with the
                     // skip reason instead of being deleted.
-                    foreach (ScanFileInfo chedel in checkedFileList)
+                    foreach (ScanFileInfo checkedFile in checkedFileList)
                     {
                         //清理被跳过时添加清理失败的文件，该文件显示为skip
                         if (IsSkip)
                         {
                             CleanFailCount++;
                             CleanFailInfo failinfo = new CleanFailInfo();
-                            failinfo.FileName = chedel.FileName;
-                            failinfo.FileSize = chedel.FileSize;
+                            failinfo.FileName = checkedFile.FileName;
+                            failinfo.FileSize = checkedFile.FileSize;
                             failinfo.FailReson = LangResManager.GetResourceValue("IMB_CleanFialReason_Skip");
                             CleanFailedList.Add(failinfo);
                             continue;
@@ -377,28 +377,28 @@ namespace PhoneCleanView.DataAccess.QuickClean.InvalidData
                         {
                             // A file that is already gone is recorded as a failure with the
                             // not-exist reason rather than raising an error.
-                            if (_iphone.ItemExists(chedel.FilePath))
+                            if (_iphone.ItemExists(checkedFile.FilePath))
                             {
-                                NoticeTipMessage(chedel.FileName);
-                                _iphone.DeleteItem(chedel.FilePath);
+                                NoticeTipMessage(checkedFile.FileName);
+                                _iphone.DeleteItem(checkedFile.FilePath);
                                 CurrCount++;
                                 ProgressVal = (double)CurrCount / TotalCount * 100;
                                 NoticeProgressMessage(ProgressVal);
                                 // Each deletion reports one file and its size to the progress
                                 // display.
-                                NoticeFileCountAndSize(1, 0, chedel.FileSize);
+                                NoticeFileCountAndSize(1, 0, checkedFile.FileSize);
 
                             }
                             else
                             {
                                 CleanFailCount++;
                                 CleanFailInfo failinfo = new CleanFailInfo();
-                                failinfo.FileName = chedel.FileName;
-                                failinfo.FileSize = chedel.FileSize;
+                                failinfo.FileName = checkedFile.FileName;
+                                failinfo.FileSize = checkedFile.FileSize;
                                 failinfo.FailReson = LangResManager.GetResourceValue("IMB_CleanFialReason_NotExist");
                                 CleanFailedList.Add(failinfo);
-                                LogMessager.WriteInfo(string.Format("{0} does not exist!", chedel.FilePath));
-                                NoticeTipMessage(chedel.FilePath + " path does not exist!");
+                                LogMessager.WriteInfo(string.Format("{0} does not exist!", checkedFile.FilePath));
+                                NoticeTipMessage(checkedFile.FilePath + " path does not exist!");
                             }
                         }
                         catch (Exception ex)
@@ -407,8 +407,8 @@ namespace PhoneCleanView.DataAccess.QuickClean.InvalidData
                             // cleaning moves on to the next file.
                             CleanFailCount++;
                             CleanFailInfo failinfo = new CleanFailInfo();
-                            failinfo.FileName = chedel.FileName;
-                            failinfo.FileSize = chedel.FileSize;
+                            failinfo.FileName = checkedFile.FileName;
+                            failinfo.FileSize = checkedFile.FileSize;
                             failinfo.FailReson = LangResManager.GetResourceValue("IMB_CleanFialReason_Unknow");
                             CleanFailedList.Add(failinfo);
                         }
