@@ -314,27 +314,27 @@ namespace PhoneCleanView.DataAccess.DeepClean.SystemClean.RunningAppDB
         /// </summary>
         private byte[] GetAppIconData(string AppKey)
         {
-            byte[] dataArrayButRetina = null;
+            byte[] iconData = null;
             try
             {
-                dataArrayButRetina = _iphone.GetAppIconDatas(AppKey);
+                iconData = _iphone.GetAppIconDatas(AppKey);
                 // A null icon is taken to mean a stale connection, so the connection is reopened
                 // and the icon requested once more.
-                if (dataArrayButRetina == null)
+                if (iconData == null)
                 {
                     _iphone.CloseAppIconconnect();
                     if (_iphone.InitAppIconSpringBoard())
                     {
-                        dataArrayButRetina = _iphone.GetAppIconDatas(AppKey);
+                        iconData = _iphone.GetAppIconDatas(AppKey);
                     }
                 }
             }
             catch (Exception ex)
             {
                 LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.ERROR);
-                dataArrayButRetina = null;
+                iconData = null;
             }
-            return dataArrayButRetina;
+            return iconData;
         }
 
         /// <summary>
