@@ -1770,12 +1770,12 @@ namespace PhoneCleanView.ViewModel.Control
         private bool VerifyDeviceCachesFree()
         {
             bool result = true;
-            var resro = RestorePrelude.CreateInstence();
-            resro.InitVerifyData(_iPhone, true);
-            resro.ExecuteVerify();
-            LogMessager.WriteInfo("Prelude Verify Result:" + resro.VerifyResult);
+            var restorePrelude = RestorePrelude.CreateInstence();
+            restorePrelude.InitVerifyData(_iPhone, true);
+            restorePrelude.ExecuteVerify();
+            LogMessager.WriteInfo("Prelude Verify Result:" + restorePrelude.VerifyResult);
             // Only an Invalid result blocks the restore. Any other result lets it proceed.
-            if (resro.VerifyResult == VerifyResultEnum.Invalid)
+            if (restorePrelude.VerifyResult == VerifyResultEnum.Invalid)
             {
                 result = false;
             }
