@@ -50,7 +50,7 @@ namespace PhoneCleanView.ViewModel.Control.Setting
         private int _photoCount;
         private double _borderWidth = 606;
         public DeviceUsageControl deviceUsageControl;
-        private AirSync _ariSync;
+        private AirSync _airSync;
         private Version _currentVersion;
         private string _assetTable = "ZGENERICASSET";
         private string _loadImagePath = "";
@@ -309,19 +309,19 @@ namespace PhoneCleanView.ViewModel.Control.Setting
         {
             // The asset metrics arrive asynchronously through SyncAssetMetricsEvent, and
             // LoadMediaUsage runs from that callback, not from this method.
-            _ariSync = new AirSync(this._iphone, SyncCtrType.Sync_Asset);
-            _ariSync.SyncAssetMetricsEvent += new AirSync.SyncAssetMetricsHandler(ariSync_SyncAssetMetricsEvent);
-            _ariSync.StartAirSync();
+            _airSync = new AirSync(this._iphone, SyncCtrType.Sync_Asset);
+            _airSync.SyncAssetMetricsEvent += new AirSync.SyncAssetMetricsHandler(airSync_SyncAssetMetricsEvent);
+            _airSync.StartAirSync();
         }
         /// <summary>
         /// 资源详情
         /// </summary>
-        void ariSync_SyncAssetMetricsEvent(Object assetMetrices)
+        void airSync_SyncAssetMetricsEvent(Object assetMetrices)
         {
             // Unsubscribes before doing the work, so the usage list is built from one metrics
             // report only; a second report would otherwise append a second set of items to
             // DeviceCapacityList.
-            _ariSync.SyncAssetMetricsEvent -= new AirSync.SyncAssetMetricsHandler(ariSync_SyncAssetMetricsEvent);
+            _airSync.SyncAssetMetricsEvent -= new AirSync.SyncAssetMetricsHandler(airSync_SyncAssetMetricsEvent);
             LoadMediaUsage(assetMetrices);
         }
         /// <summary>
