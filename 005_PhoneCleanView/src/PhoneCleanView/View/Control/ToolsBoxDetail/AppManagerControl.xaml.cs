@@ -22,7 +22,7 @@ namespace PhoneCleanView.View.Control.ToolsBoxDetail
         private TextBlock origSize;
         private TextBlock txtappName;
         private TextBlock version;
-        private TextBlock docSizeSize;
+        private TextBlock docSize;
         private TextBlock operation;
         public AppManagerControl()
         {
@@ -52,7 +52,7 @@ namespace PhoneCleanView.View.Control.ToolsBoxDetail
             // must not fire before the headers have loaded or these fields are null.
             txtappName.Text = LangResManager.GetResourceValue("IMB_ToolBox_Text_6");
             origSize.Text = LangResManager.GetResourceValue("IMB_ToolBox_Text_7");
-            docSizeSize.Text = LangResManager.GetResourceValue("IMB_ToolBox_Text_8");
+            docSize.Text = LangResManager.GetResourceValue("IMB_ToolBox_Text_8");
             version.Text = LangResManager.GetResourceValue("IMB_ToolBox_Text_9");
             operation.Text = LangResManager.GetResourceValue("header_id_68");
             appTitle.Text = LangResManager.GetResourceValue("IMB_ToolBox_Title_5");
@@ -231,7 +231,7 @@ namespace PhoneCleanView.View.Control.ToolsBoxDetail
 
         private void docSizeH_Loaded(object sender, RoutedEventArgs e)
         {
-            docSizeSize = sender as TextBlock;
+            docSize = sender as TextBlock;
         }
 
         private void versionH_Loaded(object sender, RoutedEventArgs e)
