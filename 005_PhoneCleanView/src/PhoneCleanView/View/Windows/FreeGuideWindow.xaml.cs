@@ -34,7 +34,7 @@ namespace PhoneCleanView.View.Windows
         /// four 5-second steps: pages 1 to 4 need 15 seconds, and the fourth tick (at 20 s) stops
         /// both timers.
         /// </summary>
-        int secods = 20;
+        int seconds = 20;
 
         public FreeGuideWindow()
         {
@@ -43,7 +43,7 @@ namespace PhoneCleanView.View.Windows
             string title = PhoneCleanView.Utilities.LangResManager.GetResourceValue("freeGuide_Title");
             window_Title.Text = title;
             this.Title = title;
-            // The literal 20 here must match the starting value of secods, or the first second
+            // The literal 20 here must match the starting value of seconds, or the first second
             // shows a different number.
             string timerText = string.Format(PhoneCleanView.Utilities.LangResManager.GetResourceValue("freeGuide_timer"), 20);
             calculateTime.Text = timerText;
@@ -63,8 +63,8 @@ namespace PhoneCleanView.View.Windows
         /// </summary>
         void calcuTimer_Tick(object sender, EventArgs e)
         {
-            secods--;
-            string timerText = string.Format(PhoneCleanView.Utilities.LangResManager.GetResourceValue("freeGuide_timer"),secods);
+            seconds--;
+            string timerText = string.Format(PhoneCleanView.Utilities.LangResManager.GetResourceValue("freeGuide_timer"),seconds);
             calculateTime.Text = timerText;
         }
 
