@@ -1210,8 +1210,8 @@ namespace PhoneCleanView.ViewModel.Control
                         // When the device cannot be scanned, the user is asked whether to open the
                         // device settings view. The scan does not start whichever button is
                         // chosen.
-                        bool resutl = ToolsHelperView.OpenConfirmWindow(LangResManager.GetResourceValue("IMB_Common_Text_id_29"), ButtonType.OkCancel, true);
-                        if (resutl)
+                        bool result = ToolsHelperView.OpenConfirmWindow(LangResManager.GetResourceValue("IMB_Common_Text_id_29"), ButtonType.OkCancel, true);
+                        if (result)
                         {
                             programCaches.JumpToDeviceSettingView(CleanTypeEnum.QuickClean);
                             return;
