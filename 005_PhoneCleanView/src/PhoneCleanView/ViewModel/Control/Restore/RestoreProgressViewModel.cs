@@ -357,36 +357,36 @@ namespace PhoneCleanView.ViewModel.Control.Restore
         /// <returns></returns>
         public bool MatchErrorCode(int errorCode)
         {
-            bool isTure = false;
+            bool result = false;
             if (errorCode == -37 ||
                 errorCode == 211)
             {
-                isTure = ToolsHelperView.OpenConfirmWindow(string.Format(LangResManager.GetResourceValue("error_text_37")),
+                result = ToolsHelperView.OpenConfirmWindow(string.Format(LangResManager.GetResourceValue("error_text_37")),
                 ButtonType.Ok, false);
             }
             else if (errorCode == -10)
             {
-                isTure = ToolsHelperView.OpenConfirmWindow(string.Format(LangResManager.GetResourceValue("error_text_4"), errorCode),
+                result = ToolsHelperView.OpenConfirmWindow(string.Format(LangResManager.GetResourceValue("error_text_4"), errorCode),
                 ButtonType.Ok, false);
             }
             else if (errorCode == -35)
             {
-                isTure = ToolsHelperView.OpenConfirmWindow(string.Format(LangResManager.GetResourceValue("error_text_2")),
+                result = ToolsHelperView.OpenConfirmWindow(string.Format(LangResManager.GetResourceValue("error_text_2")),
                 ButtonType.Ok, false);
             }
             else if (errorCode == -36 ||
                 errorCode == -55 ||
                 errorCode == -56)
             {
-                isTure = ToolsHelperView.OpenConfirmWindow(string.Format(LangResManager.GetResourceValue("error_text_36")),
+                result = ToolsHelperView.OpenConfirmWindow(string.Format(LangResManager.GetResourceValue("error_text_36")),
                 ButtonType.Ok, false);
             }
             else
             {
-                isTure = ToolsHelperView.OpenConfirmWindow(string.Format(LangResManager.GetResourceValue("error_text_unkonw")),
+                result = ToolsHelperView.OpenConfirmWindow(string.Format(LangResManager.GetResourceValue("error_text_unkonw")),
                 ButtonType.Ok, false);
             }
-            return isTure;
+            return result;
         }
     }
 }
