@@ -43,9 +43,7 @@ namespace PhoneCleanView.View.Windows
             string title = PhoneCleanView.Utilities.LangResManager.GetResourceValue("freeGuide_Title");
             window_Title.Text = title;
             this.Title = title;
-            // The literal 20 here must match the starting value of seconds, or the first second
-            // shows a different number.
-            string timerText = string.Format(PhoneCleanView.Utilities.LangResManager.GetResourceValue("freeGuide_timer"), 20);
+            string timerText = string.Format(PhoneCleanView.Utilities.LangResManager.GetResourceValue("freeGuide_timer"), seconds);
             calculateTime.Text = timerText;
 
             if (calcuTimer == null)
