@@ -242,11 +242,11 @@ namespace PhoneCleanView.ViewModel.Control.Details {
             bitmap.BeginInit();
             bitmap.StreamSource = fs;
             bitmap.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
-            bitmap.DecodePixelWidth = 128;
+            bitmap.DecodePixelWidth = Model.ThumbnailData.ThumbnailWidth;
             bitmap.EndInit();
 
             // The second load reuses the same stream without rewinding it.
-            if (bitmap.PixelWidth > 128) {
+            if (bitmap.PixelWidth > Model.ThumbnailData.ThumbnailWidth) {
                 bitmap = new BitmapImage();
                 bitmap.BeginInit();
                 bitmap.StreamSource = fs;

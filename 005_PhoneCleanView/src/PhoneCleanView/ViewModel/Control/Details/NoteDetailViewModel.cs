@@ -207,9 +207,9 @@ namespace PhoneCleanView.ViewModel.Control.Details {
             bitmapImage.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
             // Asks for a 128-pixel decode. If the result is still wider, it decodes again from the
             // same stream at full size.
-            bitmapImage.DecodePixelWidth = 128;
+            bitmapImage.DecodePixelWidth = ThumbnailData.ThumbnailWidth;
             bitmapImage.EndInit();
-            if (bitmapImage.PixelWidth > 128) {
+            if (bitmapImage.PixelWidth > ThumbnailData.ThumbnailWidth) {
                 bitmapImage = new BitmapImage();
                 bitmapImage.BeginInit();
                 bitmapImage.StreamSource = fs;

@@ -490,10 +490,10 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
             startupImage.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
             // Only the width is fixed, so WPF scales the height to keep the aspect ratio. This
             // limits the memory used per thumbnail.
-            startupImage.DecodePixelWidth = 128;
+            startupImage.DecodePixelWidth = ThumbnailData.ThumbnailWidth;
             startupImage.EndInit();
 
-            if (startupImage.PixelWidth > 128)
+            if (startupImage.PixelWidth > ThumbnailData.ThumbnailWidth)
             {
                 startupImage = new BitmapImage();
                 startupImage.BeginInit();
