@@ -180,7 +180,7 @@ namespace PhoneCleanView
             dispatcherTimer2.Tick += new EventHandler(OnAnimationTick);
             // This one-shot timer stops itself on its first tick. After a 500 ms delay it checks
             // connection errors and then runs the update check once.
-            dispatcherTimer2.Interval = TimeSpan.FromMilliseconds((double)500);
+            dispatcherTimer2.Interval = TimeSpan.FromMilliseconds(500);
             dispatcherTimer2.Start();
             this._cacheRadioButton = (ImgRaddioBtnControl)this.FindName("quickBtn");
 

@@ -178,7 +178,7 @@ namespace PhoneCleanView.View.Control.ToolsBoxDetail
                 this.rotateStoryboard = new Storyboard();
                 // One full turn per second; the Completed handler restarts it, so the spinner
                 // loops until isTransform goes false.
-                DoubleAnimation animation1 = new DoubleAnimation((double)0, (double)360, new Duration(TimeSpan.FromSeconds( 1)));
+                DoubleAnimation animation1 = new DoubleAnimation(0, 360, new Duration(TimeSpan.FromSeconds( 1)));
                 Storyboard.SetTarget(animation1, LoadingImge);
                 Storyboard.SetTargetProperty(animation1, new PropertyPath("RenderTransform.Angle", new object[0]));
                 this.rotateStoryboard.Children.Add(animation1);

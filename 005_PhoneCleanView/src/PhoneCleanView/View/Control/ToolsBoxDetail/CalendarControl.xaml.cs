@@ -130,7 +130,7 @@ namespace PhoneCleanView.View.Control.ToolsBoxDetail
             {
                 this.rotateStoryboard = new Storyboard();
                 // One full turn per second, restarted from Completed while isTransform stays true.
-                DoubleAnimation animation1 = new DoubleAnimation((double)0, (double)360, new Duration(TimeSpan.FromSeconds(1)));
+                DoubleAnimation animation1 = new DoubleAnimation(0, 360, new Duration(TimeSpan.FromSeconds(1)));
                 Storyboard.SetTarget(animation1, LoadingImge);
                 Storyboard.SetTargetProperty(animation1, new PropertyPath("RenderTransform.Angle", new object[0]));
                 this.rotateStoryboard.Children.Add(animation1);

@@ -598,9 +598,9 @@ namespace PhoneCleanView.ViewModel.Control.ToolsBoxDetail
             {
                 System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                 {                    
-                    this.currentinfo.ProgressValue =(int)100;
+                    this.currentinfo.ProgressValue =100;
                     string str = LangResManager.GetResourceValue("IMB_ToolBox_Text_19") ;
-                    this.currentinfo.ProgressState = string.Format(str, (int)100);
+                    this.currentinfo.ProgressState = string.Format(str, 100);
 
                     if (AppInfoList.Contains(this.currentinfo))
                     {
@@ -734,10 +734,10 @@ namespace PhoneCleanView.ViewModel.Control.ToolsBoxDetail
                 #region  deal
                 System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    this.currentReinstallinfo.ProgressValue = (int)100;
+                    this.currentReinstallinfo.ProgressValue = 100;
                     string str = LangResManager.GetResourceValue("IMB_ToolBox_Text_20");
                     str += "</";
-                    this.currentReinstallinfo.ProgressState = string.Format(str, (int)100);                   
+                    this.currentReinstallinfo.ProgressState = string.Format(str, 100);                   
                     System.Threading.Thread.Sleep(1000);
 
                     if (AppInfoList.Contains(this.currentReinstallinfo))
