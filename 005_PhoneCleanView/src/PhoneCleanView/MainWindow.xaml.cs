@@ -779,13 +779,8 @@ namespace PhoneCleanView
                     string describe = md["Description"].ToString();
                     if (Convert.ToInt64(md["Size"]) > 0)
                     {
-                        long totalSize = Convert.ToInt64(md["Size"]);
                         long free = Convert.ToInt64(md["FreeSpace"]);
                         freeSize += free;
-                        long uused = totalSize - free;
-                        string totalSizeS = ToolsHelperView.SizeConvert(totalSize);
-                        string uusedS = ToolsHelperView.SizeConvert(uused);
-                        string freeS = ToolsHelperView.SizeConvert(free);
                      }
                 }
                 catch (Exception)
