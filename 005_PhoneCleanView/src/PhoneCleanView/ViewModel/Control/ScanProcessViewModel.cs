@@ -562,8 +562,8 @@ namespace PhoneCleanView.ViewModel.Control
                 // free space the backup is accepted without measuring the previous backup. At or
                 // below it, the previous backup's size plus a fixed margin must not exceed the
                 // free space.
-                long zoreSpace = 10L * 1024 * 1024 * 1024;
-                if (freeSpace > zoreSpace)
+                long enoughFreeSpace = 10L * 1024 * 1024 * 1024;
+                if (freeSpace > enoughFreeSpace)
                 {
                     ret = true;
                 }
