@@ -180,7 +180,7 @@ namespace PhoneCleanView
             dispatcherTimer2.Tick += new EventHandler(OnAnimationTick);
             // This one-shot timer stops itself on its first tick. After a 500 ms delay it checks
             // connection errors and then runs the update check once.
-            dispatcherTimer2.Interval = TimeSpan.FromMilliseconds((double)500);
+            dispatcherTimer2.Interval = TimeSpan.FromMilliseconds(500);
             dispatcherTimer2.Start();
             this._cacheRadioButton = (ImgRaddioBtnControl)this.FindName("quickBtn");
 
@@ -779,13 +779,8 @@ namespace PhoneCleanView
                     string describe = md["Description"].ToString();
                     if (Convert.ToInt64(md["Size"]) > 0)
                     {
-                        long totalSize = Convert.ToInt64(md["Size"]);
                         long free = Convert.ToInt64(md["FreeSpace"]);
                         freeSize += free;
-                        long uused = totalSize - free;
-                        string totalSizeS = ToolsHelperView.SizeConvert(totalSize);
-                        string uusedS = ToolsHelperView.SizeConvert(uused);
-                        string freeS = ToolsHelperView.SizeConvert(free);
                      }
                 }
                 catch (Exception)
