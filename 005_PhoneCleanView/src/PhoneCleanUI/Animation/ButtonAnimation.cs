@@ -16,7 +16,7 @@ namespace PhoneCleanUI.Animation
     public class ButtonAnimation
     {
         public delegate void AnimatinCompletedHandle(Thickness thicknss);
-        private AnimatinCompletedHandle mm;
+        private AnimatinCompletedHandle _animationCompleted;
         /// <summary>
         /// Hand-written accessors that swap the delegate with Interlocked.CompareExchange and retry
         /// until no other thread has changed it in between, so concurrent subscribes and
@@ -30,10 +30,10 @@ namespace PhoneCleanUI.Animation
                 AnimatinCompletedHandle comparand;
                 do
                 {
-                    ach = this.mm;
+                    ach = this._animationCompleted;
                     AnimatinCompletedHandle value2 = (AnimatinCompletedHandle)Delegate.Combine((Delegate) ach, (Delegate) value);
                     comparand = ach;
-                    ach = Interlocked.CompareExchange<AnimatinCompletedHandle>(ref this.mm, value2, comparand);
+                    ach = Interlocked.CompareExchange<AnimatinCompletedHandle>(ref this._animationCompleted, value2, comparand);
                 }
                 while (ach != comparand);
             }
@@ -43,10 +43,10 @@ namespace PhoneCleanUI.Animation
                 AnimatinCompletedHandle comparand;
                 do
                 {
-                    handle = this.mm;
+                    handle = this._animationCompleted;
                     AnimatinCompletedHandle handle2 = (AnimatinCompletedHandle)Delegate.Remove((Delegate) handle, (Delegate) value);
                     comparand = handle;
-                    handle = Interlocked.CompareExchange<AnimatinCompletedHandle>(ref this.mm, handle2, comparand);
+                    handle = Interlocked.CompareExchange<AnimatinCompletedHandle>(ref this._animationCompleted, handle2, comparand);
                 }
                 while (handle != comparand);
             }
@@ -136,7 +136,7 @@ namespace PhoneCleanUI.Animation
                 if (cp.CurrentState == ClockState.Stopped)
                 {
                     _buttonImage.Margin = targetThick;
-                    if (mm != null) { mm(targetThick); }
+                    if (_animationCompleted != null) { _animationCompleted(targetThick); }
                     storyboard = null;
                     GC.Collect();
                 }
