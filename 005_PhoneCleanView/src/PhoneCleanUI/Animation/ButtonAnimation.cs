@@ -31,7 +31,7 @@ namespace PhoneCleanUI.Animation
                 do
                 {
                     ach = this._animationCompleted;
-                    AnimatinCompletedHandle value2 = (AnimatinCompletedHandle)Delegate.Combine((Delegate) ach, (Delegate) value);
+                    AnimatinCompletedHandle value2 = (AnimatinCompletedHandle)Delegate.Combine(ach, value);
                     comparand = ach;
                     ach = Interlocked.CompareExchange<AnimatinCompletedHandle>(ref this._animationCompleted, value2, comparand);
                 }
@@ -44,7 +44,7 @@ namespace PhoneCleanUI.Animation
                 do
                 {
                     handle = this._animationCompleted;
-                    AnimatinCompletedHandle handle2 = (AnimatinCompletedHandle)Delegate.Remove((Delegate) handle, (Delegate) value);
+                    AnimatinCompletedHandle handle2 = (AnimatinCompletedHandle)Delegate.Remove(handle, value);
                     comparand = handle;
                     handle = Interlocked.CompareExchange<AnimatinCompletedHandle>(ref this._animationCompleted, handle2, comparand);
                 }

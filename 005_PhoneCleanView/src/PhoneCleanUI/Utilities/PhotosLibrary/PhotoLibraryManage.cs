@@ -149,7 +149,7 @@ namespace PhoneCleanUI.Utilities.PhotosLibrary
                                 PhotoModel PM = new PhotoModel();
                                 // A NULL Z_PK is stored as 0. That key is what DeletePhotoItems
                                 // passes on for a checked photo.
-                                PM.Z_key = photosReader["Z_PK"] != (object)DBNull.Value ? Convert.ToInt32(photosReader["Z_PK"]) : 0;
+                                PM.Z_key = photosReader["Z_PK"] != DBNull.Value ? Convert.ToInt32(photosReader["Z_PK"]) : 0;
                                 VoluationDate(PM, photosReader);
                                 PhotoList.Add(PM);
                             }
@@ -169,7 +169,7 @@ namespace PhoneCleanUI.Utilities.PhotosLibrary
         /// </summary>
         private void VoluationDate(PhotoModel photo, SQLiteDataReader reader)
         {
-            photo.SaveDassetType = reader["ZSAVEDASSETTYPE"] != (object)DBNull.Value ? Convert.ToInt32(reader["ZSAVEDASSETTYPE"]) : 0;
+            photo.SaveDassetType = reader["ZSAVEDASSETTYPE"] != DBNull.Value ? Convert.ToInt32(reader["ZSAVEDASSETTYPE"]) : 0;
             decimal captionTotime = 0, recordModDatetotime = 0;
             try
             {
@@ -188,19 +188,19 @@ namespace PhoneCleanUI.Utilities.PhotosLibrary
             photo.CaptureTimeString = ConvertPhotoDate(captionTotime);
             photo.RecordModDateString = ConvertPhotoDate(recordModDatetotime);
 
-            int orientation = reader["ZORIGINALORIENTATION"] != (object)DBNull.Value ? Convert.ToInt32(reader["ZORIGINALORIENTATION"]) : 0;
+            int orientation = reader["ZORIGINALORIENTATION"] != DBNull.Value ? Convert.ToInt32(reader["ZORIGINALORIENTATION"]) : 0;
             photo.SetOrientation(orientation);
 
-            photo.Directory = reader["ZDIRECTORY"] != (object)DBNull.Value ? reader["ZDIRECTORY"].ToString() : "";
-            photo.Filename = reader["ZFILENAME"] != (object)DBNull.Value ? reader["ZFILENAME"].ToString() : "";
+            photo.Directory = reader["ZDIRECTORY"] != DBNull.Value ? reader["ZDIRECTORY"].ToString() : "";
+            photo.Filename = reader["ZFILENAME"] != DBNull.Value ? reader["ZFILENAME"].ToString() : "";
             // The cast needs the value to already be boxed as Int64. Any other boxed type throws,
             // and nothing in this method catches it.
-            photo.FileSize = reader["ZORIGINALFILESIZE"] != (object)DBNull.Value ? (Int64)reader["ZORIGINALFILESIZE"] : 0;
-            photo.Height = reader["ZORIGINALHEIGHT"] != (object)DBNull.Value ? Convert.ToInt32(reader["ZORIGINALHEIGHT"]) : 0;
-            photo.Width = reader["ZORIGINALWIDTH"] != (object)DBNull.Value ? Convert.ToInt32(reader["ZORIGINALWIDTH"]) : 0;
+            photo.FileSize = reader["ZORIGINALFILESIZE"] != DBNull.Value ? (Int64)reader["ZORIGINALFILESIZE"] : 0;
+            photo.Height = reader["ZORIGINALHEIGHT"] != DBNull.Value ? Convert.ToInt32(reader["ZORIGINALHEIGHT"]) : 0;
+            photo.Width = reader["ZORIGINALWIDTH"] != DBNull.Value ? Convert.ToInt32(reader["ZORIGINALWIDTH"]) : 0;
             try
             {
-                object objZUUID = reader["ZUUID"] != (object)DBNull.Value ? reader["ZUUID"] : null;
+                object objZUUID = reader["ZUUID"] != DBNull.Value ? reader["ZUUID"] : null;
 
                 if (objZUUID != null)
                 {
