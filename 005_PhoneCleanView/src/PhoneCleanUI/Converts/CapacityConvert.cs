@@ -52,17 +52,17 @@ namespace PhoneCleanUI.Converts
                             k = 2;
                         }
                     }            
-                    string sss = "";   
+                    string sizeText = "";   
                     try
                     {
-                        sss = ToolsHelpeView.GetFileSizeString(size, k);
+                        sizeText = ToolsHelpeView.GetFileSizeString(size, k);
                     }
                     catch
                     {
-                        sss = LanguageResManager.GetResourceValue("text_id_308");
+                        sizeText = LanguageResManager.GetResourceValue("text_id_308");
                     }
 
-                    return sss;
+                    return sizeText;
                 }
                 else
                 {

@@ -268,17 +268,17 @@ namespace PhoneCleanUI.Utilities
                     doc = XDocument.Load(reader);
                 }
                 IEnumerable<XDocument> XmlSoftnode = null;
-                // This wraps the matching element in its own document. So ss holds only the
+                // This wraps the matching element in its own document. So versionDoc holds only the
                 // newsinfo matching the version, and the later Descendants calls search only it.
                 XmlSoftnode = from order in doc.Descendants("newsinfo")
                              where (string)order.Attribute("version") == QueryVersion
                              select new XDocument(order);
-                XDocument ss = XmlSoftnode.FirstOrDefault();
-                if (ss != null)
+                XDocument versionDoc = XmlSoftnode.FirstOrDefault();
+                if (versionDoc != null)
                 {
                     //获取当前版本
-                    m_Info.Version = ss.Descendants("newsinfo").Select(node => (string)node.Attribute("version")).FirstOrDefault();
-                    IEnumerable<XDocument> XmlSoftDoc = from customer in ss.Descendants("software")
+                    m_Info.Version = versionDoc.Descendants("newsinfo").Select(node => (string)node.Attribute("version")).FirstOrDefault();
+                    IEnumerable<XDocument> XmlSoftDoc = from customer in versionDoc.Descendants("software")
                                                         where (string)customer.Attribute("name") == QueryXmlNodeName
                                                         select new XDocument(customer);
                     XDocument resultXml = XmlSoftDoc.FirstOrDefault();

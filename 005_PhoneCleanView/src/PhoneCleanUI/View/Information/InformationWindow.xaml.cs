@@ -206,11 +206,11 @@ namespace PhoneCleanUI.View.Information
             StringBuilder counter = new StringBuilder();
 
             string key = triggeritem.NewsId;
-            string aa = System.IO.Path.Combine(CommonTools.GetRoamingCatalogue(),"calriVioConfig\\ConfigReg.ini");
+            string configRegPath = System.IO.Path.Combine(CommonTools.GetRoamingCatalogue(),"calriVioConfig\\ConfigReg.ini");
 
             // The count is only kept while the ini file already exists. When it is absent nothing
             // is written, so the message is never counted.
-            if (System.IO.File.Exists(aa))
+            if (System.IO.File.Exists(configRegPath))
             {
                  Win32API.GetPrivateProfileString(appname, key, null, itemdisplay, 300, System.IO.Path.Combine(CommonTools.GetRoamingCatalogue(), "calriVioConfig\\ConfigReg.ini"));
                 // A missing key reads back as empty. That is taken as the first showing, so 1 is
