@@ -321,8 +321,7 @@ namespace PhoneCleanUI.DataAccess
             if (cleanPath == "tmp" && scanObj.ScanFileType == ScanFileType.Tmp)
             {
               this._appKey = AppItem.AppKey;
-              bool flag = _iphone.AppConnection(AppItem.AppKey);
-              if (flag)
+              if (_iphone.AppConnection(AppItem.AppKey))
               {
                 this._isOpenApp = true;
                 QueryDeviceJunkFiles(AppItem, CleanPath);
@@ -351,8 +350,7 @@ namespace PhoneCleanUI.DataAccess
             else
             {
               // Non-Tmp scan types open and close a connection per path.
-              bool flag = _iphone.AppConnection(AppItem.AppKey);
-              if (flag)
+              if (_iphone.AppConnection(AppItem.AppKey))
               {
                 QueryDeviceJunkFiles(AppItem, CleanPath);
                 _iphone.CloseAppConnection();

@@ -103,8 +103,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel
 			this.ipodObject = windowObjectManage.GetSelectDevicePodObject();
 			windowObjectManage.StayView = CurrentStayView.ResultView;
 			windowObjectManage.ResultVM = this;
-			bool flag = windowObjectManage.MainViewModelObject != null;
-			if (flag)
+			if (windowObjectManage.MainViewModelObject != null)
 			{
 				windowObjectManage.MainViewModelObject.IsScanView = false;
 			}
@@ -117,8 +116,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel
 		{
 			// A null or empty list leaves both totals at zero. Otherwise the totals are sums, e.g.
 			// counts 3 and 5 give TotalCount 8.
-			bool flag = cleanDataList != null && cleanDataList.Count > 0;
-			if (flag)
+			if (cleanDataList != null && cleanDataList.Count > 0)
 			{
 				this.TotalCount = (from c in cleanDataList
 				select c.CleanItemCount).Sum();
@@ -148,8 +146,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel
 		public void CloseWebBrowse()
 		{
 			WindowObjectManage windowObjectManage = WindowObjectManage.CreateInstence();
-			bool flag = windowObjectManage.wbo != null;
-			if (flag)
+			if (windowObjectManage.wbo != null)
 			{
 				try
 				{
@@ -183,22 +180,18 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel
 		private void frameSlider_AnimationCompleteEvent()
 		{
 			DeviceFrameView frameView = this.frameSlider.FrameView;
-			bool flag = frameView != null;
-			if (flag)
+			if (frameView != null)
 			{
 				frameView.SetButtonInteriorImage();
-				bool flag2 = frameView.DataContext != null;
-				if (flag2)
+				if (frameView.DataContext != null)
 				{
 					DeviceFrameViewModel deviceFrameViewModel = frameView.DataContext as DeviceFrameViewModel;
-					bool flag3 = deviceFrameViewModel != null;
-					if (flag3)
+					if (deviceFrameViewModel != null)
 					{
 						deviceFrameViewModel.DeviceBtnImg = "/Resources/Image/DeviceImage/device_button.png";
 						// The device button is re-enabled only when the menu has more than one
 						// entry.
-						bool flag4 = deviceFrameViewModel.MenuCollection != null && deviceFrameViewModel.MenuCollection.Count > 1;
-						if (flag4)
+						if (deviceFrameViewModel.MenuCollection != null && deviceFrameViewModel.MenuCollection.Count > 1)
 						{
 							deviceFrameViewModel.IsDeviceBtnEnabled = true;
 						}
@@ -210,8 +203,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel
 
 		public void StartDeepClean(bool isCloseBrowse)
 		{
-			bool flag = isCloseBrowse;
-			if (flag)
+			if (isCloseBrowse)
 			{
 				this.CloseWebBrowse();
 			}
@@ -225,18 +217,15 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel
 
 		private void RefreshDeviceInfo()
 		{
-			bool flag = this.frameSlider.FrameView != null;
-			if (flag)
+			if (this.frameSlider.FrameView != null)
 			{
 				Application.Current.Dispatcher.Invoke(new Action(delegate
 				{
 					DeviceFrameView frameView = this.frameSlider.FrameView;
-					bool flag2 = frameView.DataContext != null;
-					if (flag2)
+					if (frameView.DataContext != null)
 					{
 						DeviceFrameViewModel deviceFrameViewModel = frameView.DataContext as DeviceFrameViewModel;
-						bool flag3 = deviceFrameViewModel != null;
-						if (flag3)
+						if (deviceFrameViewModel != null)
 						{
 							deviceFrameViewModel.RefreshDeviceInfoMethod();
 						}

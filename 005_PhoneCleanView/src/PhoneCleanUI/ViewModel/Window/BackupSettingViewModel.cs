@@ -169,8 +169,7 @@ namespace PhoneCleanUI.ViewModel.Window
 			LogMessager.WriteInfo("Open Backup Setting");
 			WindowObjectManage windowObjectManage = WindowObjectManage.CreateInstence();
 			this._ipod = windowObjectManage.GetSelectDevicePodObject();
-			bool flag = this._ipod != null;
-			if (flag)
+			if (this._ipod != null)
 			{
 				this._iphone = (this._ipod.FileSystem.GetProvider() as IPhone);
 				this._serialnumber = this._ipod.DeviceInfo.SerialNumber;
@@ -179,13 +178,11 @@ namespace PhoneCleanUI.ViewModel.Window
 			// SmsVisibility is Visible only when the language resource parses as true; an empty
 			// value or one Convert.ToBoolean rejects leaves it Collapsed.
 			string resourceValue = LanguageResManager.GetResourceValue("IsDeleteAttNoMsg");
-			bool flag2 = !string.IsNullOrEmpty(resourceValue);
-			if (flag2)
+			if (!string.IsNullOrEmpty(resourceValue))
 			{
 				try
 				{
-					bool flag3 = Convert.ToBoolean(resourceValue);
-					if (flag3)
+					if (Convert.ToBoolean(resourceValue))
 					{
 						this.SmsVisibility = Visibility.Visible;
 					}
@@ -211,8 +208,7 @@ namespace PhoneCleanUI.ViewModel.Window
 		/// </summary>
 		public void SelectChanged(bool isOnlyChecked)
 		{
-			bool flag = isOnlyChecked;
-			if (flag)
+			if (isOnlyChecked)
 			{
 				bool isOnlyBackupSelect = this.IsOnlyBackupSelect;
 				if (isOnlyBackupSelect)
@@ -248,13 +244,11 @@ namespace PhoneCleanUI.ViewModel.Window
 		/// </summary>
 		private bool ReadSettingConfig()
 		{
-			bool flag = string.IsNullOrEmpty(this._settingConfigPath);
-			if (flag)
+			if (string.IsNullOrEmpty(this._settingConfigPath))
 			{
 				this._settingConfigPath = this.GetBackUpSettingConfigFilePath(this._serialnumber);
 			}
-			bool flag2 = !string.IsNullOrEmpty(this._settingConfigPath) && File.Exists(this._settingConfigPath);
-			if (flag2)
+			if (!string.IsNullOrEmpty(this._settingConfigPath) && File.Exists(this._settingConfigPath))
 			{
 				object obj = null;
 				try
@@ -269,19 +263,15 @@ namespace PhoneCleanUI.ViewModel.Window
 					LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message), LogMessager.LogMessageType.Error);
 					obj = null;
 				}
-				bool flag3 = obj != null;
-				if (flag3)
+				if (obj != null)
 				{
 					Dictionary<string, object> dictionary = obj as Dictionary<string, object>;
-					bool flag4 = dictionary != null;
-					if (flag4)
+					if (dictionary != null)
 					{
-						bool flag5 = dictionary.ContainsKey("BackupStyle");
-						if (flag5)
+						if (dictionary.ContainsKey("BackupStyle"))
 						{
 							// Any BackupStyle other than "only" counts as multiple.
-							bool flag6 = dictionary["BackupStyle"].ToString() == "only";
-							if (flag6)
+							if (dictionary["BackupStyle"].ToString() == "only")
 							{
 								this.IsOnlyBackupSelect = true;
 								this.IsFileCountEnable = false;
@@ -294,8 +284,7 @@ namespace PhoneCleanUI.ViewModel.Window
 								this.IsOnlyBackupSelect = false;
 							}
 						}
-						bool flag7 = dictionary.ContainsKey("FileCount");
-						if (flag7)
+						if (dictionary.ContainsKey("FileCount"))
 						{
 							// Convert.ToInt32 throws on a value it cannot convert, and that
 							// exception is not caught here.
@@ -339,18 +328,15 @@ namespace PhoneCleanUI.ViewModel.Window
 				dictionary.Add("BackupStyle", "only");
 			}
 			dictionary.Add("FileCount", this.FileCount);
-			bool flag = string.IsNullOrEmpty(this._settingConfigPath);
-			if (flag)
+			if (string.IsNullOrEmpty(this._settingConfigPath))
 			{
 				this._settingConfigPath = this.GetBackUpSettingConfigFilePath(this._serialnumber);
 			}
-			bool flag2 = !string.IsNullOrEmpty(this._settingConfigPath);
-			if (flag2)
+			if (!string.IsNullOrEmpty(this._settingConfigPath))
 			{
 				try
 				{
-					bool flag3 = File.Exists(this._settingConfigPath);
-					if (flag3)
+					if (File.Exists(this._settingConfigPath))
 					{
 						File.Delete(this._settingConfigPath);
 					}

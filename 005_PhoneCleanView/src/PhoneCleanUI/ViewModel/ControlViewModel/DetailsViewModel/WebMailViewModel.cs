@@ -111,8 +111,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 
 		private void CreateMailDataCollection()
 		{
-			bool flag = this._mailModelList != null && this._mailModelList.Count > 0;
-			if (flag)
+			if (this._mailModelList != null && this._mailModelList.Count > 0)
 			{
 				// SourceEmailCount sums the MailModel.EmailCount values rather than counting
 				// message rows. UpdateBaseCheckBoxState compares it with the number of checked
@@ -125,8 +124,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 					while (enumerator.MoveNext())
 					{
 						MailModel item = enumerator.Current;
-						bool flag2 = item.MailMsgList != null && item.MailMsgList.Count > 0;
-						if (flag2)
+						if (item.MailMsgList != null && item.MailMsgList.Count > 0)
 						{
 							foreach (MailMessage item2 in item.MailMsgList)
 							{
@@ -136,8 +134,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 								msg.MailMessage = item2;
 								msg.IsChildData = true;
 								msg.RowHeight = 50;
-								bool flag3 = !string.IsNullOrEmpty(item2.Subject);
-								if (flag3)
+								if (!string.IsNullOrEmpty(item2.Subject))
 								{
 									msg.Subject = string.Format("Subject: {0}", item2.Subject);
 								}
@@ -176,8 +173,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 
 		private void BackScanCompleteView()
 		{
-			bool flag = this._scanVm != null;
-			if (flag)
+			if (this._scanVm != null)
 			{
 				this._scanVm.StartAnimation(0);
 				this._scanVm.StartListTitleBg(700.0);
@@ -190,8 +186,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 			IEnumerable<MailDataViewModel> enumerable = from c in this.MailDataList
 			where c.ParentGuid == dbId
 			select c;
-			bool flag = enumerable != null && enumerable.Count<MailDataViewModel>() > 0;
-			if (flag)
+			if (enumerable != null && enumerable.Count<MailDataViewModel>() > 0)
 			{
 				using (IEnumerator<MailDataViewModel> enumerator = enumerable.GetEnumerator())
 				{
@@ -210,8 +205,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 		/// </summary>
 		public void BaseCheckBoxMethod(bool isChecked)
 		{
-			bool flag = this.MailDataList != null && this.MailDataList.Count > 0;
-			if (flag)
+			if (this.MailDataList != null && this.MailDataList.Count > 0)
 			{
 				foreach (MailDataViewModel current in this.MailDataList)
 				{
@@ -228,12 +222,10 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 					}
 					current.IsChecked = new bool?(isChecked);
 				}
-				bool flag2 = isChecked;
-				if (flag2)
+				if (isChecked)
 				{
 					this.EmailCount = this.SourceEmailCount;
-					bool flag3 = this._scanItem != null;
-					if (flag3)
+					if (this._scanItem != null)
 					{
 						this._scanItem.CleanFileCount = this.EmailCount;
 						// The clean size is always reported as 0 for mail; only the count is
@@ -254,13 +246,11 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 			IEnumerable<MailDataViewModel> enumerable = from m in this.MailDataList
 			where m.IsChecked.GetValueOrDefault() == true && m.IsChildData
 			select m;
-			bool flag = enumerable != null && enumerable.Count<MailDataViewModel>() > 0;
-			if (flag)
+			if (enumerable != null && enumerable.Count<MailDataViewModel>() > 0)
 			{
 				// The select-all box is ticked only when every source email is checked, so a
 				// single missing row leaves it clear.
-				bool flag2 = this.SourceEmailCount == enumerable.Count<MailDataViewModel>();
-				if (flag2)
+				if (this.SourceEmailCount == enumerable.Count<MailDataViewModel>())
 				{
 					this.BaseCheckBox = true;
 				}
@@ -279,31 +269,26 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 
 		public void ControlParentCheckBoxState(int parentGuid)
 		{
-			bool flag = this.MailDataList != null && this.MailDataList.Count > 0;
-			if (flag)
+			if (this.MailDataList != null && this.MailDataList.Count > 0)
 			{
 				// First throws when no row has this DbGuid, so the null check below never catches
 				// the absent case.
 				MailDataViewModel mailDataViewModel = (from m in this.MailDataList
 				where m.DbGuid == parentGuid
 				select m).First<MailDataViewModel>();
-				bool flag2 = mailDataViewModel != null;
-				if (flag2)
+				if (mailDataViewModel != null)
 				{
 					IEnumerable<MailDataViewModel> enumerable = from m in this.MailDataList
 					where m.ParentGuid == parentGuid && m.IsChecked.GetValueOrDefault() == true
 					select m;
-					bool flag3 = enumerable != null && enumerable.Count<MailDataViewModel>() > 0;
-					if (flag3)
+					if (enumerable != null && enumerable.Count<MailDataViewModel>() > 0)
 					{
 						// All children checked means true, some checked means null (partial), and
 						// none checked means false.
-						bool flag4 = enumerable.Count<MailDataViewModel>() == mailDataViewModel.MailCount;
-						if (flag4)
+						if (enumerable.Count<MailDataViewModel>() == mailDataViewModel.MailCount)
 						{
 							mailDataViewModel.IsChecked = new bool?(true);
-							bool flag5 = mailDataViewModel.MailModelItem != null;
-							if (flag5)
+							if (mailDataViewModel.MailModelItem != null)
 							{
 								mailDataViewModel.MailModelItem.IsChecked = new bool?(true);
 							}
@@ -311,8 +296,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 						else
 						{
 							mailDataViewModel.IsChecked = null;
-							bool flag6 = mailDataViewModel.MailModelItem != null;
-							if (flag6)
+							if (mailDataViewModel.MailModelItem != null)
 							{
 								mailDataViewModel.MailModelItem.IsChecked = null;
 							}
@@ -321,8 +305,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 					else
 					{
 						mailDataViewModel.IsChecked = new bool?(false);
-						bool flag7 = mailDataViewModel.MailModelItem != null;
-						if (flag7)
+						if (mailDataViewModel.MailModelItem != null)
 						{
 							mailDataViewModel.MailModelItem.IsChecked = new bool?(false);
 						}
@@ -337,17 +320,14 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 			IEnumerable<MailDataViewModel> enumerable = from m in this.MailDataList
 			where m.ParentGuid == DbGuid
 			select m;
-			bool flag = enumerable != null && enumerable.Count<MailDataViewModel>() > 0;
-			if (flag)
+			if (enumerable != null && enumerable.Count<MailDataViewModel>() > 0)
 			{
 				foreach (MailDataViewModel current in enumerable)
 				{
-					bool flag2 = IsChecked;
-					if (flag2)
+					if (IsChecked)
 					{
 						current.IsChecked = new bool?(true);
-						bool flag3 = current.MailMessage != null;
-						if (flag3)
+						if (current.MailMessage != null)
 						{
 							current.MailMessage.IsChecked = IsChecked;
 						}
@@ -355,8 +335,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 					else
 					{
 						current.IsChecked = new bool?(false);
-						bool flag4 = current.MailMessage != null;
-						if (flag4)
+						if (current.MailMessage != null)
 						{
 							current.MailMessage.IsChecked = IsChecked;
 						}
@@ -369,8 +348,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 		private void ComputeCheckItemCount(IEnumerable<MailDataViewModel> CheckMailDataList)
 		{
 			// A null or empty set gives an EmailCount of 0.
-			bool flag = CheckMailDataList != null && CheckMailDataList.Count<MailDataViewModel>() > 0;
-			if (flag)
+			if (CheckMailDataList != null && CheckMailDataList.Count<MailDataViewModel>() > 0)
 			{
 				this.EmailCount = CheckMailDataList.Count<MailDataViewModel>();
 			}
@@ -378,8 +356,7 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 			{
 				this.EmailCount = 0;
 			}
-			bool flag2 = this._scanItem != null;
-			if (flag2)
+			if (this._scanItem != null)
 			{
 				this._scanItem.CleanFileCount = this.EmailCount;
 				this._scanItem.CleanFileSize = 0L;
