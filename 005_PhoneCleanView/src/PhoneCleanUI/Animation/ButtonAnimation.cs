@@ -31,9 +31,9 @@ namespace PhoneCleanUI.Animation
                 do
                 {
                     ach = this._animationCompleted;
-                    AnimatinCompletedHandle value2 = (AnimatinCompletedHandle)Delegate.Combine(ach, value);
+                    AnimatinCompletedHandle combined = (AnimatinCompletedHandle)Delegate.Combine(ach, value);
                     comparand = ach;
-                    ach = Interlocked.CompareExchange<AnimatinCompletedHandle>(ref this._animationCompleted, value2, comparand);
+                    ach = Interlocked.CompareExchange<AnimatinCompletedHandle>(ref this._animationCompleted, combined, comparand);
                 }
                 while (ach != comparand);
             }

@@ -92,13 +92,13 @@ namespace PhoneCleanUI.Converts
                 string r = "";
                 try
                 {
-                    long value2 = 0L;
+                    long seconds = 0L;
                     if (value is double)
                     {
                         var dbT = Math.Round((double)value, 0);
-                        value2 = (long)dbT;
+                        seconds = (long)dbT;
                     }
-                    r = FormatDurationTime(value2);
+                    r = FormatDurationTime(seconds);
                 }
                 catch
                 {

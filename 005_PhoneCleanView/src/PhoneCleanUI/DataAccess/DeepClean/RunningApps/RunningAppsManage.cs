@@ -114,11 +114,11 @@ namespace PhoneCleanUI.DataAccess.DeepClean.RunningApps
 							// so callers must handle both.
 							return null;
 						}
-						List<object> list2 = value as List<object>;
-						if (list2 != null && list2.Count > 0)
+						List<object> recentDisplays = value as List<object>;
+						if (recentDisplays != null && recentDisplays.Count > 0)
 						{
 							CurrCount = 0;
-							_totalCount = list2.Count;
+							_totalCount = recentDisplays.Count;
 							// Names and icons come from one SpringBoard icon connection, which is
 							// closed once the loop ends. If it fails to open, an empty list is
 							// returned.
@@ -127,7 +127,7 @@ namespace PhoneCleanUI.DataAccess.DeepClean.RunningApps
 								Dictionary<string, string> appKeyAndDisplayName = this._iphone.GetAppKeyAndDisplayName();
 								if (appKeyAndDisplayName != null && appKeyAndDisplayName.Count > 0)
 								{
-									foreach (object item in list2)
+									foreach (object item in recentDisplays)
 									{
 										if (this.IsSkip)
 										{
@@ -306,15 +306,15 @@ namespace PhoneCleanUI.DataAccess.DeepClean.RunningApps
 				// The file is deleted before the new bytes are built. If serialising or converting
 				// yields nothing, no file is left at the path.
 				File.Delete(this._filePath);
-				byte[] array = PListReadWrite.writeBinary(this._dictionaryData);
-				if (array != null && array.Length > 0)
+				byte[] plistBytes = PListReadWrite.writeBinary(this._dictionaryData);
+				if (plistBytes != null && plistBytes.Length > 0)
 				{
-					byte[] array2 = this._iphone.FormatPlistFromXMLData(array);
-					if (array2 != null && array2.Length > 0)
+					byte[] formattedPlistBytes = this._iphone.FormatPlistFromXMLData(plistBytes);
+					if (formattedPlistBytes != null && formattedPlistBytes.Length > 0)
 					{
 						FileStream fileStream = File.Create(this._filePath);
 						BinaryWriter binaryWriter = new BinaryWriter(fileStream);
-						binaryWriter.Write(array2);
+						binaryWriter.Write(formattedPlistBytes);
 						binaryWriter.Close();
 						fileStream.Close();
 					}

@@ -126,26 +126,26 @@ namespace PhoneCleanUI.ViewModel.ControlViewModel.DetailsViewModel
 						MailModel item = enumerator.Current;
 						if (item.MailMsgList != null && item.MailMsgList.Count > 0)
 						{
-							foreach (MailMessage item2 in item.MailMsgList)
+							foreach (MailMessage mailMessage in item.MailMsgList)
 							{
 								// Only child rows are built here, each 50 high with the parent
 								// content hidden; no parent rows are added.
 								MailDataViewModel msg = new MailDataViewModel();
-								msg.MailMessage = item2;
+								msg.MailMessage = mailMessage;
 								msg.IsChildData = true;
 								msg.RowHeight = 50;
-								if (!string.IsNullOrEmpty(item2.Subject))
+								if (!string.IsNullOrEmpty(mailMessage.Subject))
 								{
-									msg.Subject = string.Format("Subject: {0}", item2.Subject);
+									msg.Subject = string.Format("Subject: {0}", mailMessage.Subject);
 								}
 								else
 								{
 									msg.Subject = "";
 								}
-								msg.FromEmailAddress = item2.FromEmail;
-								msg.ToEmailAddress = item2.ToEmail;
-								msg.ReceivedDate = item2.ReceivedDateStr;
-								msg.EmailType = item2.EmailDBType;
+								msg.FromEmailAddress = mailMessage.FromEmail;
+								msg.ToEmailAddress = mailMessage.ToEmail;
+								msg.ReceivedDate = mailMessage.ReceivedDateStr;
+								msg.EmailType = mailMessage.EmailDBType;
 								msg.ParentContentVisible = Visibility.Collapsed;
 								msg.ChildContentVisible = Visibility.Visible;
 								this.MailDataList.Add(msg);
