@@ -11,8 +11,6 @@ namespace PhoneClean.View
         public NoConnectView()
         {
             InitializeComponent();
-            Border b = new Border();
-            b.CornerRadius = new CornerRadius();
         }
     }
 }

@@ -659,7 +659,7 @@ namespace PhoneClean.ViewModel
                                 }));
 
                                 #region scanItem
-                                AppDetailViewModel AppItem = ScanSingleAppJunkFiles(appDetailvm);
+                                ScanSingleAppJunkFiles(appDetailvm);
 
                                 #endregion
 

@@ -167,9 +167,8 @@ namespace PhoneClean.Utilities.MediaTool
         {
             BoxHeader header = new BoxHeader();
             ByteVector uuidType = "uuid";
-            long pos = position;
             int position2 = 0;
-            Ifile.Seek(pos, SeekOrigin.Begin);
+            Ifile.Seek(position, SeekOrigin.Begin);
             byte[] data = new byte[32];
             Ifile.Read(data, 0, data.Length);
             ByteVector frame_data = new ByteVector(data);
