@@ -11,7 +11,7 @@ namespace PhoneClean.Command {
 
     private readonly Predicate<object> _canExecute;
 
-    public RelayCommand(Action<object> execute) : this(execute, (Predicate<object>)null) {
+    public RelayCommand(Action<object> execute) : this(execute, null) {
     }
 
     public RelayCommand(Action<object> execute, Predicate<object> canExecute) {

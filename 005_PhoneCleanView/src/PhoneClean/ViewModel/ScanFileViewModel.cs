@@ -728,7 +728,7 @@ namespace PhoneClean.ViewModel
         /// <param name="CurrentCount">The current count.</param>
         void JunMedia_ProgressEvent(int TotalCount, int CurrentCount)
         {
-            this.ImputedWidth(CurrentCount, Convert.ToDouble(TotalCount));
+            this.ImputedWidth(CurrentCount, TotalCount);
         }
 
         /// <summary>

@@ -221,7 +221,7 @@ namespace PhoneClean.ViewModel
                             if (updateFrm == null)
                             {
                                 updateFrm = new UpdateFrm();
-                                updateFrm.Owner = mainWindowViewModel.WindowOwner as Window;
+                                updateFrm.Owner = mainWindowViewModel.WindowOwner;
                                 // The window binds to this view model, so the tips, button and
                                 // list filled by the query appear in it.
                                 updateFrm.DataContext = this;

@@ -61,7 +61,7 @@ namespace PhoneClean.Utilities.MediaTool
                                     // A size smaller than its own header cannot be a real box.
                                     // Stopping here also prevents a zero-length step that would
                                     // never advance.
-                                    if (boxSize < (long)header.headerSize)
+                                    if (boxSize < header.headerSize)
                                         break;
                                     if (header.frameType != type)
                                     {
@@ -116,7 +116,7 @@ namespace PhoneClean.Utilities.MediaTool
                                 Ifile.Seek(0, SeekOrigin.Begin);
                                 // Copies the leading tag plus a 16 KiB margin, capped at the file
                                 // length.
-                                long headLength = Math.Min((long)id3TagSize + APETagMaxSize, (long)Ifile.Length);
+                                long headLength = Math.Min((long)id3TagSize + APETagMaxSize, Ifile.Length);
                                 
                                 
                                 
@@ -150,7 +150,7 @@ namespace PhoneClean.Utilities.MediaTool
             byte[] chunk = new byte[(int)Math.Min(count, 81920L)];
             while (count > 0)
             {
-                int read = Ifile.Read(chunk, 0, (int)Math.Min(count, (long)chunk.Length));
+                int read = Ifile.Read(chunk, 0, (int)Math.Min(count, chunk.Length));
                 // Stops if the source ends early, so a short file cannot loop forever.
                 if (read <= 0)
                     break;
