@@ -1159,8 +1159,8 @@ namespace PhoneClean.ViewModel
 
                         #endregion
                         // Example: 3 MB from apps plus 2 MB from media is reported as 5 MB saved.
-                        long CleanTotalSzie = CleanAppSize + CleanMediaSize;
-                        string CleanSizeString = CommonTool.GetFileSizeString(CleanTotalSzie, 2);
+                        long CleanTotalSize = CleanAppSize + CleanMediaSize;
+                        string CleanSizeString = CommonTool.GetFileSizeString(CleanTotalSize, 2);
                         ProgressTipsInfoVis = Visibility.Hidden;
                         ProgressTipsVis = Visibility.Visible;
                         Application.Current.Dispatcher.BeginInvoke(new Action(() => {

@@ -4,7 +4,7 @@ using System.Windows.Input;
 
 namespace PhoneClean.View.Dialog {
   public partial class DiaLogBox : Window {
-    public bool dialogReuslt;
+    public bool dialogResult;
 
     public DiaLogBox() {
       this.InitializeComponent();
@@ -27,15 +27,15 @@ namespace PhoneClean.View.Dialog {
     /// The flag is set before Close, so it is already true when the window closes.
     /// </summary>
     private void OkButton_Click(object sender, RoutedEventArgs e) {
-      this.dialogReuslt = true;
+      this.dialogResult = true;
       base.Close();
     }
 
     /// <summary>
-    /// Closing by any route, not only the OK button, leaves dialogReuslt true.
+    /// Closing by any route, not only the OK button, leaves dialogResult true.
     /// </summary>
     private void Window_Closing(object sender, CancelEventArgs e) {
-      this.dialogReuslt = true;
+      this.dialogResult = true;
     }
   }
 }
