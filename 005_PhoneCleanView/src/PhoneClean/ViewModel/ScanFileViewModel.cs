@@ -1049,9 +1049,9 @@ namespace PhoneClean.ViewModel
         {
             if (MediaDetailViewList != null && MediaDetailViewList.Count > 0)
             {
-                foreach (MediaDetailViewModel AppItem in MediaDetailViewList)
+                foreach (MediaDetailViewModel MediaItem in MediaDetailViewList)
                 {
-                    AppItem.IsChecked = IsCheck;
+                    MediaItem.IsChecked = IsCheck;
                 }
             }
         }
