@@ -1071,16 +1071,16 @@ namespace PhoneClean.ViewModel
             {
                 try
                 {
-                    ApplicationManager AppItm = _ipod.ApplicationManager;
-                    AppItm.OpenAppConnection(AppKey);
+                    ApplicationManager appManager = _ipod.ApplicationManager;
+                    appManager.OpenAppConnection(AppKey);
                     if (!IsKeepOffLineFiles)
                     {
 
-                        AppItm.DeleteForder(_libTempFile);
+                        appManager.DeleteForder(_libTempFile);
                     }
 
-                    AppItm.DeleteForder(_tempFile);
-                    AppItm.CloseAppConnection();
+                    appManager.DeleteForder(_tempFile);
+                    appManager.CloseAppConnection();
                 }
                 catch (Exception ex)
                 {
