@@ -19,13 +19,13 @@ namespace PhoneClean.Utilities.MediaTool
         /// </summary>
         public static void WrapperFileToLocal(IPhoneConnector.IPhone Iphone,IPhoneConnector.IPhoneFileInfo info, string localPath)
         {
-            string extension = info.Name;
+            string fileName = info.Name;
             // With no dot, LastIndexOf gives -1, so pos is 0 and filetype stays empty. For
             // "Song.MP3", pos is 5 and filetype is "mp3".
-            int pos = extension.LastIndexOf(".") + 1;
+            int pos = fileName.LastIndexOf(".") + 1;
             string filetype = "";
-            if (pos >= 1 && pos < extension.Length)
-                filetype = (extension.Substring(pos, extension.Length - pos).ToLower(CultureInfo.InvariantCulture));
+            if (pos >= 1 && pos < fileName.Length)
+                filetype = (fileName.Substring(pos, fileName.Length - pos).ToLower(CultureInfo.InvariantCulture));
             switch (filetype)
             {
                 case "m4v":
