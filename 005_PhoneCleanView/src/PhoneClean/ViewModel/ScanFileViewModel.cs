@@ -659,7 +659,7 @@ namespace PhoneClean.ViewModel
                                 }));
 
                                 #region scanItem
-                                AppDetailViewModel AppItem = ScanSingleAppJunkFiles(appDetailvm);
+                                ScanSingleAppJunkFiles(appDetailvm);
 
                                 #endregion
 
@@ -728,7 +728,7 @@ namespace PhoneClean.ViewModel
         /// <param name="CurrentCount">The current count.</param>
         void JunMedia_ProgressEvent(int TotalCount, int CurrentCount)
         {
-            this.ImputedWidth(CurrentCount, Convert.ToDouble(TotalCount));
+            this.ImputedWidth(CurrentCount, TotalCount);
         }
 
         /// <summary>
@@ -1049,9 +1049,9 @@ namespace PhoneClean.ViewModel
         {
             if (MediaDetailViewList != null && MediaDetailViewList.Count > 0)
             {
-                foreach (MediaDetailViewModel AppItem in MediaDetailViewList)
+                foreach (MediaDetailViewModel MediaItem in MediaDetailViewList)
                 {
-                    AppItem.IsChecked = IsCheck;
+                    MediaItem.IsChecked = IsCheck;
                 }
             }
         }
@@ -1071,16 +1071,16 @@ namespace PhoneClean.ViewModel
             {
                 try
                 {
-                    ApplicationManager AppItm = _ipod.ApplicationManager;
-                    AppItm.OpenAppConnection(AppKey);
+                    ApplicationManager appManager = _ipod.ApplicationManager;
+                    appManager.OpenAppConnection(AppKey);
                     if (!IsKeepOffLineFiles)
                     {
 
-                        AppItm.DeleteForder(_libTempFile);
+                        appManager.DeleteForder(_libTempFile);
                     }
 
-                    AppItm.DeleteForder(_tempFile);
-                    AppItm.CloseAppConnection();
+                    appManager.DeleteForder(_tempFile);
+                    appManager.CloseAppConnection();
                 }
                 catch (Exception ex)
                 {
@@ -1159,8 +1159,8 @@ namespace PhoneClean.ViewModel
 
                         #endregion
                         // Example: 3 MB from apps plus 2 MB from media is reported as 5 MB saved.
-                        long CleanTotalSzie = CleanAppSize + CleanMediaSize;
-                        string CleanSizeString = CommonTool.GetFileSizeString(CleanTotalSzie, 2);
+                        long CleanTotalSize = CleanAppSize + CleanMediaSize;
+                        string CleanSizeString = CommonTool.GetFileSizeString(CleanTotalSize, 2);
                         ProgressTipsInfoVis = Visibility.Hidden;
                         ProgressTipsVis = Visibility.Visible;
                         Application.Current.Dispatcher.BeginInvoke(new Action(() => {

@@ -19,13 +19,13 @@ namespace PhoneClean.Utilities.MediaTool
         /// </summary>
         public static void WrapperFileToLocal(IPhoneConnector.IPhone Iphone,IPhoneConnector.IPhoneFileInfo info, string localPath)
         {
-            string extension = info.Name;
+            string fileName = info.Name;
             // With no dot, LastIndexOf gives -1, so pos is 0 and filetype stays empty. For
             // "Song.MP3", pos is 5 and filetype is "mp3".
-            int pos = extension.LastIndexOf(".") + 1;
+            int pos = fileName.LastIndexOf(".") + 1;
             string filetype = "";
-            if (pos >= 1 && pos < extension.Length)
-                filetype = (extension.Substring(pos, extension.Length - pos).ToLower(CultureInfo.InvariantCulture));
+            if (pos >= 1 && pos < fileName.Length)
+                filetype = (fileName.Substring(pos, fileName.Length - pos).ToLower(CultureInfo.InvariantCulture));
             switch (filetype)
             {
                 case "m4v":
@@ -61,7 +61,7 @@ namespace PhoneClean.Utilities.MediaTool
                                     // A size smaller than its own header cannot be a real box.
                                     // Stopping here also prevents a zero-length step that would
                                     // never advance.
-                                    if (boxSize < (long)header.headerSize)
+                                    if (boxSize < header.headerSize)
                                         break;
                                     if (header.frameType != type)
                                     {
@@ -116,7 +116,7 @@ namespace PhoneClean.Utilities.MediaTool
                                 Ifile.Seek(0, SeekOrigin.Begin);
                                 // Copies the leading tag plus a 16 KiB margin, capped at the file
                                 // length.
-                                long headLength = Math.Min((long)id3TagSize + APETagMaxSize, (long)Ifile.Length);
+                                long headLength = Math.Min((long)id3TagSize + APETagMaxSize, Ifile.Length);
                                 
                                 
                                 
@@ -150,7 +150,7 @@ namespace PhoneClean.Utilities.MediaTool
             byte[] chunk = new byte[(int)Math.Min(count, 81920L)];
             while (count > 0)
             {
-                int read = Ifile.Read(chunk, 0, (int)Math.Min(count, (long)chunk.Length));
+                int read = Ifile.Read(chunk, 0, (int)Math.Min(count, chunk.Length));
                 // Stops if the source ends early, so a short file cannot loop forever.
                 if (read <= 0)
                     break;
@@ -167,9 +167,8 @@ namespace PhoneClean.Utilities.MediaTool
         {
             BoxHeader header = new BoxHeader();
             ByteVector uuidType = "uuid";
-            long pos = position;
             int position2 = 0;
-            Ifile.Seek(pos, SeekOrigin.Begin);
+            Ifile.Seek(position, SeekOrigin.Begin);
             byte[] data = new byte[32];
             Ifile.Read(data, 0, data.Length);
             ByteVector frame_data = new ByteVector(data);
