@@ -48,37 +48,19 @@ namespace PhoneCleanUI.View.Window
                         }
                         // A new ButtonAnimation is made per click, and the handler is detached on
                         // completion so each instance reports only once.
-                        new AnimationCompletion(appInfovm, buttonanimation);
+                        AppInfoViewModel clickedVm = appInfovm;
+                        ButtonAnimation clickedAnimation = buttonanimation;
+                        ButtonAnimation.AnimatinCompletedHandle completed = null;
+                        completed = thickness =>
+                        {
+                            // The animation's final thickness is kept in the view model's ButtonThickness.
+                            clickedVm.ButtonThickness = thickness;
+                            clickedAnimation.AnimatinCompletedEvent -= completed;
+                        };
+                        buttonanimation.AnimatinCompletedEvent += completed;
                         buttonanimation.StartAnimation(appInfovm.IsNotScan, backImage);
                     }
                 }
-            }
-        }
-
-        void buttonanimation_AnimatinCompletedEvent(Thickness thickness)
-        {
-            // The animation's final thickness is kept in the view model's ButtonThickness.
-            if (appInfovm != null) appInfovm.ButtonThickness = thickness;
-
-            buttonanimation.AnimatinCompletedEvent -= buttonanimation_AnimatinCompletedEvent;
-        }
-
-        private sealed class AnimationCompletion
-        {
-            private readonly AppInfoViewModel vm;
-            private readonly ButtonAnimation animation;
-
-            public AnimationCompletion(AppInfoViewModel vm, ButtonAnimation animation)
-            {
-                this.vm = vm;
-                this.animation = animation;
-                animation.AnimatinCompletedEvent += OnCompleted;
-            }
-
-            private void OnCompleted(Thickness thickness)
-            {
-                if (vm != null) vm.ButtonThickness = thickness;
-                animation.AnimatinCompletedEvent -= OnCompleted;
             }
         }
     }
