@@ -326,7 +326,6 @@ namespace PhoneCleanView.View.Control
         #region Storyboard 清理按钮缩放动画
 
         private Storyboard expand_narrow_cleanBtn_storyboard;
-        private ItemCheckBoxControl _ItemCheckBox;
 
         /// <summary>
         /// Scales one category's clean button to scaleX by scaleY over 0.5 s. Passing a null
@@ -346,9 +345,6 @@ namespace PhoneCleanView.View.Control
 
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {                
-                // Kept in a field as the control that was most recently animated.
-                _ItemCheckBox = checkBoxItem;
-
                 ScanItemClassModel _ItemClassModel = checkBoxItem.DataContext as ScanItemClassModel;
                 // When shrinking, the cleaning visual is hidden right away, before the animation
                 // runs.
@@ -413,17 +409,6 @@ namespace PhoneCleanView.View.Control
 
         }
 
-        /// <summary>
-        /// Restores what the shrink branch turned off, once the grow has finished.
-        /// </summary>
-        private void scaleTransform_storyboard_Completed(object sender, EventArgs e)
-        {
-            expand_narrow_cleanBtn_storyboard.Completed -= scaleTransform_storyboard_Completed;
-            
-            ScanItemClassModel _ItemClassModel = _ItemCheckBox.DataContext as ScanItemClassModel;
-            _ItemClassModel.CleaningVisual = Visibility.Visible;
-            _ItemClassModel.IsStartAnimation = true;
-        }
         #endregion
 
         #region 扫描完成、可清理、备注面板收缩动画

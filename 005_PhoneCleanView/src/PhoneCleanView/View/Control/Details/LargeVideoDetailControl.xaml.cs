@@ -45,7 +45,6 @@ namespace PhoneCleanView.View.Control.Details
             this.txtSize.Text = LangResManager.GetResourceValue("header_id_5");
         }
 
-        private List<LargeVideoViewModel> gridViewPhotoList = new List<LargeVideoViewModel>();
         /// <summary>
         /// On each scroll, gets the items the wrap panel has realized and loads thumbnails just for
         /// those.

@@ -34,7 +34,6 @@ namespace PhoneCleanView.ViewModel.Control.Details.Privacy
 
         private BitmapSource defaultImage;
         public List<SMSChatModel> _smsChatList;
-        private List<MessageModel> _smsMessageList;
         private int _messageLoadVersion;
 
         public SMSDeleteViewModel()
