@@ -32,10 +32,10 @@ namespace PhoneClean.View.Dialog {
     }
 
     /// <summary>
-    /// Closing by any route, not only the OK button, leaves dialogResult true.
+    /// Closing by the close button or the window's own close leaves dialogResult false; only the
+    /// OK button sets it.
     /// </summary>
     private void Window_Closing(object sender, CancelEventArgs e) {
-      this.dialogResult = true;
     }
   }
 }
