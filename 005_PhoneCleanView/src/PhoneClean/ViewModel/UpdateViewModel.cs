@@ -288,10 +288,14 @@ namespace PhoneClean.ViewModel
             InitialTips = "";
             linkwebhttp = "";
             // Called before every query so that the tips, link and detail list from an earlier
-            // result are never shown again.
+            // result are never shown again. The list is bound to the view, so it is cleared on the
+            // UI thread also when the background check calls this from its worker thread.
             if (UpgradeDetailViewList != null && UpgradeDetailViewList.Count > 0)
             {
-                UpgradeDetailViewList.Clear();
+                Application.Current.Dispatcher.Invoke(new Action(() =>
+                {
+                    UpgradeDetailViewList.Clear();
+                }));
             }
         }
 
