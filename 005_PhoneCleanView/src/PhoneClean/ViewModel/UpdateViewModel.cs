@@ -245,7 +245,7 @@ namespace PhoneClean.ViewModel
         {
             SoftwareInfo SoftwareInfo = SoftwareInfo.getInstence();
             AppNameEnum appname = SoftwareInfo.ProgramBaseInfo.AppName;
-            if (updateItem.MustUpdate)
+            if (!updateItem.MustUpdate)
             {
                 HeadTips = 20;
                 InitialTips = string.Format("Please update {0} to enjoy more features.", appname.ToString());
