@@ -59,5 +59,28 @@ namespace PhoneCleanView.Tests
             Assert.Equal("k1", config.ConfigDataModel.ServerKey);
             Assert.Equal(2, config.ConfigDataModel.ServerList.Count);
         }
+
+        [Fact]
+        public void AnalyzeConfig_SecondParseOfTheSameConfigKeepsNotesAndServers()
+        {
+            File.WriteAllText(_path, @"<?xml version=""1.0"" encoding=""UTF-8""?>
+<plist version=""1.0""><dict><key>win</key><dict>
+ <key>update</key><dict><key>text</key><array>
+  <dict><key>language</key><string>en-US</string><key>text</key><array><string>Fixes.</string></array></dict>
+ </array></dict>
+ <key>config</key><dict><key>server</key><array><string>http://localhost/a</string></array></dict>
+</dict></dict></plist>");
+            AnalyzeConfig config = AnalyzeConfig.getInstence();
+            config.PlistPath = _path;
+            config.InitAnalyzeConfig();
+            config.AnalyzeUpdateContent();
+            config.AnalyzeConfigContent();
+
+            config.AnalyzeUpdateContent();
+            config.AnalyzeConfigContent();
+
+            Assert.Equal(new[] { "Fixes." }, config.UpdateModel.LanguageList[0].TextList);
+            Assert.Equal(new[] { "http://localhost/a" }, config.ConfigDataModel.ServerList);
+        }
     }
 }

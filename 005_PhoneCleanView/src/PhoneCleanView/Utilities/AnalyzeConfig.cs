@@ -154,10 +154,6 @@ namespace PhoneCleanView.Utilities
                                                     // A null entry in the text list throws here.
                                                     languModel.TextList.Add(textObj.ToString());
                                                 }
-                                                // Empties the list held inside the parsed plist, so
-                                                // parsing the same WinDict a second time finds no
-                                                // text.
-                                                updateTextObjs.Clear();
                                             }
                                         }
                                         UpdateModel.LanguageList.Add(languModel);
@@ -201,9 +197,6 @@ namespace PhoneCleanView.Utilities
                                 {
                                     ConfigDataModel.ServerList.Add(ob.ToString());
                                 }
-                                // The server list inside WinDict is emptied after copying, so a
-                                // second parse yields no servers.
-                                serverObjs.Clear();
                             }
                         }
                     }
