@@ -301,6 +301,11 @@ namespace PhoneCleanView.Windows
                 dlfConfig.CleanDownloadCaches();
                 dlfConfig.DownLoadCalrivioConfigFiles();
             }
+            // Polls every 300 ms on this thread while the download is still Waiting.
+            while (dlfConfig.StatueTypeEnum == ToolsHelper.StatueEnum.Waiting)
+            {
+                Thread.Sleep(300);
+            }
 
             // Any state other than Waiting ends the wait; anything other than Success shows the
             // failure text and only the update button, which opens the download page.
@@ -328,13 +333,6 @@ namespace PhoneCleanView.Windows
                         windowObject.StopRenderTransform1();
                     }));
                 }
-            }
-            else
-            {
-                // Polls every 300 ms by calling itself, so each wait adds a stack frame and a long
-                // wait can run out of stack.
-                Thread.Sleep(300);
-                VerifyDownFilesStatue();
             }
         }
         public void ReadConfig()
