@@ -383,6 +383,9 @@ namespace PhoneCleanView.Windows
                         }
                     }
                 }
+                // Saves the need-update flag and update URL for every outcome, so a later start
+                // can see the last result.
+                SetIsNeedUpdate();
             }
         }
 
@@ -607,9 +610,6 @@ namespace PhoneCleanView.Windows
                 isContinue = false;
                 UpdateText = LangResManager.GetResourceValue("text_id_299");
             }
-            // Saves the need-update flag and update URL for every outcome, so a later start can
-            // see the last result.
-            SetIsNeedUpdate();
             return isContinue;
         }
 
