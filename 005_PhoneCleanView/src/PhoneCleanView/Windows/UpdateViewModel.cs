@@ -301,6 +301,11 @@ namespace PhoneCleanView.Windows
                 dlfConfig.CleanDownloadCaches();
                 dlfConfig.DownLoadCalrivioConfigFiles();
             }
+            // Polls every 300 ms on this thread while the download is still Waiting.
+            while (dlfConfig.StatueTypeEnum == ToolsHelper.StatueEnum.Waiting)
+            {
+                Thread.Sleep(300);
+            }
 
             // Any state other than Waiting ends the wait; anything other than Success shows the
             // failure text and only the update button, which opens the download page.
@@ -328,13 +333,6 @@ namespace PhoneCleanView.Windows
                         windowObject.StopRenderTransform1();
                     }));
                 }
-            }
-            else
-            {
-                // Polls every 300 ms by calling itself, so each wait adds a stack frame and a long
-                // wait can run out of stack.
-                Thread.Sleep(300);
-                VerifyDownFilesStatue();
             }
         }
         public void ReadConfig()
@@ -385,6 +383,9 @@ namespace PhoneCleanView.Windows
                         }
                     }
                 }
+                // Saves the need-update flag and update URL for every outcome, so a later start
+                // can see the last result.
+                SetIsNeedUpdate();
             }
         }
 
@@ -609,9 +610,6 @@ namespace PhoneCleanView.Windows
                 isContinue = false;
                 UpdateText = LangResManager.GetResourceValue("text_id_299");
             }
-            // Saves the need-update flag and update URL for every outcome, so a later start can
-            // see the last result.
-            SetIsNeedUpdate();
             return isContinue;
         }
 
