@@ -121,10 +121,9 @@ namespace PhoneCleanView.View.Control
             //底动画结束后，开始顶动画
             ScanLineToBottom.Visibility = Visibility.Hidden;
             ScanLineToTop.Visibility = Visibility.Visible;
-            // Started on both elements so that each target element runs the shared storyboard;
-            // SnapshotAndReplace cuts off the previous pass.
+            // Begun once: the explicit targets carry it to both elements, so one clock runs per
+            // pass; SnapshotAndReplace cuts off the previous pass.
             ScanLineToTop.BeginStoryboard(_storyBoard, HandoffBehavior.SnapshotAndReplace, true);
-            MoveDevice.BeginStoryboard(_storyBoard, HandoffBehavior.SnapshotAndReplace, true);
         }
 
         private void _storyBoard_Completed(object sender, EventArgs e)
@@ -186,7 +185,6 @@ namespace PhoneCleanView.View.Control
             ScanLineToTop.Visibility = Visibility.Hidden;
             ScanLineToBottom.Visibility = Visibility.Visible;
             ScanLineToBottom.BeginStoryboard(_storyBoard, HandoffBehavior.SnapshotAndReplace, true);
-            MoveDevice.BeginStoryboard(_storyBoard, HandoffBehavior.SnapshotAndReplace, true);
         }
 
         /// <summary>
