@@ -308,7 +308,7 @@ namespace PhoneCleanView.ViewModel.Control
                     return;
                 }
             }
-            else
+            // A cancelled passcode prompt falls through and is reported like any other error.
             {
                 int errCode;
                 try
