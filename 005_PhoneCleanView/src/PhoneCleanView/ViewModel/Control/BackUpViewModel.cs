@@ -134,9 +134,9 @@ namespace PhoneCleanView.ViewModel.Control
                 catch (Exception ex)
                 {
                     LogMessager.WriteInfo("----error----: BackupDeviceData method.backup device unknow error:" + ex.StackTrace.ToString() + ex.Message);
-                    // A failure to prepare is routed into the error handler with null parameters,
-                    // so the error code becomes "" and falls into the generic branch.
-                    sourceDeviceBackupTool_ProgressErrorEvent("", (object[])null);
+                    // A failure to prepare is routed into the error handler as code -80, the code
+                    // the restore reports for an exception while starting.
+                    sourceDeviceBackupTool_ProgressErrorEvent("UnknowError", "-80");
                 }
             };
             System.Threading.Thread thrDel = new System.Threading.Thread(new System.Threading.ThreadStart(d)) { Name = "BackupThread" };
