@@ -324,8 +324,8 @@ namespace PhoneCleanView.ViewModel.Control
         }
 
         /// <summary>
-        /// Sets only the QuitFlag on backupService; it does not stop the DeviceBackUp run started
-        /// in BackUpDevice.
+        /// Stops the DeviceBackUp run started in BackUpDevice, and sets the QuitFlag on
+        /// backupService when one is set.
         /// </summary>
         public void CancelBackupCommandMethod()
         {
@@ -333,6 +333,10 @@ namespace PhoneCleanView.ViewModel.Control
             if (backupService != null)
             {
                 backupService.QuitFlag = true;
+            }
+            if (deviceBackupTool != null)
+            {
+                deviceBackupTool.KilliMobieBackUp();
             }
         }
 

@@ -19,6 +19,7 @@ namespace CalrivioPodLib.Parsers.Backup
         public event ProgressCompleteHandler ProgressCompleteEvent;
 
         private readonly string _deviceId;
+        private MobileBackupService _service;
 
         public DeviceBackUp(string deviceId, PipeType pipeType)
         {
@@ -36,7 +37,7 @@ namespace CalrivioPodLib.Parsers.Backup
                     ProgressErrorEvent(phone == null ? "DeviceNotFound" : "NoBackupPath", phone == null ? "-4" : "-1");
                 return;
             }
-            MobileBackupService service = phone.CreateMobileBackup();
+            MobileBackupService service = _service = phone.CreateMobileBackup();
             bool failed = false;
             service.ProgressValueEvent += value =>
             {
@@ -50,8 +51,15 @@ namespace CalrivioPodLib.Parsers.Backup
                     ProgressErrorEvent(text, code.ToString());
             };
             service.MobileBackup2(ExcuteEnum.EXCUTE_BACKUP, this.BackupPath, null, false);
-            if (!failed && ProgressCompleteEvent != null)
+            if (!failed && !service.QuitFlag && ProgressCompleteEvent != null)
                 ProgressCompleteEvent();
+        }
+
+        /// <summary>Stops a backup under way between two files; it then reports no completion.</summary>
+        public void KilliMobieBackUp()
+        {
+            if (_service != null)
+                _service.QuitFlag = true;
         }
     }
 }
