@@ -134,9 +134,9 @@ namespace PhoneCleanView.ViewModel.Control
                 catch (Exception ex)
                 {
                     LogMessager.WriteInfo("----error----: BackupDeviceData method.backup device unknow error:" + ex.StackTrace.ToString() + ex.Message);
-                    // A failure to prepare is routed into the error handler with null parameters,
-                    // so the error code becomes "" and falls into the generic branch.
-                    sourceDeviceBackupTool_ProgressErrorEvent("", (object[])null);
+                    // A failure to prepare is routed into the error handler as code -80, the code
+                    // the restore reports for an exception while starting.
+                    sourceDeviceBackupTool_ProgressErrorEvent("UnknowError", "-80");
                 }
             };
             System.Threading.Thread thrDel = new System.Threading.Thread(new System.Threading.ThreadStart(d)) { Name = "BackupThread" };
@@ -308,7 +308,7 @@ namespace PhoneCleanView.ViewModel.Control
                     return;
                 }
             }
-            else
+            // A cancelled passcode prompt falls through and is reported like any other error.
             {
                 int errCode;
                 try
@@ -324,8 +324,8 @@ namespace PhoneCleanView.ViewModel.Control
         }
 
         /// <summary>
-        /// Sets only the QuitFlag on backupService; it does not stop the DeviceBackUp run started
-        /// in BackUpDevice.
+        /// Stops the DeviceBackUp run started in BackUpDevice, and sets the QuitFlag on
+        /// backupService when one is set.
         /// </summary>
         public void CancelBackupCommandMethod()
         {
@@ -333,6 +333,10 @@ namespace PhoneCleanView.ViewModel.Control
             if (backupService != null)
             {
                 backupService.QuitFlag = true;
+            }
+            if (deviceBackupTool != null)
+            {
+                deviceBackupTool.KilliMobieBackUp();
             }
         }
 
