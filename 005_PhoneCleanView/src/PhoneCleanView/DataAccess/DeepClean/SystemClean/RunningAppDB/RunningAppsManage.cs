@@ -486,10 +486,6 @@ namespace PhoneCleanView.DataAccess.DeepClean.SystemClean.RunningAppDB
         {
             if (File.Exists(_filePath))
             {
-                // The old file is deleted before the new bytes exist, so if serializing or
-                // converting fails, the file is left missing.
-                File.Delete(_filePath);
-
                 byte[] byteBinaryData = PListReadWrite.writeBinary(_dictionaryData);
                 if (byteBinaryData != null && byteBinaryData.Length > 0)
                 {
@@ -497,6 +493,9 @@ namespace PhoneCleanView.DataAccess.DeepClean.SystemClean.RunningAppDB
                     byte[] byteFormatData = _iphone.FormatPlistFromXMLData(byteBinaryData);
                     if (byteFormatData != null && byteFormatData.Length > 0)
                     {
+                        // The old file is deleted only once the new bytes exist, so a failed
+                        // serialization or conversion leaves it in place.
+                        File.Delete(_filePath);
                         FileStream fs = File.Create(_filePath);
                         BinaryWriter bw = new BinaryWriter(fs);
                         bw.Write(byteFormatData);
