@@ -303,15 +303,15 @@ namespace PhoneCleanUI.DataAccess.DeepClean.RunningApps
 		{
 			if (File.Exists(this._filePath))
 			{
-				// The file is deleted before the new bytes are built. If serialising or converting
-				// yields nothing, no file is left at the path.
-				File.Delete(this._filePath);
 				byte[] plistBytes = PListReadWrite.writeBinary(this._dictionaryData);
 				if (plistBytes != null && plistBytes.Length > 0)
 				{
 					byte[] formattedPlistBytes = this._iphone.FormatPlistFromXMLData(plistBytes);
 					if (formattedPlistBytes != null && formattedPlistBytes.Length > 0)
 					{
+						// The file is deleted only once the new bytes are built, so if serialising
+						// or converting fails or yields nothing, the old file stays.
+						File.Delete(this._filePath);
 						FileStream fileStream = File.Create(this._filePath);
 						BinaryWriter binaryWriter = new BinaryWriter(fileStream);
 						binaryWriter.Write(formattedPlistBytes);
