@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using PhoneCleanView.DataAccess.DeepClean.PrivacyClean;
+using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB;
 using PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB;
 using PhoneCleanView.Utilities;
 using ToolsHelper.RegisterInfo;
@@ -13,6 +14,13 @@ namespace PhoneCleanView.Tests
     [Collection("DeepClean")]
     public class DeepCleanPrivacyTests
     {
+        [Fact]
+        public void SmsBytesToHexString_GivesTwoDigitsForEveryByte()
+        {
+            SMSDataBase_6 sms = new SMSDataBase_6(null, "", "sms.db");
+            Assert.Equal("0a001f", sms.bytesToHexString(new byte[] { 0x0A, 0x00, 0x1F }));
+        }
+
         [Fact]
         public void CheckedVoicemails_LoseTheirRecordingAndRow()
         {

@@ -87,9 +87,9 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.DeviceSmsDB
             }
             for (int i = 0; i < src.Length; i++)
             {
-                // Each byte becomes lowercase hex with no leading zero, e.g. 0x0A gives "a" and
-                // 0xFF gives "ff". A zero byte gives "0" and is left out.
-                var subStr = Convert.ToString(src[i], 16);
+                // Each byte becomes two lowercase hex digits, e.g. 0x0A gives "0a", 0x00 gives
+                // "00" and 0xFF gives "ff".
+                var subStr = src[i].ToString("x2");
                 if(subStr!="0"){
                   stringBuilder.Append(subStr);
                 }
