@@ -41,6 +41,28 @@ namespace PhoneCleanView.Tests
         }
 
         [Fact]
+        public void SafariHistory_OneCheckedVisitOfAPage_LeavesItsOtherVisitAndThePage()
+        {
+            using (DeepCleanDevice device = new DeepCleanDevice())
+            {
+                string path = device.Database("Safari/History.db",
+                    "CREATE TABLE history_items (id INTEGER PRIMARY KEY AUTOINCREMENT, url TEXT, visit_count INTEGER);" +
+                    "CREATE TABLE history_visits (id INTEGER PRIMARY KEY AUTOINCREMENT, history_item INTEGER, visit_time REAL, title TEXT, redirect_source INTEGER, redirect_destination INTEGER);" +
+                    "INSERT INTO history_items (url, visit_count) VALUES ('https://a.example/', 2);" +
+                    "INSERT INTO history_visits (history_item, visit_time, title) VALUES (1, 600000000, 'A'), (1, 600000100, 'A');");
+
+                WebHistoryManage manage = new WebHistoryManage(device.Phone, path, true);
+                List<HistoryDataModel> history = manage.ReadHistoryData();
+                history[1].IsChecked = false;
+                manage.RemoveHistoryData(history);
+
+                Assert.Equal(1, DeepCleanDevice.Count(path, "history_visits WHERE visit_time = 600000100"));
+                Assert.Equal(1, DeepCleanDevice.Count(path, "history_visits"));
+                Assert.Equal(1, DeepCleanDevice.Count(path, "history_items"));
+            }
+        }
+
+        [Fact]
         public void OpenTabs_KeepsTheUncheckedTab()
         {
             using (DeepCleanDevice device = new DeepCleanDevice())

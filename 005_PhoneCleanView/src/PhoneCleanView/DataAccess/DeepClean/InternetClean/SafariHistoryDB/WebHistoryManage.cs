@@ -99,7 +99,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariHistoryDB
                 _totalCount = GetHistoryCount();
                 // One row per visit joined to its item, so the same history_items.id appears once
                 // for each visit.
-                string sqlStr = @"select history_items.id,url,visit_time,title,visit_count,redirect_source,redirect_destination from history_items,history_visits where history_items.id = history_visits.history_item ";
+                string sqlStr = @"select history_items.id,history_visits.id as visit_id,url,visit_time,title,visit_count,redirect_source,redirect_destination from history_items,history_visits where history_items.id = history_visits.history_item ";
                 using (SQLiteCommand sqlcmd = new SQLiteCommand(sqlStr, dbConnection))
                 {
                     using (var srd = sqlcmd.ExecuteReader())
@@ -139,9 +139,11 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariHistoryDB
                                   
                                 }
                                 hdm.FileSize = length;
-                                // KeyId is the history_items id, which RemoveHistoryDBData uses to
-                                // delete both the visits and the item.
+                                // KeyId is the history_items id and VisitId the visit's own id;
+                                // RemoveHistoryDBData deletes the visit, and the item once none of
+                                // its visits is left.
                                 hdm.KeyId = srd["id"] != DBNull.Value ? Convert.ToInt32(srd["id"]) : 0;
+                                hdm.VisitId = srd["visit_id"] != DBNull.Value ? Convert.ToInt32(srd["visit_id"]) : 0;
                                 hdm.RedirectSource = srd["redirect_source"] != DBNull.Value ? Convert.ToInt32(srd["redirect_source"]) : 0;
                                 hdm.RedirectDestination = srd["redirect_destination"] != DBNull.Value ? Convert.ToInt32(srd["redirect_destination"]) : 0;
                                 resultHistoryLst.Add(hdm);
@@ -330,8 +332,8 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariHistoryDB
         }
 
         /// <summary>
-        /// Deletes the checked items and their visits, removes redirect links that point at deleted
-        /// visits, then resets the autoincrement counters.
+        /// Deletes the checked visits and each of their items that has no visit left, removes
+        /// redirect links that point at deleted visits, then resets the autoincrement counters.
         /// </summary>
         private void RemoveHistoryDBData(List<HistoryDataModel> HistoryDataList)
         {
@@ -344,9 +346,8 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariHistoryDB
                 List<HistoryDataModel> checkedHistoryLst = HistoryDataList.FindAll(history => {return history.IsChecked; });
                 foreach (HistoryDataModel hdm in checkedHistoryLst)
                 {
-                    // Several visits share one item id, so it is added once only.
-                    if (!vistIdLst.Contains(hdm.KeyId))
-                        vistIdLst.Add(hdm.KeyId);
+                    if (!vistIdLst.Contains(hdm.VisitId))
+                        vistIdLst.Add(hdm.VisitId);
                    
                     if (hdm.RedirectSource !=0&&!redirectIdLst.Contains(hdm.RedirectSource))
                         redirectIdLst.Add(hdm.RedirectSource);
@@ -372,11 +373,11 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariHistoryDB
                     try
                     {
                         // Visits go first because they refer to history_items through
-                        // history_item.
-                        string sqlStrDelete = string.Format("delete from history_visits where history_item in({0})", idSource);
+                        // history_item; an item goes only once none of its visits is left.
+                        string sqlStrDelete = string.Format("delete from history_visits where id in({0})", idSource);
                         using (SQLiteCommand sqlcmd = new SQLiteCommand(sqlStrDelete, dbConnection))
                             sqlcmd.ExecuteNonQuery();
-                        sqlStrDelete = string.Format("delete from history_items where id in ({0})", idSource);
+                        sqlStrDelete = string.Format("delete from history_items where id in ({0}) and id not in (select history_item from history_visits)", string.Join(",", checkedHistoryLst.Select(h => h.KeyId)));
                         using (SQLiteCommand sqlcmd = new SQLiteCommand(sqlStrDelete, dbConnection))
                             sqlcmd.ExecuteNonQuery();
                         NoticeDeepCleanSizeAndCountEvent(checkedHistoryLst.Sum(visit => { return visit.FileSize; }), vistIdLst.Count);
@@ -767,6 +768,7 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariHistoryDB
         private bool _isChecked = true;
         private string _visitURL = "";
         private int _keyId = 0;
+        private int _visitId = 0;
         private double _lastVisitedDate = 0.0;
         private string _lastVisiteDateStr = "";
         private int _visitCount = 0;
@@ -786,6 +788,14 @@ namespace PhoneCleanView.DataAccess.DeepClean.InternetClean.SafariHistoryDB
         {
             get { return _keyId; }
             set { _keyId = value; }
+        }
+        /// <summary>
+        /// The history_visits id of this visit; 0 for plist entries.
+        /// </summary>
+        public int VisitId
+        {
+            get { return _visitId; }
+            set { _visitId = value; }
         }
         public string VisitURL
         {
