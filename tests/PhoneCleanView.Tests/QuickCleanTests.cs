@@ -239,6 +239,21 @@ namespace PhoneCleanView.Tests
         }
 
         [Fact]
+        public void OtherPhotos_MakerTextRightAfterTheFirstHeader_KeepsTheCameraPhoto()
+        {
+            using (QuickCleanDevice device = new QuickCleanDevice())
+            {
+                device.Photos();
+                // The maker text begins 2 bytes into the 8 bytes that follow the 144-byte header.
+                device.File("Media/DCIM/100APPLE/IMG_0001.JPG", new string('x', 146) + "Apple" + new string('x', 100));
+
+                AbstractDeviceJunk other = device.Scan("PhotoClean.OtherPhotoJunk").Single();
+
+                Assert.Equal(new[] { "IMG_0002.JPG", "IMG_0003.PNG" }, other.ScanFileList.Select(f => f.FileName));
+            }
+        }
+
+        [Fact]
         public void LargeMediaAndLargePhotoVideos_AreFoundAndRemovedFromDeviceAndDatabases()
         {
             using (QuickCleanDevice device = new QuickCleanDevice())

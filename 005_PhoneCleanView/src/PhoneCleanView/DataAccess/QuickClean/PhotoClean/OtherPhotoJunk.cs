@@ -494,9 +494,8 @@ where A.ZADDITIONALATTRIBUTES=B.Z_PK AND ZSAVEDASSETTYPE =3 AND A.ZUNIFORMTYPEID
 
                     //重新分配buffer空间，读取字符
                     buffer = new byte[8];
-                    // This read drops 8 bytes, so the text returned is the 8 bytes that follow it.
-                    // Example: skip 144 gives bytes 152 to 159.
-                    dFs.Read(buffer, 0, 8);
+                    // The text returned is the 8 bytes right after the skipped header.
+                    // Example: skip 144 gives bytes 144 to 151.
                     readLength = dFs.Read(buffer, 0, buffer.Length);
                     if (readLength <= 0)
                     {
