@@ -122,6 +122,36 @@ namespace PhoneCleanView.Tests
         }
 
         [Fact]
+        public void AddressBookFromFileRelay_KeepsTheUrlBesideTheProperty44Entries()
+        {
+            string book = Path.Combine(_device, "Library", "AddressBook");
+            Directory.CreateDirectory(book);
+            Exec(Path.Combine(book, "AddressBook.sqlitedb"),
+                "create table ABPerson (ROWID integer primary key, First text, Last text, Middle text, FirstPhonetic text, MiddlePhonetic text, LastPhonetic text, Organization text, Department text, Note text, Kind integer, Birthday text, JobTitle text, Nickname text, Prefix text, Suffix text)",
+                "create table ABMultiValue (UID integer primary key, record_id integer, property integer, identifier integer, label integer, value text)",
+                "create table ABMultiValueLabel (value text)",
+                "create table ABMultiValueEntryKey (value text)",
+                "create table ABMultiValueEntry (parent_id integer, key integer, value text)",
+                "insert into ABPerson (ROWID, First) values (1, 'Ann')",
+                "insert into ABMultiValueLabel (value) values ('_$!<HomePage>!$_')",
+                "insert into ABMultiValueEntryKey (value) values ('service'), ('username')",
+                "insert into ABMultiValue (UID, record_id, property, identifier, label, value) values (1, 1, 22, 0, 1, 'https://ann.example/'), (2, 1, 44, 0, 1, null)",
+                "insert into ABMultiValueEntry values (2, 1, 'Skype'), (2, 2, 'ann.lee')");
+
+            ContactManagercs manager = new ContactManagercs(new IPhone(_device));
+            manager.GetContactSqlitePathFileRelay();
+            manager.QueryAllPersionFromSqlite();
+            manager.CloseSqliteConnection();
+
+            Dictionary<string, object> ann = (Dictionary<string, object>)manager.AllPersionDicFromSqlite["1"];
+            Dictionary<string, object> url = ((Dictionary<string, object>)ann[ContactManagercs.DOMAIN_URL]).Values.Cast<Dictionary<string, object>>().Single();
+            Assert.Equal("https://ann.example/", url[ContactManagercs.ITEM_VALUE_KEY]);
+            Dictionary<string, object> im = ((Dictionary<string, object>)ann[ContactManagercs.DOMAIN_IM]).Values.Cast<Dictionary<string, object>>().Single();
+            Assert.Equal(ContactManagercs.DOMAIN_IM, im[ContactManagercs.RECORD_ENTITY_NAME]);
+            Assert.Equal("ann.lee", im[ContactManagercs.ITEM_USER_KEY]);
+        }
+
+        [Fact]
         public void Calendars_AreReadWithTheirEventsAndDeleted()
         {
             WriteSync("com.apple.Calendars",

@@ -938,7 +938,7 @@ namespace PhoneCleanView.DataAccess.Toolbox
                     {
                         // The outer query returns one row per value, so a property with several
                         // values is read and replaced once per value. Each pass rebuilds the whole
-                        // domain.
+                        // domain, or for IM sets its entries again.
                         int property = (reader)["property"] == DBNull.Value ? 0 : Convert.ToInt32((reader)["property"]);
                         using (SQLiteCommand innerCmd = new SQLiteCommand("select UID,identifier,label,value from ABMultiValue where record_id=@record_id and property=@property;", _addressBookConnection))
                         {
@@ -1009,9 +1009,12 @@ namespace PhoneCleanView.DataAccess.Toolbox
                                             allData[DOMAIN_RELATED_NAME] = relatedAdnameDomain;
                                         }
                                         break;
+                                    // Property 44 is kept under the IM domain beside property 13;
+                                    // each adds to the entries already there, so neither replaces
+                                    // the other's.
                                     case 44://IM
                                         {
-                                            Dictionary<string, object> imDomain = new Dictionary<string, object>();
+                                            Dictionary<string, object> imDomain = allData.ContainsKey(DOMAIN_IM) ? (Dictionary<string, object>)allData[DOMAIN_IM] : new Dictionary<string, object>();
                                             Dictionary<string, object> imItem = null;
                                             while (innerReader.Read())
                                             {
@@ -1020,7 +1023,7 @@ namespace PhoneCleanView.DataAccess.Toolbox
                                                 int identifier = (innerReader)["identifier"] == DBNull.Value ? 0 : Convert.ToInt32((innerReader)["identifier"]);
                                                 int label = (innerReader)["label"] == DBNull.Value ? 0 : Convert.ToInt32((innerReader)["label"]);
                                                 string pid = string.Format(pidFormat, property, contactID, identifier);
-                                                imItem[RECORD_ENTITY_NAME] = DOMAIN_URL;
+                                                imItem[RECORD_ENTITY_NAME] = DOMAIN_IM;
                                                 imItem[ITEM_CONTACT_KEY] = new List<object>() { contactID.ToString() };
                                                 string type = null;
                                                 if (phoneTitleDic.Keys.Count() >= label)
@@ -1052,7 +1055,7 @@ namespace PhoneCleanView.DataAccess.Toolbox
                                                 }
                                                 imDomain[pid] = imItem;
                                             }
-                                            allData[DOMAIN_URL] = imDomain;
+                                            allData[DOMAIN_IM] = imDomain;
                                         }
                                         break;
                                     case 3://PhoneNumber
@@ -1212,7 +1215,7 @@ namespace PhoneCleanView.DataAccess.Toolbox
                                     // come from entry rows as for addresses.
                                     case 13://伴侣
                                         {
-                                            Dictionary<string, object> fetionDomain = new Dictionary<string, object>();
+                                            Dictionary<string, object> fetionDomain = allData.ContainsKey(DOMAIN_IM) ? (Dictionary<string, object>)allData[DOMAIN_IM] : new Dictionary<string, object>();
                                             Dictionary<string, object> fetionItem = null;
                                             while (innerReader.Read())
                                             {
