@@ -85,6 +85,31 @@ namespace PhoneCleanView.Tests
         }
 
         [Fact]
+        public void SimilarContacts_MergeKeepsEachDifferentUrl()
+        {
+            WriteSync("com.apple.Contacts",
+                new Dictionary<string, object>
+                {
+                    { "1", Record(ContactManagercs.DOMAIN_CONTACT, "first name", "Ann", "last name", "Lee") },
+                    { "2", Record(ContactManagercs.DOMAIN_CONTACT, "first name", "Ann", "last name", "Lee") }
+                },
+                new Dictionary<string, object>
+                {
+                    { "22/1/0", Record(ContactManagercs.DOMAIN_URL, "contact", Ids("1"), "type", "home page", "value", "https://ann.example/") },
+                    { "22/2/0", Record(ContactManagercs.DOMAIN_URL, "contact", Ids("2"), "type", "work", "value", "https://acme.example/ann") }
+                });
+
+            ContactManagercs manager = new ContactManagercs(new IPhone(_device));
+            manager.QueryImilarContact();
+            Assert.True(manager.mergerContact((Dictionary<string, object>)manager.SimilarDic["1"], "1"));
+
+            ContactManagercs reread = new ContactManagercs(new IPhone(_device));
+            reread.QueryImilarContact();
+            Dictionary<string, object> urls = (Dictionary<string, object>)((Dictionary<string, object>)reread.AllPersionDic["1"])[ContactManagercs.DOMAIN_URL];
+            Assert.Equal(new[] { "https://acme.example/ann", "https://ann.example/" }, urls.Values.Cast<Dictionary<string, object>>().Select(u => u["value"].ToString()).OrderBy(v => v).ToArray());
+        }
+
+        [Fact]
         public void AddressBookFromFileRelay_GivesEachPersonWithNumbersAndPicture()
         {
             string book = Path.Combine(_device, "Library", "AddressBook");

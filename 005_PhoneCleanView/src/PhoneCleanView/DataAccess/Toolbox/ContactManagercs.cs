@@ -3010,9 +3010,9 @@ namespace PhoneCleanView.DataAccess.Toolbox
             Dictionary<string, object> urlDic = (Dictionary<string, object>)allURLDic[urlDicKey];
             string urlService = null;
             string urlUser = null;
-            if (urlDic.ContainsKey(ITEM_SERVICE_KEY))
+            if (urlDic.ContainsKey(ITEM_VALUE_KEY))
             {
-                urlService = urlDic[ITEM_SERVICE_KEY].ToString();
+                urlService = urlDic[ITEM_VALUE_KEY].ToString();
             }
             else
             {
@@ -3033,9 +3033,9 @@ namespace PhoneCleanView.DataAccess.Toolbox
                 string url0Service = null;
                 string url0User = null;
                 Dictionary<string, object> value = (Dictionary<string, object>)items.Value;
-                if (value.ContainsKey(ITEM_SERVICE_KEY))
+                if (value.ContainsKey(ITEM_VALUE_KEY))
                 {
-                    url0Service = value[ITEM_SERVICE_KEY].ToString();
+                    url0Service = value[ITEM_VALUE_KEY].ToString();
                 }
                 else
                 {
@@ -3049,7 +3049,8 @@ namespace PhoneCleanView.DataAccess.Toolbox
                 {
                     url0User = "";
                 }
-                // URL entries are compared on the service and user fields, the same as IM.
+                // URL entries are compared on their value; they have no user field, so that part
+                // always agrees.
                 if (urlService == url0Service && urlUser == url0User && items.Key != urlDicKey)
                 {
                     reptPidsList.Add(items.Key);
@@ -3292,9 +3293,9 @@ namespace PhoneCleanView.DataAccess.Toolbox
                 {
                     string urlService = null;
                     string urlUser = null;
-                    if (item.ContainsKey(ITEM_SERVICE_KEY))
+                    if (item.ContainsKey(ITEM_VALUE_KEY))
                     {
-                        urlService = item[ITEM_SERVICE_KEY].ToString();
+                        urlService = item[ITEM_VALUE_KEY].ToString();
                     }
                     else
                     {
@@ -3313,9 +3314,9 @@ namespace PhoneCleanView.DataAccess.Toolbox
                         string url0Service = null;
                         string url0User = null;
                         Dictionary<string, object> value = (Dictionary<string, object>)items.Value;
-                        if (value.ContainsKey(ITEM_SERVICE_KEY))
+                        if (value.ContainsKey(ITEM_VALUE_KEY))
                         {
-                            url0Service = value[ITEM_SERVICE_KEY].ToString();
+                            url0Service = value[ITEM_VALUE_KEY].ToString();
                         }
                         else
                         {
