@@ -85,6 +85,31 @@ namespace PhoneCleanView.Tests
         }
 
         [Fact]
+        public void SimilarContacts_MergeKeepsEachDifferentUrl()
+        {
+            WriteSync("com.apple.Contacts",
+                new Dictionary<string, object>
+                {
+                    { "1", Record(ContactManagercs.DOMAIN_CONTACT, "first name", "Ann", "last name", "Lee") },
+                    { "2", Record(ContactManagercs.DOMAIN_CONTACT, "first name", "Ann", "last name", "Lee") }
+                },
+                new Dictionary<string, object>
+                {
+                    { "22/1/0", Record(ContactManagercs.DOMAIN_URL, "contact", Ids("1"), "type", "home page", "value", "https://ann.example/") },
+                    { "22/2/0", Record(ContactManagercs.DOMAIN_URL, "contact", Ids("2"), "type", "work", "value", "https://acme.example/ann") }
+                });
+
+            ContactManagercs manager = new ContactManagercs(new IPhone(_device));
+            manager.QueryImilarContact();
+            Assert.True(manager.mergerContact((Dictionary<string, object>)manager.SimilarDic["1"], "1"));
+
+            ContactManagercs reread = new ContactManagercs(new IPhone(_device));
+            reread.QueryImilarContact();
+            Dictionary<string, object> urls = (Dictionary<string, object>)((Dictionary<string, object>)reread.AllPersionDic["1"])[ContactManagercs.DOMAIN_URL];
+            Assert.Equal(new[] { "https://acme.example/ann", "https://ann.example/" }, urls.Values.Cast<Dictionary<string, object>>().Select(u => u["value"].ToString()).OrderBy(v => v).ToArray());
+        }
+
+        [Fact]
         public void AddressBookFromFileRelay_GivesEachPersonWithNumbersAndPicture()
         {
             string book = Path.Combine(_device, "Library", "AddressBook");
@@ -119,6 +144,36 @@ namespace PhoneCleanView.Tests
             Assert.Equal("work", email[ContactManagercs.ITEM_TYPE_KEY]);
             Dictionary<string, object> bob = (Dictionary<string, object>)((Dictionary<string, object>)manager.AllPersionDicFromSqlite["2"])[ContactManagercs.DOMAIN_CONTACT];
             Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, bob[ContactManagercs.RECORD_IMAGE]);
+        }
+
+        [Fact]
+        public void AddressBookFromFileRelay_KeepsTheUrlBesideTheProperty44Entries()
+        {
+            string book = Path.Combine(_device, "Library", "AddressBook");
+            Directory.CreateDirectory(book);
+            Exec(Path.Combine(book, "AddressBook.sqlitedb"),
+                "create table ABPerson (ROWID integer primary key, First text, Last text, Middle text, FirstPhonetic text, MiddlePhonetic text, LastPhonetic text, Organization text, Department text, Note text, Kind integer, Birthday text, JobTitle text, Nickname text, Prefix text, Suffix text)",
+                "create table ABMultiValue (UID integer primary key, record_id integer, property integer, identifier integer, label integer, value text)",
+                "create table ABMultiValueLabel (value text)",
+                "create table ABMultiValueEntryKey (value text)",
+                "create table ABMultiValueEntry (parent_id integer, key integer, value text)",
+                "insert into ABPerson (ROWID, First) values (1, 'Ann')",
+                "insert into ABMultiValueLabel (value) values ('_$!<HomePage>!$_')",
+                "insert into ABMultiValueEntryKey (value) values ('service'), ('username')",
+                "insert into ABMultiValue (UID, record_id, property, identifier, label, value) values (1, 1, 22, 0, 1, 'https://ann.example/'), (2, 1, 44, 0, 1, null)",
+                "insert into ABMultiValueEntry values (2, 1, 'Skype'), (2, 2, 'ann.lee')");
+
+            ContactManagercs manager = new ContactManagercs(new IPhone(_device));
+            manager.GetContactSqlitePathFileRelay();
+            manager.QueryAllPersionFromSqlite();
+            manager.CloseSqliteConnection();
+
+            Dictionary<string, object> ann = (Dictionary<string, object>)manager.AllPersionDicFromSqlite["1"];
+            Dictionary<string, object> url = ((Dictionary<string, object>)ann[ContactManagercs.DOMAIN_URL]).Values.Cast<Dictionary<string, object>>().Single();
+            Assert.Equal("https://ann.example/", url[ContactManagercs.ITEM_VALUE_KEY]);
+            Dictionary<string, object> im = ((Dictionary<string, object>)ann[ContactManagercs.DOMAIN_IM]).Values.Cast<Dictionary<string, object>>().Single();
+            Assert.Equal(ContactManagercs.DOMAIN_IM, im[ContactManagercs.RECORD_ENTITY_NAME]);
+            Assert.Equal("ann.lee", im[ContactManagercs.ITEM_USER_KEY]);
         }
 
         [Fact]
