@@ -346,11 +346,11 @@ namespace PhoneCleanUI.Utilities.PhotosLibrary
             List<PhotoModel> deletedItems = PhotoList.FindAll(p => p.IsChecked == true);
             if (deletedItems != null && deletedItems.Count > 0)
             {
+                _syncDelList.Clear();
                 foreach (PhotoModel model in deletedItems)
                 {
                     _syncDelList.Add(model.Z_key);
                 }
-                _syncDelList.Clear();
 
                 // The plist is built from the local copy at _dbPath together with the key list.
                 // The sync then runs with the file path returned here.
