@@ -47,6 +47,27 @@ namespace PhoneCleanUI.Tests
         }
 
         [Fact]
+        public void CameraRollOfANewerVersionIsReadWithTheLatestKnownTables()
+        {
+            using (TestDevice device = new TestDevice("9.3", new string[0]))
+            {
+                string db = device.Local("Photos.sqlite");
+                QuickCleanTests.Execute(db, "create table ZGENERICALBUM (Z_PK integer, ZKIND integer);"
+                    + "create table Z_16ASSETS (Z_16ALBUMS integer, Z_23ASSETS integer);"
+                    + "create table ZGENERICASSET (Z_PK integer, ZFILENAME text, ZDIRECTORY text, ZDATECREATED real, ZTRASHEDSTATE integer, ZAVALANCHEPICKTYPE integer);"
+                    + "create table ZADDITIONALASSETATTRIBUTES (ZASSET integer, ZORIGINALFILESIZE integer);"
+                    + "insert into ZGENERICALBUM values (5, 1000);"
+                    + "insert into Z_16ASSETS values (5, 1);"
+                    + "insert into ZGENERICASSET values (1, 'IMG_0001.JPG', 'DCIM/100APPLE', 400000000, 0, 0);"
+                    + "insert into ZADDITIONALASSETATTRIBUTES values (1, 1000);");
+
+                var photos = new CameraRollManage(device.Pod, db).QueryCameraRollData();
+
+                Assert.Equal(new[] { "IMG_0001.JPG:1000" }, photos.Select(p => p.PhotoName + ":" + p.PhotoSize));
+            }
+        }
+
+        [Fact]
         public void TheCheckedPhotoIsLeftOutOfThePhotoListSyncedToTheDevice()
         {
             using (TestDevice device = new TestDevice("7.1", new string[0]))

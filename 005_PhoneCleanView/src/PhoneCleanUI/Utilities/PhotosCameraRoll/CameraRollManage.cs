@@ -87,8 +87,8 @@ namespace PhoneCleanUI.Utilities.PhotosCameraRoll
                     }
                     tempSqlBuilder.Append("select a.Z_pk,a.ZFILENAME,a.ZDIRECTORY,a.ZDATECREATED,b.ZORIGINALFILESIZE from ZGENERICASSET AS a,ZADDITIONALASSETATTRIBUTES AS b ");
                     tempSqlBuilder.Append("WHERE a.Z_PK IN (");
-                    // Versions outside 5 to 8 append nothing here, leaving invalid SQL. The
-                    // resulting exception is caught and yields null.
+                    // Any other version, such as 9 and later, takes the version 8 tables, the
+                    // latest known.
                     switch (deviceVersion)
                     {
                         case 5:
@@ -101,6 +101,7 @@ namespace PhoneCleanUI.Utilities.PhotosCameraRoll
                             tempSqlBuilder.Append("select Z_17ASSETS from Z_11ASSETS WHERE Z_11ALBUMS=");
                             break;
                         case 8:
+                        default:
                             tempSqlBuilder.Append("select Z_23ASSETS from Z_16ASSETS WHERE Z_16ALBUMS=");
                             break;
                     }
