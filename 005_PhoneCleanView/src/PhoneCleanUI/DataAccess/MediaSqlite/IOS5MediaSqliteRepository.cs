@@ -78,10 +78,11 @@ namespace PhoneCleanUI.DataAccess.MediaSqlite
                 }
                 catch (Exception ee)
                 {
-                    // A copy failure is only logged; the constructor still completes and later
-                    // queries run on whatever copy exists.
+                    // A copy failure is logged and thrown on, as the lack of space is below, so no
+                    // query runs on a missing or incomplete copy.
                     ToolsHelper.SysLog.LogMessager.Init();
                     ToolsHelper.SysLog.LogMessager.Write(ee.StackTrace, ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
+                    throw;
                 }
                 Trace.WriteLine("Done downloading and connecting to sqlite databases");
             }
