@@ -293,14 +293,15 @@ namespace PhoneCleanUI.Utilities
                     var TriggerNodeList = resultXml.Descendants("target").Descendants("trigger").Select(order =>
                    new
                             {
-                                Value = order.Attribute("name").Value
+                                Value = order.Attribute("name").Value,
+                                Node = order
                             }
                         );
                     if (TriggerNodeList != null && TriggerNodeList.Count() > 0)
                     {
                         foreach (var TriggerNode in TriggerNodeList)
                         {
-                            TriggerInfo TriggerItem = QueryInfo(resultXml, TriggerNode.Value);
+                            TriggerInfo TriggerItem = QueryInfo(TriggerNode.Node, TriggerNode.Value);
                             m_Info.AddTriggerItem(TriggerItem);
                         }
                     }
@@ -313,17 +314,16 @@ namespace PhoneCleanUI.Utilities
             return m_Info;
         }
         /// <summary>
-        /// Fills a TriggerInfo from the first trigger with this name. Known child elements are
-        /// copied, unknown ones are skipped, and no match returns an item holding only the name.
+        /// Fills a TriggerInfo from this trigger element, so triggers of the same name in other
+        /// targets keep their own contents. Known child elements are copied, unknown ones are
+        /// skipped, and a trigger without children gives an item holding only the name.
         /// </summary>
-        private TriggerInfo QueryInfo(XDocument softwareNode,string name)
+        private TriggerInfo QueryInfo(XElement triggerNode,string name)
         {
             TriggerInfo item = new TriggerInfo();
             item.TriggerName = name;
             //先找出有多少个触发条件
-            var TriggerNodeList = (from order in softwareNode.Descendants("target").Descendants("trigger")
-                     where order.Attribute("name").Value == name
-                     select order.Elements()).FirstOrDefault();
+            var TriggerNodeList = triggerNode.Elements();
             if (TriggerNodeList == null || TriggerNodeList.Count() == 0)
             {
                 return item;
