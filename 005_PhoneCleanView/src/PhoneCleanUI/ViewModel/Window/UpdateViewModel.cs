@@ -191,6 +191,11 @@ namespace PhoneCleanUI.ViewModel.Window
                 config.CleanDownloadCaches();
                 config.DownLoadCalrivioConfigFiles();
             }
+            // Polls every 300 ms on this worker thread while the download state is still Waiting.
+            while (config.StatueTypeEnum == StatueEnum.Waiting)
+            {
+                Thread.Sleep(300);
+            }
             // Any state other than Waiting or Success is treated as a failure: only the update
             // button is shown, and it points at the general download page instead of a
             // version-specific one.
@@ -208,11 +213,6 @@ namespace PhoneCleanUI.ViewModel.Window
                 UpdateNowURL = LanguageResManager.GetResourceValue("url_pc_download");
                 return;
             }
-            // Keeps polling every 300 ms on this worker thread while the download state is still
-            // Waiting; each poll recurses, so the stack grows by one frame per poll until the
-            // state leaves Waiting.
-            Thread.Sleep(300);
-            VerifyDownFilesStatue();
         }
 
         /// <summary>
@@ -239,9 +239,8 @@ namespace PhoneCleanUI.ViewModel.Window
                 // version tips. VerifyButtonUIShow can then replace all of it with the "up to
                 // date" text.
                 UpdateText = UpdateText + VersionTips + "\n";
-                // VerifyButtonUIShow runs first because it sets the buttons and saves the
-                // settings. Release notes are only added when it returns true, meaning a newer
-                // build exists.
+                // VerifyButtonUIShow runs first because it sets the buttons. Release notes are
+                // only added when it returns true, meaning a newer build exists.
                 if (VerifyButtonUIShow() && updateDataItem.LanguageList.Count > 0)
                 {
                     List<LanguageModel> languageList = updateDataItem.LanguageList;
@@ -269,6 +268,9 @@ namespace PhoneCleanUI.ViewModel.Window
                         UpdateText += builder.ToString();
                     }
                 }
+                // Settings are saved on every path, including when no update exists, so
+                // IsNeedUpdate and UpdateNowURL always reflect the latest check.
+                SetIsNeedUpdate();
             }
         }
 
@@ -427,9 +429,6 @@ namespace PhoneCleanUI.ViewModel.Window
                 result = false;
                 UpdateText = LanguageResManager.GetResourceValue("text_id_299");
             }
-            // Settings are saved on every path, including when no update exists, so IsNeedUpdate
-            // and UpdateNowURL always reflect the latest check.
-            SetIsNeedUpdate();
             return result;
         }
 
