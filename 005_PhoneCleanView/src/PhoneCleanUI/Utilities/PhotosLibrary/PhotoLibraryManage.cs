@@ -519,8 +519,8 @@ namespace PhoneCleanUI.Utilities.PhotosLibrary
         }
 
         /// <summary>
-        /// Returns null for null or empty input. Bytes that format as "0" are skipped and others
-        /// are not padded, so {0x0A, 0x00, 0x1F} gives "a1f".
+        /// Returns null for null or empty input. Each byte becomes two lowercase hex digits, so
+        /// {0x0A, 0x00, 0x1F} gives "0a001f".
         /// </summary>
         public String bytesToHexString(byte[] src)
         {
@@ -531,7 +531,7 @@ namespace PhoneCleanUI.Utilities.PhotosLibrary
             }
             for (int i = 0; i < src.Length; i++)
             {
-                string v = System.Convert.ToString(src[i], 16);
+                string v = src[i].ToString("x2");
                 if (v!="0")
                 {
                     stringBuilder.Append(v);
