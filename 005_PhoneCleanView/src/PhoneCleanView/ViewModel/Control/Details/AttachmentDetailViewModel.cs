@@ -210,8 +210,8 @@ namespace PhoneCleanView.ViewModel.Control.Details {
         }
 
         /// <summary>
-        /// Returns null when there is no backup path, the file is missing or empty, or an
-        /// IOException occurs; other exceptions pass to the caller.
+        /// Returns null when there is no backup path, the file is missing or empty, or reading or
+        /// decoding the file fails.
         /// </summary>
         public Model.ThumbnailData GetAttachThumbnailData(AttachmentModel attachModel) {
             Model.ThumbnailData thumbnailData = null;
@@ -227,7 +227,7 @@ namespace PhoneCleanView.ViewModel.Control.Details {
                         fileStream.Close();
                     }
                 }
-            } catch (IOException ex) {
+            } catch (Exception ex) {
                 LogMessager.WriteInfo("get backup attach thumbnail error" + ex.ToString());
             }
             return thumbnailData;

@@ -175,8 +175,8 @@ namespace PhoneCleanView.ViewModel.Control.Details {
 
 
         /// <summary>
-        /// Returns null when there is no backup path, the file is missing or empty, or an IO error
-        /// occurs. Callers fall back to the default image.
+        /// Returns null when there is no backup path, the file is missing or empty, or reading or
+        /// decoding the file fails. Callers fall back to the default image.
         /// </summary>
         public ThumbnailData GetAttachThumbnailData(NoteAttachmentModel attachModel) {
             ThumbnailData thumbnailData = null;
@@ -191,7 +191,7 @@ namespace PhoneCleanView.ViewModel.Control.Details {
                             fs.Close();
                         }
                     }
-                } catch (IOException ex) {
+                } catch (Exception ex) {
                     ToolsHelper.SysLog.LogMessager.WriteInfo("get backup attach thumbnail error" + ex.ToString());
                 }
 
