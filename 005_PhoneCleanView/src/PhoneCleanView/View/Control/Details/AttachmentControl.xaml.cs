@@ -39,7 +39,7 @@ namespace PhoneCleanView.View.Control.Details
                 item.IsCheck = item.IsCheck ? false : true;
 
                 // Lets the view model update its totals for the row whose state just changed.
-                viewModel.ChangePhotoCheckBoxStatus(item.RowID);
+                viewModel.ChangePhotoCheckBoxStatus(item);
             }
         }
     }

@@ -88,11 +88,9 @@ namespace PhoneCleanView.ViewModel.Control.Details {
                         attachItem.FileSize = noteAttach.FileSize;
                         ReadSMS_AttFileArtwork(attachItem);
 
-                        // The command parameter is expected to be the row id as an int; any other
-                        // type throws on the cast.
                         attachItem.ClickCleanItemCheck = new RelayCommand(
                         delegate (object parameter) {
-                            ChangePhotoCheckBoxStatus((int)parameter);
+                            ChangePhotoCheckBoxStatus(attachItem);
                         });
 
                         Application.Current.Dispatcher.Invoke(new Action(delegate {
@@ -111,8 +109,7 @@ namespace PhoneCleanView.ViewModel.Control.Details {
                             AttachmentModel attachItem = new AttachmentModel();
 
                             attachItem._smsAttach = smsAttach;
-                            // All attachments of one message share that message's RowID, so a
-                            // click finds only the first of them.
+                            // All attachments of one message share that message's RowID.
                             attachItem.RowID = smsAttach.RowID;
                             attachItem.FileName = attachDetail.FileName;
                             attachItem.BackUpFilePath = attachDetail.BackUpFilePath;
@@ -124,7 +121,7 @@ namespace PhoneCleanView.ViewModel.Control.Details {
 
                             attachItem.ClickCleanItemCheck = new RelayCommand(
                             delegate (object parameter) {
-                                ChangePhotoCheckBoxStatus((int)parameter);
+                                ChangePhotoCheckBoxStatus(attachItem);
                             });
 
                             Application.Current.Dispatcher.Invoke(new Action(delegate {
@@ -282,8 +279,7 @@ namespace PhoneCleanView.ViewModel.Control.Details {
         /// Runs after the item's IsCheck has been toggled, so an unchecked item subtracts its size
         /// and a checked one adds it.
         /// </summary>
-        public void ChangePhotoCheckBoxStatus(int itemKey) {
-            AttachmentModel itemModel = DataList.ToList().Find(m => m.RowID == itemKey);
+        public void ChangePhotoCheckBoxStatus(AttachmentModel itemModel) {
             if (itemModel!=null) {
                 if (!itemModel.IsCheck) {
                     ParentItemVM.CleanFileSize -= itemModel.FileSize;

@@ -45,8 +45,7 @@ namespace PhoneCleanView.ViewModel.Control.Details {
 
         private int _rowID;
         /// <summary>
-        /// Used as the lookup key when a row's checkbox is clicked; SMS rows share the id of their
-        /// message.
+        /// SMS rows share the id of their message.
         /// </summary>
         public int RowID {
             get { return _rowID; }
