@@ -25,6 +25,11 @@ namespace PhoneCleanView.ViewModel.Control.Details {
 
         private List<NoteAttachment> _noteAttachList;
 
+        /// <summary>
+        /// Counts the loads; a worker thread adds its rows only while its load is the latest.
+        /// </summary>
+        private int _loadCount;
+
         private ObservableCollection<AttachmentModel> _dataList = new ObservableCollection<AttachmentModel>();
 
         public ObservableCollection<AttachmentModel> DataList {
@@ -49,15 +54,16 @@ namespace PhoneCleanView.ViewModel.Control.Details {
         public void CreatInitData() {
             if (this.ParentItemVM == null)
                 return;
+            int loadNumber = ++_loadCount;
 
-            // Only the first non-empty list is cleared; the source lists are then replaced by
-            // reference, so clearing them also empties the parent's own list.
+            // Only the first non-empty list is emptied; the source lists are the parent's own, so
+            // they are swapped for empty ones, not cleared.
             if (DataList != null && DataList.Count > 0) {
                 DataList.Clear();
             } else if (AttachViewModelList != null && AttachViewModelList.Count > 0) {
-                AttachViewModelList.Clear();
+                AttachViewModelList = new List<SMSAttachment>();
             } else if (_noteAttachList != null && _noteAttachList.Count > 0) {
-                _noteAttachList.Clear();
+                _noteAttachList = new List<NoteAttachment>();
             }
             // Only these two junk class names load data; any other name leaves both sources as
             // they were and may show the no-data border.
@@ -94,7 +100,8 @@ namespace PhoneCleanView.ViewModel.Control.Details {
                         });
 
                         Application.Current.Dispatcher.Invoke(new Action(delegate {
-                            DataList.Add(attachItem);
+                            if (loadNumber == _loadCount)
+                                DataList.Add(attachItem);
 
                         }));
                     }
@@ -125,7 +132,8 @@ namespace PhoneCleanView.ViewModel.Control.Details {
                             });
 
                             Application.Current.Dispatcher.Invoke(new Action(delegate {
-                                DataList.Add(attachItem);
+                                if (loadNumber == _loadCount)
+                                    DataList.Add(attachItem);
 
                             }));
                         }
