@@ -35,8 +35,8 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
         private int pageSize = 300; //分页大小  
 
         /// <summary>
-        /// Rebuilds the list from the parent item's CacheGroupsList and recounts the checked child
-        /// rows into CleanFileCount.
+        /// Rebuilds the list from the parent item's CacheGroupsList and recounts the checked group
+        /// rows' files into CleanFileCount.
         /// </summary>
         public void CreateInitData()
         {
@@ -181,10 +181,10 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
                 SetShowNoDataBorder(ParentItemVM.ScanName, false);
             }
 
-            // Counts checked child rows only, so CleanFileCount here is a resource count, while
-            // row toggles adjust it by group CacheCount.
-            var itemList = from p in CookieDataList where p.IsCheck == true && p.IsChildData select p;
-            ParentItemVM.CleanFileCount = itemList.Count();
+            // Sums the CacheCount of the checked group rows, the same count that row toggles add
+            // and take.
+            var itemList = from p in CookieDataList where p.IsCheck == true && !p.IsChildData select p;
+            ParentItemVM.CleanFileCount = itemList.Sum(p => p.CacheCount);
         }
 
         /// <summary>
@@ -211,12 +211,12 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
                             item.IsCheck = checkBoxStatus;
                         }
 
-                        // When checked, the count is taken again from child rows so it matches the
-                        // count CreateInitData produces.
+                        // When checked, the count is taken again from the group rows so it matches
+                        // the count CreateInitData produces.
                         if (checkBoxStatus)
                         {
-                            var itemList = from p in rows where (bool)p.IsCheck == true && p.IsChildData select p;
-                            ParentItemVM.CleanFileCount = itemList.Count();
+                            var itemList = from p in rows where (bool)p.IsCheck == true && !p.IsChildData select p;
+                            ParentItemVM.CleanFileCount = itemList.Sum(p => p.CacheCount);
                         }
                         else
                         { ParentItemVM.CleanFileCount = 0; }
@@ -271,8 +271,7 @@ namespace PhoneCleanView.ViewModel.Control.Details.Internet
             {
                 ParentItemVM.CleanFileSize -= fileItemVM.CacheSize;
                 ParentItemVM.CleanFileCount -= fileItemVM.CacheCount;
-                // Clamped at zero because counts from CreateInitData and from CacheCount can
-                // differ, so subtracting may go below zero.
+                // Clamped at zero, so the shown count never goes below zero.
                 if (ParentItemVM.CleanFileCount < 0) { ParentItemVM.CleanFileCount = 0; }
             }
             else
