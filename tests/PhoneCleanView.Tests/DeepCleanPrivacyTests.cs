@@ -107,6 +107,23 @@ namespace PhoneCleanView.Tests
         }
 
         [Fact]
+        public void NoteContent_IsWrittenToTheProgramsTempFolder()
+        {
+            using (DeepCleanDevice device = new DeepCleanDevice())
+            {
+                string path = device.Database("Notes/NoteStore.sqlite",
+                    "CREATE TABLE ZICNOTEDATA (Z_PK INTEGER PRIMARY KEY, ZNOTE INTEGER, ZDATA BLOB);" +
+                    "INSERT INTO ZICNOTEDATA VALUES (7, 1, X'FFD8FF01');");
+                string written = Path.Combine(ToolsHelperView.GetTempFolderPath(), "7.jpg");
+
+                new NoteManage(device.Phone, path).QueryNoteContent();
+
+                Assert.Equal(new byte[] { 0xFF, 0xD8, 0xFF, 0x01 }, File.ReadAllBytes(written));
+                File.Delete(written);
+            }
+        }
+
+        [Fact]
         public void NotesMarkedForDeletion_GoButOtherObjectsMarkedSoStay()
         {
             using (DeepCleanDevice device = new DeepCleanDevice())

@@ -87,9 +87,11 @@ namespace PhoneCleanView.DataAccess.DeepClean.PrivacyClean.NoteDB
                                 byte[] bytesData = objData as byte[];
                                 string unzipData = Encoding.Unicode.GetString(bytesData);
 
-                                FileStream _fs = new FileStream("C:\\Users\\someuser\\Desktop\\111\\" + rowId.ToString() + ".jpg", FileMode.Create, FileAccess.Write);
-                                _fs.Write(bytesData, 0, bytesData.Length);
-                                _fs.Close();
+                                using (FileStream _fs = new FileStream(Path.Combine(PhoneCleanView.Utilities.ToolsHelperView.GetTempFolderPath(), rowId.ToString() + ".jpg"), FileMode.Create, FileAccess.Write))
+                                {
+                                    _fs.Write(bytesData, 0, bytesData.Length);
+                                    _fs.Close();
+                                }
 
                             }
 
