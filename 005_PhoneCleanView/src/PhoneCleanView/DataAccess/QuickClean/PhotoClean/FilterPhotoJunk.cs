@@ -154,8 +154,8 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                     try
                     {
                         // All selected items are processed in one transaction. The first exception
-                        // stops the loop and rolls back every database change made in this run.
-                        // Device files already deleted before that point stay deleted.
+                        // stops the loop and takes back that item's own database changes; those of
+                        // the items before it are kept, as their device files are already deleted.
                         using (SQLiteTransaction transaction = this._dbConnection.BeginTransaction())
                         {
                             bool isSucess = true;
@@ -173,6 +173,11 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                                     fail.FailReson = LangResManager.GetResourceValue("IMB_CleanFialReason_Skip");
                                     this.CleanFailedList.Add(fail);
                                     continue;
+                                }
+
+                                using (SQLiteCommand savepoint = new SQLiteCommand("SAVEPOINT FilterPhotoItem", this._dbConnection))
+                                {
+                                    savepoint.ExecuteNonQuery();
                                 }
 
                                 try
@@ -204,6 +209,11 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                                 catch (Exception ex)
                                 {
                                     isSucess = false;
+                                    using (SQLiteCommand rollbackItem = new SQLiteCommand("ROLLBACK TO FilterPhotoItem", this._dbConnection))
+                                    {
+                                        rollbackItem.ExecuteNonQuery();
+                                    }
+
                                     ////更新列表状态
                                     this.CleanFailCount++;
 
@@ -213,20 +223,13 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
                                     fail.FailReson = LangResManager.GetResourceValue("IMB_CleanFialReason_Unknow");
                                     this.CleanFailedList.Add(fail);
                                     LogMessager.WriteInfo("Change filter photo exception:" + ex.Message);
-                                    // The loop is left here; the catch above has already set
-                                    // isSucess to false, so the transaction below rolls back.
+                                    // The loop is left here; the items cleaned before this one are
+                                    // still committed below.
                                     break;
                                 }
                             }
 
-                            if (isSucess)
-                            {
-                                transaction.Commit();
-                            }
-                            else
-                            {
-                                transaction.Rollback();
-                            }
+                            transaction.Commit();
 
                             transaction.Dispose();
                         }
@@ -1007,8 +1010,8 @@ namespace PhoneCleanView.DataAccess.QuickClean.PhotoClean
         private void UpdateAllPhotoSqlite(PhotoCleanData photoEntity)
         {
             // Removes the asset row, its extra attributes row and its unmanaged-adjustment row for
-            // one photo. It runs inside the caller's transaction, so a later failure in the batch
-            // rolls these deletes back as well.
+            // one photo. It runs inside the caller's transaction, which keeps these deletes when a
+            // later item in the batch fails and takes them back when this item fails.
             int count = 0;
             using (SQLiteCommand command = new SQLiteCommand("PRAGMA journal_mode=WAL", this._dbConnection))
             {
